@@ -1,0 +1,12 @@
+namespace GarreNix.ChangeSetCreator
+{
+    /// <summary>
+    /// Ways a change set creator can compare the two documents.
+    /// </summary>
+    public enum CreatorMode
+    {
+        ByComparisonNode,
+        AtDifferenceOfNodes,
+        Adaptive
+    }
+}
