@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using System.Data.Common;
-using OBMETRO.Logger;
-using OBMETRO.DICTIONARY;
 using OBMETRO.SharedInterfaces.Realization;
 
 namespace SharedInterfaces.Realization
@@ -117,7 +115,7 @@ namespace SharedInterfaces.Realization
         /// </summary>
         /// <param name="dataSet"></param>
         /// <param name="tables"></param>
-        public static void ClearTables(DataSet dataSet, DataTable[] tables)
+        public static void ClearTables(DataSet dataSet, params DataTable[] tables)
         {
             foreach (var table in tables)
             {

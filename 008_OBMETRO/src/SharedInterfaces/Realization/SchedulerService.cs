@@ -12,9 +12,7 @@ using System.Timers;
 using System.Reflection;
 using System.Xml.Linq;
 using SharedInterfaces.Realization;
-using DravaRen.ContainersClient.data;
 using OBMETRO.SharedInterfaces.Realization;
-using DravaRen.ContainersClient.data.caches;
 
 namespace SharedInterfaces.Realization
 {

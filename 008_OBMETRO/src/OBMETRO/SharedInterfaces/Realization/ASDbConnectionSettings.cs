@@ -26,7 +26,7 @@ namespace OBMETRO.SharedInterfaces.Realization
             DbVersion = dbVersion;
 
             if (serverVersion != AccountSystemVersion.V_8_1 &&
-                serverVersion != AccountSystemVersion.unknown)
+                serverVersion != AccountSystemVersion.Undefined)
             {
                 throw new System.ArgumentException(ResourcesManager.Instance().GetMember("wizard_MtSyncForm", "ErrorServerASMustBeVersion8orLater", true));
             }

@@ -3,7 +3,7 @@ using System.Reflection;
 using System.IO;
 using System.Collections.Specialized;
 using SharedInterfaces.Realization;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.Zip;
 

@@ -8,7 +8,6 @@ using OBMETRO.SharedInterfaces.Specification;
 using System.ComponentModel;
 using System.IO;
 using System.Web;
-using GalriTec.ControlsExstension;
 using GalriTec.Utils;
 
 namespace OBMETRO.SharedInterfaces.Realization
@@ -321,7 +320,7 @@ namespace OBMETRO.SharedInterfaces.Realization
                 if (string.IsNullOrEmpty(value))
                     return value;
 
-                return Crypt.Decrypt(value, "");
+                return Crypt.Decrypt(value, INIT_VECTOR);
             }
             set
             {
@@ -448,7 +447,7 @@ namespace OBMETRO.SharedInterfaces.Realization
                 if (string.IsNullOrEmpty(value))
                     return value;
 
-                return Crypt.Decrypt(value, "");
+                return Crypt.Decrypt(value, INIT_VECTOR);
             }
             set
             {
@@ -672,7 +671,7 @@ namespace OBMETRO.SharedInterfaces.Realization
                 if (string.IsNullOrEmpty(value))
                     return value;
 
-                return Crypt.Decrypt(value, "");
+                return Crypt.Decrypt(value, INIT_VECTOR);
             }
             set
             {

@@ -489,14 +489,14 @@ namespace OBMETRO.SharedInterfaces.Realization
             var result = String.Format("-det={0} -action={1}{2}{3}{4}{5}{6}{7}{8}{9}",
                 this.DET,
                 this.action,
-                String.IsNullOrEmpty(this.groupName) ? string.Empty : (" -group=" + OBMETRO.ObmetroHelper.EscapeArguments(this.groupName)),
-                contextID.Equals("-1", StringComparison.OrdinalIgnoreCase) ? string.Empty : (" -" + (this.DET == DEMode.SynchronizationMT || this.DET == DEMode.SynchronizationSTDB ? "contextID" : "contextNodeID") + "=") + OBMETRO.ObmetroHelper.EscapeArguments(contextID),
-                String.IsNullOrEmpty(settings) || settings.ToLower() == "default" ? string.Empty : " -settings=" + OBMETRO.ObmetroHelper.EscapeArguments(settings),
-                String.IsNullOrEmpty(this.inpath) ? string.Empty : " -inpath=" + OBMETRO.ObmetroHelper.EscapeArguments(this.inpath),
-                String.IsNullOrEmpty(this.outpath) ? string.Empty : " -outpath=" + OBMETRO.ObmetroHelper.EscapeArguments(this.outpath),
+                String.IsNullOrEmpty(this.groupName) ? string.Empty : (" -group=" + ObmetroHelper.EscapeArguments(this.groupName)),
+                contextID.Equals("-1", StringComparison.OrdinalIgnoreCase) ? string.Empty : (" -" + (this.DET == DEMode.SynchronizationMT || this.DET == DEMode.SynchronizationSTDB ? "contextID" : "contextNodeID") + "=") + ObmetroHelper.EscapeArguments(contextID),
+                String.IsNullOrEmpty(settings) || settings.ToLower() == "default" ? string.Empty : " -settings=" + ObmetroHelper.EscapeArguments(settings),
+                String.IsNullOrEmpty(this.inpath) ? string.Empty : " -inpath=" + ObmetroHelper.EscapeArguments(this.inpath),
+                String.IsNullOrEmpty(this.outpath) ? string.Empty : " -outpath=" + ObmetroHelper.EscapeArguments(this.outpath),
                 this.MTVersion != null ? " -mtVersion=" + this.MTVersion.ToString() : this.Mt3WorkWithSets.HasValue && this.Mt3WorkWithSets.Value ? " -mtVersion=4.1.2" : string.Empty,
-                this.DET == DEMode.ExchangeCO && this.Timeout != null ? " -timeout=" + OBMETRO.ObmetroHelper.EscapeArguments(this.Timeout) : string.Empty,
-                this.DET == DEMode.ExchangeCO && this.Url != null ? " -url=" + OBMETRO.ObmetroHelper.EscapeArguments(this.Url) : string.Empty);
+                this.DET == DEMode.ExchangeCO && this.Timeout != null ? " -timeout=" + ObmetroHelper.EscapeArguments(this.Timeout) : string.Empty,
+                this.DET == DEMode.ExchangeCO && this.Url != null ? " -url=" + ObmetroHelper.EscapeArguments(this.Url) : string.Empty);
 
             if (!string.IsNullOrEmpty(this.AddParams))
                 result += " " + this.AddParams;

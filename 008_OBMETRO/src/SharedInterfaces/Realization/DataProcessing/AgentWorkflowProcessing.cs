@@ -35,12 +35,12 @@ namespace SharedInterfaces.Realization.DataProcessing
                     // "0" counts as empty.
                     if (bpSetRow["idBuypoint"] != DBNull.Value && !bpSetRow["idBuypoint"].ToString().Equals("0"))
                     {
-                        ObmetroDataHelper.AddSet(dataSet, setRow["idItem"], "refBuyPointSets", ObmetroDataHelper.SetNames["refbuypointsets"]["BuyPoint"], dataBase, 0, "BuyPoint", false, idSetDistr: (long)setRow["id"]);
+                        ObmetroDataHelper.AddSet(dataSet, setRow["idItem"], "refBuyPointSets", ObmetroDataHelper.SetNames["refbuypointsets"]["BuyPoint"], dataBase, 0, "BuyPoint", false, setId: (long)setRow["id"]);
                         continue;
                     }
                     if (bpSetRow["idBuypointType"] != DBNull.Value && !bpSetRow["idBuypointType"].ToString().Equals("0"))
                     {
-                        ObmetroDataHelper.AddSet(dataSet, setRow["idItem"], "refBuyPointSets", ObmetroDataHelper.SetNames["refbuypointsets"]["BuyPointType"], dataBase, 0, "BuyPointType", false, idSetDistr: (long)setRow["id"]);
+                        ObmetroDataHelper.AddSet(dataSet, setRow["idItem"], "refBuyPointSets", ObmetroDataHelper.SetNames["refbuypointsets"]["BuyPointType"], dataBase, 0, "BuyPointType", false, setId: (long)setRow["id"]);
                         continue;                        
                     }
                     if (bpSetRow["idClassifier1"] != DBNull.Value && !bpSetRow["idClassifier1"].ToString().Equals("0"))
@@ -53,7 +53,7 @@ namespace SharedInterfaces.Realization.DataProcessing
                             rowsToDelete.Add(bpSetRow);
                             continue;
                         }
-                        ObmetroDataHelper.AddSet(dataSet, setRow["idItem"], "refBuyPointSets", ObmetroDataHelper.SetNames["refbuypointsets"]["Classifier"], dataBase, 0, "Classifier", false, idSetDistr: (long)setRow["id"]);
+                        ObmetroDataHelper.AddSet(dataSet, setRow["idItem"], "refBuyPointSets", ObmetroDataHelper.SetNames["refbuypointsets"]["Classifier"], dataBase, 0, "Classifier", false, setId: (long)setRow["id"]);
                         if (classifierType > 1)
                         {
                             // The id moves into the column that matches its classifier type, e.g.
@@ -65,7 +65,7 @@ namespace SharedInterfaces.Realization.DataProcessing
                     }
                     // A row with no buy point, type or classifier is still added as a BuyPoint
                     // set.
-                    ObmetroDataHelper.AddSet(dataSet, setRow["idItem"], "refBuyPointSets", ObmetroDataHelper.SetNames["refbuypointsets"]["BuyPoint"], dataBase, 0, "BuyPoint", false, idSetDistr: (long)setRow["id"]);
+                    ObmetroDataHelper.AddSet(dataSet, setRow["idItem"], "refBuyPointSets", ObmetroDataHelper.SetNames["refbuypointsets"]["BuyPoint"], dataBase, 0, "BuyPoint", false, setId: (long)setRow["id"]);
                 }
                 var pSetCollection = positionSetsTable.Select("idSet = " + setRow["id"]);
                 if(pSetCollection!=null)
@@ -75,7 +75,7 @@ namespace SharedInterfaces.Realization.DataProcessing
                     // empty.
                     if (pSetRow["idPosition"] != DBNull.Value && !pSetRow["idPosition"].ToString().Equals("0"))
                     {
-                        ObmetroDataHelper.AddSet(dataSet, setRow["idItem"], "refPositionSets", ObmetroDataHelper.SetNames["refpositionsets"]["Position"], dataBase, 0, "Position", false, idSetDistr: (long)setRow["id"]);
+                        ObmetroDataHelper.AddSet(dataSet, setRow["idItem"], "refPositionSets", ObmetroDataHelper.SetNames["refpositionsets"]["Position"], dataBase, 0, "Position", false, setId: (long)setRow["id"]);
                         continue;
                     }
                     if (pSetRow["idClassifier1"] != DBNull.Value && !pSetRow["idClassifier1"].ToString().Equals("0"))
@@ -86,7 +86,7 @@ namespace SharedInterfaces.Realization.DataProcessing
                             rowsToDelete.Add(pSetRow);
                             continue;
                         }
-                        ObmetroDataHelper.AddSet(dataSet, setRow["idItem"], "refPositionSets", ObmetroDataHelper.SetNames["refpositionsets"]["Classifier"], dataBase, 0, "Classifier", false, idSetDistr: (long)setRow["id"]);
+                        ObmetroDataHelper.AddSet(dataSet, setRow["idItem"], "refPositionSets", ObmetroDataHelper.SetNames["refpositionsets"]["Classifier"], dataBase, 0, "Classifier", false, setId: (long)setRow["id"]);
                         if (classifierType > 1)
                         {
                             pSetRow["idClassifier" + classifierType.ToString()] = pSetRow["idClassifier1"];
@@ -95,7 +95,7 @@ namespace SharedInterfaces.Realization.DataProcessing
                         continue;
                     }
                     // A row with no position or classifier is still added as a Position set.
-                    ObmetroDataHelper.AddSet(dataSet, setRow["idItem"], "refPositionSets", ObmetroDataHelper.SetNames["refpositionsets"]["Position"], dataBase, 0, "Position", false, idSetDistr: (long)setRow["id"]);
+                    ObmetroDataHelper.AddSet(dataSet, setRow["idItem"], "refPositionSets", ObmetroDataHelper.SetNames["refpositionsets"]["Position"], dataBase, 0, "Position", false, setId: (long)setRow["id"]);
                 }
             }
             #endregion

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using OBMETRO.SharedInterfaces.Realization;
-using OBMETRO.SharedInterfaces.Realization.DBTransport;
 using Wintellect.PowerCollections;
 
 #endregion
