@@ -44,8 +44,8 @@ namespace SoftwareUpdateUI
                             if (!Parameters.ContainsKey(parameter))
                             {
                                 parts[0] = remover.Replace(parts[0], "$1");
-                                // Values are lowercased, so case in paths or text is lost.
-                                Parameters.Add(parameter, parts[0].ToLower());
+                                // Names are lowercased; values keep their case, as paths need it.
+                                Parameters.Add(parameter, parts[0]);
                             }
                             parameter = null;
                         }
@@ -74,7 +74,7 @@ namespace SoftwareUpdateUI
                         if (!Parameters.ContainsKey(parameter))
                         {
                             parts[2] = remover.Replace(parts[2], "$1");
-                            Parameters.Add(parameter, parts[2].ToLower());
+                            Parameters.Add(parameter, parts[2]);
                         }
 
                         parameter = null;

@@ -130,7 +130,7 @@ namespace SoftwareUpdateUI
 			var obj = new ChangeSetProcessor(mode, TbxOldFile.Text, TbxNewFile.Text, changesetFileName);
 			var result = obj.CreateChangeSets();
 
-			if(obj.ResultType == ResultTypeChangeSetCreator.Error)
+			if(obj.ResultType == ResultTypeChangeSetCreator.ErrorInitialize)
 			{
 				MessageBox.Show("Ошибка инициализации сущности", "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
 				return;
@@ -159,7 +159,7 @@ namespace SoftwareUpdateUI
 				// set just above.
 				if(ChbxCheckConflicts.IsChecked != null && ChbxCheckConflicts.IsChecked.Value)
 				{
-					if(ChbxCheckConflicts.IsChecked.Value && obj.ResultType.Equals(ResultTypeOfXmlPatcher.XmlConflict))
+					if(ChbxCheckConflicts.IsChecked.Value && obj.ResultType.Equals(ResultTypeOfXmlPatcher.ErrorHasConflicts))
 					{
 						TbxPatchedFilePath.Text = "Не удалось пропадчить файл, так как есть конфликтные ситуации в файле.";
 					}

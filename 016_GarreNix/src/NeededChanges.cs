@@ -35,7 +35,7 @@ namespace GarreNix
         /// Builds a ChangeSet from loose values and adds it; the list does not check for
         /// duplicates.
         /// </summary>
-        public void AddChangeSet(string newValue, string oldValue, int opId, string pathToValue, int priority, OperationType typeOfOperation)
+        public void AddChangeSet(string newValue, string oldValue, OperationType typeOfOperation, string pathToValue, int opId = 0, int priority = 0)
         {
             ListOfChangeLocalize.Add(new ChangeSet
                                      {

@@ -88,7 +88,8 @@ namespace GarreNix
         public bool CheckConflicts()
         {
             // ищем конфликты
-            var conflicts = (from change in _nodes 
+            // A text node carries its element's XPath, so only nodes without text are counted.
+            var conflicts = (from change in _nodes where change.TextXml.Length == 0
                              group change by change.XPath
                              into grouping select new
                              {

@@ -1523,12 +1523,12 @@ namespace UI.Controls
                             continue;
                         }
                     }
-                    var changeSetProcessor = new ChangeSetProcessor(CreatorMode.Patch, prevFile.FullName, fileInfo.FullName, changeSetFileName);
+                    var changeSetProcessor = new ChangeSetProcessor(CreatorMode.Adaptive, prevFile.FullName, fileInfo.FullName, changeSetFileName);
                     // The returned flag is reused here. An Error result is handled first.
                     // Otherwise a false return counts as a failed change set, and only true
                     // proceeds to patching.
                     areEqualFiles = changeSetProcessor.CreateChangeSets();
-                    if (changeSetProcessor.ResultType == ResultTypeChangeSetCreator.Error)
+                    if (changeSetProcessor.ResultType == ResultTypeChangeSetCreator.ErrorInitialize)
                     {
                         if (MessageBox.Show(String.Format("Ошибка инициализации сущности создания набора изменений(ChangeSetProcessor) для файлов: \n {0} \n {1}. \n Заменить данный файл на новый, который находится в каталоге {2}",
                                 prevFile.FullName, fileInfo.FullName, templatePath), SoftwareUpdateCaption, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
@@ -1576,7 +1576,7 @@ namespace UI.Controls
                                 LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Debug, "Setup", 
                                     String.Format("Ошибка применения набора изменений(XmlPatcher) для файлов: \\n {0} \\n {1}. Ошибка: '{2}'",
                                     prevFile.FullName, fileInfo.FullName, xmlPatcher.MessageError));
-                                if (xmlPatcher.ResultType.Equals(ResultTypeOfXmlPatcher.Warning))
+                                if (xmlPatcher.ResultType.Equals(ResultTypeOfXmlPatcher.ErrorHasConflicts))
                                     LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Debug, "Setup", "Возникла конфликтная ситуация"); 
                                 continue;
                             }

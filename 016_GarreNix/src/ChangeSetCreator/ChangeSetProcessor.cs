@@ -50,11 +50,11 @@ namespace GarreNix.ChangeSetCreator
                     break;
             }
 
-            // A failed Init sets ErrorInitialize, but creation still runs and ResultType is
-            // overwritten after it.
+            // A failed Init sets ErrorInitialize and stops before creation.
             if (!creater.Init())
             {
                 ResultType = ResultTypeChangeSetCreator.ErrorInitialize;
+                return false;
             }
 
             bool result = creater.CreateChangeSets();
@@ -94,10 +94,9 @@ namespace GarreNix.ChangeSetCreator
                                 resultOperation = compareFiles.Init();
                                 if (resultOperation)
                                 {
-                                    // The negation makes a difference between the files keep the
-                                    // difference creator, and equal files switch to the comparison
-                                    // creator.
-                                    resultOperation = !compareFiles.AreEqual(true);
+                                    // Equal files keep the difference creator; a difference between
+                                    // them switches to the comparison creator.
+                                    resultOperation = compareFiles.AreEqual(true);
                                 }
                             }
                         }

@@ -42,7 +42,7 @@ namespace GarreNix.ChangeSetCreator
 
             foreach (XmlDifference.ForCompareXmlNodes addNode in _differences["NewFile"].Where(c => string.IsNullOrEmpty(c.TextXml)))
             {
-                Changes.AddChangeSet(addNode.OuterXml, addNode.OuterXml, 0, addNode.XPathParent, 0, OperationType.Add);
+                Changes.AddChangeSet(addNode.OuterXml, addNode.OuterXml, OperationType.Add, addNode.XPathParent);
             }
 
             return SaveChangeSets();
