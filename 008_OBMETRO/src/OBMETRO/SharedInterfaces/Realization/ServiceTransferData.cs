@@ -152,6 +152,20 @@ namespace OBMETRO.SharedInterfaces.Realization
         ExchangeCO,          // входная точка обмена с ЦО
 
         #endregion
+        // Members below are named by the engine (cyroBex): each is a mode the core asks for by name
+        // (config sections, rule DET names) and that no member above stands for.
+        Services,
+        InitialImport,
+        HistoryLazy,
+        Destination,
+        Basic,
+        Func,
+        FullReplication,
+        Transport,
+        // Modes named by the sync transport (012) that no member above stands for.
+        OnlyNew,
+        DirectSytavioDeMode,
+        ProductionConfigurationAndRefData
     }
 
     /// <summary>
@@ -375,7 +389,15 @@ namespace OBMETRO.SharedInterfaces.Realization
         /// <summary>
         /// С клиента МТ3 в МТ2
         /// </summary>
-        Mt3Client_To_Mt2 = 8
+        Mt3Client_To_Mt2 = 8,
+        /// <summary>
+        /// Пакетная отправка (завершение пакета обмена с МТ3)
+        /// </summary>
+        PackSending = 9,
+        /// <summary>
+        /// Пакетная отправка: запись завершающего блока пакета
+        /// </summary>
+        PackSending2 = 10
     }
 
     /// <summary>
@@ -437,7 +459,11 @@ namespace OBMETRO.SharedInterfaces.Realization
         /// <summary>
         /// версия 3.0.1 записывается в таблицу Document
         /// </summary>
-        Version_3_0_1 = 1
+        Version_3_0_1 = 1,
+        /// <summary>
+        /// версия 2.2
+        /// </summary>
+        Version_2_2 = 2
     }
 
     /// <summary>
@@ -586,7 +612,11 @@ namespace OBMETRO.SharedInterfaces.Realization
         /// <summary>
         /// Данные схемы (сторона приема, если данные в виде файлов)
         /// </summary>
-        Schema
+        Schema,
+        /// <summary>
+        /// Тестовый режим: данные принимаются, но не записываются
+        /// </summary>
+        Test
     }
 
     /// <summary>
@@ -624,7 +654,11 @@ namespace OBMETRO.SharedInterfaces.Realization
         /// <summary>
         /// Новые записи с момента последней синхронизации, если это инкрементный обмен либо все записи, если первоначальный
         /// </summary>
-        New = 4
+        New = 4,
+        /// <summary>
+        /// Данных для синхронизации нет
+        /// </summary>
+        NoSyncData = 2
     }
 
     /// <summary>
@@ -678,7 +712,11 @@ namespace OBMETRO.SharedInterfaces.Realization
         /// <summary>
         /// По диапазону дат
         /// </summary>
-        DateInterval
+        DateInterval,
+        /// <summary>
+        /// Квитанции выгружает транспорт
+        /// </summary>
+        TransportMode
     }
 
     /// <summary>
@@ -832,7 +870,21 @@ namespace OBMETRO.SharedInterfaces.Realization
         /// <summary>
         /// все подтверждения  для ТП в МТ3 из ХРО и Rro в ХРО
         /// </summary>
-        Audit_Type_MT3_Send
+        Audit_Type_MT3_Send,
+        /// <summary>
+        /// получение подтверждений
+        /// </summary>
+        Audit_Type_Get_Confirmations,
+
+        /// <summary>
+        /// отправка подтверждений
+        /// </summary>
+        Audit_Type_Send_Confirmations,
+
+        /// <summary>
+        /// обычное событие
+        /// </summary>
+        Normal
     }
 
     /// <summary>
@@ -898,8 +950,15 @@ namespace OBMETRO.SharedInterfaces.Realization
         /// <summary>
         /// нет данных для объекта
         /// </summary>
-        Audit_Reason_NoDataForObject = 2202
-
+        Audit_Reason_NoDataForObject = 2202,
+        /// <summary>
+        /// Без ошибок
+        /// </summary>
+        Audit_Reason_Success = 63,
+        /// <summary>
+        /// синхронизация по времени
+        /// </summary>
+        TimeSync
     }
 
     /// <summary>
@@ -925,7 +984,12 @@ namespace OBMETRO.SharedInterfaces.Realization
         /// <summary>
         /// успешное завершение обмена
         /// </summary>
-        Audit_State_Success = 0x0037
+        Audit_State_Success = 0x0037,
+
+        /// <summary>
+        /// изменение записи аудита
+        /// </summary>
+        Modify
     }
 
     /// <summary>

@@ -16,6 +16,15 @@ namespace OBMETRO.SharedInterfaces.Specification
         MTtoAS = 8,
         AStoMT = 9,
         MTtoChicago = 10,
-        ChicagotoMT = 11
+        ChicagotoMT = 11,
+        REMOVE_RC = 12,
+        // Table actions the engine (cyroBex) describes objects by.
+        Create = 13,
+        Edit = 14,
+        Delete = 15,
+        Insert = 16,
+        NamedTable = 17,
+        // Every action: the transport sorts all schema tables under it (010).
+        All = 18
     }
 }
