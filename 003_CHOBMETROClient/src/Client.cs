@@ -24,7 +24,7 @@ namespace CH_OBMETRO_Client
   
 		private static CyroBexFacade _obmetroFacade;
   
-		private static ObmetroErrorCode _resultCode = ObmetroErrorCode.Success;
+		private static ObmetroErrorCode _resultCode = ObmetroErrorCode.NoError;
 
 
 		[STAThread]  // .net Framework устанавливает атрибут потока [STAThread] для основного потока и потока, в котором запускается Application.Run, если потоку не задан другой атрибут. 
@@ -58,7 +58,7 @@ namespace CH_OBMETRO_Client
 			// start time cover argument parsing too.
 			DateTime procStartTime = DateTime.Now;
       
-			LogAdapter.LogPerformance (PerformanceStatus.Begin, "StartExecutingTask", "Старт выполнения задания.");
+			LogAdapter.LogPerformance (PerformanceStatus.Start, "StartExecutingTask", "Старт выполнения задания.");
 
 			var currentDomain = AppDomain.CurrentDomain;
 			currentDomain.UnhandledException += new UnhandledExceptionEventHandler(Unhandled);
@@ -69,42 +69,42 @@ namespace CH_OBMETRO_Client
 			                             	LogAdapter.Instance.Dispose();
 			                             };
       
-			// Switches the working directory to the executable's folder, so relative files such as
+			// Switches the working directory to the program's folder (the config folder), so relative files such as
 			// Localizations.xml resolve when the tool is started from elsewhere. This must run
 			// before the ResourcesManager check below.
-			var currentDir = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+			var currentDir = Path.GetDirectoryName(ObmetroHelper.GetConfigPath());
 			if (currentDir != null && currentDir != Environment.CurrentDirectory)
 				Environment.CurrentDirectory = currentDir;
       
 			if (ResourcesManager.Instance() == null)
 			{
 				LogError("Cannot locate 'Localizations.xml' or file is corrupted. Programm will be terminated.");
-				return (int) ObmetroErrorCode.DataReadError;
+				return (int) ObmetroErrorCode.GetDataError;
 			}
 
 			if (args.Length == 0)
 			{
 				Log(LogLevel.Debug, "Start with no parameters.");
 				ShowHelp();
-				return (int) ObmetroErrorCode.BadParam;
+				return (int) ObmetroErrorCode.ConsoleArgsError;
 			}
 
-			var arguments = new Arguments(args);
+			var arguments = new SoftwareUpdateUI.Arguments(args);
 			if (arguments.Count == 0)
 			{
 				LogError(ResourcesManager.Instance().GetMember(PluginName, "SomeCountOfArguments"));
 				ShowHelp();
-				return (int) ObmetroErrorCode.BadParam;
+				return (int) ObmetroErrorCode.ConsoleArgsError;
 			}
 			if (arguments["?"] != null)
 			{
 				if (arguments.Count > 1)
 					LogError(ResourcesManager.Instance().GetMember(PluginName, "SomeCountOfArguments"));
 				ShowHelp();
-				return (int) ObmetroErrorCode.BadParam;
+				return (int) ObmetroErrorCode.ConsoleArgsError;
 			}
 			// Null when -action is absent, which is rejected in the else branch below. An
-			// unrecognised value gives CyroBexActionMode.None, which falls into the default case.
+			// unrecognised value gives CyroBexActionMode.NotDefined, which falls into the default case.
 			var action = GetCyroBexActionMode(arguments["action"]);
 			var mode = GetDeMode(arguments["det"]); //устанвливаем режим работы
 			var group = arguments["group"] ?? string.Empty; //группа документов
@@ -141,173 +141,173 @@ namespace CH_OBMETRO_Client
 			{
 				switch (action)
 				{
-						case CyroBexActionMode.Send:
+						case CyroBexActionMode.MakeAndSend:
 						// For send, a missing or unrecognised -det defaults to Synchronization.
 						if (mode == DEMode.None) mode = DEMode.Synchronization;
-						if (mode != DEMode.Confirmation && mode != DEMode.Synchronization && mode != DEMode.ReplicationForSync && mode != DEMode.MobileClientExchange && mode != DEMode.StandaloneClientExchange && mode != DEMode.SynchronizationStandaloneClient)
+						if (mode != DEMode.Confirmation && mode != DEMode.Synchronization && mode != DEMode.ReplicationForSync && mode != DEMode.SynchronizationMT && mode != DEMode.SynchronizationSTDB && mode != DEMode.ExchangeCO)
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "IncorrectArgumentOfDataExchange"));
 							ShowHelp();
-							return (int) ObmetroErrorCode.BadParam;
+							return (int) ObmetroErrorCode.ConsoleArgsError;
 						}
 						// ReplicationForSync needs no -group. Synchronization, Confirmation and
 						// exchangeco do need it.
 						if (mode != DEMode.ReplicationForSync)
-							if ((mode == DEMode.Synchronization || mode == DEMode.Confirmation || mode == DEMode.SynchronizationStandaloneClient) && string.IsNullOrEmpty(group))
+							if ((mode == DEMode.Synchronization || mode == DEMode.Confirmation || mode == DEMode.ExchangeCO) && string.IsNullOrEmpty(group))
 							{
 								LogError(ResourcesManager.Instance().GetMember(PluginName, "NotSpecifiedArgumentGroup"));
 								ShowHelp();
-								return (int) ObmetroErrorCode.BadParam;
+								return (int) ObmetroErrorCode.ConsoleArgsError;
 							}
 						if ((mode == DEMode.Synchronization || mode == DEMode.Confirmation || mode == DEMode.ReplicationForSync) && contextNodeID == -1)
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "NotSpecifiedArgumentContextNodeID"));
-							return (int) ObmetroErrorCode.BadParam;
+							return (int) ObmetroErrorCode.ConsoleArgsError;
 						}
-						if (mode == DEMode.MobileClientExchange || mode == DEMode.StandaloneClientExchange)
+						if (mode == DEMode.SynchronizationMT || mode == DEMode.SynchronizationSTDB)
 						{
 							if (string.IsNullOrEmpty(contextID))
 							{
 								
 								LogError(ResourcesManager.Instance().GetMember(PluginName, "NotSpecifiedArgumentContextID"));
-								return (int) ObmetroErrorCode.BadParam;
+								return (int) ObmetroErrorCode.ConsoleArgsError;
 							}
 							if (string.IsNullOrEmpty(outPath))
 							{
 								LogError(ResourcesManager.Instance().GetMember(PluginName, "NotSpecifiedArgumentOutPath"));
-								return (int) ObmetroErrorCode.BadParam;
+								return (int) ObmetroErrorCode.ConsoleArgsError;
 							}
 						}
 					break;
 
-						case CyroBexActionMode.Get:
+						case CyroBexActionMode.GetAndUpdate:
 						// Get applies the same defaulting and the same mode and group rules as
 						// send. For the mobile and standalone checks, however, only
 						// StandaloneClientExchange needs -contextid and -outpath. Those two errors
 						// go to stderr rather than the log.
 						if (mode == DEMode.None) mode = DEMode.Synchronization;
-						if (mode != DEMode.Confirmation && mode != DEMode.Synchronization && mode != DEMode.ReplicationForSync && mode != DEMode.MobileClientExchange && mode != DEMode.StandaloneClientExchange && mode != DEMode.SynchronizationStandaloneClient)
+						if (mode != DEMode.Confirmation && mode != DEMode.Synchronization && mode != DEMode.ReplicationForSync && mode != DEMode.SynchronizationMT && mode != DEMode.SynchronizationSTDB && mode != DEMode.ExchangeCO)
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "IncorrectArgumentOfDataExchange"));
 							ShowHelp();
-							return (int) ObmetroErrorCode.BadParam;
+							return (int) ObmetroErrorCode.ConsoleArgsError;
 						}
-						if ((mode == DEMode.Synchronization || mode == DEMode.Confirmation || mode == DEMode.SynchronizationStandaloneClient) && string.IsNullOrEmpty(group))
+						if ((mode == DEMode.Synchronization || mode == DEMode.Confirmation || mode == DEMode.ExchangeCO) && string.IsNullOrEmpty(group))
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "NotSpecifiedArgumentGroup"));
 							ShowHelp();
-							return (int) ObmetroErrorCode.BadParam;
+							return (int) ObmetroErrorCode.ConsoleArgsError;
 						}
 						if ((mode == DEMode.Synchronization || mode == DEMode.ReplicationForSync || mode == DEMode.Confirmation) && contextNodeID == -1)
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "NotSpecifiedArgumentContextNodeID"));
-							return (int) ObmetroErrorCode.BadParam;
+							return (int) ObmetroErrorCode.ConsoleArgsError;
 						}
-						if (string.IsNullOrEmpty(contextID) && (mode == DEMode.StandaloneClientExchange))
+						if (string.IsNullOrEmpty(contextID) && (mode == DEMode.SynchronizationSTDB))
 						{
 							Console.Error.WriteLine(ResourcesManager.Instance().GetMember(PluginName, "NotSpecifiedArgumentContextID"));
-							return (int) ObmetroErrorCode.BadParam;
+							return (int) ObmetroErrorCode.ConsoleArgsError;
 						}
-						if (string.IsNullOrEmpty(outPath) && (mode == DEMode.StandaloneClientExchange))
+						if (string.IsNullOrEmpty(outPath) && (mode == DEMode.SynchronizationSTDB))
 						{
 							Console.Error.WriteLine(ResourcesManager.Instance().GetMember(PluginName, "NotSpecifiedArgumentOutPath"));
-							return (int) ObmetroErrorCode.BadParam;
+							return (int) ObmetroErrorCode.ConsoleArgsError;
 						}
 					break;
 
-						case CyroBexActionMode.FullSend:
+						case CyroBexActionMode.Full:
 						// Full send defaults to the mobile exchange. Synchronization and
 						// ReplicationForSync get their own "set correct mode" message, separate
 						// from the generic invalid-mode one.
 						if (mode == DEMode.None)
 						{
-							mode = DEMode.MobileClientExchange;
+							mode = DEMode.SynchronizationMT;
 						}
 						else
 							if (mode.Equals(DEMode.Synchronization) || mode.Equals(DEMode.ReplicationForSync))
 							{
 								LogError(ResourcesManager.Instance().GetMember(PluginName, "SetCorrectMode"));
-								return (int) ObmetroErrorCode.BadParam;
+								return (int) ObmetroErrorCode.ConsoleArgsError;
 							}
-							else if (!mode.Equals(DEMode.MobileClientExchange) && !mode.Equals(DEMode.StandaloneClientExchange))
+							else if (!mode.Equals(DEMode.SynchronizationMT) && !mode.Equals(DEMode.SynchronizationSTDB))
 							{
 								LogError(ResourcesManager.Instance().GetMember(PluginName, "IncorrectArgumentOfDataExchange"));
 								ShowHelp();
-								return (int) ObmetroErrorCode.BadParam;
+								return (int) ObmetroErrorCode.ConsoleArgsError;
 							}
-						if (mode == DEMode.MobileClientExchange || mode == DEMode.StandaloneClientExchange)
+						if (mode == DEMode.SynchronizationMT || mode == DEMode.SynchronizationSTDB)
 						{
 							if (string.IsNullOrEmpty(contextID))
 							{
 								LogError(ResourcesManager.Instance().GetMember(PluginName, "NotSpecifiedArgumentContextID"));
-								return (int) ObmetroErrorCode.BadParam;
+								return (int) ObmetroErrorCode.ConsoleArgsError;
 							}
 							if (string.IsNullOrEmpty(outPath))
 							{
 								LogError(ResourcesManager.Instance().GetMember(PluginName, "NotSpecifiedArgumentOutPath"));
-								return (int) ObmetroErrorCode.Error;
+								return (int) ObmetroErrorCode.UndefinedError;
 							}
 						}
 						else if ((mode == DEMode.None && arguments.Count == 2 || mode != DEMode.None && arguments.Count == 3) && string.IsNullOrEmpty(group))
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "IncorrectCountArgumentsOfCommandLine"));
 							ShowHelp();
-							return (int)ObmetroErrorCode.BadParam;
+							return (int)ObmetroErrorCode.ConsoleArgsError;
 						}
 					break;
 
+						case CyroBexActionMode.SendEnd:
 						case CyroBexActionMode.FullSendEnd:
-						case CyroBexActionMode.FullSendMtPostSync:
 						// Both end-of-full-send actions accept only the mobile exchange mode and
 						// always need -contextid.
 						if (mode == DEMode.None)
 						{
-							mode = DEMode.MobileClientExchange;
+							mode = DEMode.SynchronizationMT;
 						}
-						else if (!mode.Equals(DEMode.MobileClientExchange))
+						else if (!mode.Equals(DEMode.SynchronizationMT))
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "IncorrectArgumentOfDataExchange"));
 							ShowHelp();
-							return (int) ObmetroErrorCode.BadParam;
+							return (int) ObmetroErrorCode.ConsoleArgsError;
 						}
 						if (string.IsNullOrEmpty(contextID))
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "NotSpecifiedArgumentContextID"));
-							return (int) ObmetroErrorCode.BadParam;
+							return (int) ObmetroErrorCode.ConsoleArgsError;
 						}
 					break;
 						case CyroBexActionMode.SendFail:
 						if (mode == DEMode.None)
 						{
-							mode = DEMode.MobileClientExchange;
+							mode = DEMode.SynchronizationMT;
 						}
-						else if (!mode.Equals(DEMode.MobileClientExchange))
+						else if (!mode.Equals(DEMode.SynchronizationMT))
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "IncorrectArgumentOfDataExchange"));
 							ShowHelp();
-							return (int)ObmetroErrorCode.BadParam;
+							return (int)ObmetroErrorCode.ConsoleArgsError;
 						}
 						if (string.IsNullOrEmpty(contextID))
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "NotSpecifiedArgumentContextID"));
-							return (int)ObmetroErrorCode.BadParam;
+							return (int)ObmetroErrorCode.ConsoleArgsError;
 						}
 						break;
-						case CyroBexActionMode.MakeOnly:
+						case CyroBexActionMode.MakeWithoutSend:
 						if (mode == DEMode.None)
 						{
-							mode = DEMode.MobileClientExchange;
+							mode = DEMode.SynchronizationMT;
 						}
-						else if (!mode.Equals(DEMode.MobileClientExchange))
+						else if (!mode.Equals(DEMode.SynchronizationMT))
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "IncorrectArgumentOfDataExchange"));
 							ShowHelp();
-							return (int)ObmetroErrorCode.BadParam;
+							return (int)ObmetroErrorCode.ConsoleArgsError;
 						}
 						if (string.IsNullOrEmpty(contextID))
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "NotSpecifiedArgumentContextID"));
-							return (int)ObmetroErrorCode.BadParam;
+							return (int)ObmetroErrorCode.ConsoleArgsError;
 						}
 						break;
 						case CyroBexActionMode.CheckConfig:
@@ -318,7 +318,7 @@ namespace CH_OBMETRO_Client
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "IncorrectCountArgumentsOfCommandLine"));
 							ShowHelp();
-							return (int) ObmetroErrorCode.BadParam;
+							return (int) ObmetroErrorCode.ConsoleArgsError;
 						}
 						mode = DEMode.Synchronization;
 						break;
@@ -327,47 +327,47 @@ namespace CH_OBMETRO_Client
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "IncorrectCountArgumentsOfCommandLine"));
 							ShowHelp();
-							return (int) ObmetroErrorCode.BadParam;
+							return (int) ObmetroErrorCode.ConsoleArgsError;
 						}
 						mode = DEMode.ReplicationForSync;
 						break;
-						case CyroBexActionMode.MtSyncWizard:
+						case CyroBexActionMode.MTSyncWizard:
 						if (arguments.Count > 1)
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "IncorrectCountArgumentsOfCommandLine"));
 							ShowHelp();
-							return (int) ObmetroErrorCode.BadParam;
+							return (int) ObmetroErrorCode.ConsoleArgsError;
 						}
 						mode = DEMode.None;
 						break;
-						case CyroBexActionMode.GenerateMtLocalStorage:
+						case CyroBexActionMode.UpdateMTLocalStorage:
 						if (arguments.Count > 1)
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "IncorrectCountArgumentsOfCommandLine"));
 							ShowHelp();
-							return (int) ObmetroErrorCode.BadParam;
+							return (int) ObmetroErrorCode.ConsoleArgsError;
 						}
-						mode = DEMode.MobileClientExchange;
+						mode = DEMode.SynchronizationMT;
 						break;
-						case CyroBexActionMode.GenerateMtExtensions:
+						case CyroBexActionMode.UpdateMTExtensions:
 						if (arguments.Count > 1)
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "IncorrectCountArgumentsOfCommandLine"));
 							ShowHelp();
-							return (int) ObmetroErrorCode.BadParam;
+							return (int) ObmetroErrorCode.ConsoleArgsError;
 						}
-						mode = DEMode.MobileClientExchange;
+						mode = DEMode.SynchronizationMT;
 						break;
 					default:
 					{
 						LogError(string.Format(ResourcesManager.Instance().GetMember(PluginName, "IncorrectValueOfParam"), "action", arguments["action"]));
 						ShowHelp();
-						return (int) ObmetroErrorCode.BadParam;
+						return (int) ObmetroErrorCode.ConsoleArgsError;
 					}
 				}
 				// The rule paths and db version are read only for these modes. For every other
 				// mode they stay empty when passed to the facade.
-				if (mode == DEMode.Synchronization || mode == DEMode.MobileClientExchange || mode == DEMode.StandaloneClientExchange || mode == DEMode.Confirmation)
+				if (mode == DEMode.Synchronization || mode == DEMode.SynchronizationMT || mode == DEMode.SynchronizationSTDB || mode == DEMode.Confirmation)
 				{
 					syncProtocolRulesPath = arguments["syncProtocolRulesPath"] ?? string.Empty;
 					mappingRulePath = arguments["mappingRulePath"] ?? string.Empty;
@@ -378,7 +378,7 @@ namespace CH_OBMETRO_Client
 			{
 				LogError(ResourcesManager.Instance().GetMember(PluginName, "IncorrectCountArgumentsOfCommandLine"));
 				ShowHelp();
-				return (int) ObmetroErrorCode.BadParam;
+				return (int) ObmetroErrorCode.ConsoleArgsError;
 			}
 
 			// remoute call
@@ -401,7 +401,7 @@ namespace CH_OBMETRO_Client
 					if (!Enum.TryParse(arguments["action"], out task.action))
 					{
 						LogError(string.Format(ResourcesManager.Instance().GetMember(PluginName, "IncorrectRemouteAction"), arguments["action"]));
-						return (int) ObmetroErrorCode.BadParam;
+						return (int) ObmetroErrorCode.ConsoleArgsError;
 					}
 					task.groupName = group;
 					task.groupType = mode.ToString();
@@ -409,16 +409,16 @@ namespace CH_OBMETRO_Client
 					task.ContextNodeID = new List<ContextNode> {new ContextNode(contextNodeID.ToString(), settings)};
 					// The scheduler returns only a bool, so any remote failure is reported as
 					// SystemError.
-					_resultCode = shedObj.GetRemTask(task, contextNodeID, settings) ? ObmetroErrorCode.Success : ObmetroErrorCode.SystemError;
+					_resultCode = shedObj.GetRemTask(task, contextNodeID, settings) ? ObmetroErrorCode.NoError : ObmetroErrorCode.RemoteTaskError;
 
-					Log(LogLevel.Debug, _resultCode == ObmetroErrorCode.Success ? ResourcesManager.Instance().GetMember(PluginName, "CompletedSuccessfully") : ResourcesManager.Instance().GetMember(PluginName, "Failure"));
+					Log(LogLevel.Debug, _resultCode == ObmetroErrorCode.NoError ? ResourcesManager.Instance().GetMember(PluginName, "CompletedSuccessfully") : ResourcesManager.Instance().GetMember(PluginName, "Failure"));
 					return (int) _resultCode;
 				}
 			}
 			catch (Exception ex)
 			{
 				LogError(ex.Message, ex);
-				return (int) ObmetroErrorCode.SystemError;
+				return (int) ObmetroErrorCode.RemoteTaskError;
 			}
 
 			try
@@ -431,7 +431,7 @@ namespace CH_OBMETRO_Client
 
 				// The mobile and standalone exchanges create the facade with false as the second
 				// argument; all other modes pass true.
-				if (mode == DEMode.MobileClientExchange || mode == DEMode.StandaloneClientExchange)
+				if (mode == DEMode.SynchronizationMT || mode == DEMode.SynchronizationSTDB)
 					_obmetroFacade = new CyroBexFacade(procStartTime, false);
 				else
 					_obmetroFacade = new CyroBexFacade(procStartTime, true);
@@ -442,7 +442,7 @@ namespace CH_OBMETRO_Client
 					if (!string.IsNullOrEmpty(_obmetroFacade.Error))
 						Log(LogLevel.Error, _obmetroFacade.Error);
 					Log(LogLevel.Error, ResourcesManager.Instance().GetMember(PluginName, "Failure"));
-					return (int) ObmetroErrorCode.TaskCreateError;
+					return (int) ObmetroErrorCode.FacadeInitError;
 				}
 			}
 			catch (Exception exception)
@@ -464,40 +464,40 @@ namespace CH_OBMETRO_Client
 				// The exchangeco mode talks to the remote side over -url instead of starting a
 				// replication task. It supports only send and get. Without -timeout, 5 is used. A
 				// non-numeric timeout throws, and the catch below turns that into BadParam.
-				if (mode == DEMode.SynchronizationStandaloneClient)
+				if (mode == DEMode.ExchangeCO)
 				{
 					if (arguments["url"] != null)
 					{
-						if (action==CyroBexActionMode.Send)
+						if (action==CyroBexActionMode.MakeAndSend)
 						{
 							_resultCode = _obmetroFacade.SendToCO(group, arguments["url"], arguments["timeout"] != null ? Convert.ToInt32(arguments["timeout"]) : 5);							
 						}
-						else if (action==CyroBexActionMode.Get)
+						else if (action==CyroBexActionMode.GetAndUpdate)
 						{
 							_resultCode = _obmetroFacade.GetFromCO(group, arguments["url"], arguments["timeout"] != null ? Convert.ToInt32(arguments["timeout"]) : 5);
 						} else
 						{
-							_resultCode = ObmetroErrorCode.BadParam;
+							_resultCode = ObmetroErrorCode.ConsoleArgsError;
 						}
 					}
 					else
 					{
 						LogError(ResourcesManager.Instance().GetMember(PluginName, "URLMissing"));
-						_resultCode = ObmetroErrorCode.BadParam;
+						_resultCode = ObmetroErrorCode.ConsoleArgsError;
 					}
 				}
 				else
 				{
 					if (mode == DEMode.Synchronization)
 					{
-						// Synchronization runs only when the facade reports MtSync or UniSync as
+						// Synchronization runs only when the facade reports Sync or ReplAndSync as
 						// the enabled systems.
-						if (_obmetroFacade.Systems != EnabledSystems.MtSync && _obmetroFacade.Systems != EnabledSystems.UniSync)
+						if (_obmetroFacade.Systems != EnabledSystems.Sync && _obmetroFacade.Systems != EnabledSystems.ReplAndSync)
 						{
 							LogError(ResourcesManager.Instance().GetMember(PluginName, "ReplicationPluginsNotLoad"));
-							return (int) ObmetroErrorCode.BadParam;
+							return (int) ObmetroErrorCode.ConsoleArgsError;
 						}
-						if (action == CyroBexActionMode.Send)
+						if (action == CyroBexActionMode.MakeAndSend)
 						{
 							_obmetroFacade.SetDEMode(mode, contextNodeID, settings, syncProtocolRulesPath, mappingRulePath, dbVersion);
 
@@ -505,7 +505,7 @@ namespace CH_OBMETRO_Client
 							// A null result from NeedInterval is treated as bad input. True means
 							// a date interval must be built; false skips it.
 							if (!checkInt.HasValue)
-								return (int) ObmetroErrorCode.BadParam;
+								return (int) ObmetroErrorCode.ConsoleArgsError;
 							if (checkInt.HasValue && (bool) checkInt)
 							{
 								// вычисляем даты начала и конца интервала отбора при выгрузке и загрузке.
@@ -521,23 +521,23 @@ namespace CH_OBMETRO_Client
 								if (_obmetroFacade.ToDate < _obmetroFacade.FromDate)
 								{
 									LogError(ResourcesManager.Instance().GetMember(PluginName, "DateToShouldBeLaterThanFrom"));
-									return (int) ObmetroErrorCode.BadParam;
+									return (int) ObmetroErrorCode.ConsoleArgsError;
 								}
 								if (_obmetroFacade.ToDate > DateTime.Now)
 								{
 									LogError(ResourcesManager.Instance().GetMember(PluginName, "DateToShouldBeLaterThanCurrent"));
-									return (int) ObmetroErrorCode.BadParam;
+									return (int) ObmetroErrorCode.ConsoleArgsError;
 								}
 								if (_obmetroFacade.FromDate < new DateTime(1900, 1, 1))
 								{
 									LogError(ResourcesManager.Instance().GetMember(PluginName, "DateToShouldBeEarlier"));
-									return (int) ObmetroErrorCode.BadParam;
+									return (int) ObmetroErrorCode.ConsoleArgsError;
 								}
 							}
 						}
 					}
 					ReplicationTask replicationTask;
-					if (mode == DEMode.MobileClientExchange || mode == DEMode.StandaloneClientExchange)
+					if (mode == DEMode.SynchronizationMT || mode == DEMode.SynchronizationSTDB)
 					{
 						// The mobile and standalone exchanges build an Mt task from -mtVersion
 						// (empty if absent), -contextid and the paths. Every other mode builds a
@@ -552,7 +552,7 @@ namespace CH_OBMETRO_Client
 					_resultCode = _obmetroFacade.StartReplication(replicationTask, syncProtocolRulesPath, mappingRulePath,	// и запускаем на выполнение
 																										dbVersion, arguments["noAutoloadConfirms"] == null);
 				}
-				if (_resultCode == ObmetroErrorCode.Success)
+				if (_resultCode == ObmetroErrorCode.NoError)
 				{
 					// A Success code with error text from the facade is reported as Error, so
 					// partial failures are not shown as success.
@@ -560,7 +560,7 @@ namespace CH_OBMETRO_Client
 					{
 						Log(LogLevel.Error, _obmetroFacade.Error);
 						Log(LogLevel.Error, ResourcesManager.Instance().GetMember(PluginName, "InCourseOfWorkWereErrors")); //Выполнение завершено с ошибками.
-						return (int) ObmetroErrorCode.Error;
+						return (int) ObmetroErrorCode.UndefinedError;
 					}
 					Log(LogLevel.Debug, ResourcesManager.Instance().GetMember(PluginName, "CompletedSuccessfully")); //Выполнение успешно завершено.
 					return (int) _resultCode;
@@ -575,13 +575,13 @@ namespace CH_OBMETRO_Client
 				// Any exception during the local run, including date and number conversion errors
 				// from the arguments, is reported as BadParam.
 				LogError(ResourcesManager.Instance().GetMember(PluginName, "ErrorInitializingObjects") + ex.Message, ex);
-				return (int) ObmetroErrorCode.BadParam;
+				return (int) ObmetroErrorCode.ConsoleArgsError;
 			}
 			finally
 			{
 				// Runs on every exit from the try block, including the early returns. Memory
 				// figures use integer division, e.g. 157286400 bytes gives 150 MB.
-				if (Settings.Default.ShowProcessInfo)
+				if (global::Client.Properties.Settings.Default.ShowProcessInfo)
 				{
 					var process = Process.GetCurrentProcess();
 					LogAdapter.Log(LogLevel.Debug, "ShowProcessInfo",
@@ -639,36 +639,36 @@ namespace CH_OBMETRO_Client
 			// the two cases differently.
 			if (string.IsNullOrEmpty(actionString))
 				return null;
-			// Matching is case-insensitive. Note that "send_end" maps to FullSendEnd and
-			// "full_send_end" maps to FullSendMtPostSync.
+			// Matching is case-insensitive. "send_end" maps to the engine's SendEnd and
+			// "full_send_end" to its FullSendEnd.
 			switch (actionString.ToLower())
 			{
 				case "send":
-					return CyroBexActionMode.Send;
+					return CyroBexActionMode.MakeAndSend;
 				case "get":
-					return CyroBexActionMode.Get;
+					return CyroBexActionMode.GetAndUpdate;
 				case "full_send":
-					return CyroBexActionMode.FullSend;
+					return CyroBexActionMode.Full;
 				case "send_end":
-					return CyroBexActionMode.FullSendEnd;
+					return CyroBexActionMode.SendEnd;
 				case "full_send_end":
-					return CyroBexActionMode.FullSendMtPostSync;
+					return CyroBexActionMode.FullSendEnd;
 				case "send_fail":
 					return CyroBexActionMode.SendFail;
 				case "make_only":
-					return CyroBexActionMode.MakeOnly;
+					return CyroBexActionMode.MakeWithoutSend;
 				case "check_config":
 					return CyroBexActionMode.CheckConfig;
 				case "ftp_config":
 					return CyroBexActionMode.FtpConfig;
 				case "mtsync_wizard":
-					return CyroBexActionMode.MtSyncWizard;
+					return CyroBexActionMode.MTSyncWizard;
 				case "update_mt_local_storage":
-					return CyroBexActionMode.GenerateMtLocalStorage;
+					return CyroBexActionMode.UpdateMTLocalStorage;
 				case "update_mt_extensions":
-					return CyroBexActionMode.GenerateMtExtensions;
+					return CyroBexActionMode.UpdateMTExtensions;
 				default:
-					return CyroBexActionMode.None;
+					return CyroBexActionMode.NotDefined;
 			}
 		}
 
@@ -687,11 +687,11 @@ namespace CH_OBMETRO_Client
 				case "replicationforsync":
 					return DEMode.ReplicationForSync;
 				case "synchronizationmt":
-					return DEMode.MobileClientExchange;
+					return DEMode.SynchronizationMT;
 				case "synchronizationstdb":
-					return DEMode.StandaloneClientExchange;
+					return DEMode.SynchronizationSTDB;
 				case "exchangeco":
-					return DEMode.SynchronizationStandaloneClient;
+					return DEMode.ExchangeCO;
 				default:
 					return DEMode.None;
 			}

@@ -56,12 +56,12 @@ namespace OBMETRO.CyroBex.Realization
             string nodeName = node.Attributes["name"].Value;
             // Sending runs are audited as outbound, all other modes as inbound.
             AuditEventType eventType = _actionMode == CyroBexActionMode.MakeAndSend
-                                           ? AuditEventType.OutboundDataExchange
-                                           : AuditEventType.InboundDataExchange;
-            AuditReason reason = AuditReason.ParticipantSynchronizationError;
+                                           ? AuditEventType.Audit_Type_Chicago_to_ERP
+                                           : AuditEventType.Audit_Type_ERP_to_Chicago;
+            AuditReason reason = AuditReason.Audit_Reason_Error;
             // The end date equals the begin date, so the failure is recorded with zero duration.
             DateTime endDate = beginDate;
-            LogDataExchangeAudit ar = new LogDataExchangeAudit(AuditState.Failed,
+            LogDataExchangeAudit ar = new LogDataExchangeAudit(AuditState.Audit_State_Fail,
                                                                eventType, beginDate, endDate, nodeName, "DEX",
                                                                System.Guid.NewGuid().ToString(), description, reason);
             this.SendSaveLogDataExchangeAudit(ar);
@@ -117,7 +117,7 @@ namespace OBMETRO.CyroBex.Realization
 			BusinessObjectCollection myBusinessObjectCollection;
             bool syncResult;
 
-            if (mode == DEMode.SyncDirView)
+            if (mode == DEMode.ReplicationForSync)
 			{
 				try
 				{
@@ -126,7 +126,7 @@ namespace OBMETRO.CyroBex.Realization
                     // false or throws.
                     return ReplicationForSync(contextNodeId,
                         Settings.Instance<SyncTransportSettings>(contextNodeId, mode).UseReplicationContextDir) 
-                        ? ObmetroErrorCode.Completed : ObmetroErrorCode.ErrorSynchronization;
+                        ? ObmetroErrorCode.NoError : ObmetroErrorCode.BusinessLogicGeneralError;
 				}
 				finally
 				{
@@ -142,7 +142,7 @@ namespace OBMETRO.CyroBex.Realization
 			{ // Text=Not found config files and rule files. | IsLog=True | Status=3.
 				// An empty group name is shown as the literal text "string.Empty" in the message.
 				Log(LogLevel.Error, string.Format(ResourcesManager.Instance().GetMember("cyroBex", "CheckYourConfigFiles", true), groupName != string.Empty ? groupName : "string.Empty", mode), ex);
-				return ObmetroErrorCode.ErrorCheckSystemSettings;
+				return ObmetroErrorCode.ErrorInConfigFiles;
 			}
 
             try
@@ -168,13 +168,13 @@ namespace OBMETRO.CyroBex.Realization
 				else
 				{ // Text=Node in rules file with name= does't have Groups. | IsLog=True | Status=3.
                     Log(LogLevel.Error, string.Format(ResourcesManager.Instance().GetMember("cyroBex", "NodeGroupsNotFound", true), mode.ToString()));
-					return ObmetroErrorCode.GroupNameDoNotExists;
+					return ObmetroErrorCode.ErrorInConfigFiles;
 				}
 			}
 			else
 			{ // Text=Not found type of data exchange with Name= in rules file. | IsLog=True | Status=3.
 				Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "NotFoundTODWithName", true) + mode.ToString() + ".");
-				return ObmetroErrorCode.GroupNameDoNotExists;
+				return ObmetroErrorCode.ErrorInConfigFiles;
 			}
 
 			try
@@ -185,17 +185,17 @@ namespace OBMETRO.CyroBex.Realization
 				if (!this.VerifyGroupName(ref _groupName, _DEMode, _actionMode, ref error))
 				{
 					Log(LogLevel.Error, error);
-					return ObmetroErrorCode.GroupNameDoNotExists;
+					return ObmetroErrorCode.ErrorInConfigFiles;
 				}
 
 				if (!this.ChooseGroup(_groupName, mode))
 				{
-					return ObmetroErrorCode.GroupNameDoNotExists;
+					return ObmetroErrorCode.ErrorInConfigFiles;
 				}
 
 				if (!this.CheckAllFieldsNotReplicated())
 				{
-					return ObmetroErrorCode.GroupNameDoNotExists;
+					return ObmetroErrorCode.ErrorInConfigFiles;
 				}
 
 				myBusinessObjectCollection = new BusinessObjectCollection();
@@ -209,7 +209,7 @@ namespace OBMETRO.CyroBex.Realization
 						Log(LogLevel.Error,
 						    string.Format(ResourcesManager.Instance().GetMember("cyroBex", "DuplicatedRules", true),
 						                  bo.Name, _DEMode, _groupName));
-						return ObmetroErrorCode.GroupNameDoNotExists;
+						return ObmetroErrorCode.ErrorInConfigFiles;
 					}
 					myBusinessObjectCollection.Add(bo);
 				}
@@ -226,7 +226,7 @@ namespace OBMETRO.CyroBex.Realization
 			catch (Exception exc)
 			{
 				Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "ErrorCreatingObjects", true), exc);
-				return ObmetroErrorCode.GroupNameDoNotExists;
+				return ObmetroErrorCode.ErrorInConfigFiles;
 			}
 
 		    syncResult = false;
@@ -245,7 +245,7 @@ namespace OBMETRO.CyroBex.Realization
 				if (!this.CheckConfigLight())
 				{ // Text=Error check system settings. | IsLog=True | Status=3.
 					Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "ErrorCheckSystemSettings", true));
-					return ObmetroErrorCode.ErrorCheckSystemSettings;
+					return ObmetroErrorCode.ErrorInConfigFiles;
 				}
 				InsertLDEAuditSync(_DEMode, _actionMode);
 
@@ -292,7 +292,7 @@ namespace OBMETRO.CyroBex.Realization
                                             });
 					    GetProtocolVersion(PluginType.Destination);
                         if (Settings.Instance<SyncTransportSettings>(contextNodeId, mode).ReplicationQueue ==
-                            ReplicationQueue.UseQueue)
+                            ReplicationQueue.QueueTable)
 						{
                             SendMessageToDL(PluginType.Source,
                                             new object[]
@@ -360,7 +360,7 @@ namespace OBMETRO.CyroBex.Realization
 
             // A socket error or an early exception leaves syncResult false, so this returns
             // ErrorSynchronization.
-            return !syncResult ? ObmetroErrorCode.ErrorSynchronization : ObmetroErrorCode.Completed;
+            return !syncResult ? ObmetroErrorCode.BusinessLogicGeneralError : ObmetroErrorCode.NoError;
         }
 		
 		private void RequestUsingReplication(string settings, bool chekDir)
@@ -426,7 +426,7 @@ namespace OBMETRO.CyroBex.Realization
 				}
 				
 				//Bug 5762
-                if (Settings.Instance<SyncTransportSettings>(nodeId, DEMode.Unknown).UseReplicationContextDir)
+                if (Settings.Instance<SyncTransportSettings>(nodeId, DEMode.None).UseReplicationContextDir)
                 {
                     //получаем RA_Node.ID
                     if (this.IsCenralOffice)
@@ -448,7 +448,7 @@ namespace OBMETRO.CyroBex.Realization
 				//Получаем(GetReplRequest) запросы на репликацию
 				if (this._actionMode == CyroBexActionMode.FtpConfig)
 				{
-					this.Log(LogLevel.Normal, ResourcesManager.Instance().GetMember("cyroBex", "ShowFTPSettings", true));
+					this.Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "ShowFTPSettings", true));
 					//Получаем настройки из транспортных библиотек
 					SubjectState copyConfigs = new SubjectState();
 					copyConfigs.SetAttribute("RequestConfig", "false");
@@ -490,7 +490,7 @@ namespace OBMETRO.CyroBex.Realization
 					ObmetroLogs destFilials = new ObmetroLogs();
 					switch (_DEMode)
 					{
-					case DEMode.SyncDirView:
+					case DEMode.ReplicationForSync:
 						destFilials.Add(this._obmetroLogs.GetNodeById(ObmetroHelper.ContextId));
 						_ourObmetroLog.Action = "our";
 						destFilials.Add(_ourObmetroLog);

@@ -5,7 +5,7 @@ using OBMETRO.SharedInterfaces.Specification;
 using SharedInterfaces.Realization;
 using System.Data;
 using OBMETRO.SharedInterfaces;
-using OBMETRO.SharedInterfaces.Specification.Configuration;
+//using OBMETRO.SharedInterfaces.Specification.Configuration;
 
 
 namespace OBMETRO.CyroBex.Realization
@@ -21,11 +21,11 @@ namespace OBMETRO.CyroBex.Realization
         public ObmetroErrorCode StartSynchronizationMt(CyroBexActionMode action, string mtVersion, string contextId, string inPath, string outPath)
         {
             Log(LogLevel.Debug, string.Format(ResourcesManager.Instance().GetMember("cyroBex", "CurrentRouteContextIs", true), contextId, action));
-            LogAdapter.LogPerformance(PerformanceStatus.Started, "StartMt", "Начало обмена с МТ3", true);
+            LogAdapter.LogPerformance(PerformanceStatus.Start, "StartMt", "Начало обмена с МТ3", true);
             // The start time and mode fields are set before any check, so they reflect this call
             // even when the company check below rejects it.
             _startTime = DateTime.Now;
-            _DEMode = DEMode.TmpModeMt;
+            _DEMode = DEMode.SynchronizationMT;
             _actionMode = action;
 
             try
@@ -35,7 +35,7 @@ namespace OBMETRO.CyroBex.Realization
                 // A company mismatch returns before any plugin is contacted, so no connections are
                 // opened and none need closing.
                 if (!CheckMtCompanyId(action))
-                    return ObmetroErrorCode.ExchangeDSNMissmatch;
+                    return ObmetroErrorCode.SynchronizationMTCompanyIdIsEmpty;
 
                 try
                 {
@@ -55,13 +55,13 @@ namespace OBMETRO.CyroBex.Realization
                                 // GetDataFromMt.
                                 isFunctionGetAndUpdateCallFromInternalCode = TryInitDirectGet(ref contextId, ref inPath, isSynchWithAS);
                                 if (!isFunctionGetAndUpdateCallFromInternalCode)
-                                    return ObmetroErrorCode.InitPluginError;
+                                    return ObmetroErrorCode.FacadeInitError;
                             }
                             if (isSynchWithAS)
                             {
                                 this.SendMessageToMapping(new object[]
                                     {
-                                        "ProtocolVersion", SyncProtocolVersion.NativeMt
+                                        "ProtocolVersion", SyncProtocolVersion.Version_3_0_1
                                     });
                             }
                             SendSetContextNodeId(contextId);
@@ -83,7 +83,7 @@ namespace OBMETRO.CyroBex.Realization
                                 // The failure audit is sent before rethrowing. The outer catch
                                 // then turns the exception into InitPluginError, so the caller
                                 // never sees it.
-                                SendLDEMessage(new LogDataExchangeAudit(AuditState.Failed, AuditEventType.MTToChicagoData, DateTime.Now, DateTime.Now, "DEX", "SQL", Guid.NewGuid().ToString(), e.Message, AuditReason.Exception));
+                                SendLDEMessage(new LogDataExchangeAudit(AuditState.Audit_State_Fail, AuditEventType.Audit_Type_MT3_Insert_to_ChicagoDB, DateTime.Now, DateTime.Now, "DEX", "SQL", Guid.NewGuid().ToString(), e.Message, AuditReason.Audit_Reason_Error));
                                 throw;
                             }
                             // A failed result code is written into the audit as the localized text
@@ -91,9 +91,9 @@ namespace OBMETRO.CyroBex.Realization
                             // nothing was thrown.
                             var resultAuditMessage = (rec == ObmetroErrorCode.NoError) ? ResourcesManager.Instance().GetMember("cyroBex", "Audit_Type_MT3_Insert_to_ChicagoDB", true) :
                                                                                      ResourcesManager.Instance().GetMember(rec);
-                            var resultAuditState = (rec == ObmetroErrorCode.NoError) ? AuditState.Successful : AuditState.Failed;
-                            var reason = (rec == ObmetroErrorCode.NoError) ? AuditReason.Successful : AuditReason.Exception;
-                            SendLDEMessage(new LogDataExchangeAudit(resultAuditState, AuditEventType.MTToChicagoData, startAuditDT, DateTime.Now.ToUniversalTime(), "DEX", "SQL", Guid.NewGuid().ToString(), resultAuditMessage, reason));
+                            var resultAuditState = (rec == ObmetroErrorCode.NoError) ? AuditState.Audit_State_Success : AuditState.Audit_State_Fail;
+                            var reason = (rec == ObmetroErrorCode.NoError) ? AuditReason.Audit_Reason_Success : AuditReason.Audit_Reason_Error;
+                            SendLDEMessage(new LogDataExchangeAudit(resultAuditState, AuditEventType.Audit_Type_MT3_Insert_to_ChicagoDB, startAuditDT, DateTime.Now.ToUniversalTime(), "DEX", "SQL", Guid.NewGuid().ToString(), resultAuditMessage, reason));
                             break;
 
                         case CyroBexActionMode.Full:
@@ -103,7 +103,7 @@ namespace OBMETRO.CyroBex.Realization
                             {
                                 SendMessageToMapping(new object[]
                                     {
-                                        "ProtocolVersion", SyncProtocolVersion.NativeMt
+                                        "ProtocolVersion", SyncProtocolVersion.Version_3_0_1
                                     });
                             }
                             // This stores the moment data retrieval for the central-to-MT
@@ -118,17 +118,17 @@ namespace OBMETRO.CyroBex.Realization
                             }
                             catch (Exception e)
                             {
-                                SendLDEMessage(new LogDataExchangeAudit(AuditState.Failed, AuditEventType.ChicagoToMTReplicationData, DateTime.Now, DateTime.Now, "SQL", "DEX", Guid.NewGuid().ToString(), e.Message, AuditReason.Exception));
+                                SendLDEMessage(new LogDataExchangeAudit(AuditState.Audit_State_Fail, AuditEventType.Audit_Type_MT3_ProcessingData_from_ChicagoDB, DateTime.Now, DateTime.Now, "SQL", "DEX", Guid.NewGuid().ToString(), e.Message, AuditReason.Audit_Reason_Error));
                                 throw;
                             }
                             var resultAuditMessageMt = (rec == ObmetroErrorCode.NoError) ? ResourcesManager.Instance().GetMember("cyroBex", "Audit_Type_MT3_ProcessingData_from_ChicagoDB", true) :
                                                                                        ResourcesManager.Instance().GetMember(rec);
-                            var resultAuditStateMt = (rec == ObmetroErrorCode.NoError) ? AuditState.Successful : AuditState.Failed;
-                            var reasonMt = (rec == ObmetroErrorCode.NoError) ? AuditReason.Successful : AuditReason.Exception;
+                            var resultAuditStateMt = (rec == ObmetroErrorCode.NoError) ? AuditState.Audit_State_Success : AuditState.Audit_State_Fail;
+                            var reasonMt = (rec == ObmetroErrorCode.NoError) ? AuditReason.Audit_Reason_Success : AuditReason.Audit_Reason_Error;
                             // The start time comes from
                             // LogDataExchangeAudit.Processing_Chicago2MT, which is not set in this
                             // method, so it depends on state kept elsewhere.
-                            SendLDEMessage(new LogDataExchangeAudit(resultAuditStateMt, AuditEventType.ChicagoToMTReplicationData, LogDataExchangeAudit.Processing_Chicago2MT, DateTime.Now.ToUniversalTime(), "SQL", "DEX", Guid.NewGuid().ToString(), resultAuditMessageMt, reasonMt));
+                            SendLDEMessage(new LogDataExchangeAudit(resultAuditStateMt, AuditEventType.Audit_Type_MT3_ProcessingData_from_ChicagoDB, LogDataExchangeAudit.Processing_Chicago2MT, DateTime.Now.ToUniversalTime(), "SQL", "DEX", Guid.NewGuid().ToString(), resultAuditMessageMt, reasonMt));
 
                             break;
 
@@ -140,7 +140,7 @@ namespace OBMETRO.CyroBex.Realization
                             {
                                 SendMessageToMapping(new object[]
                                     {
-                                        "ProtocolVersion", SyncProtocolVersion.NativeMt
+                                        "ProtocolVersion", SyncProtocolVersion.Version_3_0_1
                                     });
                                 SendSetContextNodeId(contextId);
                                 SendMessageToDL(PluginType.Destination, new object[]
@@ -173,7 +173,7 @@ namespace OBMETRO.CyroBex.Realization
                 {
                     SendMessageToDL(action == CyroBexActionMode.GetAndUpdate ? PluginType.Source : PluginType.Destination, new object[] { new object[] { "CloseConnnections", true } });
                     Log(LogLevel.Error, e.Message);
-                    return ObmetroErrorCode.InitPluginError;
+                    return ObmetroErrorCode.FacadeInitError;
                 }
                 catch (Exception e)
                 {
@@ -181,7 +181,7 @@ namespace OBMETRO.CyroBex.Realization
                     Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "Error", true), e);
                     // Every unexpected exception is reported as InitPluginError, whatever its
                     // cause.
-                    return ObmetroErrorCode.InitPluginError;
+                    return ObmetroErrorCode.FacadeInitError;
                 }
             }
             finally
@@ -189,7 +189,7 @@ namespace OBMETRO.CyroBex.Realization
                 // Runs on every exit path, including the early ExchangeDSNMissmatch return and
                 // rethrown exceptions, so each "StartMt" start entry always gets a matching
                 // completion.
-                LogAdapter.LogPerformance(PerformanceStatus.Completed, "StartMt", "Начало обмена с МТ3");
+                LogAdapter.LogPerformance(PerformanceStatus.Finish, "StartMt", "Начало обмена с МТ3");
             }
         }
 
@@ -205,7 +205,7 @@ namespace OBMETRO.CyroBex.Realization
         {
             try
             {
-                LogAdapter.LogPerformance(PerformanceStatus.Started, "PrepareForSendData", "Подготовка к отправке данных", true);
+                LogAdapter.LogPerformance(PerformanceStatus.Start, "PrepareForSendData", "Подготовка к отправке данных", true);
                 // Full mode is the only one sent without package mode. Every other action is
                 // treated as a package exchange.
                 SendMessageToDL(PluginType.Source, new object[] { new object[] { "SetIsFullSendMode", action == CyroBexActionMode.Full } });
@@ -216,7 +216,7 @@ namespace OBMETRO.CyroBex.Realization
                         new object[]{"OutPath", outPath},
                         new object[]{"IsPackageMode", action != CyroBexActionMode.Full},
                         new object[]{"IsSimpleMode", !isSynchronizationWithAS},
-                        new object[]{"DataMode", isSynchronizationWithAS ? SqliteTransferMode.ToMT : SqliteTransferMode.ChicagoToMT},
+                        new object[]{"DataMode", isSynchronizationWithAS ? SqliteTransferMode.LocalStorage_To_Mt3Client : SqliteTransferMode.Chicago_To_Mt3Client},
                     });
 
                 // The destination's table set is fetched here, before the source is configured,
@@ -225,7 +225,7 @@ namespace OBMETRO.CyroBex.Realization
 
                 SendMessageToDL(PluginType.Source, new object[]
                     {
-                        new object[]{"ProtocolVersion", SyncProtocolVersion.NativeMt},
+                        new object[]{"ProtocolVersion", SyncProtocolVersion.Version_3_0_1},
                         new object[]{"SyncOutputMode", Settings.Instance<SyncTransportSettings>().SyncOutputMode},
                         new object[]{"SyncExportFilterDoc", Settings.Instance<SyncTransportSettings>().FilterDocType},
                         new object[]{"ReplicationQueue", Settings.Instance<SyncTransportSettings>().ReplicationQueue},
@@ -242,7 +242,7 @@ namespace OBMETRO.CyroBex.Realization
                     // This branch runs only when isSynchronizationWithAS is true, which in the
                     // entry point means _mappingPlugin is not null, so the plugin can be used
                     // directly.
-                    var boInTree = GetMtBusinessObjects(ObmetroObjectAction.LoadFromMtOutputAS);
+                    var boInTree = GetMtBusinessObjects(ObmetroObjectAction.AStoMT);
 
                     _mappingPlugin.SetDstDataSet(SqlData);
                     objects = SortBusinessObjects(boInTree, true);
@@ -250,31 +250,31 @@ namespace OBMETRO.CyroBex.Realization
                     // method returns before any data moves and before the catch that removes
                     // broken data.
                     if (objects == null)
-                        return ObmetroErrorCode.ReadObjectTreeError;
+                        return ObmetroErrorCode.ErrorInBusinessRules;
                     if (IsDataNotValidForMt(objects))
-                        return ObmetroErrorCode.InvalidDataError;
+                        return ObmetroErrorCode.GetDataError;
 
                     SendMessageToDL(PluginType.Destination, new object[] { new object[] { "InitRouteAndDistr", true } });
                 }
                 else
                 {
-                    var boInTree = GetMtBusinessObjects(ObmetroObjectAction.LoadFromMtOutputSimple);
+                    var boInTree = GetMtBusinessObjects(ObmetroObjectAction.ChicagotoMT);
                     // Without mapping, objects are always a fresh collection filled by
                     // SortBOsForMt, with no null or validity checks.
                     objects = new BusinessObjectCollection();
                     SortBOsForMt(boInTree, (BusinessObjectCollection)objects);
                 }
 
-                SendMessageToDL(PluginType.Source, new object[] { new object[] { "SetSyncMode", SyncMode.Mt } });
+                SendMessageToDL(PluginType.Source, new object[] { new object[] { "SetSyncMode", SyncMode.Data } });
                 SendMessageToDL(PluginType.Source, new object[] { new object[] { "SetMTVersion", mtVersion } });
 
 
                 // The enum and constant table is cleared only in a full exchange without mapping.
                 if (!isSynchronizationWithAS && action == CyroBexActionMode.Full)
                     SendMessageToDL(PluginType.Destination, new object[] { new object[] { "ClearEnumsAndConstsTable", true } });
-                LogAdapter.LogPerformance(PerformanceStatus.Completed, "PrepareForSendData", "Подготовка к отправке данных");
+                LogAdapter.LogPerformance(PerformanceStatus.Finish, "PrepareForSendData", "Подготовка к отправке данных");
 
-                LogAdapter.LogPerformance(PerformanceStatus.Started, "GetData",
+                LogAdapter.LogPerformance(PerformanceStatus.Start, "GetData",
                     string.Format("Получение данных из {0}", isSynchronizationWithAS ? "УС" : "Чикаго"));
 
                 object data;
@@ -287,40 +287,40 @@ namespace OBMETRO.CyroBex.Realization
                         return (ObmetroErrorCode)data;
 
                     var actionName = data is DataSet ? "по обьекту " + ((DataSet)data).DataSetName : data.ToString();
-                    LogAdapter.LogPerformance(PerformanceStatus.Completed, "GetData",
+                    LogAdapter.LogPerformance(PerformanceStatus.Finish, "GetData",
                         string.Format("Получение данных: {0} из {1}", actionName, isSynchronizationWithAS ? "УС" : "Чикаго"));
 
                     if (isSynchronizationWithAS && data is DataSet)
                     {
-                        LogAdapter.LogPerformance(PerformanceStatus.Started, "MapData", "Маппинг данных");
-                        data = _mappingPlugin.TransformData(data, MappingMode.MapAsToMT);
-                        LogAdapter.LogPerformance(PerformanceStatus.Completed, "MapData", "Маппинг данных");
+                        LogAdapter.LogPerformance(PerformanceStatus.Start, "MapData", "Маппинг данных");
+                        data = _mappingPlugin.TransformData(data, MappingMode.InternalToExternal);
+                        LogAdapter.LogPerformance(PerformanceStatus.Finish, "MapData", "Маппинг данных");
                         // A null mapping result skips this item without writing anything, and the
                         // loop moves on to the next block.
                         if (data == null)
                             continue;
                     }
 
-                    LogAdapter.LogPerformance(PerformanceStatus.Started, "SendData", string.Format("Отправка данных: {0} в МТ3", actionName));
+                    LogAdapter.LogPerformance(PerformanceStatus.Start, "SendData", string.Format("Отправка данных: {0} в МТ3", actionName));
                     // When writing fails, the "SendData" timing is closed first, the partial
                     // output is removed, and UnsetError is returned. The "GetData" timing started
                     // earlier is left open.
                     if (!SetData(data))
                     {
-                        LogAdapter.LogPerformance(PerformanceStatus.Completed, "SendData", string.Format("Отправка данных: {0} в МТ3", actionName));
+                        LogAdapter.LogPerformance(PerformanceStatus.Finish, "SendData", string.Format("Отправка данных: {0} в МТ3", actionName));
                         SendMessageToDL(PluginType.Destination, new object[] { new object[] { "RemoveBrokenData", true } });
-                        return ObmetroErrorCode.UnsetError;
+                        return ObmetroErrorCode.SendDataError;
                     }
-                    LogAdapter.LogPerformance(PerformanceStatus.Completed, "SendData", string.Format("Отправка данных: {0} в МТ3", actionName));
+                    LogAdapter.LogPerformance(PerformanceStatus.Finish, "SendData", string.Format("Отправка данных: {0} в МТ3", actionName));
                     // "GetData" is restarted for each loop pass, so each completion entry measures
                     // one block.
-                    LogAdapter.LogPerformance(PerformanceStatus.Started, "GetData",
+                    LogAdapter.LogPerformance(PerformanceStatus.Start, "GetData",
                         string.Format("Получение данных из {0}", isSynchronizationWithAS ? "УС" : "Чикаго"));
                 }
 
-                LogAdapter.LogPerformance(PerformanceStatus.Completed, "GetData",
+                LogAdapter.LogPerformance(PerformanceStatus.Finish, "GetData",
                    string.Format("Получение данных из {0}", isSynchronizationWithAS ? "УС" : "Чикаго"));
-                LogAdapter.LogPerformance(PerformanceStatus.Started, "FinilizeSendData", "Фиксирование отправки данных");
+                LogAdapter.LogPerformance(PerformanceStatus.Start, "FinilizeSendData", "Фиксирование отправки данных");
 
                 // With mapping, and unless the action is MakeWithoutSend, the data mode is
                 // switched to PackSending2 and an empty object is written to finish the package.
@@ -333,7 +333,7 @@ namespace OBMETRO.CyroBex.Realization
                     if (!SetData(new object()))
                     {
                         SendMessageToDL(PluginType.Destination, new object[] { new object[] { "RemoveBrokenData", true } });
-                        return ObmetroErrorCode.UnsetError;
+                        return ObmetroErrorCode.SendDataError;
                     }
                 }
 
@@ -371,7 +371,7 @@ namespace OBMETRO.CyroBex.Realization
                 if (isSynchronizationWithAS)
                     SendMessageToDL(PluginType.Source, new object[] { new object[] { "UpdateFileLog", string.Empty } });
 
-                LogAdapter.LogPerformance(PerformanceStatus.Completed, "FinilizeSendData", "Фиксирование отправки данных");
+                LogAdapter.LogPerformance(PerformanceStatus.Finish, "FinilizeSendData", "Фиксирование отправки данных");
             }
             catch (Exception)
             {

@@ -12,7 +12,7 @@ using System.Xml.Serialization;
 using System.Windows.Forms;
 using SharedInterfaces.Realization;
 using System.Threading;
-using OBMETRO.PluginInterfaces.Log;
+//using OBMETRO.PluginInterfaces.Log;
 
 
 
@@ -27,7 +27,7 @@ namespace OBMETRO.CyroBex.Realization
 
         private ObmetroErrorCode GetDataFromMt(CyroBexActionMode action, string mtVersion, string inPath, bool isDirectGet, bool isSynchronizationWithAs)
         {
-            SharedInterfaces.Realization.LogAdapter.LogPerformance(PerformanceStatus.Start,
+            LogAdapter.LogPerformance(PerformanceStatus.Start,
                 "PrepareForGetData", "Подготовка на получение данных", true);
             if (!string.IsNullOrEmpty(inPath))
             {
@@ -41,7 +41,7 @@ namespace OBMETRO.CyroBex.Realization
                                                                new object[] {"InPath", inPath},
                                                                new object[] {"IsPackageMode", action != CyroBexActionMode.Full},
                                                                new object[] { "IsSimpleMode", !isSynchronizationWithAs},
-                                                               new object[] { "DataMode", SqliteTransferMode.MTDirectGet}
+                                                               new object[] { "DataMode", SqliteTransferMode.Mt3FlashDrive_To_AccountSystem}
                                                            });
                 }
                 else
@@ -52,7 +52,7 @@ namespace OBMETRO.CyroBex.Realization
                                                                new object[] {"InPath", inPath},
                                                                new object[] {"IsPackageMode", action != CyroBexActionMode.Full},
                                                                new object[] { "IsSimpleMode", !isSynchronizationWithAs},
-                                                               new object[] { "DataMode", isSynchronizationWithAs ? SqliteTransferMode.ASDirectGet : SqliteTransferMode.MTGet}
+                                                               new object[] { "DataMode", isSynchronizationWithAs ? SqliteTransferMode.Mt3Client_To_AccountSystem : SqliteTransferMode.Mt3Client_To_Chicago}
                                                            });
                 }
                 // All source tables are loaded here. SortBOsForMt later reads them through SqlData
@@ -60,7 +60,7 @@ namespace OBMETRO.CyroBex.Realization
                 _sqlData = (DataSet)GetResultFromDL(PluginType.Source, new object[] { new object[] { "RequestAllTables", true } });
                 SendMessageToDL(PluginType.Destination, new object[]
                                                             {
-                                                                new object[] {"ProtocolVersion", SyncProtocolVersion.V22},
+                                                                new object[] {"ProtocolVersion", SyncProtocolVersion.Version_2_2},
                                                                 new object[] {"SyncOutputMode", Settings.Instance<SyncTransportSettings>().SyncOutputMode},
                                                                 new object[] {"SyncExportFilterDoc", Settings.Instance<SyncTransportSettings>().FilterDocType},
                                                                 new object[] {"ReplicationQueue", Settings.Instance<SyncTransportSettings>().ReplicationQueue}
@@ -86,7 +86,7 @@ namespace OBMETRO.CyroBex.Realization
                     // A null result from CheckConnection counts as no connection.
                     if (!checkConnectS.HasValue || !checkConnectS.Value)
                     {
-                        return ObmetroErrorCode.NoConnectionToDb;
+                        return ObmetroErrorCode.GetDataError;
                     }
                     // Проверка имеет ли данные контекст
                     var idRoute = (long)GetResultFromDL(PluginType.Destination, new object[] { new object[] { "RequestRouteId", true } });
@@ -94,14 +94,14 @@ namespace OBMETRO.CyroBex.Realization
                     // NoConnectionToDb, like a failed connection.
                     if (idRoute == 0)
                     {
-                        return ObmetroErrorCode.NoConnectionToDb;
+                        return ObmetroErrorCode.GetDataError;
                     }
                     var existData = (bool)GetResultFromDL(PluginType.Source, new object[] { new object[] { "RequestCheckDataForContext", true }, new object[] { "IdRoute", idRoute } });
                     // Missing data for the route stops a normal get only. A direct get proceeds
                     // even when the context has no data.
                     if (!isDirectGet && !existData)
                     {
-                        return ObmetroErrorCode.NoConnectionToDb;
+                        return ObmetroErrorCode.GetDataError;
                     }
                 }
                 // Создаем Business Objects
@@ -110,7 +110,7 @@ namespace OBMETRO.CyroBex.Realization
                 BusinessObjectCollection boCollection;
                 if (isSynchronizationWithAs)
                 {
-                    boCollection = GetMtBusinessObjects(ObmetroObjectAction.GetWithAS);
+                    boCollection = GetMtBusinessObjects(ObmetroObjectAction.MTtoAS);
                     if (isDirectGet)
                     {
                         FilterBOsForDirectConnection(boCollection);
@@ -118,7 +118,7 @@ namespace OBMETRO.CyroBex.Realization
                 }
                 else
                 {
-                    boCollection = GetMtBusinessObjects(ObmetroObjectAction.Get);
+                    boCollection = GetMtBusinessObjects(ObmetroObjectAction.MTtoChicago);
                 }
                 
                 SortBOsForMt(boCollection, boCollectionForMT);
@@ -134,15 +134,15 @@ namespace OBMETRO.CyroBex.Realization
                     else
                     {
                         Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "MTSessionIsEmpty", true));
-                        return ObmetroErrorCode.MTSessionIsEmpty;
+                        return ObmetroErrorCode.GetDataError;
                     }
                 }
 
-                SharedInterfaces.Realization.LogAdapter.LogPerformance(PerformanceStatus.Finish,
+                LogAdapter.LogPerformance(PerformanceStatus.Finish,
                     "PrepareForGetData", "Подготовка на получение данных");
 
                 // Перекачка данных !!!
-                SharedInterfaces.Realization.LogAdapter.LogPerformance(PerformanceStatus.Start,
+                LogAdapter.LogPerformance(PerformanceStatus.Start,
                     "GetData", "Получение данных из Мт3");
                 ObmetroLocker locker = null; 
                 // The named lock is taken only for a transfer from the mobile terminal that
@@ -150,7 +150,7 @@ namespace OBMETRO.CyroBex.Realization
                 // ObmetroHelper.ContextString.
                 if(!isSynchronizationWithAs && boCollectionForMT.ContainsByName("MTDisplayedPositions"))
                 {
-                    SharedInterfaces.Realization.LogAdapter.Log(LogLevel.Info, "BusinessLayer", "Создаю мютекс MTStaticTables/" + ObmetroHelper.ContextString);
+                    LogAdapter.Log(LogLevel.Info, "BusinessLayer", "Создаю мютекс MTStaticTables/" + ObmetroHelper.ContextString);
                     locker = ObmetroLocker.Create("MTStaticTables/" + ObmetroHelper.ContextString);
                 }
                 while (true)
@@ -180,15 +180,15 @@ namespace OBMETRO.CyroBex.Realization
                             }
                             
                             string boDescription = obj is DataSet ? "по обьекту " + ((DataSet)obj).DataSetName : obj.ToString();
-                            SharedInterfaces.Realization.LogAdapter.LogPerformance(PerformanceStatus.Finish,
+                            LogAdapter.LogPerformance(PerformanceStatus.Finish,
                                 "GetData", "Получение данных из Мт3");
                             // Если синхронизируем с центром то маппинг
                             if (isSynchronizationWithAs && obj is DataSet)
                             {
-                                SharedInterfaces.Realization.LogAdapter.LogPerformance(PerformanceStatus.Start,
+                                LogAdapter.LogPerformance(PerformanceStatus.Start,
                                                                                        "MapData", "Маппинг данных");
-                                obj = _mappingPlugin.TransformData(obj, MappingMode.MTtoAS);
-                                SharedInterfaces.Realization.LogAdapter.LogPerformance(PerformanceStatus.Finish,
+                                obj = _mappingPlugin.TransformData(obj, MappingMode.ExternalToInternal);
+                                LogAdapter.LogPerformance(PerformanceStatus.Finish,
                                                                       "MapData", "Маппинг данных");
                                 // When mapping yields null, the object is skipped and nothing is
                                 // sent for it. The loop goes on to the next object.
@@ -197,7 +197,7 @@ namespace OBMETRO.CyroBex.Realization
                                     continue;
                                 }                           
                             }
-                            SharedInterfaces.Realization.LogAdapter.LogPerformance(PerformanceStatus.Start,
+                            LogAdapter.LogPerformance(PerformanceStatus.Start,
                                 "SendData", string.Format("Отправка данных: {0} в {1}", boDescription,
                                                           isSynchronizationWithAs ? "УС" : "Чикаго"));
                             // Отправляем данные в другой SQلite
@@ -208,15 +208,15 @@ namespace OBMETRO.CyroBex.Realization
                                 // or not marked, the whole transfer stops.
                                 if (!ignoreError.HasValue || !ignoreError.Value)
                                 {
-                                    return ObmetroErrorCode.ErrorTransmitData;
+                                    return ObmetroErrorCode.SendDataError;
                                 }
                             }
 
-                            SharedInterfaces.Realization.LogAdapter.LogPerformance(PerformanceStatus.Finish,
+                            LogAdapter.LogPerformance(PerformanceStatus.Finish,
                                 "SendData", string.Format("Отправка данных: {0} в {1}", boDescription,
                                                           isSynchronizationWithAs ? "УС" : "Чикаго"));
 
-                            SharedInterfaces.Realization.LogAdapter.LogPerformance(PerformanceStatus.Start,
+                            LogAdapter.LogPerformance(PerformanceStatus.Start,
                                 "GetData", "Получение данных из Мт3");
                         }
                         catch (Exception ex)
@@ -250,17 +250,17 @@ namespace OBMETRO.CyroBex.Realization
                         // and later passes run without it.
                         if (locker != null)
                         {
-                            SharedInterfaces.Realization.LogAdapter.Log(LogLevel.Info, "BusinessLayer", "Освобождаю мютекс MTStaticTables/" + ObmetroHelper.ContextString);
+                            LogAdapter.Log(LogLevel.Info, "BusinessLayer", "Освобождаю мютекс MTStaticTables/" + ObmetroHelper.ContextString);
                             locker.Dispose();
                             locker = null;
                         }
                     }
                 }
-                SharedInterfaces.Realization.LogAdapter.LogPerformance(PerformanceStatus.Finish,
+                LogAdapter.LogPerformance(PerformanceStatus.Finish,
                                                                        "GetData",
                                                                        "Получение данных из Мт3");
 
-                SharedInterfaces.Realization.LogAdapter.LogPerformance(PerformanceStatus.Start,
+                LogAdapter.LogPerformance(PerformanceStatus.Start,
                     "FinilizeGetData", "Фиксирование получения данных");
                 // делаем в МТ обновление таблицы MTSession
                 if (!isDirectGet && UpdateCurrentSessionMt() && !isSynchronizationWithAs)
@@ -283,14 +283,14 @@ namespace OBMETRO.CyroBex.Realization
                 // transferring anything.
                 Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("cyroBex", "inPathIsEmpty", true));
             }
-            SharedInterfaces.Realization.LogAdapter.LogPerformance(PerformanceStatus.Finish,
+            LogAdapter.LogPerformance(PerformanceStatus.Finish,
                 "FinilizeGetData", "Фиксирование получения данных");
-            return ObmetroErrorCode.Ok;
+            return ObmetroErrorCode.NoError;
         }
 
         private bool TryInitDirectGet(ref string contextId, ref string inPath, bool isSynchronizationWithAS)
         {
-            Log(LogLevel.UserAction, ResourcesManager.Instance().GetMember("cyroBex", "MtDirectGet", true));
+            Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "MtDirectGet", true));
             if (string.IsNullOrEmpty(inPath))
             {
                 inPath = ScanMtClientDb();
@@ -337,7 +337,7 @@ namespace OBMETRO.CyroBex.Realization
                 Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "ErrorMtLicenseIncorrect", true));
                 return false;
             }
-            var curContextId = GetResultFromDL(PluginType.Source, new object[] { "RequestSearchRouteContext", inPath });
+            var curContextId = GetResultFromDL(PluginType.Source, new object[] { "RequestSearchRouteContext", inPath }, null);
             // A null or empty context id from the source means no route was found for this
             // database, so direct get cannot start.
             if (curContextId == null || string.IsNullOrEmpty(curContextId.ToString()))
@@ -395,51 +395,51 @@ namespace OBMETRO.CyroBex.Realization
 
         public ObmetroErrorCode ShowMTSyncWizard()
         {
-            Log(LogLevel.UserAction, ResourcesManager.Instance().GetMember("cyroBex", "ShowMTSettings", true));
+            Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "ShowMTSettings", true));
             // Settings and maintenance actions are refused with AccessDeniedBySystem unless the
             // process runs in the Windows Administrators role.
             if (!IsUserAdministrator())
             {
                 string message = ResourcesManager.Instance().GetMember("cyroBex", "RunAsAdministator", true);
-                Log(LogLevel.UserAction, message);
+                Log(LogLevel.Info, message);
                 MessageBox.Show(message, "Репликация", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                return ObmetroErrorCode.AccessDeniedBySystem;
+                return ObmetroErrorCode.ErrorRelatedWithAccessRights;
             }
             SubjectState subjectState = new SubjectState();
             subjectState.SetAttribute("ShowMTSyncWizard", true);
             subjectState.SetAttribute("SrcName", "BusinessLayer");
             subjectState.SetAttribute("DstName", "obmetro_SettingsWizard");
             _publishSubject.SetState(subjectState);
-            return ObmetroErrorCode.Ok;
+            return ObmetroErrorCode.NoError;
         }
 
         public ObmetroErrorCode UpdateMtLocalStorage()
         {
-            Log(LogLevel.UserAction, ResourcesManager.Instance().GetMember("cyroBex", "UpdateMTLocalStorage", true));
+            Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "UpdateMTLocalStorage", true));
             if (!IsUserAdministrator())
             {
                 string message = ResourcesManager.Instance().GetMember("cyroBex", "RunAsAdministator", true);
-                Log(LogLevel.UserAction, message);
+                Log(LogLevel.Info, message);
                 MessageBox.Show(message, "Репликация", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                return ObmetroErrorCode.AccessDeniedBySystem;
+                return ObmetroErrorCode.ErrorRelatedWithAccessRights;
             }
             SubjectState subjectState = new SubjectState();
             subjectState.SetAttribute("UpdateMTLocalStorage", true);
             subjectState.SetAttribute("SrcName", "BusinessLayer");
             subjectState.SetAttribute("DstName", "obmetro_SQLiteTransport");
             _publishSubject.SetState(subjectState);
-            return ObmetroErrorCode.Ok;
+            return ObmetroErrorCode.NoError;
         }
 
         public ObmetroErrorCode UpdateMtExtensions()
         {
-            Log(LogLevel.UserAction, ResourcesManager.Instance().GetMember("cyroBex", "UpdateMtExtensions", true));
+            Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "UpdateMtExtensions", true));
             if (!IsUserAdministrator())
             {
                 string message = ResourcesManager.Instance().GetMember("cyroBex", "RunAsAdministator", true);
-                Log(LogLevel.UserAction, message);
+                Log(LogLevel.Info, message);
                 MessageBox.Show(message, "Репликация", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                return ObmetroErrorCode.AccessDeniedBySystem;
+                return ObmetroErrorCode.ErrorRelatedWithAccessRights;
             }
             SubjectState subjectState = new SubjectState();
             subjectState.SetAttribute("UpdateMtExtensions", true);
@@ -449,9 +449,9 @@ namespace OBMETRO.CyroBex.Realization
             // result and maps false to NoConnectionToDb.
             if ((bool)_publishSubject.GetResult(subjectState))
             {
-                return ObmetroErrorCode.Ok;    
+                return ObmetroErrorCode.NoError;    
             }
-            return ObmetroErrorCode.NoConnectionToDb;
+            return ObmetroErrorCode.GetDataError;
         }
 
         private bool IsUserAdministrator()
@@ -639,12 +639,12 @@ namespace OBMETRO.CyroBex.Realization
             var result = new BusinessObjectCollection();
             foreach (
                 var bo in
-                    GetAllBusinessObjects().Cast<BusinessObject>().Where(bo => bo.Objects.Cast<ObmetroObject>().Any(obmetroObject => obmetroObject.Actions.Contains(action))))
+                    GetAllBusinessObjects().Cast<BusinessObject>().Where(bo => bo.Objects.Cast<ObmetroObject>().Any(obmetroObject => obmetroObject.Action == action)))
             {
                 result.Add(bo);
             }
             // убираем с GetWithAS ДЗ (мы различали действительно тольео текущий и прошлый рабочий день)
-            if (action == ObmetroObjectAction.SendWithAS || action == ObmetroObjectAction.GetWithAS)
+            if (action == ObmetroObjectAction.AStoMT || action == ObmetroObjectAction.MTtoAS)
             {
                 // For AS exchanges, one of the two working-day objects is dropped according to
                 // NewWorkingDayOfAgent. When it is true, completedtasks is removed; otherwise

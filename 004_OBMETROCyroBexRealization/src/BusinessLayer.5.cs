@@ -1,12 +1,12 @@
 #if !WindowsCE
-using OBMETRO.SharedInterfaces.Wcf;
+//using OBMETRO.SharedInterfaces.Wcf;
 #endif
 
 namespace OBMETRO.CyroBex.Realization
 {
     using OBMETRO.SharedInterfaces.Realization;
     using OBMETRO.SharedInterfaces.Specification;
-    using OBMETRO.SharedInterfaces.Specification.Classes;
+//    using OBMETRO.SharedInterfaces.Specification.Classes;
     using System;
     using System.Data;
     using System.Linq;
@@ -21,10 +21,10 @@ namespace OBMETRO.CyroBex.Realization
         public ObmetroErrorCode StartSynchronizationDB(CyroBexActionMode action, string mtVersion, string contextId, string inPath, string outPath)
         {
             _startTime = DateTime.Now;
-            _DEMode = DEMode.SynchronizationDB;
+            _DEMode = DEMode.SynchronizationSTDB;
             _actionMode = action;
             
-            if (!CheckMtCompanyId(action)) return ObmetroErrorCode.S_CompanyId;
+            if (!CheckMtCompanyId(action)) return ObmetroErrorCode.SynchronizationMTCompanyIdIsEmpty;
 
             MappingMode mappingMode;
             BusinessObjectCollection bos, bosSorted;
@@ -39,19 +39,19 @@ namespace OBMETRO.CyroBex.Realization
                     case CyroBexActionMode.MakeAndSend:
                     case CyroBexActionMode.Full:
                         SendMessageToDL(PluginType.Destination, new object[] { new object[] { "SetVersionProtocol", mtVersion }, new object[] { "OutPath", outPath }, new object[] { "IsPackageMode", action != CyroBexActionMode.Full },
-                            new object[] { "IsSimpleMode", true }, new object[] { "IsConverterMode", true }, new object[] { "DataMode", SqliteTransferMode.Merge1CObj } });
+                            new object[] { "IsSimpleMode", true }, new object[] { "IsConverterMode", true }, new object[] { "DataMode", SqliteTransferMode.Mt2_To_Mt3Client } });
 
-                        _sqlData = (DataSet)this.GetResultFromDL(PluginType.Destination, new object[] { "RequestAllTables", true });
-                        this.SendMessageToDL(PluginType.Source, new object[] { "SetWorkDirectory", inPath });
-                        mappingMode = MappingMode.DstToMt;
+                        _sqlData = (DataSet)this.GetResultFromDL(PluginType.Destination, new object[] { "RequestAllTables", true }, null);
+                        this.SendMessageToDL(PluginType.Source, new object[] { "SetWorkDirectory", inPath }, null);
+                        mappingMode = MappingMode.InternalToExternal;
                         break;
                     case CyroBexActionMode.GetAndUpdate:
-                        SendMessageToDL(PluginType.Source, new object[] { new object[] { "SetVersionProtocol", mtVersion }, new object[] { "InPath", inPath }, new object[] { "IsPackageMode", false }, new object[] { "IsSimpleMode", true }, new object[] { "DataMode", SqliteTransferMode.SaveToDb } });
+                        SendMessageToDL(PluginType.Source, new object[] { new object[] { "SetVersionProtocol", mtVersion }, new object[] { "InPath", inPath }, new object[] { "IsPackageMode", false }, new object[] { "IsSimpleMode", true }, new object[] { "DataMode", SqliteTransferMode.Mt3Client_To_Mt2 } });
 
-                        _sqlData = (DataSet)this.GetResultFromDL(PluginType.Source, new object[] { "RequestAllTables", true });
-                        this.SendMessageToDL(PluginType.Source, new object[] { "SetFullDataRead", true });
-                        this.SendMessageToDL(PluginType.Destination, new object[] { "SetWorkDirectory", outPath });
-                        mappingMode = MappingMode.MtToDst;
+                        _sqlData = (DataSet)this.GetResultFromDL(PluginType.Source, new object[] { "RequestAllTables", true }, null);
+                        this.SendMessageToDL(PluginType.Source, new object[] { "SetFullDataRead", true }, null);
+                        this.SendMessageToDL(PluginType.Destination, new object[] { "SetWorkDirectory", outPath }, null);
+                        mappingMode = MappingMode.ExternalToInternal;
                         break;
                     default:
                         throw new Exception("Unknown action.");
@@ -74,7 +74,7 @@ namespace OBMETRO.CyroBex.Realization
 
                     if (data == null)
                     {
-                        return ObmetroErrorCode.S_IncorrectMtData;
+                        return ObmetroErrorCode.GetDataError;
                     }
 
                     data = _mappingPlugin.TransformData(data, mappingMode);
@@ -82,29 +82,29 @@ namespace OBMETRO.CyroBex.Realization
                 } while (data == null);
 
                 if (!SetData(data))
-                    return ObmetroErrorCode.S_IncorrectProtBaseData;
+                    return ObmetroErrorCode.SendDataError;
 
                 if (action == CyroBexActionMode.MakeAndSend || action == CyroBexActionMode.Full)
                 {
                     if (action == CyroBexActionMode.Full) // Отправить только что записанный CompanyId
-                        SendMessageToDL(PluginType.Destination, new object[] { "SendCompanyId", true });
+                        SendMessageToDL(PluginType.Destination, new object[] { "SendCompanyId", true }, null);
 
-                    SendMessageToDL(PluginType.Destination, new object[] { "MakeStubsForMT2", true });
-                    SendMessageToDL(PluginType.Destination, new object[] { "SaveDataAndCloseConnnections", true });
+                    SendMessageToDL(PluginType.Destination, new object[] { "MakeStubsForMT2", true }, null);
+                    SendMessageToDL(PluginType.Destination, new object[] { "SaveDataAndCloseConnnections", true }, null);
 
                 }
             }
             catch (Exception ex)
             {
-                Log(LogLevel.Fatal, ResourcesManager.Instance().GetMember("cyroBex", "Error", true), ex);
-                return ObmetroErrorCode.S_Error;
+                Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "Error", true), ex);
+                return ObmetroErrorCode.BusinessLogicGeneralError;
             }
             finally
             {
                 SendSyncReset(false);
             }
 
-            return ObmetroErrorCode.S_Ok;
+            return ObmetroErrorCode.NoError;
 
         }
 
@@ -116,8 +116,8 @@ namespace OBMETRO.CyroBex.Realization
 
             // Делаем реплику
             
-            _facade.InitPlugin(_actionMode, DEMode.Replication, false);
-            _DEMode = DEMode.Replication;
+            _facade.InitPlugin(_actionMode, DEMode.ReplicationForSync, false);
+            _DEMode = DEMode.ReplicationForSync;
 
             try
             {
@@ -125,11 +125,11 @@ namespace OBMETRO.CyroBex.Realization
             }
             finally
             {
-                this.SendMessageToDL(PluginType.Destination, new object[] { "DeleteTemporaryDirectories", true });
-                SendMessageToDL(PluginType.Source, new object[] { "DeleteTemporaryDirectories", true });
+                this.SendMessageToDL(PluginType.Destination, new object[] { "DeleteTemporaryDirectories", true }, null);
+                SendMessageToDL(PluginType.Source, new object[] { "DeleteTemporaryDirectories", true }, null);
             }
-            SendMessageToDL(PluginType.Source, new object[] { "ResetReplicationFolder", true });
-            this.SendMessageToDL(PluginType.Destination, new object[] { "ResetReplicationFolder", true });
+            SendMessageToDL(PluginType.Source, new object[] { "ResetReplicationFolder", true }, null);
+            this.SendMessageToDL(PluginType.Destination, new object[] { "ResetReplicationFolder", true }, null);
 
 
             // Вернуться в режим синхронизации
@@ -229,14 +229,14 @@ namespace OBMETRO.CyroBex.Realization
                         _groups = det.Groups;
                     else
                     {
-                        Log(LogLevel.Fatal, string.Format(ResourcesManager.Instance().GetMember("cyroBex", "NotFoundGroupsFor", true), mode));
+                        Log(LogLevel.Error, string.Format(ResourcesManager.Instance().GetMember("cyroBex", "NotFoundGroupsFor", true), mode));
                         return false;
                     }
                 }
 
                 if (_groups == null)
                 {
-                    Log(LogLevel.Fatal, string.Format(ResourcesManager.Instance().GetMember("cyroBex", "GroupNotFoundInReplRules", true), groupName));
+                    Log(LogLevel.Error, string.Format(ResourcesManager.Instance().GetMember("cyroBex", "GroupNotFoundInReplRules", true), groupName));
                     return false;
                 }
 
@@ -245,7 +245,7 @@ namespace OBMETRO.CyroBex.Realization
                     _rules = _groups.FindGroup(groupName);
                     if (_rules == null)
                     {
-                        Log(LogLevel.Fatal, string.Format(ResourcesManager.Instance().GetMember("cyroBex", "GroupNotFoundInReplRules", true), groupName));
+                        Log(LogLevel.Error, string.Format(ResourcesManager.Instance().GetMember("cyroBex", "GroupNotFoundInReplRules", true), groupName));
                         return false;
                     }
                 }
@@ -256,13 +256,13 @@ namespace OBMETRO.CyroBex.Realization
                         _rules = _groups.FindGroupFull(groupName);
                         if (_rules == null)
                         {
-                            Log(LogLevel.Fatal, string.Format(ResourcesManager.Instance().GetMember("cyroBex", "GroupNotFoundInReplRules", true), groupName));
+                            Log(LogLevel.Error, string.Format(ResourcesManager.Instance().GetMember("cyroBex", "GroupNotFoundInReplRules", true), groupName));
                             return false;
                         }
                     }
                     else
                     {
-                        Log(LogLevel.Fatal, ResourcesManager.Instance().GetMember("cyroBex", "NoGroupsInRules", true));
+                        Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "NoGroupsInRules", true));
                         return false;
                     }
                 }
@@ -293,13 +293,13 @@ namespace OBMETRO.CyroBex.Realization
                                 }
                                 if (_rules == null)
                                 {
-                                    Log(LogLevel.Fatal, ResourcesManager.Instance().GetMember("cyroBex", "NotFoundGroupForExportData", true));
+                                    Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "NotFoundGroupForExportData", true));
                                     return false;
                                 }
                             }
                             else
                             {
-                                Log(LogLevel.Fatal, ResourcesManager.Instance().GetMember("cyroBex", "NoGroupsInRules", true));
+                                Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "NoGroupsInRules", true));
                                 return false;
                             }
                         }
@@ -341,7 +341,7 @@ namespace OBMETRO.CyroBex.Realization
 
             if (!string.IsNullOrEmpty(syncProtocolRulesPath))
             {
-                SendMessageToDL(_actionMode == CyroBexActionMode.MakeAndSend ? PluginType.Destination : PluginType.Source, new object[] { "SetSyncProtocolRulesPath", syncProtocolRulesPath });
+                SendMessageToDL(_actionMode == CyroBexActionMode.MakeAndSend ? PluginType.Destination : PluginType.Source, new object[] { "SetSyncProtocolRulesPath", syncProtocolRulesPath }, null);
             }
 
             if (!string.IsNullOrEmpty(mappingRulePath))
@@ -351,8 +351,8 @@ namespace OBMETRO.CyroBex.Realization
 
             if (!string.IsNullOrEmpty(dbVersion))
             {
-                SendMessageToDL(PluginType.Destination, new object[] { "SetDBVersion", dbVersion });
-                SendMessageToDL(PluginType.Source, new object[] { "SetDBVersion", dbVersion });
+                SendMessageToDL(PluginType.Destination, new object[] { "SetDBVersion", dbVersion }, null);
+                SendMessageToDL(PluginType.Source, new object[] { "SetDBVersion", dbVersion }, null);
             }
 
             SendSetContextNodeId(nodeId, settings, checkDir);
@@ -361,9 +361,9 @@ namespace OBMETRO.CyroBex.Realization
         }
 
         #region Вспомогательные методы
-        private void SendSetContextNodeId(string nodeId, string settings, bool checkDir)
+        private void SendSetContextNodeId(string nodeId, string settings = "", bool checkDir = false)
         {
-            if (_DEMode.Equals(DEMode.ReplicationDB))
+            if (_DEMode.Equals(DEMode.SynchronizationSTDB))
             {
                 ObmetroHelper.ContextString = nodeId;
             }     

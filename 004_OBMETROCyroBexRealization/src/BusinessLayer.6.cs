@@ -37,7 +37,7 @@ namespace OBMETRO.CyroBex.Realization
                     // so every later request in this branch runs in that mode.
                     SendMessageToDL(PluginType.Source,
                                     new object[] {new object[] {"Mode", "GetDataMode"}});
-                    if (_DEMode == DEMode.MainToBranch)
+                    if (_DEMode == DEMode.Synchronization)
                     {
                         // For head-office to branch export, the sync state, the business object
                         // index and both direction flags are reset first, so a previous run cannot
@@ -60,10 +60,10 @@ namespace OBMETRO.CyroBex.Realization
                         {
                             Log(LogLevel.Info,
                                 ResourcesManager.Instance().GetMember("cyroBex", "QueueIsEmpty"));
-                            SendLDESyncUpdateMessage(_syncOuterCode, AuditState.Successful, DateTime.Now,
+                            SendLDESyncUpdateMessage(_syncOuterCode, AuditState.Audit_State_Success, DateTime.Now,
                                                      ResourcesManager.Instance().
                                                          GetMember("cyroBex", "QueueIsEmpty"),
-                                                     AuditReason.Undefined);
+                                                     AuditReason.Audit_Reason_Null);
                             return true;
                         }
 
@@ -108,14 +108,14 @@ namespace OBMETRO.CyroBex.Realization
                     }
 
                     // Есть пустые задания на выгрузку из ФЦ - весь БО не выгружен
-                    if (_DEMode == DEMode.MainToBranch &&
+                    if (_DEMode == DEMode.Synchronization &&
                         _actionMode == CyroBexActionMode.MakeAndSend && _allSyncExportObjectsEmpty)
                     {
                         // Even when no business object had data to export, the run is still
                         // audited as successful, with a "no data" message.
-                        SendLDESyncUpdateMessage(_syncOuterCode, AuditState.Successful, DateTime.Now,
+                        SendLDESyncUpdateMessage(_syncOuterCode, AuditState.Audit_State_Success, DateTime.Now,
                                                  ResourcesManager.Instance().GetMember("cyroBex", "NoDataForExport"),
-                                                 AuditReason.Undefined);
+                                                 AuditReason.Audit_Reason_Null);
                     }
 
                     // The replication log and subject state are dropped and lazy data is flushed
@@ -144,18 +144,18 @@ namespace OBMETRO.CyroBex.Realization
 
                     // Import runs only for head-office to branch or head-office to provider; every
                     // other exchange mode fails at once.
-                    if (_DEMode == DEMode.MainToBranch || _DEMode == DEMode.MainToProvider)
+                    if (_DEMode == DEMode.Synchronization || _DEMode == DEMode.Confirmation)
                     {
                         SendSyncReset();
 
                         // A provider exchange always imports confirmations and then ends
                         // successfully without importing any data.
-                        if (AutoloadConfirms || _DEMode == DEMode.MainToProvider)
+                        if (AutoloadConfirms || _DEMode == DEMode.Confirmation)
                         {
                             ImportConfirmations();
                         }
 
-                        if (_DEMode == DEMode.MainToProvider)
+                        if (_DEMode == DEMode.Confirmation)
                         {
                             // Синхронизация с ПЛ
                             return true;
@@ -233,13 +233,13 @@ namespace OBMETRO.CyroBex.Realization
                                     // any other wait logs the lock and tries the pass again.
                                     if (timeSpan.Seconds == 0)
                                     {
-                                        Log(LogLevel.Warning,
+                                        Log(LogLevel.Warn,
                                             ResourcesManager.Instance().GetMember("cyroBex",
                                                                                   "ParallelThreadAborted"));
                                     }
                                     else
                                     {
-                                        Log(LogLevel.Warning,
+                                        Log(LogLevel.Warn,
                                             String.Format(
                                                 ResourcesManager.Instance().GetMember("cyroBex", "ParallelThreadLock"),
                                                 _parallelConcurrentThreads));
@@ -304,7 +304,7 @@ namespace OBMETRO.CyroBex.Realization
                                 }
 
                                 var currentBOname = string.Empty;
-                                if (_DEMode == DEMode.MainToBranch)
+                                if (_DEMode == DEMode.Synchronization)
                                 {
                                     // These extended properties are copied out before mapping,
                                     // because the transformed DataSet may not carry them; they are
@@ -324,7 +324,7 @@ namespace OBMETRO.CyroBex.Realization
                                     // For example, a DataSet carrying Action and LastDebt comes
                                     // back from mapping as a new set, and both are added back
                                     // below.
-                                    data = _mappingPlugin.TransformData(data, MappingMode.MainToLocalOrFilialToLocal);
+                                    data = _mappingPlugin.TransformData(data, MappingMode.ExternalToInternal);
                                     LogAdapter.LogPerformance(PerformanceStatus.Finish, "MapData", "Маппинг данных", false);
                                     // A null from mapping skips this packet without any audit, and
                                     // the pass moves to the next packet.
@@ -367,7 +367,7 @@ namespace OBMETRO.CyroBex.Realization
                                 }
 
                                 SendMessageToDL(PluginType.DestinationAndSource,
-                                                new[] { new object[] { "SetSyncMode", SyncMode.Get } });
+                                                new[] { new object[] { "SetSyncMode", SyncMode.Data } });
                                 var mapMessage = String.IsNullOrEmpty(currentBOname) ? "Отправка данных в Чикаго" :
                                                  String.Format("Отправка данных в Чикаго по БО: {0}", currentBOname);
                                 LogAdapter.LogPerformance(PerformanceStatus.Start, "SendData", mapMessage, false);
@@ -391,12 +391,12 @@ namespace OBMETRO.CyroBex.Realization
                                     SendMessage(CyroBexSubsystems.DataLayer, PluginType.Source,
                                                 messages);
 
-                                    _obmetroErrorCode = ObmetroErrorCode.DataImportError;
+                                    _obmetroErrorCode = ObmetroErrorCode.BusinessLogicGeneralError;
                                     _allError = "";
 
                                     // A failed send to a branch stops all further packets; other
                                     // modes go on with the next packet.
-                                    if (_DEMode == DEMode.MainToBranch)
+                                    if (_DEMode == DEMode.Synchronization)
                                     {
                                         break;
                                     }
@@ -409,7 +409,7 @@ namespace OBMETRO.CyroBex.Realization
                                         ResourcesManager.Instance().GetMember("cyroBex", "SendingReplicaToDBSuccessful"));
                                     _allError = string.Empty;
 
-                                    if (_DEMode != DEMode.MainToBranch)
+                                    if (_DEMode != DEMode.Synchronization)
                                     {
                                         // Outside branch mode, the replication log with the larger
                                         // counts is saved after every successful packet as well as
@@ -458,7 +458,7 @@ namespace OBMETRO.CyroBex.Realization
                         }
                         catch (TimeoutException exTimeoutException)
                         {
-                            Log(LogLevel.Warning,
+                            Log(LogLevel.Warn,
                                 ResourcesManager.Instance().GetMember("cyroBex", "ParallelThreadTimeout"),
                                 exTimeoutException);
                         }
@@ -497,13 +497,13 @@ namespace OBMETRO.CyroBex.Realization
                     {
                         var distrName = ObmetroHelper.GetDistrNameByID(ObmetroHelper.ContextId);
                         var ourNodeName = ObmetroHelper.GetDistrNameByID(ObmetroHelper.OurNodeId);
-                        var lde = new LogDataExchangeAudit(AuditState.Successful, AEventTypeForImport,
+                        var lde = new LogDataExchangeAudit(AuditState.Audit_State_Success, AEventTypeForImport,
                                                            DateTime.Now, DateTime.Now, distrName, ourNodeName,
                                                            Guid.NewGuid().ToString(), _groupName + "//" +
                                                                                       ResourcesManager.Instance().GetMember(
                                                                                           "cyroBex",
                                                                                           "NoDataForDownloading"),
-                                                           AuditReason.NoDataForDownloading);
+                                                           AuditReason.Audit_Reason_NotDataForImport);
                         SendSaveLogDataExchangeAudit(lde);
                         _mainLDEisUpdted = false;
                     }
@@ -512,7 +512,7 @@ namespace OBMETRO.CyroBex.Realization
                         _mainLDEisUpdted = false;
                     }
 
-                    if (_DEMode != DEMode.MainToBranch)
+                    if (_DEMode != DEMode.Synchronization)
                     {
                         SaveObmetroLogWithBiggerCounts();
                     }
@@ -582,7 +582,7 @@ namespace OBMETRO.CyroBex.Realization
                 // Schema reads need Sort mode; Get mode is restored at the end, but not when an
                 // exception is rethrown.
                 SendMessageToDL(PluginType.Source,
-                                new[] {new object[] {"SetSyncMode", SyncMode.Sort}});
+                                new[] {new object[] {"SetSyncMode", SyncMode.Schema}});
                 var data = SqlData;
                 if ((retResult = _dataLayer.GetData(null))!=null)
                 {
@@ -698,7 +698,7 @@ namespace OBMETRO.CyroBex.Realization
 
                     // Only head-office to MT also applies the base-object ordering on top of the
                     // relation sort.
-                    if (_DEMode == DEMode.MainToMt)
+                    if (_DEMode == DEMode.SynchronizationMT)
                     {
                         // Совместимость со старыми БО и для обратной совместимости.
                         SortBusinessObjectsByDependencies(boCollectionTemp);
@@ -734,7 +734,7 @@ namespace OBMETRO.CyroBex.Realization
 
                     // A mapping sort failure is only logged, and the null is returned, which makes
                     // the caller stop the import.
-                    if ((retResult = _mappingPlugin.SortData(retResult, boCollectionTemp, MappingMode.MainToLocalOrFilialToLocal)) == null)
+                    if ((retResult = _mappingPlugin.SortData(retResult, boCollectionTemp, MappingMode.ExternalToInternal)) == null)
                     {
                         Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "ErrorSortingData"));
                     }
@@ -746,12 +746,12 @@ namespace OBMETRO.CyroBex.Realization
                 }
 
                 SendMessageToDL(PluginType.Source,
-                                new[] { new object[] { "SetSyncMode", SyncMode.Get } });
+                                new[] { new object[] { "SetSyncMode", SyncMode.Data } });
             }
             catch
             {
                 Log(LogLevel.Error,
-                    _DEMode == DEMode.MainToMt
+                    _DEMode == DEMode.SynchronizationMT
                         ? ResourcesManager.Instance().GetMember("cyroBex", "ErrorSortingBOsForSyncronizationMt")
                         : ResourcesManager.Instance().GetMember("cyroBex", "ErrorSortingBOsForSyncronizationCh"));
                 // Errors are logged with a mode-specific message and then thrown again to the

@@ -119,7 +119,7 @@ namespace OBMETRO.CyroBex.Realization
         /// <summary>
         /// Send message to mapping
         /// </summary>
-        private void SendMessageToMapping(object[] Attributes1, object[] Attributes2)
+        private void SendMessageToMapping(object[] Attributes1, object[] Attributes2 = null)
         {
             HybridDictionary attributes = new HybridDictionary(2);
 
@@ -229,7 +229,7 @@ namespace OBMETRO.CyroBex.Realization
         /// </summary>
         private void GetObmetroLastIdFromFtp()
         {
-            Log(LogLevel.Information, ResourcesManager.Instance().GetMember("cyroBex", "TryingGetLatestNumbersFromReplicaFtpServer", true));
+            Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "TryingGetLatestNumbersFromReplicaFtpServer", true));
             SubjectState state = new SubjectState();
             state.SetAttribute("SrcName", "BusinessLayer");
             state.SetAttribute("DstName", "obmetro_FTPTransport");
@@ -265,7 +265,7 @@ namespace OBMETRO.CyroBex.Realization
         {
             LoadObmetroTree();
 
-            Log(LogLevel.Information, ResourcesManager.Instance().GetMember("cyroBex", "ReplicationTreeXmlReadSuccessfully", true));
+            Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "ReplicationTreeXmlReadSuccessfully", true));
 
             // If LoadObmetroTree failed, _obmetroTree is null here and this line throws. A missing own
             // node leaves ourNode null, and CreateObmetroLogs then fails on it.
@@ -275,7 +275,7 @@ namespace OBMETRO.CyroBex.Realization
             {
                 if ((_obmetroLogs = GetObmetroLogs()) != null)
                 {
-                    Log(LogLevel.Information, ResourcesManager.Instance().GetMember("cyroBex", "ReplicationLogXmlNotExist", true));
+                    Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "ReplicationLogXmlNotExist", true));
 
                     ObmetroLogs newLogs = new ObmetroLogs();
 
@@ -330,7 +330,7 @@ namespace OBMETRO.CyroBex.Realization
 
                     if (isChanged)
                     {
-                        Log(LogLevel.Warning,
+                        Log(LogLevel.Warn,
                             ResourcesManager.Instance().GetMember("cyroBex",
                                                                   "ObmetroTreeXmlFileChanged", true));
 
@@ -387,14 +387,14 @@ namespace OBMETRO.CyroBex.Realization
                         StoreObmetroLogs();
                     }
 
-                    Log(LogLevel.Information, ResourcesManager.Instance().GetMember("cyroBex", "ReplicationLogXmlAnalyzedSuccessfully", true));
+                    Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "ReplicationLogXmlAnalyzedSuccessfully", true));
                     return;
                 }
             }
 
             // This point is reached when the log file is missing or GetObmetroLogs returned null for
             // an unreadable file. In both cases the counters are rebuilt from zero.
-            Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("cyroBex", "ReplicationLogXmlFileNotExist", true));
+            Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("cyroBex", "ReplicationLogXmlFileNotExist", true));
 
             _obmetroLogs = new ObmetroLogs();
 
@@ -411,7 +411,7 @@ namespace OBMETRO.CyroBex.Realization
             }
             catch (Exception ex)
             {
-                Log(LogLevel.Warning,
+                Log(LogLevel.Warn,
                     ResourcesManager.Instance().GetMember("cyroBex", "ObmetroLogRestoreError", true), ex);
             }
 
@@ -527,7 +527,7 @@ namespace OBMETRO.CyroBex.Realization
         {
             try
             {
-                Log(LogLevel.Information, ResourcesManager.Instance().GetMember("cyroBex", "StartSavingObmetroLogs", true));
+                Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "StartSavingObmetroLogs", true));
 
                 // FileMode.Create truncates the existing file before writing. A serializer failure
                 // can therefore leave a partly written file, which is why the error is rethrown
@@ -536,7 +536,7 @@ namespace OBMETRO.CyroBex.Realization
                 {
                     LogSerializer.Serialize(fs, _obmetroLogs);
                 }
-                Log(LogLevel.Information, ResourcesManager.Instance().GetMember("cyroBex", "ObmetroLogsSavedSuccessfully", true));
+                Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "ObmetroLogsSavedSuccessfully", true));
             }
             catch (Exception ex)
             {
@@ -560,7 +560,7 @@ namespace OBMETRO.CyroBex.Realization
             }
             catch (Exception ex)
             {
-                Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("cyroBex", "ErrorReadingReplicationLogXml", true), ex);
+                Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("cyroBex", "ErrorReadingReplicationLogXml", true), ex);
                 return null;
             }
         }
@@ -656,27 +656,27 @@ namespace OBMETRO.CyroBex.Realization
         {
             get
             {
-                AuditEventType sEventType = AuditEventType.AdminObmetroImportConsole;
+                AuditEventType sEventType = AuditEventType.Audit_Type_ERP_to_Chicago_Obmetro_client;
                 // An "isRemoute" environment variable takes priority over "obmetro_Sheduler". Without
                 // either, the process name picks GUI or Client, and any other process keeps the
                 // console type.
                 if (Process.GetCurrentProcess().StartInfo.EnvironmentVariables.Values.Count > 0 && Process.GetCurrentProcess().StartInfo.EnvironmentVariables.ContainsKey("isRemoute"))
                 {
-                    sEventType = AuditEventType.AdminObmetroImportRemoute;
+                    sEventType = AuditEventType.Audit_Type_ERP_to_Chicago_remoteApp;
                 }
                 else if (Process.GetCurrentProcess().StartInfo.EnvironmentVariables.Values.Count > 0 && Process.GetCurrentProcess().StartInfo.EnvironmentVariables.ContainsKey("obmetro_Sheduler"))
                 {
-                    sEventType = AuditEventType.AdminObmetroImportSheduler;
+                    sEventType = AuditEventType.Audit_Type_ERP_to_Chicago_Obmetro_Sheduler;
                 }
                 else
                 {
                     if (Process.GetCurrentProcess().ProcessName.Equals("obmetro_GUI"))
                     {
-                        sEventType = AuditEventType.AdminObmetroImportGUI;
+                        sEventType = AuditEventType.Audit_Type_ERP_to_Chicago_Obmetro_GUI;
                     }
                     if (Process.GetCurrentProcess().ProcessName.Equals("obmetro_Client"))
                     {
-                        sEventType = AuditEventType.AdminObmetroImportClient;
+                        sEventType = AuditEventType.Audit_Type_ERP_to_Chicago_Obmetro_client;
                     }
                 }
                 return sEventType;
@@ -687,24 +687,24 @@ namespace OBMETRO.CyroBex.Realization
         {
             get
             {
-                AuditEventType sEventType = AuditEventType.AdminObmetroImportRemoute;
+                AuditEventType sEventType = AuditEventType.Audit_Type_ERP_to_Chicago_remoteApp;
                 if (Process.GetCurrentProcess().StartInfo.EnvironmentVariables.Values.Count > 0 && Process.GetCurrentProcess().StartInfo.EnvironmentVariables.ContainsKey("isRemoute"))
                 {
-                    sEventType = AuditEventType.AdminObmetroExportRemoute;
+                    sEventType = AuditEventType.Audit_Type_Chicago_to_ERP_remoteApp;
                 }
                 else if (Process.GetCurrentProcess().StartInfo.EnvironmentVariables.Values.Count > 0 && Process.GetCurrentProcess().StartInfo.EnvironmentVariables.ContainsKey("obmetro_Sheduler"))
                 {
-                    sEventType = AuditEventType.AdminObmetroExportSheduler;
+                    sEventType = AuditEventType.Audit_Type_Chicago_to_ERP_Sheduler;
                 }
                 else
                 {
                     if (Process.GetCurrentProcess().ProcessName.Equals("obmetro_GUI"))
                     {
-                        sEventType = AuditEventType.AdminObmetroExportGUI;
+                        sEventType = AuditEventType.Audit_Type_Chicago_to_ERP_GUI;
                     }
                     if (Process.GetCurrentProcess().ProcessName.Equals("obmetro_Client"))
                     {
-                        sEventType = AuditEventType.AdminObmetroExportClient;
+                        sEventType = AuditEventType.AuditType_Chicago_to_ERP_Client;
                     }
                 }
 
@@ -998,12 +998,12 @@ namespace OBMETRO.CyroBex.Realization
                     _actionMode == CyroBexActionMode.Rollback)
                 {
                     operation((ListDictionary)GetResultFromDL(PluginType.Destination,
-                                new object[] { "RequestGetRollbackReplica", obmetroId }));
+                                new object[] { "RequestGetRollbackReplica", obmetroId }, null));
                 }
                 else
                 {
                     operation((ListDictionary)GetResultFromDL(PluginType.Source,
-                                new object[] { "RequestGetRollbackReplica", obmetroId }));
+                                new object[] { "RequestGetRollbackReplica", obmetroId }, null));
                 }
 
             } while (_responceRollback & _rollbackNoError);

@@ -23,10 +23,10 @@ namespace OBMETRO.CyroBex.Realization
         {
             get
             {
-                if (File.Exists(ObmetroHelper.GetConfigPath() + "replicationtree.xml"))
+                if (File.Exists(ObmetroHelper.GetConfigPath() + "ReplicationTree.xml"))
                 {
                     var result = new DataSet("ReplTreeDistibutors");
-                    result.ReadXml(ObmetroHelper.GetConfigPath() + "replicationtree.xml", XmlReadMode.Auto);
+                    result.ReadXml(ObmetroHelper.GetConfigPath() + "ReplicationTree.xml", XmlReadMode.Auto);
 
                     return result;
                 }
@@ -36,7 +36,7 @@ namespace OBMETRO.CyroBex.Realization
             // is touched.
             set
             {
-                value.WriteXml(ObmetroHelper.GetConfigPath() + "replicationtree.xml");
+                value.WriteXml(ObmetroHelper.GetConfigPath() + "ReplicationTree.xml");
             }
         }
 
@@ -81,7 +81,7 @@ namespace OBMETRO.CyroBex.Realization
                                         }
                                         catch (Exception exc)
                                         {
-                                            Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("cyroBex", "UnableToHandleShedulerTask", true), exc);
+                                            Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("cyroBex", "UnableToHandleShedulerTask", true), exc);
                                         }
                                     }
 
@@ -101,7 +101,7 @@ namespace OBMETRO.CyroBex.Realization
                         try
                         {
                             File.Copy(ObmetroHelper.GetConfigPath() + "Sheduler.xml.bak", ObmetroHelper.GetConfigPath() + "Sheduler.xml", true);
-                            Log(LogLevel.Warning, "Основной файл расписания был успешно восстановлен из резервного.");
+                            Log(LogLevel.Warn, "Основной файл расписания был успешно восстановлен из резервного.");
                         }
                         catch (Exception exc)
                         {
@@ -130,7 +130,7 @@ namespace OBMETRO.CyroBex.Realization
                                     }
                                     catch (Exception exc)
                                     {
-                                        Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("cyroBex", "UnableToHandleShedulerTask", true), exc);
+                                        Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("cyroBex", "UnableToHandleShedulerTask", true), exc);
                                     }
                                 }
 
@@ -150,14 +150,14 @@ namespace OBMETRO.CyroBex.Realization
                                 }
                                 catch (Exception exc)
                                 {
-                                    Log(LogLevel.Warning, "Невозможно обновить резервный файл расписания.", exc);
+                                    Log(LogLevel.Warn, "Невозможно обновить резервный файл расписания.", exc);
                                 }
                             }
                         }
                     }
                     catch (Exception exc)
                     {
-                        Log(LogLevel.Warning, "Невозможно прочитать основной файл расписания.");
+                        Log(LogLevel.Warn, "Невозможно прочитать основной файл расписания.");
 
                         try
                         {
@@ -176,7 +176,7 @@ namespace OBMETRO.CyroBex.Realization
                                         }
                                         catch (Exception innerExc)
                                         {
-                                            Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("cyroBex", "UnableToHandleShedulerTask", true), innerExc);
+                                            Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("cyroBex", "UnableToHandleShedulerTask", true), innerExc);
                                         }
                                     }
 
@@ -195,7 +195,7 @@ namespace OBMETRO.CyroBex.Realization
                         try
                         {
                             File.Copy(ObmetroHelper.GetConfigPath() + "Sheduler.xml.bak", ObmetroHelper.GetConfigPath() + "Sheduler.xml", true);
-                            Log(LogLevel.Warning, "Основной файл расписания был успешно восстановлен из резервного.");
+                            Log(LogLevel.Warn, "Основной файл расписания был успешно восстановлен из резервного.");
                         }
                         catch (Exception innerExc)
                         {
@@ -357,10 +357,10 @@ namespace OBMETRO.CyroBex.Realization
                     bool result = currentGroup.NeedDateInterval;
 
                     // Передается именно архив
-                    result = result && Settings.Instance<SyncTransportSettings>().SyncOutputMode == SyncOutputMode.Archive;
+                    result = result && Settings.Instance<SyncTransportSettings>().SyncOutputMode == SyncOutputMode.DateInterval;
                     return result;
                 }
-                Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("cyroBex", "GroupNotFound", true));
+                Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("cyroBex", "GroupNotFound", true));
                 return null;
             }
             catch (Exception ex)
@@ -467,7 +467,7 @@ namespace OBMETRO.CyroBex.Realization
                     // logged; the collection is still returned with them.
                     foreach (var duplicatesPair in result.GetDoublesByNameAndDETAndAction())
                     {
-                        Log(LogLevel.Warning, string.Format(ResourcesManager.Instance().GetMember("cyroBex", "BusinessObjectsCollection", true), duplicatesPair.Key, duplicatesPair.Value));
+                        Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("cyroBex", "BusinessObjectsCollection", true), duplicatesPair.Key, duplicatesPair.Value));
                     }
                 }
             }

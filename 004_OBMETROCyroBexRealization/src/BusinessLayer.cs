@@ -289,7 +289,7 @@ namespace OBMETRO.CyroBex.Realization
                 else
                 {
                     Log(
-                        LogLevel.Warning,
+                        LogLevel.Warn,
                         ResourcesManager.Instance().GetMember("cyroBex", "ErrorReadingParamConvertKeyId", true));
                     _convertKeyId = false;
                 }
@@ -410,10 +410,10 @@ namespace OBMETRO.CyroBex.Realization
                         {
                             SendLDESyncUpdateMessage(
                                 _syncOuterCode,
-                                AuditState.ComplitedSuccesfull,
+                                AuditState.Audit_State_Success,
                                 DateTime.Now,
                                 ResourcesManager.Instance().GetMember("cyroBex", "DataIsNotChanged", true),
-                                AuditReason.NoConnectionsToReverseMT);
+                                AuditReason.Audit_Reason_NotDataForImport);
                         }
                     }
                     // checks in subject state object
@@ -454,7 +454,7 @@ namespace OBMETRO.CyroBex.Realization
                                         foreach (ObmetroObject item in _rules.NotObmetroObjects)
                                         {
                                             // passes only objects with Up action
-                                            if (item.Action == ObmetroObjectAction.Upload)
+                                            if (item.Action == ObmetroObjectAction.Up)
                                             {
                                                 var notObmetroTable = new NotObmetroTable
                                                 {
@@ -472,7 +472,7 @@ namespace OBMETRO.CyroBex.Realization
                                         foreach (ObmetroObject item in _rules.NotObmetroObjects)
                                         {
                                             // passes only objects with Down action
-                                            if (item.Action == ObmetroObjectAction.Download)
+                                            if (item.Action == ObmetroObjectAction.Down)
                                             {
                                                 var notObmetroTable = new NotObmetroTable
                                                 {
@@ -638,14 +638,14 @@ namespace OBMETRO.CyroBex.Realization
                     {
                         // An empty download is closed as successful only while this node is
                         // receiving data in CyroBex mode.
-                        if (_DEMode == DEMode.CyroBex && _actionMode == CyroBexActionMode.GetAndUpdate)
+                        if (_DEMode == DEMode.Synchronization && _actionMode == CyroBexActionMode.GetAndUpdate)
                         {
                             SendLDESyncUpdateMessage(
                                 _syncOuterCode,
-                                AuditState.ComplitedSuccesfull,
+                                AuditState.Audit_State_Success,
                                 DateTime.Now,
                                 ResourcesManager.Instance().GetMember("cyroBex", "NoDataForDownloading", true),
-                                AuditReason.NoConnectionsToReverseMT);
+                                AuditReason.Audit_Reason_NotDataForImport);
                         }
                     }
 
@@ -838,7 +838,7 @@ namespace OBMETRO.CyroBex.Realization
 
             // The log direction is matched without regard to case.
             foreach (var item in _obmetroLogs.OfType<ObmetroLog>().Where(
-                                log => direction.Equals(log.direction, StringComparison.OrdinalIgnoreCase)))
+                                log => direction.Equals(log.Action, StringComparison.OrdinalIgnoreCase)))
             {
                 result.Add(item);
             }
@@ -866,7 +866,7 @@ namespace OBMETRO.CyroBex.Realization
         /// <param name="coreActioin">CyroBex action mode</param>
         private void InsertLDEAuditSync(DEMode mode, CyroBexActionMode coreActioin)
         {
-            if (mode == DEMode.CyroBex)
+            if (mode == DEMode.Synchronization)
             {
                 // MakeAndSend starts a new export entry and also clears the size and error data
                 // gathered for the previous exchange.
@@ -897,7 +897,7 @@ namespace OBMETRO.CyroBex.Realization
 
         private void InsertLDEAuditConfirmationSync(AuditEventType auditType)
         {
-            if (auditType == AuditEventType.GetObmetroConf)
+            if (auditType == AuditEventType.Audit_Type_Get_Confirmations)
             {
                 // Confirmations that are received and confirmations that are sent each get their
                 // own outer code, so both can be open at the same time.
@@ -905,7 +905,7 @@ namespace OBMETRO.CyroBex.Realization
                 SendLDESyncInsertMessage(_syncGetConfirmationOuterCode, auditType);
             }
 
-            if (auditType == AuditEventType.SendObmetroConf)
+            if (auditType == AuditEventType.Audit_Type_Send_Confirmations)
             {
                 _syncSendConfirmationOuterCode = Guid.NewGuid().ToString();
                 SendLDESyncInsertMessage(_syncSendConfirmationOuterCode, auditType);
@@ -913,9 +913,9 @@ namespace OBMETRO.CyroBex.Realization
         }
 
         // Update LDE
-        private void UpdateLDEAuditSync(DEMode mode, CyroBexActionMode coreActioin, bool result)
+        private void UpdateLDEAuditSync(DEMode mode, CyroBexActionMode coreActioin, bool result = false)
         {
-            if (mode == DEMode.CyroBex)
+            if (mode == DEMode.Synchronization)
             {
                 string tempMessage = string.Empty;
                 AuditReason reason;
@@ -924,11 +924,11 @@ namespace OBMETRO.CyroBex.Realization
                 // size and error data below.
                 if (result)
                 {
-                    state = AuditState.ComplitedSuccesfull;
+                    state = AuditState.Audit_State_Success;
                 }
                 else
                 {
-                    state = AuditState.ComplitedWithError;
+                    state = AuditState.Audit_State_Fail;
                 }
                 if (coreActioin == CyroBexActionMode.MakeAndSend)
                 {
@@ -940,16 +940,16 @@ namespace OBMETRO.CyroBex.Realization
                         if (_syncFileSize != string.Empty)
                         {
                             tempMessage = _syncFileSize;
-                            reason = AuditReason.NoErrorsWhenCyroBex;
+                            reason = AuditReason.Audit_Reason_Success;
                         }
                         else
                         {
-                            reason = AuditReason.NoObjectsWhenCyroBex;
+                            reason = AuditReason.Audit_Reason_NoDataForObject;
                         }
                     }
                     else
                     {
-                        reason = AuditReason.NoObjectsWhenCyroBex;
+                        reason = AuditReason.Audit_Reason_NoDataForObject;
                         tempMessage = _syncFileSizeErrorMessage;
                     }
 
@@ -962,16 +962,16 @@ namespace OBMETRO.CyroBex.Realization
                         if (_syncFileSize != string.Empty)
                         {
                             tempMessage = _syncFileSize;
-                            reason = AuditReason.NoErrorsWhenCyroBex;
+                            reason = AuditReason.Audit_Reason_Success;
                         }
                         else
                         {
-                            reason = AuditReason.NoObjectsWhenCyroBex;
+                            reason = AuditReason.Audit_Reason_NoDataForObject;
                         }
                     }
                     else
                     {
-                        reason = AuditReason.NoObjectsWhenCyroBex;
+                        reason = AuditReason.Audit_Reason_NoDataForObject;
                         tempMessage = _syncFileSizeErrorMessage;
                     }
 
@@ -988,11 +988,11 @@ namespace OBMETRO.CyroBex.Realization
             AuditState state;
             if (result)
             {
-                state = AuditState.ComplitedSuccesfull;
+                state = AuditState.Audit_State_Success;
             }
             else
             {
-                state = AuditState.ComplitedWithError;
+                state = AuditState.Audit_State_Fail;
             }
             // The same reason rules as for the main exchange, applied to the size and error
             // message passed in by the caller.
@@ -1001,16 +1001,16 @@ namespace OBMETRO.CyroBex.Realization
                 if (fileSize != string.Empty)
                 {
                     tempMessage = fileSize;
-                    reason = AuditReason.NoErrorsWhenCyroBex;
+                    reason = AuditReason.Audit_Reason_Success;
                 }
                 else
                 {
-                    reason = AuditReason.NoObjectsWhenCyroBex;
+                    reason = AuditReason.Audit_Reason_NoDataForObject;
                 }
             }
             else
             {
-                reason = AuditReason.NoObjectsWhenCyroBex;
+                reason = AuditReason.Audit_Reason_NoDataForObject;
                 tempMessage = errorMessage;
             }
 
@@ -1032,7 +1032,7 @@ namespace OBMETRO.CyroBex.Realization
             // this node is the source.
             switch (eventType)
             {
-                case AuditEventType.GetObmetroConf:
+                case AuditEventType.Audit_Type_Get_Confirmations:
                     src = ObmetroHelper.GetDistrNameByID(ObmetroHelper.ContextId);
                     dst = ObmetroHelper.GetDistrNameByID(ObmetroHelper.OurNodeId);
                     break;
@@ -1042,9 +1042,9 @@ namespace OBMETRO.CyroBex.Realization
                     break;
             }
 
-            AuditReason auditReason = AuditReason.NoErrorsWhenCyroBex;
+            AuditReason auditReason = AuditReason.Audit_Reason_Success;
 
-            AuditState state = AuditState.InProgressMustCheck;
+            AuditState state = AuditState.Audit_State_Progress;
 
             // Outside Transport mode this reads _rules.Name, so the rules must be loaded before
             // any CyroBex audit entry is opened.
@@ -1058,12 +1058,12 @@ namespace OBMETRO.CyroBex.Realization
         // Insert an LDE
         private void SendLDESyncInsertMessage(
             DateTime startTime, DateTime endTime, string currBO, List<string> logError, string outercode,
-            int coutOfBOforImp, bool updateFlag, bool noData)
+            int coutOfBOforImp, bool updateFlag = false, bool noData = false)
         {
 
             string message = string.Empty;
-            AuditReason auditReason = AuditReason.NoErrorsWhenCyroBex;
-            AuditState state = AuditState.ComplitedWithError;
+            AuditReason auditReason = AuditReason.Audit_Reason_Success;
+            AuditState state = AuditState.Audit_State_Fail;
             // Priority: collected errors first, then a successful update, then the no-data case.
             // Without errors or an update, and with noData false, the entry is left in progress.
             if (logError.Count > 0)
@@ -1071,12 +1071,12 @@ namespace OBMETRO.CyroBex.Realization
                 message = string.Format("{0}//{1}//", _groupName, currBO);
                 // Each error gets a ';' added after it, for example "grp//obj//err1; ;err2; ;".
                 message = logError.Aggregate(message, (current, err) => current + (err + ";"));
-                auditReason = AuditReason.NoObjectsWhenCyroBex;
+                auditReason = AuditReason.Audit_Reason_NoDataForObject;
             }
             else
                 if (updateFlag)
                 {
-                    state = AuditState.ComplitedSuccesfull;
+                    state = AuditState.Audit_State_Success;
                     message = string.Format("count of BO :{0}", coutOfBOforImp);
                 }
                 else
@@ -1084,12 +1084,12 @@ namespace OBMETRO.CyroBex.Realization
                     message = string.Format("{0}//{1}//", _groupName, currBO);
                     if (noData)
                     {
-                        state = AuditState.ComplitedSuccesfull;
+                        state = AuditState.Audit_State_Success;
                         message += ";" + ResourcesManager.Instance().GetMember("cyroBex", "NoDataForDownloading", true);
-                        auditReason = AuditReason.NoConnectionsFromAnyMT;
+                        auditReason = AuditReason.Audit_Reason_NoConnect;
                     }
                     else
-                        state = AuditState.InProgressMustCheck;
+                        state = AuditState.Audit_State_Progress;
                 }
             // Import entries always name the other node as the source and this node as the
             // destination.

@@ -147,9 +147,9 @@ namespace OBMETRO.CyroBex.Realization
         }
 
         private CyroBexDllConfig() {
-            // The file sits beside this assembly, and its name is the value from GetConfigPath
-            // with ".config" appended.
-            _document = XDocument.Load(OBMETRO.SharedInterfaces.Realization.ObmetroHelper.GetConfigPath(Assembly.GetExecutingAssembly().Location) + ".config");
+            // The file sits in the config folder under this assembly's file name with ".config"
+            // appended, the same path BusinessLayer reads the node settings from.
+            _document = XDocument.Load(OBMETRO.SharedInterfaces.Realization.ObmetroHelper.GetConfigPath(Assembly.GetExecutingAssembly().Location + ".config"));
         }
     }
 }

@@ -122,7 +122,7 @@ namespace OBMETRO.CyroBex.Realization
                 Thread.Sleep(1000);
             }
 
-            if (initMode != DEMode.Business)
+            if (initMode != DEMode.None)
             {
                 try
                 {
@@ -215,7 +215,7 @@ namespace OBMETRO.CyroBex.Realization
                 }
             }
 
-            // The action mode is stored even for DEMode.Business, where no plugins are wired;
+            // The action mode is stored even for DEMode.None, where no plugins are wired;
             // StartReplication then branches on _lastInitPluginsActionMode.
             _businessLayer.ActionMode = initPluginsActionMode;
             Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "InitPluginForConcreteMode"));
@@ -236,7 +236,7 @@ namespace OBMETRO.CyroBex.Realization
         public ObmetroErrorCode StartReplication(ReplicationTask task, string syncProtocolRulesPath, string mappingRulePath,
                                              string dbVersion, bool autoloadConfirms)
         {
-            Log(LogLevel.System, String.Format(ResourcesManager.Instance().GetMember("cyroBex", "ReplVersion"), Assembly.GetExecutingAssembly().GetName().Version));
+            Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember("cyroBex", "ReplVersion"), Assembly.GetExecutingAssembly().GetName().Version));
             _businessLayer.Error = string.Empty; // Сбрасываем на всякий случай
 
             // A client start time passed to the constructor takes precedence, so the reported
@@ -252,11 +252,11 @@ namespace OBMETRO.CyroBex.Realization
             ReplicationSyncMtTask mtTask = null;
             ReplicationSyncTask syncTask = null;
 
-            ObmetroErrorCode returned = ObmetroErrorCode.Noerr;
+            ObmetroErrorCode returned = ObmetroErrorCode.NoError;
             // Both synchronization modes cast the task to ReplicationSyncMtTask. Any other
             // non-business mode casts it to ReplicationSyncTask, so a task of the wrong type for
             // its mode throws InvalidCastException here, before any lock is taken.
-            if (task.Mode == DEMode.SynchronizationMT || task.Mode == DEMode.SynchronizationDB)
+            if (task.Mode == DEMode.SynchronizationMT || task.Mode == DEMode.SynchronizationSTDB)
             {
                 mtTask = (ReplicationSyncMtTask)task;
                 mutexID = mtTask.ContextID;
@@ -276,11 +276,11 @@ namespace OBMETRO.CyroBex.Realization
                 }
                 mutexID = ObmetroLocker.CreateMutexString(mutexID, false, true);
             }
-            else if (task.Mode != DEMode.Business)
+            else if (task.Mode != DEMode.None)
             {
                 syncTask = (ReplicationSyncTask)task;
                 LogAdapter.ContextID = Convert.ToInt64(syncTask.ContextNodeID);
-                if (task.Mode == DEMode.DistributiveReplication)
+                if (task.Mode == DEMode.ExchangeCO)
                 {
                     // Distributive replication is locked per pair of our node and the context
                     // node; other modes are locked per context node, group and mode, so different
@@ -292,7 +292,7 @@ namespace OBMETRO.CyroBex.Realization
                     mutexID = syncTask.ContextNodeID.ToString(CultureInfo.InvariantCulture) + "/" + syncTask.GroupName +
                               "/" + task.Mode;
                 }
-                Log(LogLevel.System,
+                Log(LogLevel.Info,
                     string.Format(ResourcesManager.Instance().GetMember("cyroBex", "GroupNameDistrContext"),
                                   syncTask.GroupName, syncTask.ContextNodeID, ObmetroHelper.OurNodeId,
                                   Environment.UserName, task));
@@ -302,10 +302,10 @@ namespace OBMETRO.CyroBex.Realization
                 }
             }
 
-            Log(LogLevel.System, ResourcesManager.Instance().GetMember("cyroBex", "StartExecutingTask"));
+            Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "StartExecutingTask"));
             Log(LogLevel.Info, "Захват мютекса " + mutexID);
             // Business-mode tasks take neither the named mutex nor the busy flag.
-            if (task.Mode != DEMode.Business)
+            if (task.Mode != DEMode.None)
             {
                 // Any non-zero code, such as ExclusiveReplicationExecuting after a timeout,
                 // returns before the try block, so the finally block that unloads plugins and
@@ -319,13 +319,13 @@ namespace OBMETRO.CyroBex.Realization
 
             // Stays UndefinedBehaviourMode if the switch throws; the exception is logged but not
             // rethrown.
-            returned = ObmetroErrorCode.UndefinedBehaviourMode;
+            returned = ObmetroErrorCode.UndefinedError;
 
             try
             {
                 switch (task.Mode)
                 {
-                    case DEMode.DistributiveReplication:
+                    case DEMode.ExchangeCO:
                         returned = _businessLayer.StartReplication(syncTask.GroupName, task.Mode, syncTask.ContextNodeID,
                                     syncTask.Settings, syncProtocolRulesPath, mappingRulePath, dbVersion);
                         break;
@@ -345,11 +345,11 @@ namespace OBMETRO.CyroBex.Realization
                                 break;
                         }
                         break;
-                    case DEMode.SynchronizationDB:
+                    case DEMode.SynchronizationSTDB:
                         returned = _businessLayer.StartSynchronizationDB(mtTask.Action, mtTask.Version, mtTask.ContextID,
                                                                          mtTask.InPath, mtTask.OutPath);
                         break;
-                    case DEMode.Business:
+                    case DEMode.None:
                         switch (_lastInitPluginsActionMode)
                         {
                             case CyroBexActionMode.MTSyncWizard:
@@ -402,10 +402,10 @@ namespace OBMETRO.CyroBex.Realization
                     _processMutex = null;
                 }
 
-                Log(LogLevel.System,
+                Log(LogLevel.Info,
                     String.Format(ResourcesManager.Instance().GetMember("cyroBex", "TaskRuntime"), task.Mode,
                                   DateTime.Now - startExecutingTask));
-                LogAdapter.LogPerformance(PerformanceStatus.End, "StartExecutingTask", "Старт выполнения задания.");
+                LogAdapter.LogPerformance(PerformanceStatus.Finish, "StartExecutingTask", "Старт выполнения задания.");
                 LogAdapter.CreatePerformanceReport(); // Запись статистики в таблицу perflog
             }
 
@@ -456,11 +456,11 @@ namespace OBMETRO.CyroBex.Realization
                         {
                             Log(LogLevel.Error,
                                 ResourcesManager.Instance().GetMember("cyroBex", "TimeOutCompletionOfProcess"));
-                            Log(LogLevel.System, "");
-                            return ObmetroErrorCode.ExclusiveReplicationExecuting;
+                            Log(LogLevel.Info, "");
+                            return ObmetroErrorCode.FacadeTimeOutError;
                         }
 
-                        Log(LogLevel.System, ResourcesManager.Instance().GetMember("cyroBex", "AnotherProcessCompleted"));
+                        Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "AnotherProcessCompleted"));
                     }
                 }
                 catch (AbandonedMutexException e)
@@ -485,7 +485,7 @@ namespace OBMETRO.CyroBex.Realization
                 Thread.Sleep(1000);
             }
             lock (_syncObj) { _busy = true; }
-            return ObmetroErrorCode.Noerr;
+            return ObmetroErrorCode.NoError;
         }
 
         /// <summary>
@@ -494,7 +494,7 @@ namespace OBMETRO.CyroBex.Realization
         public ObmetroErrorCode GetFromCO(string group, string url, int timeout)
         {
             DateTime requestStart = DateTime.Now;
-            Log(LogLevel.System, ResourcesManager.Instance().GetMember("cyroBex", "RequestCOSendReplic"));
+            Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "RequestCOSendReplic"));
             try
             {
                 var address = new EndpointAddress(url);
@@ -510,33 +510,33 @@ namespace OBMETRO.CyroBex.Realization
             catch (FaultException faultEx)
             {
                 Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "ErrorFaultCO"), faultEx);
-                return ObmetroErrorCode.CommunicationError;
+                return ObmetroErrorCode.RemoteTaskError;
             }
             catch (TimeoutException)
             {
                 Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("cyroBex", "ErrorTimeoutCO"));
-                return ObmetroErrorCode.CommunicationError;
+                return ObmetroErrorCode.RemoteTaskError;
             }
             catch (CommunicationException cEx)
             {
                 Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "ErrorExchangeCO"), cEx);
-                return ObmetroErrorCode.CommunicationError;
+                return ObmetroErrorCode.RemoteTaskError;
             }
             catch (Exception ex)
             {
                 Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "ErrorFaultCO"), ex);
-                return ObmetroErrorCode.CommunicationError;
+                return ObmetroErrorCode.RemoteTaskError;
             }
 
-            Log(LogLevel.System, ResourcesManager.Instance().GetMember("cyroBex", "COReplicsUploaded"));
+            Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "COReplicsUploaded"));
             // Only after the central office has accepted the request does this run a local
             // GetAndUpdate on our own node; its result code is not checked, and Noerr is returned
             // either way.
-            SetDEMode(DEMode.DistributiveReplication, Convert.ToInt64(ObmetroHelper.OurNodeId.ToString(CultureInfo.InvariantCulture)), "");
-            Log(LogLevel.System, ResourcesManager.Instance().GetMember("cyroBex", "Attempt2GetReplic"));
-            StartReplication(CyroBexActionMode.GetAndUpdate, string.Empty, DEMode.DistributiveReplication, -1, false, "", "", "", "");
-            Log(LogLevel.System, string.Format(ResourcesManager.Instance().GetMember("cyroBex", "OperationComplete"), (DateTime.Now - requestStart).ToString()));
-            return ObmetroErrorCode.Noerr;
+            SetDEMode(DEMode.ExchangeCO, Convert.ToInt64(ObmetroHelper.OurNodeId.ToString(CultureInfo.InvariantCulture)), "");
+            Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "Attempt2GetReplic"));
+            StartReplication(CyroBexActionMode.GetAndUpdate, string.Empty, DEMode.ExchangeCO, -1, false, "", "", "", "");
+            Log(LogLevel.Info, string.Format(ResourcesManager.Instance().GetMember("cyroBex", "OperationComplete"), (DateTime.Now - requestStart).ToString()));
+            return ObmetroErrorCode.NoError;
         }
 
         /// <summary>
@@ -545,11 +545,11 @@ namespace OBMETRO.CyroBex.Realization
         public ObmetroErrorCode SendToCO(string group, string url, int timeout)
         {
             DateTime requestStart = DateTime.Now;
-            Log(LogLevel.System, ResourcesManager.Instance().GetMember("cyroBex", "Attempt2CreateReplic"));
-            SetDEMode(DEMode.DistributiveReplication, Convert.ToInt64(ObmetroHelper.OurNodeId.ToString(CultureInfo.InvariantCulture)), "");
+            Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "Attempt2CreateReplic"));
+            SetDEMode(DEMode.ExchangeCO, Convert.ToInt64(ObmetroHelper.OurNodeId.ToString(CultureInfo.InvariantCulture)), "");
             //рассылка из РЦ generate and send
-            StartReplication(CyroBexActionMode.MakeAndSend, string.Empty, DEMode.DistributiveReplication, -1, false, "", "", "", "");
-            Log(LogLevel.System, ResourcesManager.Instance().GetMember("cyroBex", "RequestCOGetReplic"));
+            StartReplication(CyroBexActionMode.MakeAndSend, string.Empty, DEMode.ExchangeCO, -1, false, "", "", "", "");
+            Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "RequestCOGetReplic"));
             try
             {
                 var address = new EndpointAddress(url);
@@ -563,27 +563,27 @@ namespace OBMETRO.CyroBex.Realization
             catch (FaultException faultEx)
             {
                 Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "ErrorFaultCO"), faultEx);
-                return ObmetroErrorCode.CommunicationError;
+                return ObmetroErrorCode.RemoteTaskError;
             }
             catch (TimeoutException)
             {
                 Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "ErrorTimeoutCO"));
-                return ObmetroErrorCode.CommunicationError;
+                return ObmetroErrorCode.RemoteTaskError;
             }
             catch (CommunicationException cEx)
             {
                 Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "ErrorExchangeCO"), cEx);
-                return ObmetroErrorCode.CommunicationError;
+                return ObmetroErrorCode.RemoteTaskError;
             }
             catch (Exception ex)
             {
                 Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "ErrorFaultCO"), ex);
-                return ObmetroErrorCode.CommunicationError;
+                return ObmetroErrorCode.RemoteTaskError;
             }
 
-            Log(LogLevel.System, ResourcesManager.Instance().GetMember("cyroBex", "OurReplicAccepted"));
-            Log(LogLevel.System, string.Format(ResourcesManager.Instance().GetMember("cyroBex", "OperationComplete"), (DateTime.Now - requestStart).ToString()));
-            return ObmetroErrorCode.Noerr;
+            Log(LogLevel.Info, ResourcesManager.Instance().GetMember("cyroBex", "OurReplicAccepted"));
+            Log(LogLevel.Info, string.Format(ResourcesManager.Instance().GetMember("cyroBex", "OperationComplete"), (DateTime.Now - requestStart).ToString()));
+            return ObmetroErrorCode.NoError;
         }
 
         public bool BeginChangeSettings()
@@ -863,12 +863,12 @@ namespace OBMETRO.CyroBex.Realization
                 foreach (var cfgItem in initPluginsData)
                 {
                     object obj = factory.CreatePlugin(cfgItem.Type, cfgItem.Path);
-                    // A null plugin is still stored under its name, so the name is present but no
-                    // wiring or Init is done for it. A duplicate name makes Add throw and ends
-                    // this subsystem's load with false.
-                    pluginCollection.Add(cfgItem.Name, obj);
+                    // A plugin that fails to load is not stored, so InitPlugin reports its name as
+                    // not found instead of wiring a null transport. A duplicate name makes Add throw
+                    // and ends this subsystem's load with false.
                     if (obj != null)
                     {
+                        pluginCollection.Add(cfgItem.Name, obj);
                         Log(LogLevel.Info,
                             string.Format(ResourcesManager.Instance().GetMember("cyroBex", "PluginMameTypeVersion"),
                                           ((IPlugin)obj).Name, ((IPlugin)obj).Type, ((IPlugin)obj).Version));

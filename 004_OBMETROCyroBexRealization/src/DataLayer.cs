@@ -113,7 +113,7 @@ namespace OBMETRO.CyroBex.Realization
                 case PluginType.Source:
                     if (_srcTransport != null)
                     {
-                        subjectState.SetAttribute("DstName", _srcTransport.Name);
+                        subjectState.SetAttribute("DstName", ((IPlugin)_srcTransport).Name);
                     }
                     else
                     {
@@ -123,7 +123,7 @@ namespace OBMETRO.CyroBex.Realization
                 case PluginType.Destination:
                     if (_dstTransport != null)
                     {
-                        subjectState.SetAttribute("DstName", _dstTransport.Name);
+                        subjectState.SetAttribute("DstName", ((IPlugin)_dstTransport).Name);
                     }
                     else
                     {
@@ -147,7 +147,7 @@ namespace OBMETRO.CyroBex.Realization
                 case PluginType.Source:
                     if (_srcTransport != null)
                     {
-                        subjectState.SetAttribute("DstName", _srcTransport.Name);
+                        subjectState.SetAttribute("DstName", ((IPlugin)_srcTransport).Name);
                     }
                     else
                     {
@@ -157,7 +157,7 @@ namespace OBMETRO.CyroBex.Realization
                 case PluginType.Destination:
                     if (_dstTransport != null)
                     {
-                        subjectState.SetAttribute("DstName", _dstTransport.Name);
+                        subjectState.SetAttribute("DstName", ((IPlugin)_dstTransport).Name);
                     }
                     else
                     {
@@ -177,7 +177,7 @@ namespace OBMETRO.CyroBex.Realization
             // A null plugin is treated as success and leaves the current transport in place.
             if (plugin == null)
             {
-                Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("cyroBex", "PluginIsNull", true));
+                Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("cyroBex", "PluginIsNull", true));
                 return true;
             }
 

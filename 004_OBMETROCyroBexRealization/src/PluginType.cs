@@ -9,6 +9,7 @@ namespace OBMETRO.CyroBex.Realization
 		Destination,
 		Mapping,
 		Log,
-        None
+        None,
+        DestinationAndSource
 	}
 }

@@ -116,9 +116,9 @@ namespace OBMETRO.SQLiteTransport.Realization
             NewIdGenerator._dbPath = this._localStorageRouteFilePath;
 
             // The local database copy is prepared only in these three modes.
-            if (_transport.TransferMode == SqliteTransferMode.Actives ||
-                _transport.TransferMode == SqliteTransferMode.Passive ||
-                _transport.TransferMode == SqliteTransferMode.Mixed)
+            if (_transport.TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage ||
+                _transport.TransferMode == SqliteTransferMode.Mt3Client_To_AccountSystem ||
+                _transport.TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client)
             {
                 if (!Directory.Exists(Path.GetDirectoryName(_localStorageRouteFilePath)))
                     Directory.CreateDirectory(Path.GetDirectoryName(_localStorageRouteFilePath));
@@ -151,7 +151,7 @@ namespace OBMETRO.SQLiteTransport.Realization
         /// logged and skipped. dbPath is compared as an exact string with paths built from
         /// OutputPath, so it must be written the same way.
         /// </summary>
-        public bool TryClearOutputFolder(string dbPath)
+        public bool TryClearOutputFolder(string dbPath = null)
         {
             if (Directory.Exists(OutputPath))
             {

@@ -130,7 +130,7 @@ namespace OBMETRO.SQLiteTransport.Realization
         /// <param name="dbPath">Путь к новой БД</param>
         /// <param name="createNew">Необходимо ли удалить текущую БД с таким же именем и создать вновь</param>
         /// <param name="templatePath">Путь к пакету значений для Django</param>
-        public void InitDestDB(string dbPath, bool createNew, string templatePath)
+        public void InitDestDB(string dbPath, bool createNew = false, string templatePath = null)
         {
             DBPath = dbPath;//Запомнили Путь к новой базе
             DbCommands.DbPath = dbPath;
@@ -241,7 +241,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             }
         }
 
-        public DataRowCollection GetRouteLastIdRow(SQLiteConnection connFom, long distr, long route)
+        public DataRowCollection GetRouteLastIdRow(SQLiteConnection connFom, long distr = 0, long route = 0)
         {
             var cmd = new SQLiteCommand(connFom);
             // Zero for both ids means every chGetId row. The result is null rather than an empty
@@ -296,7 +296,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             }
             catch (SQLiteException sqlEx)
             {
-                _transport.Log(LogLevel.Exception, sqlEx.Message, sqlEx);
+                _transport.Log(LogLevel.Error, sqlEx.Message, sqlEx);
                 if (conn.State != ConnectionState.Closed)
                     conn.Close();
             }
@@ -450,7 +450,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             }
             catch (Exception)
             {
-                _transport.Log(LogLevel.Exception, string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorIncorrectVersionOfMt", true), mtVersionString));
+                _transport.Log(LogLevel.Error, string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorIncorrectVersionOfMt", true), mtVersionString));
                 result = false;
             }
 
@@ -465,7 +465,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             }
             catch (Exception)
             {
-                _transport.Log(LogLevel.Exception, string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorIncorrectVersionInFile", true), DBSchemePath));
+                _transport.Log(LogLevel.Error, string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorIncorrectVersionInFile", true), DBSchemePath));
                 result = false;
             }
 
@@ -482,18 +482,18 @@ namespace OBMETRO.SQLiteTransport.Realization
                     //Несовешенство сравнения версии
                     if (schemeVersion > localVersion)
                     {
-                        _transport.Log(LogLevel.Exception, string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorIncorrectVersionInFile", true), DBLocalPath));
+                        _transport.Log(LogLevel.Error, string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorIncorrectVersionInFile", true), DBLocalPath));
                         result = false;
                     }
                     else if (schemeVersion < localVersion)
                     {
-                        _transport.Log(LogLevel.Exception, string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorIncorrectVersionInFile", true), DBSchemePath));
+                        _transport.Log(LogLevel.Error, string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorIncorrectVersionInFile", true), DBSchemePath));
                         result = false;
                     }
                 }
                 catch (Exception)
                 {
-                    _transport.Log(LogLevel.Exception, string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorIncorrectVersionInFile", true), DBLocalPath));
+                    _transport.Log(LogLevel.Error, string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorIncorrectVersionInFile", true), DBLocalPath));
                     result = false;
                 }
             }
@@ -529,13 +529,13 @@ namespace OBMETRO.SQLiteTransport.Realization
                 // with its own message.
                 if (cmd1.ExecuteScalar() == null)
                 {
-                    LogAdapter.Log(LogLevel.Exception, Assembly.GetExecutingAssembly().GetName().Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorCompanyIdMiss", true));
+                    LogAdapter.Log(LogLevel.Error, Assembly.GetExecutingAssembly().GetName().Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorCompanyIdMiss", true));
                     return false;
                 }
             }
             catch (SQLiteException)
             {
-                LogAdapter.Log(LogLevel.Exception, Assembly.GetExecutingAssembly().GetName().Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorTableConstsMiss", true));
+                LogAdapter.Log(LogLevel.Error, Assembly.GetExecutingAssembly().GetName().Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorTableConstsMiss", true));
                 return false;
             }
 
@@ -549,7 +549,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             }
             catch (SQLiteException)
             {
-                LogAdapter.Log(LogLevel.Exception, Assembly.GetExecutingAssembly().GetName().Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorTableSettingsMiss", true));
+                LogAdapter.Log(LogLevel.Error, Assembly.GetExecutingAssembly().GetName().Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorTableSettingsMiss", true));
                 return false;
             }
             
@@ -562,7 +562,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 // Without '-', IndexOf returns -1, so the whole string is parsed.
                 if (!System.Version.TryParse(currentCoreVersion.ToString().Substring(currentCoreVersion.ToString().IndexOf("-") + 1), out coreVersion))
                 {
-                    LogAdapter.Log(LogLevel.Exception, Assembly.GetExecutingAssembly().GetName().Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorIncorrectVersionFormat", true));
+                    LogAdapter.Log(LogLevel.Error, Assembly.GetExecutingAssembly().GetName().Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorIncorrectVersionFormat", true));
                     return false;
                 }
 
@@ -581,20 +581,20 @@ namespace OBMETRO.SQLiteTransport.Realization
                         if (dtLicenseKey.Rows.Count == 0 || !(dtLicenseKey.Rows[0][0] is Array) || ((Array)dtLicenseKey.Rows[0][0]).Length == 0 ||
                             !(((Array)dtLicenseKey.Rows[0][0]).GetValue(0) is byte))
                         {
-                            LogAdapter.Log(LogLevel.Exception, Assembly.GetExecutingAssembly().GetName().Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorLicenseKeyMiss", true));
+                            LogAdapter.Log(LogLevel.Error, Assembly.GetExecutingAssembly().GetName().Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorLicenseKeyMiss", true));
                             return false;
                         }
                     }
                     catch (SQLiteException)
                     {
-                        LogAdapter.Log(LogLevel.Exception, Assembly.GetExecutingAssembly().GetName().Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorLicenseKeyTableMiss", true));
+                        LogAdapter.Log(LogLevel.Error, Assembly.GetExecutingAssembly().GetName().Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorLicenseKeyTableMiss", true));
                         return false;
                     }
                 }
 
             }
 
-            LogAdapter.Log(LogLevel.ImportantMessage, Assembly.GetExecutingAssembly().GetName().Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "LicenseIsCorrect", true));
+            LogAdapter.Log(LogLevel.Info, Assembly.GetExecutingAssembly().GetName().Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "LicenseIsCorrect", true));
             return true;
         }
 
@@ -633,7 +633,7 @@ namespace OBMETRO.SQLiteTransport.Realization
 
             // Outside DeltaZip mode a route id of 0 is replaced by the current route. With no
             // current route the check fails.
-            if (_transport.TransferMode != SqliteTransferMode.DeltaZip && (long)idRoute == 0 && DbCommands.ConnectionToLocal != null)
+            if (_transport.TransferMode != SqliteTransferMode.Mt3FlashDrive_To_AccountSystem && (long)idRoute == 0 && DbCommands.ConnectionToLocal != null)
             {
                 if (RouteId == 0)
                     return false;
@@ -730,7 +730,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 // rebuilt from the database.
                 _schema = new DataSet();
 
-                _transport.Log(LogLevel.ImportantMessage, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "StartCreatingSchema", true));
+                _transport.Log(LogLevel.Info, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "StartCreatingSchema", true));
 
                 //взять названия таблиц
                 var tablesOrig = DbCommands.ConnectionToScheme.GetSchema("Tables");
@@ -801,7 +801,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 using (ObmetroLocker.Create(_schemaCachePath))
                     _schema.WriteXmlSchema(_schemaCachePath);
 
-                _transport.Log(LogLevel.ImportantMessage, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "FinishCreatingSchema", true));
+                _transport.Log(LogLevel.Info, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "FinishCreatingSchema", true));
                 return _schema.Clone();
             }
         }
@@ -845,7 +845,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             _transport.Log(LogLevel.Info, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "StartSortingtables", true));
             if (tbList.Count == 0)
             {
-                _transport.Log(LogLevel.Exception, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "NoTablesForSorting", true));
+                _transport.Log(LogLevel.Error, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "NoTablesForSorting", true));
                 return false;
             }
 
@@ -947,11 +947,11 @@ namespace OBMETRO.SQLiteTransport.Realization
                         // and sorting stops.
                         if (child.Count == parent.Count)
                         {
-                            _transport.Log(LogLevel.Exception, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "Rrecurcion", true));
+                            _transport.Log(LogLevel.Error, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "Rrecurcion", true));
 
                             for (int i = 0; i < child.Count; i++)
                             {
-                                _transport.Log(LogLevel.ImportantMessage, " < child table " + child[i] + " > refers on < " + parent[i] + " > parent table");
+                                _transport.Log(LogLevel.Info, " < child table " + child[i] + " > refers on < " + parent[i] + " > parent table");
                             }
 
                             break;
@@ -1006,8 +1006,8 @@ namespace OBMETRO.SQLiteTransport.Realization
                         // and logs the first pair found.
                         foreach (DataRow recursionRow in tmpTable.Rows.Cast<DataRow>().TakeWhile(dr => !shouldBreakFromRecurcion).Where(dr => FKConstraintsTable.Rows.Cast<DataRow>().Any(drr => drr["ParentTable"].ToString().Equals(dr["ChildTable"].ToString()) & drr["ChildTable"].ToString().Equals(dr["ParentTable"].ToString()))))
                         {
-                            LogAdapter.Log(LogLevel.Exception, _transport.Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "SortingTablesRecurcion", true));
-                            LogAdapter.Log(LogLevel.Exception, _transport.Name, string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "TablesRelationship", true), recursionRow["ChildTable"], recursionRow["ParentTable"]));
+                            LogAdapter.Log(LogLevel.Error, _transport.Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "SortingTablesRecurcion", true));
+                            LogAdapter.Log(LogLevel.Error, _transport.Name, string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "TablesRelationship", true), recursionRow["ChildTable"], recursionRow["ParentTable"]));
                             shouldBreakFromRecurcion = true;
                         }
 
@@ -1024,7 +1024,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                                 {
                                     shouldBreakFromRecurcion = true;
                                     string tableSequence = childTablesList.Cast<string>().Aggregate(string.Empty, (current, tableName) => current + " " + tableName);
-                                    _transport.Log(LogLevel.Exception, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "RecurcionBetweenTables", true) + tableSequence);
+                                    _transport.Log(LogLevel.Error, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "RecurcionBetweenTables", true) + tableSequence);
                                     break;
                                 }
                             }
@@ -1159,7 +1159,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 }
                 catch (Exception ex)
                 {
-                    _transport.Log(LogLevel.Exception, ex.Message);
+                    _transport.Log(LogLevel.Error, ex.Message);
                 }
 
 
@@ -1377,7 +1377,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                         }
                         catch (Exception ex)
                         {
-                            _transport.Log(LogLevel.Exception, ex.Message, ex);
+                            _transport.Log(LogLevel.Error, ex.Message, ex);
                             continue;
                         }
                     }
@@ -1443,7 +1443,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                             }
                             catch (Exception e)
                             {
-                                _transport.Log(LogLevel.Exception, string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorCreatingConnectionToChildTable", true), childTable, parentTable), e);
+                                _transport.Log(LogLevel.Error, string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorCreatingConnectionToChildTable", true), childTable, parentTable), e);
                                 return false;
                             }
                         }
@@ -1727,7 +1727,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                                     }
                                     catch (Exception ex)
                                     {
-                                        _transport.Log(LogLevel.Exception,
+                                        _transport.Log(LogLevel.Error,
                                                        searchCol + "=" + searchValueRow[searchCol] + ";", ex);
                                         throw;
                                     }
@@ -1753,7 +1753,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             }
             catch (Exception ex)
             {
-                _transport.Log(LogLevel.Exception, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorDeletingRecords", true) + tableName, ex);
+                _transport.Log(LogLevel.Error, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorDeletingRecords", true) + tableName, ex);
                 return false;
             }
 
@@ -1794,7 +1794,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             {
                 foreach (string s in fieldsName)
                 {
-                    _transport.Log(LogLevel.Exception, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorInsertingIntoTable", true) + tableName +
+                    _transport.Log(LogLevel.Error, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorInsertingIntoTable", true) + tableName +
                         string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "IncorrectInputData", true), s), ex);
                     throw;
                 }
@@ -2204,7 +2204,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 }
                 catch (Exception e)
                 {
-                    _transport.Log(LogLevel.Exception, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorGettingConstsFromDB", true), e);
+                    _transport.Log(LogLevel.Error, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorGettingConstsFromDB", true), e);
                     return null;
                 }
             }
@@ -2231,7 +2231,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 selectedRow = selectedRows[0];
                 if (selectedRow == null)
                 {
-                    _transport.Log(LogLevel.Exception, string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ConstWithKeyNotFound", true), codeKey));
+                    _transport.Log(LogLevel.Error, string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ConstWithKeyNotFound", true), codeKey));
                     return null;
                 }
 
@@ -2240,7 +2240,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 // An empty value is logged and returns null for every requested type.
                 if (value == string.Empty)
                 {
-                    _transport.Log(LogLevel.Exception, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "StringValueEmptyForConstant", true) + codeKey);
+                    _transport.Log(LogLevel.Error, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "StringValueEmptyForConstant", true) + codeKey);
                     return null;
                 }
 
@@ -2274,7 +2274,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             }
             catch (Exception e)
             {
-                _transport.Log(LogLevel.Exception, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorGetingValueForConstant", true) + codeKey + ". ", e);
+                _transport.Log(LogLevel.Error, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorGetingValueForConstant", true) + codeKey + ". ", e);
                 return null;
             }
 
@@ -2424,7 +2424,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             string sessionQuery = string.Empty;
             // Only the BinaryLite, DeltaBinary and File modes filter by route. Other modes take
             // the first row of the whole table.
-            if (_transport.TransferMode == SqliteTransferMode.BinaryLite || _transport.TransferMode == SqliteTransferMode.DeltaBinary || _transport.TransferMode == SqliteTransferMode.File)
+            if (_transport.TransferMode == SqliteTransferMode.Mt3Client_To_AccountSystem || _transport.TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client || _transport.TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage)
                 sessionQuery = string.Format("SELECT * FROM [obmetroExchangeStatus] WHERE [idRoute] = {0}", RouteId);
             else
                sessionQuery = "SELECT * FROM [obmetroExchangeStatus]";
@@ -2581,7 +2581,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             }
             catch (Exception ex)
             {
-                LogAdapter.Log(LogLevel.Exception, Assembly.GetExecutingAssembly().GetName().Name,
+                LogAdapter.Log(LogLevel.Error, Assembly.GetExecutingAssembly().GetName().Name,
                                string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorGettingDataForQuery", true), query), ex, true);
                 throw;
             }
@@ -2607,7 +2607,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             }
             catch (Exception ex)
             {
-                LogAdapter.Log(LogLevel.Exception, Assembly.GetExecutingAssembly().GetName().Name,
+                LogAdapter.Log(LogLevel.Error, Assembly.GetExecutingAssembly().GetName().Name,
                                string.Format(ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorGettingDataForQuery", true), query), ex, true);
                 throw;
             }
@@ -2712,7 +2712,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             }
             catch (SQLiteException ex)
             {
-                _transport.Log(LogLevel.Exception, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorCreatingTemporaryTable", true) + tempTableName, ex);
+                _transport.Log(LogLevel.Error, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorCreatingTemporaryTable", true) + tempTableName, ex);
                 return false;
             }
             return InsertFieldIntoDB(dataTable, fieldsName, tempTableName);
@@ -2801,7 +2801,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             }
             catch (DbException dbEx)
             {
-                LogAdapter.Log(LogLevel.Exception, _transport.Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorCreatingTemporaryTable", true) + tempTableName, dbEx);
+                LogAdapter.Log(LogLevel.Error, _transport.Name, ResourcesManager.Instance().GetMember(Assembly.GetExecutingAssembly().GetName().Name, "ErrorCreatingTemporaryTable", true) + tempTableName, dbEx);
                 return false;
             }
 

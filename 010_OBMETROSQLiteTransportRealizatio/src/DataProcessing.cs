@@ -100,7 +100,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             string dataSetName = buffer.DataSetName;
             if (dataSetName==string.Empty)
             {
-                _transport.Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "NameOfBOEmpty", true));
+                _transport.Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "NameOfBOEmpty", true));
                 return true;
             }
 
@@ -1817,7 +1817,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 }
                 else if (currRow["UnitFactor"] == DBNull.Value || Convert.ToDecimal(currRow["UnitFactor"]) == 0)
                 {
-                    _transport.Log(LogLevel.Warning, String.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "WarnUnitFactorIsWrong", true), drDocJournal["outercode"]));
+                    _transport.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "WarnUnitFactorIsWrong", true), drDocJournal["outercode"]));
                 }
                 else
                 {
@@ -2207,7 +2207,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 // unchanged and only a warning is logged.
                 if (currRow["UnitFactor"] == DBNull.Value || Convert.ToDecimal(currRow["UnitFactor"]) == 0)
                 {
-                    _transport.Log(LogLevel.Warning, String.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "WarnUnitFactorIsWrong", true), docOutercode));
+                    _transport.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "WarnUnitFactorIsWrong", true), docOutercode));
                 }
                 else
                 {
@@ -2221,7 +2221,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                     // formula, so the row is skipped with a warning.
                     if (vatRate == -100)
                     {
-                        _transport.Log(LogLevel.Warning, String.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "WarnVatRateIsWrong", true), docOutercode));
+                        _transport.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "WarnVatRateIsWrong", true), docOutercode));
                         continue;
                     }
                     
@@ -2332,7 +2332,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                         }
                         else
                         {
-                            _transport.Log(LogLevel.Warning, string.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "errorGetingObjectForConstant", true),
+                            _transport.Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "errorGetingObjectForConstant", true),
                                                                            currConst["CodeKey"], type,
                                                                            currConst["Value"]));
                             idItem = 0;
@@ -2694,7 +2694,7 @@ namespace OBMETRO.SQLiteTransport.Realization
 
             foreach (KeyValuePair<DataRow, List<DataRow>> pair in doublesHelper.Doubles)
             {
-                _transport.Log(LogLevel.Warning, string.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "DuplicatesInRests", true), pair.Key["id"]));
+                _transport.Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "DuplicatesInRests", true), pair.Key["id"]));
                 foreach (DataRow drCurrentDouble in pair.Value.Skip(1))
                 {
                     dtRests.Rows.Remove(drCurrentDouble);

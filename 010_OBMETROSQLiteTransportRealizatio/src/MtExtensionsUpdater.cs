@@ -26,7 +26,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                     && !File.Exists(ExtensionFolder + "template_Send.sql"))
                )
             {
-                LogAdapter.Log(LogLevel.Information, "obmetro_SQLiteTransport", ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "MtExtensionsNotExists", true));
+                LogAdapter.Log(LogLevel.Info, "obmetro_SQLiteTransport", ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "MtExtensionsNotExists", true));
                 return true;
             }
 
@@ -47,7 +47,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 if (!File.Exists(Path.Combine(ExtensionFolder, dbFileName + ".sql")))
                     return true;
 
-                LogAdapter.Log(LogLevel.Information, "obmetro_SQLiteTransport",
+                LogAdapter.Log(LogLevel.Info, "obmetro_SQLiteTransport",
                                       string.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "StartUpdateMtExtension", true), dbFileName));
                 // Opening creates an empty database file if none exists, so the script then runs
                 // against an empty schema.
@@ -70,7 +70,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                     UpdateLocalStorage.CheckReplicationVerstampInDb(Path.Combine(ProtocolFolder, dbFileName) + ".db3");
                 }
 
-                LogAdapter.Log(LogLevel.Information, "obmetro_SQLiteTransport",
+                LogAdapter.Log(LogLevel.Info, "obmetro_SQLiteTransport",
                                           string.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "FinishUpdateMtExtension", true), dbFileName));
                 return true;
             }

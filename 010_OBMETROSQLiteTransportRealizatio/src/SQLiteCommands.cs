@@ -233,12 +233,12 @@ namespace OBMETRO.SQLiteTransport.Realization
             // method return false without writing.
             switch (TransferMode)
             {
-                case SqliteTransferMode.ApplyDb:
-                case SqliteTransferMode.TransferDb:
-                case SqliteTransferMode.TransferScript:
+                case SqliteTransferMode.LocalStorage_To_Mt3Client:
+                case SqliteTransferMode.Chicago_To_Mt3Client:
+                case SqliteTransferMode.Mt2_To_Mt3Client:
                     connTo = this.ConnectionToDest;
                     break;
-                case SqliteTransferMode.PrepareDb:
+                case SqliteTransferMode.AccountSystem_To_LocalStorage:
                     connTo = this.ConnectionToLocal;
                     break;
                 default:
@@ -325,7 +325,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                     // Only in PrepareDb does a change mark the table for sending, and only when
                     // the row is new or differs from the stored row outside ignoredFields;
                     // identical rows are still written but leave obmetroTablesToSend alone.
-                    if (this.TransferMode == SqliteTransferMode.PrepareDb &&
+                    if (this.TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage &&
                         (existingRows.Count() == 0 || !ObmetroDataHelper.CompareDataRows(row, existingRows[0].Row, ignoredFields)))
                     {
                         this.AddTableToObmetroTablesToSend(tableName);
@@ -346,9 +346,9 @@ namespace OBMETRO.SQLiteTransport.Realization
                         countIns++;
                     }
                 }
-                LogAdapter.LogPerformance(PerformanceStatus.Stop, "SendTableWithoutId_UpdateDataForCompositeKey", string.Format("Вставлено/обновлено {0} строк.", countIns + countUpd));
+                LogAdapter.LogPerformance(PerformanceStatus.Finish, "SendTableWithoutId_UpdateDataForCompositeKey", string.Format("Вставлено/обновлено {0} строк.", countIns + countUpd));
 
-                LogAdapter.Log(LogLevel.Information, "obmetro_SQLiteTransport",
+                LogAdapter.Log(LogLevel.Info, "obmetro_SQLiteTransport",
                     string.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "RowCountAddedOrModyfiedInDb"), tableName, countUpd, countIns));
             }
             catch (SQLiteException ex)
@@ -479,6 +479,26 @@ namespace OBMETRO.SQLiteTransport.Realization
         public override bool HasConnection
         {
             get { return this.ConnectionToLocal.State == ConnectionState.Open; }
+        }
+
+        /// <summary>
+        /// SQLite has no snapshot isolation; its transactions are serializable, so the usual
+        /// transactions are started.
+        /// </summary>
+        public override bool StartSnapshotTransaction()
+        {
+            BeginTransaction();
+            return true;
+        }
+
+        /// <summary>
+        /// The SQLite transport writes rows through UpdateDataForCompositeKey and its own
+        /// commands; the generic row update of the server databases is not offered here.
+        /// </summary>
+        public override int UpdateData(DataRow[] rows, string select, string[] ignoreCols = null, Delegate updatedRow = null,
+            bool isDirtyTable = false, int batchSize = 0, bool аcceptChangesInTable = true)
+        {
+            throw new NotSupportedException();
         }
 
         /// <summary>
@@ -639,14 +659,14 @@ namespace OBMETRO.SQLiteTransport.Realization
             {
                 // Only the four listed modes have a local connection; in ApplyScript the
                 // destination connection stands in for it, and in any other mode callers get null.
-                if (TransferMode != SqliteTransferMode.PrepareScript
-                    && TransferMode != SqliteTransferMode.PrepareDb
-                    && TransferMode != SqliteTransferMode.ApplyDb
-                    && TransferMode != SqliteTransferMode.ApplyScript)
+                if (TransferMode != SqliteTransferMode.Mt3Client_To_AccountSystem
+                    && TransferMode != SqliteTransferMode.AccountSystem_To_LocalStorage
+                    && TransferMode != SqliteTransferMode.LocalStorage_To_Mt3Client
+                    && TransferMode != SqliteTransferMode.Mt3FlashDrive_To_AccountSystem)
                 {
                     return null;
                 }
-                if (TransferMode == SqliteTransferMode.ApplyScript)
+                if (TransferMode == SqliteTransferMode.Mt3FlashDrive_To_AccountSystem)
                 {
                     return this.ConnectionToDest;
                 }
@@ -717,9 +737,9 @@ namespace OBMETRO.SQLiteTransport.Realization
         {
             // CreateTransactionForLocal differs from ConnectionToLocal: ApplyScript is not listed
             // here, so in that mode no local connection is ever created.
-            if (TransferMode != SqliteTransferMode.PrepareDb
-                && TransferMode != SqliteTransferMode.ApplyDb
-                && TransferMode != SqliteTransferMode.PrepareScript)
+            if (TransferMode != SqliteTransferMode.AccountSystem_To_LocalStorage
+                && TransferMode != SqliteTransferMode.LocalStorage_To_Mt3Client
+                && TransferMode != SqliteTransferMode.Mt3Client_To_AccountSystem)
             {
                 return;
             }
@@ -745,7 +765,7 @@ namespace OBMETRO.SQLiteTransport.Realization
         private void CreateTransactionForDest()
         {
             // PrepareDb works only on the local copy, so no destination copy is loaded.
-            if (TransferMode == SqliteTransferMode.PrepareDb)
+            if (TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage)
             {
                 return;
             }
@@ -838,9 +858,9 @@ namespace OBMETRO.SQLiteTransport.Realization
             {
                 // In PrepareScript or ApplyScript the destination copy is neither written back nor
                 // closed, so its connection stays open across this call.
-                if (this.TransferMode == SqliteTransferMode.TransferDb
-                    || this.TransferMode == SqliteTransferMode.ApplyDb
-                    || this.TransferMode == SqliteTransferMode.TransferScript)
+                if (this.TransferMode == SqliteTransferMode.Chicago_To_Mt3Client
+                    || this.TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client
+                    || this.TransferMode == SqliteTransferMode.Mt2_To_Mt3Client)
                 {
                     SQLiteConnection conn = new SQLiteConnection("Data Source = " + DbPath);
                     conn.Open();
@@ -915,9 +935,9 @@ namespace OBMETRO.SQLiteTransport.Realization
         /// <returns>Подключение.</returns>
         private SQLiteConnection CreateConnectionToLocal()
         {
-            if (TransferMode != SqliteTransferMode.PrepareDb
-                && TransferMode != SqliteTransferMode.ApplyDb
-                && TransferMode != SqliteTransferMode.PrepareScript)
+            if (TransferMode != SqliteTransferMode.AccountSystem_To_LocalStorage
+                && TransferMode != SqliteTransferMode.LocalStorage_To_Mt3Client
+                && TransferMode != SqliteTransferMode.Mt3Client_To_AccountSystem)
             {
                 return null;
             }

@@ -118,7 +118,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                             // In DBExport mode, header and spec tables are filtered by the
                             // DocJournal ids already loaded. This depends on DocJournal coming
                             // before "dh" and "dr" tables in the object list.
-                            if (_transport.TransferMode == SqliteTransferMode.DBExport && (table.StartsWith("dh") || table.StartsWith("dr")))
+                            if (_transport.TransferMode == SqliteTransferMode.Mt3Client_To_Chicago && (table.StartsWith("dh") || table.StartsWith("dr")))
                                 selectCmd = GetSelectQueryForDhAndDrTablesInDbExport(table, retData);                            
                             else if (table.Equals("refAttributes", StringComparison.OrdinalIgnoreCase) ||
                                      table.Equals("refAttributesValues", StringComparison.OrdinalIgnoreCase))
@@ -135,7 +135,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                             SELECT {0}.* FROM {0} JOIN refSets ON {0}.idSet = refSets.id
                             JOIN {1} ON {1}.id = refSets.idItem
                             WHERE refSets.deleted = 0 {2} AND refSets.id NOT IN (0,1) AND {1}.id NOT IN (0,1)",
-                                    table, boTables[0], (_transport.TransferMode == SqliteTransferMode.BoFull ? string.Empty : string.Format("AND {0}.deleted = 0", table)));
+                                    table, boTables[0], (_transport.TransferMode == SqliteTransferMode.Mt3FlashDrive_To_AccountSystem ? string.Empty : string.Format("AND {0}.deleted = 0", table)));
                             else
                             {
                                 // Only tables that have an ID column skip ids 0 and 1.
@@ -163,11 +163,11 @@ namespace OBMETRO.SQLiteTransport.Realization
                             if (!string.IsNullOrEmpty(tableSchemaCmd))
                                 selectTableSchemaCommand.CommandText = selectCmd;
 
-                            LogAdapter.LogPerformance(PerformanceStatus.BeginExecMethod, "ReadTable", string.Format("Чтение таблицы '{0}' из бд МТ3.", table), isFirst);
+                            LogAdapter.LogPerformance(PerformanceStatus.Start, "ReadTable", string.Format("Чтение таблицы '{0}' из бд МТ3.", table), isFirst);
                             // DataTable.Load merges by primary key into rows already present, so
                             // DocJournal rows added earlier are kept rather than replaced.
                             retData.Tables[table].Load(selectTableSchemaCommand.ExecuteReader());
-                            LogAdapter.LogPerformance(PerformanceStatus.EndExecMethod, "ReadTable", string.Format("Чтение таблицы '{0}' из бд МТ3.", table), false);
+                            LogAdapter.LogPerformance(PerformanceStatus.Finish, "ReadTable", string.Format("Чтение таблицы '{0}' из бд МТ3.", table), false);
                             isFirst = false;
 
                             if (retData.Tables[table].Columns.Contains("outercode"))
@@ -179,7 +179,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                         // and that step would otherwise reject such rows.
                         if (retData.Tables[table].Rows.Count > 0)
                         {
-                            LogAdapter.LogPerformance(PerformanceStatus.BeginExecMethod, "ResolveNullValue", string.Format("Обработка нулевых значений для таблицы '{0}'.", table));
+                            LogAdapter.LogPerformance(PerformanceStatus.Start, "ResolveNullValue", string.Format("Обработка нулевых значений для таблицы '{0}'.", table));
                             DataTable tableSchema = _db.GetTableSchema(table);
                             foreach (DataRow row in retData.Tables[table].Rows)
                             {
@@ -189,21 +189,21 @@ namespace OBMETRO.SQLiteTransport.Realization
                                         _db.ResolveNullValue(row, col.ColumnName, tableSchema);
                                 }
                             }
-                            LogAdapter.LogPerformance(PerformanceStatus.EndExecMethod, "ResolveNullValue", string.Format("Обработка нулевых значений для таблицы '{0}'.", table));
+                            LogAdapter.LogPerformance(PerformanceStatus.Finish, "ResolveNullValue", string.Format("Обработка нулевых значений для таблицы '{0}'.", table));
                         }
 
                         // An empty first, main table means there is nothing to transfer for this
                         // object. The transaction is rolled back and null signals "skip".
                         if (boTables.IndexOf(table) == 0 && retData.Tables[table].Rows.Count == 0)
                         {
-                            if (!bo.Name.Equals("workingdayofagents", StringComparison.OrdinalIgnoreCase) || _transport.TransferMode != SqliteTransferMode.DBSync)
+                            if (!bo.Name.Equals("workingdayofagents", StringComparison.OrdinalIgnoreCase) || _transport.TransferMode != SqliteTransferMode.Mt3Client_To_AccountSystem)
                             {
                                 _db.DbCommands.RollbackTrans();
                                 return null;
                             }
                         }
 
-                        if (_transport.TransferMode == SqliteTransferMode.DBExport)
+                        if (_transport.TransferMode == SqliteTransferMode.Mt3Client_To_Chicago)
                             ProcessLinksOnMainIdReference(retData.Tables[table]);
                     }
                     catch (Exception e)
@@ -219,7 +219,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 // The headers and journal rows are then loaded by the spec idDoc values through
                 // the temp id table. If there is still no journal row, the object is skipped like
                 // an empty one.
-                if (bo.Name.Equals("workingdayofagents", StringComparison.OrdinalIgnoreCase) && _transport.TransferMode == SqliteTransferMode.DBSync)
+                if (bo.Name.Equals("workingdayofagents", StringComparison.OrdinalIgnoreCase) && _transport.TransferMode == SqliteTransferMode.Mt3Client_To_AccountSystem)
                 {
                     if (doJournalInBo && retData.Tables[boTables[0]].Rows.Count == 0)
                     {
@@ -270,17 +270,17 @@ namespace OBMETRO.SQLiteTransport.Realization
                     var isExistRefAttributeValues = boTables.FindAll(t => t.Equals("refAttributesValues", StringComparison.OrdinalIgnoreCase)).Count > 0
                         && retData.Tables["refAttributesValues"].Rows.Count > 0;
 
-                    if (_transport.TransferMode == SqliteTransferMode.DBSync)
+                    if (_transport.TransferMode == SqliteTransferMode.Mt3Client_To_AccountSystem)
                     {
-                        LogAdapter.LogPerformance(PerformanceStatus.BeginExecMethod, "UpdateLocalStorageWithMTData", "Обновление локального хранилища.");
+                        LogAdapter.LogPerformance(PerformanceStatus.Start, "UpdateLocalStorageWithMTData", "Обновление локального хранилища.");
                         UpdateLocalStorageWithMTData(retData);
-                        LogAdapter.LogPerformance(PerformanceStatus.EndExecMethod, "UpdateLocalStorageWithMTData", "Обновление локального хранилища.");
+                        LogAdapter.LogPerformance(PerformanceStatus.Finish, "UpdateLocalStorageWithMTData", "Обновление локального хранилища.");
 
                         if (isExistRefAttributeValues)
                         {
-                            LogAdapter.LogPerformance(PerformanceStatus.BeginExecMethod, "ProcessAttributeListValuesForAS", "Обработка списочных аттрибутов.");
+                            LogAdapter.LogPerformance(PerformanceStatus.Start, "ProcessAttributeListValuesForAS", "Обработка списочных аттрибутов.");
                             ProcessAttributeListValuesForAS(retData);
-                            LogAdapter.LogPerformance(PerformanceStatus.EndExecMethod, "ProcessAttributeListValuesForAS", "Обработка списочных аттрибутов.");
+                            LogAdapter.LogPerformance(PerformanceStatus.Finish, "ProcessAttributeListValuesForAS", "Обработка списочных аттрибутов.");
                         }
 
                         #region compat support of db export
@@ -288,9 +288,9 @@ namespace OBMETRO.SQLiteTransport.Realization
                         //Сообщения не должны попадать на АС
                         if (doJournalInBo)
                         {
-                            LogAdapter.LogPerformance(PerformanceStatus.BeginExecMethod, "FilterDocsToAs", "Фильтрация доков.");
+                            LogAdapter.LogPerformance(PerformanceStatus.Start, "FilterDocsToAs", "Фильтрация доков.");
                             FilterDocsToAs(retData, boTables);
-                            LogAdapter.LogPerformance(PerformanceStatus.EndExecMethod, "FilterDocsToAs", "Фильтрация доков.");
+                            LogAdapter.LogPerformance(PerformanceStatus.Finish, "FilterDocsToAs", "Фильтрация доков.");
                         }
 
                         // Backward compatibility: when a listed compat table arrived empty, it is
@@ -348,7 +348,7 @@ namespace OBMETRO.SQLiteTransport.Realization
 
                         #endregion
                     }
-                    else if(_transport.TransferMode == SqliteTransferMode.DBExport && doJournalInBo)
+                    else if(_transport.TransferMode == SqliteTransferMode.Mt3Client_To_Chicago && doJournalInBo)
                         FilterDocsToAs(retData, boTables);
 
                     _db.DbCommands.CommitTrans();
@@ -396,7 +396,7 @@ namespace OBMETRO.SQLiteTransport.Realization
 
             // The filter selects the rows to drop. It is the complement of the statuses allowed to
             // pass.
-            string forDbReplFilterExpr = _transport.TransferMode == SqliteTransferMode.DBExport ? "idStatus <> 1" : "idStatus <> 1 AND idStatus <> 3";
+            string forDbReplFilterExpr = _transport.TransferMode == SqliteTransferMode.Mt3Client_To_Chicago ? "idStatus <> 1" : "idStatus <> 1 AND idStatus <> 3";
             DataView docView = new DataView(docTable, forDbReplFilterExpr, "idStatus", DataViewRowState.CurrentRows);
             // выбрали неверные статусы (удаленные, вставленные)
             List<DataRow> wrongDocs = docView.Cast<DataRowView>().Select(r => r.Row).ToList();
@@ -443,7 +443,7 @@ namespace OBMETRO.SQLiteTransport.Realization
 
             #region compat support of db export
 
-            if (!_transport.TransferMode.Equals(SqliteTransferMode.DBExport))
+            if (!_transport.TransferMode.Equals(SqliteTransferMode.Mt3Client_To_Chicago))
             {
                 // Status 3 is kept and passed on with deleted = 1, so the receiver learns of the
                 // deletion. Accepting afterwards keeps this from looking like a local edit.
@@ -614,9 +614,9 @@ namespace OBMETRO.SQLiteTransport.Realization
         {
             if (retData.Tables[table].Columns.Contains("outercode") && retData.Tables[table].Rows.Count > 0)
             {
-                if (_transport.TransferMode == SqliteTransferMode.DBSync)
+                if (_transport.TransferMode == SqliteTransferMode.Mt3Client_To_AccountSystem)
                 {
-                    LogAdapter.LogPerformance(PerformanceStatus.BeginExecMethod, "ProcessOutercodeColumn", string.Format("Обработка аутеркодов для таблицы '{0}'.", table));
+                    LogAdapter.LogPerformance(PerformanceStatus.Start, "ProcessOutercodeColumn", string.Format("Обработка аутеркодов для таблицы '{0}'.", table));
                     // The ids are written straight into an IN list. With 3 rows of ids 5, 7 and 9
                     // this gives "... in ( 5 , 7 , 9 )". This relies on the row count being above
                     // zero, which the outer check ensures.
@@ -639,7 +639,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                         else
                             rowOut["outercode"] = string.Empty;
                     }
-                    LogAdapter.LogPerformance(PerformanceStatus.EndExecMethod, "ProcessOutercodeColumn", string.Format("Обработка аутеркодов для таблицы '{0}'.", table));
+                    LogAdapter.LogPerformance(PerformanceStatus.Finish, "ProcessOutercodeColumn", string.Format("Обработка аутеркодов для таблицы '{0}'.", table));
                 }
                 else //самообработка если данных нет (поле при видится таким, как в старой синхронизации)
                     foreach (DataRow row in retData.Tables[table].Rows)
@@ -680,7 +680,7 @@ namespace OBMETRO.SQLiteTransport.Realization
         /// </summary>
         private string GetSelectQueryForDocJournal(List<string> tables)
         {
-            if (_transport.TransferMode != SqliteTransferMode.DBExport)
+            if (_transport.TransferMode != SqliteTransferMode.Mt3Client_To_Chicago)
                 return string.Format(@"SELECT doc.* FROM {0} as doc inner join {1} on doc.id = {1}.id WHERE doc.id != 0", DocJournal, FindDocumentTableNameInBOByPrefix(tables, DocJournal, "dh"));
             else
                 /**
@@ -765,7 +765,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                     "select attr.* from refAttributesValues as attr inner join {0} as parent on attr.idElement = parent.id " +
                     " where attr.id != 0 and parent.id != 0";
 
-                if (_transport.TransferMode == SqliteTransferMode.DBSync || _transport.TransferMode == SqliteTransferMode.DBExport)
+                if (_transport.TransferMode == SqliteTransferMode.Mt3Client_To_AccountSystem || _transport.TransferMode == SqliteTransferMode.Mt3Client_To_Chicago)
                     commandTemplate += " and attr.deleted = 0";
             }
             else
@@ -983,7 +983,7 @@ namespace OBMETRO.SQLiteTransport.Realization
         {
             foreach (DataTable table in ds.Tables.Cast<DataTable>().Where(dt => dt.Rows.Count != 0))
             {
-                if (_transport.TransferMode != SqliteTransferMode.LocalStorage)
+                if (_transport.TransferMode != SqliteTransferMode.AccountSystem_To_LocalStorage)
                 {
                     // Грузим данные по идентификаторам, хранившимся в базе sync
                     if (table.TableName.ToLower() == "chgetid")
@@ -1005,11 +1005,11 @@ namespace OBMETRO.SQLiteTransport.Realization
 
                 // In non-package LocalStorage mode, a current verstamp behind the sent one is
                 // moved up before the write.
-                if (_transport.TransferMode == SqliteTransferMode.LocalStorage && !isPackegeMode &&
+                if (_transport.TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage && !isPackegeMode &&
                     _db.CurrentVerstamp != _db.SentVerstamp && _db.CurrentVerstamp < _db.SentVerstamp)
                     _db.UpdateCurrentVerstamp();
 
-                LogAdapter.LogPerformance(PerformanceStatus.BeginExecMethod, "SendData_Table", string.Format("Отправка данных по таблице {0}.", table.TableName));
+                LogAdapter.LogPerformance(PerformanceStatus.Start, "SendData_Table", string.Format("Отправка данных по таблице {0}.", table.TableName));
                 if (DbSchema.Tables[table.TableName] == null)
                     throw new Exception(string.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport",
                                                       "TableAbsentInTemplate"), table.TableName, _db.DBSchemePath));
@@ -1024,7 +1024,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 else if (!SendSyncTable(ds, table.TableName, isPackegeMode))
                         return false;
                 
-                LogAdapter.LogPerformance(PerformanceStatus.EndExecMethod, "SendData_Table", string.Format("Отправка данных по таблице {0}.", table.TableName));
+                LogAdapter.LogPerformance(PerformanceStatus.Finish, "SendData_Table", string.Format("Отправка данных по таблице {0}.", table.TableName));
             }
 
             return true;
@@ -1037,14 +1037,14 @@ namespace OBMETRO.SQLiteTransport.Realization
         /// </summary>
         private void SendTableWithoutId(DataTable dt)
         {
-            string[] ignoredColumns = _transport.TransferMode == SqliteTransferMode.LocalStorage
+            string[] ignoredColumns = _transport.TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage
                                           ? new[] { SVersionStamp }
                                           : new[] { SVersionStamp, "ReplicationVerstamp" };
 
                 string[] addPrmKey = null;
                 if (dt.TableName.Equals("rgLastPrintDocNum", StringComparison.OrdinalIgnoreCase))
                 {
-                    if (_transport.TransferMode == SqliteTransferMode.FullData)
+                    if (_transport.TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client)
                         addPrmKey = new[] {"idRoute", "idGUID"};
                     else
                         addPrmKey = new[] { "idRoute", "idFirm", "CodeKey" };
@@ -1054,19 +1054,19 @@ namespace OBMETRO.SQLiteTransport.Realization
                 SQLiteConnection currentConnection;
                 switch (_transport.TransferMode)
                 {
-                    case SqliteTransferMode.Delta:
-                    case SqliteTransferMode.FullData:
-                    case SqliteTransferMode.BoDelta:
+                    case SqliteTransferMode.Chicago_To_Mt3Client:
+                    case SqliteTransferMode.LocalStorage_To_Mt3Client:
+                    case SqliteTransferMode.Mt2_To_Mt3Client:
                         currentConnection = _db.DbCommands.ConnectionToDest;
                         break;
-                    case SqliteTransferMode.LocalStorage:
+                    case SqliteTransferMode.AccountSystem_To_LocalStorage:
                         currentConnection = _db.DbCommands.ConnectionToLocal;
                         break;
                     default:
                         throw new ArgumentException(String.Format("Для обмена в режиме {0} не предусмотрена отправка таблиц.", _transport.TransferMode));
                 }
 
-                LogAdapter.LogPerformance(PerformanceStatus.BeginExecMethod, "SendTableWithoutId_Prepering", string.Format("Подготовка к отправке данных по таблице {0}.", dt.TableName), true);
+                LogAdapter.LogPerformance(PerformanceStatus.Start, "SendTableWithoutId_Prepering", string.Format("Подготовка к отправке данных по таблице {0}.", dt.TableName), true);
 
                 var tab = DbSchema.Tables[dt.TableName];
                 DataColumn[] keyColumns;
@@ -1102,7 +1102,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 string viewSortExpr = keyColumns.Aggregate(string.Empty, (current, col) => (keyColumns[0] == col)? col.ColumnName: current + ", " + col.ColumnName);
                 var repTableData = new DataView(tableView, null, viewSortExpr, DataViewRowState.CurrentRows);
 
-                if (_transport.TransferMode == SqliteTransferMode.LocalStorage && dt.Columns.Contains("ReplicationVerstamp"))
+                if (_transport.TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage && dt.Columns.Contains("ReplicationVerstamp"))
                 {
                     // If the current verstamp has already been sent, the rows are stamped with the
                     // next one. Otherwise they join the pending one. For example, sent 10 and
@@ -1112,7 +1112,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                         row["ReplicationVerstamp"] = repVerstamp;
                 }
 
-                LogAdapter.LogPerformance(PerformanceStatus.EndExecMethod, "SendTableWithoutId_Prepering", string.Format("Подготовка к отправке данных по таблице {0}.", dt.TableName));
+                LogAdapter.LogPerformance(PerformanceStatus.Finish, "SendTableWithoutId_Prepering", string.Format("Подготовка к отправке данных по таблице {0}.", dt.TableName));
 
                 _db.DbCommands.UpdateDataForCompositeKey(dt, repTableData, tab, false, ignoredColumns, keyColumns);
         }
@@ -1139,7 +1139,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                                  string.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport",
                                            "TableContainsRows"), tableName, ds.Tables[tableName].Rows.Count));
 
-            if (_transport.TransferMode == SqliteTransferMode.FullData || _transport.TransferMode == SqliteTransferMode.BoDelta  || _transport.TransferMode == SqliteTransferMode.Delta)
+            if (_transport.TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client || _transport.TransferMode == SqliteTransferMode.Mt2_To_Mt3Client  || _transport.TransferMode == SqliteTransferMode.Chicago_To_Mt3Client)
             {
                 try
                 {
@@ -1179,27 +1179,27 @@ namespace OBMETRO.SQLiteTransport.Realization
                     command.Transaction = _db.DbCommands.TransactionToLocal;
                     da.SelectCommand = command;
 
-                    LogAdapter.LogPerformance(PerformanceStatus.BeginExecMethod, "SendTableDataInFullMode_InsertIDsIntoTempTable", "Вставка Id во временную таблицу.", true);
+                    LogAdapter.LogPerformance(PerformanceStatus.Start, "SendTableDataInFullMode_InsertIDsIntoTempTable", "Вставка Id во временную таблицу.", true);
                     if (!_db.InsertIDsIntoTempTable(ds.Tables[tableName], "id", _db.DbCommands.ConnectionToLocal))
                     {
                         _transport.Log(LogLevel.Error, ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "ErrorInsertingIDsInObmetroIDs"));
                         return false;
                     }
-                    LogAdapter.LogPerformance(PerformanceStatus.EndExecMethod, "SendTableDataInFullMode_InsertIDsIntoTempTable", "Вставка Id во временную таблицу.");
+                    LogAdapter.LogPerformance(PerformanceStatus.Finish, "SendTableDataInFullMode_InsertIDsIntoTempTable", "Вставка Id во временную таблицу.");
 
                     da.SelectCommand.CommandText = GetSelectCommand(tableName);
 
                     bool isOuterCode = ds.Tables[tableName].Columns.Contains("outercode");
 
-                    LogAdapter.LogPerformance(PerformanceStatus.BeginExecMethod, "SendTableDataInFullMode_GetExistingData", "Поиск ранее загруженных записей.");
+                    LogAdapter.LogPerformance(PerformanceStatus.Start, "SendTableDataInFullMode_GetExistingData", "Поиск ранее загруженных записей.");
                     if (!GetExistingData(da, ds, retData, tableName, isOuterCode))
                         return false;
-                    LogAdapter.LogPerformance(PerformanceStatus.EndExecMethod, "SendTableDataInFullMode_GetExistingData", "Поиск ранее загруженных записей.");
+                    LogAdapter.LogPerformance(PerformanceStatus.Finish, "SendTableDataInFullMode_GetExistingData", "Поиск ранее загруженных записей.");
 
-                    LogAdapter.LogPerformance(PerformanceStatus.BeginExecMethod, "SendTableDataInFullMode_MergeTableData", "Мержинг данных.");
+                    LogAdapter.LogPerformance(PerformanceStatus.Start, "SendTableDataInFullMode_MergeTableData", "Мержинг данных.");
                     if (!MergeTableData(ds, retData, tableName, true, isPackegeMode))
                         return false;
-                    LogAdapter.LogPerformance(PerformanceStatus.EndExecMethod, "SendTableDataInFullMode_MergeTableData", "Мержинг данных.");
+                    LogAdapter.LogPerformance(PerformanceStatus.Finish, "SendTableDataInFullMode_MergeTableData", "Мержинг данных.");
 
                     // The sort must happen after the merge, because rows added there must also be
                     // placed after their self-referenced parents.
@@ -1235,14 +1235,14 @@ namespace OBMETRO.SQLiteTransport.Realization
                     da.UpdateCommand.Transaction = _db.DbCommands.TransactionToLocal;
                     try
                     {
-                        LogAdapter.LogPerformance(PerformanceStatus.BeginExecMethod, "SendTable_UpdateData", "Вставка\\обновление записей.");
+                        LogAdapter.LogPerformance(PerformanceStatus.Start, "SendTable_UpdateData", "Вставка\\обновление записей.");
 
                         // A null result of the sort means sorting failed. In that case nothing is
                         // written, and the call still reports success.
                         if (rows != null && rows.Count( r => r.RowState != DataRowState.Unchanged) > 0)
                             da.Update(rows);
 
-                        LogAdapter.LogPerformance(PerformanceStatus.EndExecMethod, "SendTable_UpdateData", "Вставка\\обновление записей.");
+                        LogAdapter.LogPerformance(PerformanceStatus.Finish, "SendTable_UpdateData", "Вставка\\обновление записей.");
                     }
                     catch (SQLiteException e)
                     {
@@ -1285,26 +1285,26 @@ namespace OBMETRO.SQLiteTransport.Realization
 
                     var retData = new DataSet();
 
-                    LogAdapter.LogPerformance(PerformanceStatus.BeginExecMethod, "SendTable_InsertIDsIntoTempTable", "Вставка Id во временную таблицу.", true);
+                    LogAdapter.LogPerformance(PerformanceStatus.Start, "SendTable_InsertIDsIntoTempTable", "Вставка Id во временную таблицу.", true);
                     if (!_db.InsertIDsIntoTempTable(ds.Tables[tableName], "id", command.Connection))
                     {
                         _transport.Log(LogLevel.Error, ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "ErrorInsertingIDsInObmetroIDs"));
                         return false;
                     }
-                    LogAdapter.LogPerformance(PerformanceStatus.EndExecMethod, "SendTable_InsertIDsIntoTempTable", "Вставка Id во временную таблицу.");
+                    LogAdapter.LogPerformance(PerformanceStatus.Finish, "SendTable_InsertIDsIntoTempTable", "Вставка Id во временную таблицу.");
 
                     da.SelectCommand.CommandText = GetSelectCommand(tableName);
 
-                    LogAdapter.LogPerformance(PerformanceStatus.BeginExecMethod, "SendTable_GetExistingData", "Поиск ранее загруженных записей.");
+                    LogAdapter.LogPerformance(PerformanceStatus.Start, "SendTable_GetExistingData", "Поиск ранее загруженных записей.");
                     if (!GetExistingData(da, ds, retData, tableName, false))
                         return false;
-                    LogAdapter.LogPerformance(PerformanceStatus.EndExecMethod, "SendTable_GetExistingData", "Поиск ранее загруженных записей.");
+                    LogAdapter.LogPerformance(PerformanceStatus.Finish, "SendTable_GetExistingData", "Поиск ранее загруженных записей.");
 
                     //_newRowsInTable - процедура не задействована для cервера. Однако если такая схема уже будет Использоваться, то нам необходимо учесть что новые записи в репликационной таблице генерируются только на сервере (они приходят от АС)
-                    LogAdapter.LogPerformance(PerformanceStatus.BeginExecMethod, "SendTable_MergeTableData", "Мержинг данных.");
+                    LogAdapter.LogPerformance(PerformanceStatus.Start, "SendTable_MergeTableData", "Мержинг данных.");
                     if (!MergeTableData(ds, retData, tableName, true))
                         return false;
-                    LogAdapter.LogPerformance(PerformanceStatus.EndExecMethod, "SendTable_MergeTableData", "Мержинг данных.");
+                    LogAdapter.LogPerformance(PerformanceStatus.Finish, "SendTable_MergeTableData", "Мержинг данных.");
                     
                     DataRow[] rows = SortRowsById(retData, tableName);
                     if (rows == null || rows.Count(r => r.RowState != DataRowState.Unchanged) == 0)
@@ -1351,9 +1351,9 @@ namespace OBMETRO.SQLiteTransport.Realization
                     da.UpdateCommand.Connection = _db.DbCommands.ConnectionToDest;
                     da.UpdateCommand.Transaction = _db.DbCommands.TransactionToDest;
 
-                    LogAdapter.LogPerformance(PerformanceStatus.BeginExecMethod, "SendTable_UpdateData", "Вставка\\обновление записей.");
+                    LogAdapter.LogPerformance(PerformanceStatus.Start, "SendTable_UpdateData", "Вставка\\обновление записей.");
                     da.Update(rows);
-                    LogAdapter.LogPerformance(PerformanceStatus.EndExecMethod, "SendTable_UpdateData", "Вставка\\обновление записей.");
+                    LogAdapter.LogPerformance(PerformanceStatus.Finish, "SendTable_UpdateData", "Вставка\\обновление записей.");
                 }
             }
             return true;
@@ -1424,7 +1424,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             destTable.PrimaryKey = new[] { destTable.Columns["id"] };
 
             long newVerstamp = -1;
-            if (_transport.TransferMode == SqliteTransferMode.LocalStorage)
+            if (_transport.TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage)
                 newVerstamp = _db.SentVerstamp == _db.CurrentVerstamp ? _db.SentVerstamp + 1 : _db.SentVerstamp;
 
 
@@ -1517,7 +1517,7 @@ namespace OBMETRO.SQLiteTransport.Realization
 
                             if (!isModifyRow || !isPackegeMode)
                             {
-                                if (destRow.Table.Columns.Contains("ReplicationVerstamp") && _transport.TransferMode == SqliteTransferMode.LocalStorage)
+                                if (destRow.Table.Columns.Contains("ReplicationVerstamp") && _transport.TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage)
                                     if (isSendingData)
                                     {
                                         destRow["ReplicationVerstamp"] = newVerstamp;
@@ -1556,7 +1556,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                                 destinRow[colNm] = val;
                             }
 
-                            if (destinRow.Table.Columns.Contains("ReplicationVerstamp") && _transport.TransferMode == SqliteTransferMode.LocalStorage)
+                            if (destinRow.Table.Columns.Contains("ReplicationVerstamp") && _transport.TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage)
                                 if (isSendingData)
                                 {
                                     destinRow["ReplicationVerstamp"] = newVerstamp;

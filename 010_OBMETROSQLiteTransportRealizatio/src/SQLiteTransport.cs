@@ -582,7 +582,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                     if (dbVersion.Build >= 40 || dbVersion >= new Version("4.1.0.0"))  
                     {
                         // отличается название таблицы с задачами
-                        if (_transferMode == SqliteTransferMode.PdX|| _transferMode == SqliteTransferMode.PdX3)
+                        if (_transferMode == SqliteTransferMode.Chicago_To_Mt3Client|| _transferMode == SqliteTransferMode.Mt3Client_To_Chicago)
                         {
                             bosList.Add("agenttasks");
                         }
@@ -671,13 +671,13 @@ namespace OBMETRO.SQLiteTransport.Realization
                     {
                         // In package mode, the file modes require a local storage for the agent.
                         // Without one, initialisation stops before any version object is created.
-                        if (TransferMode == SqliteTransferMode.File || TransferMode == SqliteTransferMode.FileY)
+                        if (TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage || TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client)
                         {
                             if (!UpdateLocalStorage.ContainsStorageForAgent())
                             {
                                 throw new InitPluginException(
                                     ResourcesManager.Instance()
-                                        .GetMember("obmetro_SQLiteTransport", "ErrorLocalStorageNotExists", throwFlag: true));
+                                        .GetMember("obmetro_SQLiteTransport", "ErrorLocalStorageNotExists", true));
                             }
                         }
                     }
@@ -691,8 +691,8 @@ namespace OBMETRO.SQLiteTransport.Realization
                     if (!String.IsNullOrEmpty(versionProtocol))
                     {
                         Database.CheckMtVersions(versionProtocol,
-                            TransferMode == SqliteTransferMode.File || TransferMode == SqliteTransferMode.FileY ||
-                            TransferMode == SqliteTransferMode.PDA);
+                            TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage || TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client ||
+                            TransferMode == SqliteTransferMode.Mt3Client_To_AccountSystem);
                     }
 
                     Version protocolVersion;
@@ -725,7 +725,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                         Log(LogLevel.Info,
                             string.Format(
                                 ResourcesManager.Instance()
-                                    .GetMember("obmetro_SQLiteTransport", "SendDataSetTo", throwFlag: true),
+                                    .GetMember("obmetro_SQLiteTransport", "SendDataSetTo", true),
                                 state.GetAttribute("SrcName"),
                                 _mtVersion.DbSchema != null
                                     ? _mtVersion.DbSchema.Tables.Count.ToString(CultureInfo.InvariantCulture)
@@ -736,7 +736,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                     {
                         Log(LogLevel.Error,
                             ResourcesManager.Instance()
-                                .GetMember("obmetro_SQLiteTransport", "ErrorGettingAllTablesFromDatabase", throwFlag: true),
+                                .GetMember("obmetro_SQLiteTransport", "ErrorGettingAllTablesFromDatabase", true),
                             ex);
                     }
                     // This return skips every other flag in the same state, even when the schema
@@ -750,8 +750,8 @@ namespace OBMETRO.SQLiteTransport.Realization
                 {
                     // Ids are generated only in the file and PDA modes. In other modes the request
                     // gets no response at all.
-                    if (TransferMode == SqliteTransferMode.File || TransferMode == SqliteTransferMode.FileY ||
-                        TransferMode == SqliteTransferMode.PDA || TransferMode == SqliteTransferMode.PDAZip)
+                    if (TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage || TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client ||
+                        TransferMode == SqliteTransferMode.Mt3Client_To_AccountSystem || TransferMode == SqliteTransferMode.Mt3FlashDrive_To_AccountSystem)
                     {
                         // Count must be a boxed int; a long or a string makes this unboxing throw.
                         var count = (int)state.GetAttribute("Count");
@@ -766,8 +766,8 @@ namespace OBMETRO.SQLiteTransport.Realization
 
                 if (state.GetAttribute("RequestSQLValue") != null)
                 {
-                    if (TransferMode == SqliteTransferMode.File || TransferMode == SqliteTransferMode.FileY||
-                        TransferMode == SqliteTransferMode.PDA || TransferMode == SqliteTransferMode.PDAZip)
+                    if (TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage || TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client||
+                        TransferMode == SqliteTransferMode.Mt3Client_To_AccountSystem || TransferMode == SqliteTransferMode.Mt3FlashDrive_To_AccountSystem)
                     {
                         // Without PDARouteCode this is a generic lookup by column values. With
                         // PDARouteCode it maps document ids to route codes.
@@ -788,7 +788,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                             if (searchValue == null)
                                 throw new Exception(
                                     ResourcesManager.Instance()
-                                        .GetMember("obmetro_SQLiteTransport", "RequestSQLValueSearchValue", throwFlag: true));
+                                        .GetMember("obmetro_SQLiteTransport", "RequestSQLValueSearchValue", true));
                             var result = Database.GetSqlMultiValues(tableName, resCol, searchCol, searchValue, genNew);
                             if (result != null)
                                 _hostEnviroment.publisher.ResponseMessage(result);
@@ -815,8 +815,8 @@ namespace OBMETRO.SQLiteTransport.Realization
                 #region Запрос наличия колонки в таблице MT
                 if (state.GetAttribute("RequestIfTableHasColumn") != null)
                 {
-                    if (TransferMode == SqliteTransferMode.File || TransferMode == SqliteTransferMode.FileY ||
-                        TransferMode == SqliteTransferMode.PDA || TransferMode == SqliteTransferMode.PDAZip)
+                    if (TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage || TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client ||
+                        TransferMode == SqliteTransferMode.Mt3Client_To_AccountSystem || TransferMode == SqliteTransferMode.Mt3FlashDrive_To_AccountSystem)
                     {
                         var tableName = (string)state.GetAttribute("TableName");
                         var columnName = (string)state.GetAttribute("ColumnName");
@@ -835,8 +835,8 @@ namespace OBMETRO.SQLiteTransport.Realization
                 #region Запрос sysConstants к источнику
                 if (state.GetAttribute("RequestConstant") != null)
                 {
-                    if (TransferMode == SqliteTransferMode.File || TransferMode == SqliteTransferMode.FileY||
-                        TransferMode == SqliteTransferMode.PDA || TransferMode == SqliteTransferMode.PDAZip)
+                    if (TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage || TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client||
+                        TransferMode == SqliteTransferMode.Mt3Client_To_AccountSystem || TransferMode == SqliteTransferMode.Mt3FlashDrive_To_AccountSystem)
                     {
                         var codeKey = (string) state.GetAttribute("CodeKey");
                         var type = (Type) state.GetAttribute("Type");
@@ -855,8 +855,8 @@ namespace OBMETRO.SQLiteTransport.Realization
                     // InputPath.
                     if (_mtVersion.IsInitialized)
                     {
-                        if (TransferMode == SqliteTransferMode.File || TransferMode == SqliteTransferMode.FileY ||
-                            TransferMode == SqliteTransferMode.PDA || TransferMode == SqliteTransferMode.PDAZip)
+                        if (TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage || TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client ||
+                            TransferMode == SqliteTransferMode.Mt3Client_To_AccountSystem || TransferMode == SqliteTransferMode.Mt3FlashDrive_To_AccountSystem)
                         {
                             var result = Database.UpdateCurrentSession();
                             // The session update is committed at once, so a later rollback
@@ -873,7 +873,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                             });
                     }
                     else //для смарта
-                        if (TransferMode == SqliteTransferMode.PdX3)
+                        if (TransferMode == SqliteTransferMode.Mt3Client_To_Chicago)
                             _hostEnviroment.publisher.ResponseMessage(new ListDictionary
                             {
                                 {"ResponseUpdateCurrentSession", true},
@@ -891,8 +891,8 @@ namespace OBMETRO.SQLiteTransport.Realization
                 #region Запрос команды обработки DocOutercode на MT
                 if (state.GetAttribute("RequestCommandFromMT") != null)
                 {
-                    if (TransferMode == SqliteTransferMode.File || TransferMode == SqliteTransferMode.FileY ||
-                        TransferMode == SqliteTransferMode.PDA || TransferMode == SqliteTransferMode.PDAZip)
+                    if (TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage || TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client ||
+                        TransferMode == SqliteTransferMode.Mt3Client_To_AccountSystem || TransferMode == SqliteTransferMode.Mt3FlashDrive_To_AccountSystem)
                     {
                         _hostEnviroment.publisher.ResponseMessage(Database.GetCurrentCommand());
                     }
@@ -907,7 +907,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                     _mtVersion.CheckSendedData();
                     if (_mtVersion.IsInitialized)
                     {
-                        if (TransferMode == SqliteTransferMode.File || TransferMode == SqliteTransferMode.FileY)
+                        if (TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage || TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client)
                         {
                             Database.SendCurrentSessionToMT();
                         }
@@ -953,11 +953,11 @@ namespace OBMETRO.SQLiteTransport.Realization
                         // In PDA mode last ids are copied from the device database into the local
                         // one. In PdX3 they are only read and returned to the host. Other modes do
                         // nothing.
-                        if (TransferMode == SqliteTransferMode.PDA)
+                        if (TransferMode == SqliteTransferMode.Mt3Client_To_AccountSystem)
                         {
                             Database.AddAgentLastId(Database.DbCommands.ConnectionToDest, Database.DbCommands.ConnectionToLocal);
                         } else
-                        if (TransferMode == SqliteTransferMode.PdX3)
+                        if (TransferMode == SqliteTransferMode.Mt3Client_To_Chicago)
                         {
                             _hostEnviroment.publisher.ResponseMessage(Database.GetRouteLastIdRow(Database.DbCommands.ConnectionToDest)); 
                         } 
@@ -970,7 +970,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 {
                     if (_mtVersion.IsInitialized)
                     {
-                        if (TransferMode == SqliteTransferMode.FileY)
+                        if (TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client)
                         {
                             // FileY copies in the opposite direction to the PDA branch above, from
                             // local to device.
@@ -990,8 +990,8 @@ namespace OBMETRO.SQLiteTransport.Realization
                 if (state.GetAttribute("InitRouteAndDistr") != null)
                 {
                     // PDAZip is left out here, unlike most other local-mode checks in this method.
-                    if (TransferMode == SqliteTransferMode.File || TransferMode == SqliteTransferMode.FileY ||
-                        TransferMode == SqliteTransferMode.PDA)
+                    if (TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage || TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client ||
+                        TransferMode == SqliteTransferMode.Mt3Client_To_AccountSystem)
                     {
                         Database.InitRouteAndDistr();
                     }
@@ -1013,7 +1013,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                     {
                         Log(LogLevel.Error,
                             ResourcesManager.Instance()
-                                .GetMember("obmetro_SQLiteTransport", "ErrorGettingOutercodeLength", throwFlag: true), ex);
+                                .GetMember("obmetro_SQLiteTransport", "ErrorGettingOutercodeLength", true), ex);
                     }
                     // As with RequestAllTables, this return skips every flag that follows in the
                     // same state.
@@ -1044,13 +1044,13 @@ namespace OBMETRO.SQLiteTransport.Realization
                 #region Запрос наличия свящзанности маршрута из смарта с источником (обработка контекстов)
                 if (state.GetAttribute("RequestIfRouteExists") != null)
                 {
-                    if (TransferMode == SqliteTransferMode.File || TransferMode == SqliteTransferMode.FileY)
+                    if (TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage || TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client)
                     {
                         // The route lookup runs twice, once for the log and once for the reply.
                         // Both calls must give the same answer for the log to match the reply.
                         if (Database.GetCurrentRouteByContext() == 0)
                         {
-                            Log(LogLevel.Error, ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "ErrorRouteNotFoundInLocalStorage", throwFlag: true));
+                            Log(LogLevel.Error, ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "ErrorRouteNotFoundInLocalStorage", true));
                         }
                         _hostEnviroment.publisher.ResponseMessage(Database.GetCurrentRouteByContext() != 0, "RequestIfRouteExists");
                     }
@@ -1076,7 +1076,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                     {
                         // Failures are logged as warnings and not rethrown, so later flags in the
                         // same state still run.
-                        Log(LogLevel.Warning, ex.Message);
+                        Log(LogLevel.Warn, ex.Message);
                     }
                 }
                 #endregion
@@ -1093,7 +1093,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                     }
                     catch (Exception ex )
                     {
-                        Log(LogLevel.Warning, ex.Message);
+                        Log(LogLevel.Warn, ex.Message);
                     }
                 }
                 #endregion
@@ -1245,7 +1245,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                                         SQLiteTransportSettings.Instance.DestDBExtension));
                     if (!hasData)
                     {
-                        Log(LogLevel.Error, ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "ErrorRouteNotRelatedWithData", throwFlag: true));
+                        Log(LogLevel.Error, ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "ErrorRouteNotRelatedWithData", true));
                     }
                     _hostEnviroment.publisher.ResponseMessage(hasData);
                 }

@@ -225,7 +225,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                         Qdb.ExecuteNonQuery(sqliteConnection, query, sqliteTransaction);
 
                         // обновление выполнилос
-                        LogAdapter.Log(LogLevel.Information, "obmetro_SQLiteTransport",
+                        LogAdapter.Log(LogLevel.Info, "obmetro_SQLiteTransport",
                                                                    string.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport",
                                                                                  "UpdateScriptIsExecuted", true), script.Name, fileWhichNeedToUpdate.FileInfo.FullName));
                     }
@@ -253,7 +253,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             // Overwrites the previous backup, so only one generation is kept.
             File.Copy(fileInfo.FullName, string.Format("{0}.bak", fileInfo.FullName), true);
 
-            LogAdapter.Log(LogLevel.Information, "obmetro_SQLiteTransport",
+            LogAdapter.Log(LogLevel.Info, "obmetro_SQLiteTransport",
                                        string.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport",
                                                      "CreatedBackupLocalStorage", true), string.Format("{0}.bak", fileInfo.FullName), fileInfo.FullName));
         }
@@ -298,7 +298,7 @@ namespace OBMETRO.SQLiteTransport.Realization
         /// </summary>
         private void CheckAndUpdateVerstampType()
         {
-            LogAdapter.Log(LogLevel.Information, "obmetro_SQLiteTransport"
+            LogAdapter.Log(LogLevel.Info, "obmetro_SQLiteTransport"
                                               , ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "CheckMtVerstamp", true));
             foreach (FileInfo destinationFile in _destinationFiles)
             {
@@ -306,7 +306,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 SQLiteTransaction trans = null;
                 try
                 {
-                    LogAdapter.Log(LogLevel.Information, "obmetro_SQLiteTransport"
+                    LogAdapter.Log(LogLevel.Info, "obmetro_SQLiteTransport"
                                               , string.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "StartCheckMtVerstamp", true), destinationFile.FullName));
                     conn = new SQLiteConnection("Data Source = " + destinationFile.FullName);
                     conn.Open();
@@ -343,7 +343,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                     command.ExecuteNonQuery();
                     trans.Commit();
 
-                    LogAdapter.Log(LogLevel.Information, "obmetro_SQLiteTransport"
+                    LogAdapter.Log(LogLevel.Info, "obmetro_SQLiteTransport"
                                               , string.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "FinishCheckMtVerstamp", true), destinationFile.FullName));
                 }
                 catch (SQLiteException ex)
@@ -430,7 +430,7 @@ namespace OBMETRO.SQLiteTransport.Realization
 
         private void CheckAndUpdateReplicationVerstamp()
         {
-            LogAdapter.Log(LogLevel.Information, "obmetro_SQLiteTransport"
+            LogAdapter.Log(LogLevel.Info, "obmetro_SQLiteTransport"
                                                , ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "CheckReplicationVerstamp", true));
             foreach (FileInfo destinationFile in _destinationFiles)
             {
@@ -448,7 +448,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             SQLiteTransaction trans = null;
             try
             {
-                LogAdapter.Log(LogLevel.Information, "obmetro_SQLiteTransport"
+                LogAdapter.Log(LogLevel.Info, "obmetro_SQLiteTransport"
                                       , string.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "StartCheckReplicationVerstamp", true), fullFileName));
                 conn = new SQLiteConnection("Data Source = " + fullFileName);
                 conn.Open();
@@ -463,7 +463,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 }
                 trans.Commit();
 
-                LogAdapter.Log(LogLevel.Information, "obmetro_SQLiteTransport"
+                LogAdapter.Log(LogLevel.Info, "obmetro_SQLiteTransport"
                                           , string.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "FinishCheckReplicationVerstamp", true), fullFileName));
             }
             catch (SQLiteException e)

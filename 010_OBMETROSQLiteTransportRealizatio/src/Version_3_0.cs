@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 using OBMETRO.SharedInterfaces.Realization;
 using SharedInterfaces.Realization;
-using OBMETRO.SQLiteTransport.Realization.Provider;
+//using OBMETRO.SQLiteTransport.Realization.Provider;
 
 namespace OBMETRO.SQLiteTransport.Realization
 {
@@ -171,9 +171,9 @@ namespace OBMETRO.SQLiteTransport.Realization
                         // The counter is advanced before reading, so a business object whose read
                         // returns null is not retried on the next call.
                         _lastLoadedBO++;
-                        LogAdapter.LogPerformance(PerformanceStatus.Enter, "ReadObject", String.Format("Чтение БО '{0}' из бд МТ3.", ((BusinessObject)objects[boIndex]).Name), isFirstReadingBO);
+                        LogAdapter.LogPerformance(PerformanceStatus.Start, "ReadObject", String.Format("Чтение БО '{0}' из бд МТ3.", ((BusinessObject)objects[boIndex]).Name), isFirstReadingBO);
                         DataSet resultBO = _provider.ReadObject((BusinessObject)objects[boIndex]);
-                        LogAdapter.LogPerformance(PerformanceStatus.Leave, "ReadObject", String.Format("Чтение БО '{0}' из бд МТ3.", ((BusinessObject)objects[boIndex]).Name));
+                        LogAdapter.LogPerformance(PerformanceStatus.Finish, "ReadObject", String.Format("Чтение БО '{0}' из бд МТ3.", ((BusinessObject)objects[boIndex]).Name));
                         if (resultBO != null)
                         {
                             return resultBO;
@@ -186,7 +186,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                     // In DirectCopyFileByName mode, non-database files are skipped without being
                     // returned, and the loop continues with the next file.
                     _lastLoadedFile++;
-                    if (_transport.TransferMode != SqliteTransferMode.DirectCopyFileByName)
+                    if (_transport.TransferMode != SqliteTransferMode.Mt3Client_To_Mt2)
                     {
                         return loadedFiles[fileIndex];
                     }
@@ -198,14 +198,14 @@ namespace OBMETRO.SQLiteTransport.Realization
         public override bool SendData(object buffer)
         {
             // Инициализация БД-образца
-            if (_transport.TransferMode == SqliteTransferMode.TotalReplication ||
-               _transport.TransferMode == SqliteTransferMode.PackageSave ||
-               _transport.TransferMode == SqliteTransferMode.TotalSave)
+            if (_transport.TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client ||
+               _transport.TransferMode == SqliteTransferMode.Chicago_To_Mt3Client ||
+               _transport.TransferMode == SqliteTransferMode.Mt2_To_Mt3Client)
             {
                 // Инициализация БД-образца
                 if (!IsInitialized)
                 {
-                    _transport.Log(LogLevel.Trace, ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "CreatingNewDB3FromEmpty"));
+                    _transport.Log(LogLevel.Debug, ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport", "CreatingNewDB3FromEmpty"));
 
                     // Если возвращен false - пакет принимался ранее
                     string sendFile = Path.Combine(OutputPath, SQLiteTransportSettings.Instance.DestDBName + SQLiteTransportSettings.Instance.DestDBExtension);
@@ -238,9 +238,9 @@ namespace OBMETRO.SQLiteTransport.Realization
             }
 
             // Если TotalReplication - копирование из локального хранилища
-            if (_transport.TransferMode == SqliteTransferMode.TotalReplication)
+            if (_transport.TransferMode == SqliteTransferMode.LocalStorage_To_Mt3Client)
             {
-                LogAdapter.LogPerformance(PerformanceStatus.Enter, "Get_obmetroTablesToSend", "Подготовка к пересылке данных из локального хранилища в МТ3.", true);
+                LogAdapter.LogPerformance(PerformanceStatus.Start, "Get_obmetroTablesToSend", "Подготовка к пересылке данных из локального хранилища в МТ3.", true);
 
                 // Для каждой таблицы в структуре ЛХ
                 DataTable dtTables = Database.DbCommands.GetTableForQuery(@"select * from obmetroTablesToSend");
@@ -284,11 +284,11 @@ namespace OBMETRO.SQLiteTransport.Realization
                     }
                     dsDB.EnforceConstraints = true;
                 }
-                LogAdapter.LogPerformance(PerformanceStatus.Leave, "Get_obmetroTablesToSend", "Подготовка к пересылке данных из локального хранилища в МТ3.", false);
+                LogAdapter.LogPerformance(PerformanceStatus.Finish, "Get_obmetroTablesToSend", "Подготовка к пересылке данных из локального хранилища в МТ3.", false);
 
-                LogAdapter.LogPerformance(PerformanceStatus.Enter, "provider_SendData", "Отправка данных из локального хранилища в МТ3.");
+                LogAdapter.LogPerformance(PerformanceStatus.Start, "provider_SendData", "Отправка данных из локального хранилища в МТ3.");
                 _provider.SendData(dsDB, _isPackageMode);
-                LogAdapter.LogPerformance(PerformanceStatus.Leave, "provider_SendData", "Отправка данных из локального хранилища в МТ3.");
+                LogAdapter.LogPerformance(PerformanceStatus.Finish, "provider_SendData", "Отправка данных из локального хранилища в МТ3.");
 
                 // Обновление верстамины отправки
                 if (Database.SentVerstamp == Database.CurrentVerstamp)
@@ -399,12 +399,12 @@ namespace OBMETRO.SQLiteTransport.Realization
             Database.DbCommands.BeginTransaction();
 
             //Если репликация - предварительное слияние и обработка данных
-            if (_transport.TransferMode == SqliteTransferMode.PackageReplication)
+            if (_transport.TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage)
             {
                 //Предварительный обработчик данных
 
                 _dataProcessing.PreProcessData(buffer);
-                LogAdapter.LogPerformance(PerformanceStatus.Enter, "InsertData_PreMergeData", "Предварительный мерж данных.", true);
+                LogAdapter.LogPerformance(PerformanceStatus.Start, "InsertData_PreMergeData", "Предварительный мерж данных.", true);
                 // In package replication, order matters: pre-processing, then merging, then
                 // processing, then the final insert. A failed step rolls back the transaction and
                 // returns false. Exceptions are not caught here, so the transaction stays open if
@@ -414,22 +414,22 @@ namespace OBMETRO.SQLiteTransport.Realization
                     Database.DbCommands.RollbackTrans();
                     return false;
                 }
-                LogAdapter.LogPerformance(PerformanceStatus.Leave, "InsertData_PreMergeData", "Предварительный мерж данных.");
+                LogAdapter.LogPerformance(PerformanceStatus.Finish, "InsertData_PreMergeData", "Предварительный мерж данных.");
 
-                LogAdapter.LogPerformance(PerformanceStatus.Enter, "InsertData_ProcessData", "Обработка данных.");
+                LogAdapter.LogPerformance(PerformanceStatus.Start, "InsertData_ProcessData", "Обработка данных.");
                 if (!_dataProcessing.ProcessData(buffer))
                 {
                     Database.DbCommands.RollbackTrans();
                     return false;
                 }
-                LogAdapter.LogPerformance(PerformanceStatus.Leave, "InsertData_ProcessData", "Обработка данных.");
+                LogAdapter.LogPerformance(PerformanceStatus.Finish, "InsertData_ProcessData", "Обработка данных.");
             }
-            else if (_transport.TransferMode == SqliteTransferMode.PackageSave)
+            else if (_transport.TransferMode == SqliteTransferMode.Chicago_To_Mt3Client)
             {
-                LogAdapter.LogPerformance(PerformanceStatus.Enter, "InsertData_ProcessData", "Обработка данных.", true);
+                LogAdapter.LogPerformance(PerformanceStatus.Start, "InsertData_ProcessData", "Обработка данных.", true);
                 //Если передача данных к учётным системам                
                 _dataProcessing.ProcessDataFromDb(buffer, OutputPath);
-                LogAdapter.LogPerformance(PerformanceStatus.Leave, "InsertData_ProcessData", "Обработка данных.");
+                LogAdapter.LogPerformance(PerformanceStatus.Finish, "InsertData_ProcessData", "Обработка данных.");
             }
 
             //Окончательная вставка данных в БД

@@ -632,9 +632,9 @@ public class STDBase
 	{
 		// Подбираем длину выходящей строки (Делается это для защиты от лишних символов, попадающих в конец строки)
         String tmp = System.Text.Encoding.Default.GetString(arr);
-        // end is a char index used as a byte count, which agrees only in a single-byte default
-        // code page. For example, abc followed by NULs gives end 3 and the text abc.
-        int end = tmp.IndexOf("\0");
+        // end is the byte index of the first NUL, so a multi-byte default code page (UTF-8) keeps
+        // the whole text. For example, abc followed by NULs gives end 3 and the text abc.
+        int end = Array.IndexOf(arr, (byte)0);
         // No NUL means the field was full, so the whole decode is returned.
         if (end < 0)
             return tmp;

@@ -677,9 +677,10 @@ namespace SharedInterfaces.Realization
                     {
                         _curPerformanceNode.Value = nodeValue;
                     }
-                    else if (isChield)
+                    else if (isChield && _curPerformanceNode != null)
                     {
-                        // A child start needs a current node, since it is attached beneath it.
+                        // A child start is attached beneath the current node; with none it
+                        // starts a new root below.
                         _curPerformanceNode = _curPerformanceNode.AddChild(uniqOperationKey, nodeValue);
                     }
                     else if (_curPerformanceNode != null && _curPerformanceNode.Parent != null)

@@ -71,10 +71,10 @@ namespace OBMETRO.SharedInterfaces.Realization
         }
 
         /// <summary>
-        /// The files of a section that are not processed yet: their paths in the section's folder,
-        /// or in the exchange folder itself when inSectionFolder is false.
+        /// The files of a section with the given status (false: not processed yet), as paths in the
+        /// section's folder, where the exchange folder keeps them (client\, chicago\).
         /// </summary>
-        public static List<string> NotProcessed(string dir, string logName, string section, bool inSectionFolder = true)
+        public static List<string> NotProcessed(string dir, string logName, string section, bool status = false)
         {
             var files = new List<string>();
             string path = Path.Combine(dir, logName);
@@ -83,8 +83,8 @@ namespace OBMETRO.SharedInterfaces.Realization
             var doc = new XmlDocument();
             using (ObmetroLocker.Create(path))
                 doc.Load(path);
-            foreach (XmlNode entry in doc.DocumentElement.SelectNodes(section + "/*[@status='false']"))
-                files.Add(Path.Combine(inSectionFolder ? Path.Combine(dir, section) : dir, entry.Name + ".xml"));
+            foreach (XmlNode entry in doc.DocumentElement.SelectNodes(section + "/*[@status='" + status.ToString().ToLower() + "']"))
+                files.Add(Path.Combine(dir, section, entry.Name + ".xml"));
             return files;
         }
 

@@ -94,6 +94,7 @@ namespace OBMETRO.SharedInterfaces.Realization
         /// <summary>
         /// Путь к хранилищу данных/настроек
         /// </summary>
+        [NonSettingProperty]
         public static string BasePath
         {
             // Only the main config path follows a new base path. The reserve path stays as the

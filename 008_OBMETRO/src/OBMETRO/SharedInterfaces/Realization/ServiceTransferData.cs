@@ -181,7 +181,12 @@ namespace OBMETRO.SharedInterfaces.Realization
         /// <summary>
         /// старая обработка
         /// </summary>
-        QueueTable
+        QueueTable,
+
+        /// <summary>
+        /// первоочередная выгрузка документов (002, автовыгрузка документов дистрибьюторам)
+        /// </summary>
+        Priority
     }
 
     /// <summary>

@@ -25,6 +25,8 @@ namespace OBMETRO.SharedInterfaces.Specification
         Insert = 16,
         NamedTable = 17,
         // Every action: the transport sorts all schema tables under it (010).
-        All = 18
+        All = 18,
+        // A copy of an object: the sync transport (012) loads it like Create, new records only.
+        Copy = 19
     }
 }

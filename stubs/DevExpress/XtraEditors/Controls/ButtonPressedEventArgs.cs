@@ -1,0 +1,16 @@
+// Stands in for DevExpress.XtraEditors.Controls.ButtonPressedEventArgs (DevExpress, commercial): the
+// editor button that was pressed.
+using System;
+
+namespace DevExpress.XtraEditors.Controls
+{
+    public class ButtonPressedEventArgs : EventArgs
+    {
+        public ButtonPressedEventArgs(EditorButton button)
+        {
+            Button = button;
+        }
+
+        public EditorButton Button { get; private set; }
+    }
+}

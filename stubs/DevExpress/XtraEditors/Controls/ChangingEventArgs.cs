@@ -1,0 +1,19 @@
+// Stands in for DevExpress.XtraEditors.Controls.ChangingEventArgs (DevExpress, commercial): the old and
+// the new value of an editor about to change; Cancel keeps the old one.
+using System.ComponentModel;
+
+namespace DevExpress.XtraEditors.Controls
+{
+    public class ChangingEventArgs : CancelEventArgs
+    {
+        public ChangingEventArgs(object oldValue, object newValue)
+        {
+            OldValue = oldValue;
+            NewValue = newValue;
+        }
+
+        public object OldValue { get; private set; }
+
+        public object NewValue { get; set; }
+    }
+}
