@@ -1,5 +1,4 @@
 using DevExpress.Skins;
-using DevExpress.Skins.XtraForm;
 using DevExpress.Skins.Info;
 using DevExpress.Utils;
 namespace DevExpress.UserSkins {
