@@ -146,7 +146,7 @@ namespace OBMETRO.CyroBex.Realization
                                 SendMessageToDL(PluginType.Destination, new object[]
                                 {
                                     new object[]{"SetVersionProtocol", mtVersion},
-                                    new object[]{"DataMode", SqliteTransferMode.PackSending}
+                                    new object[]{"DataMode", SqliteTransferMode.LocalStorage_To_Mt3Client}
                                 });
                                 SendMessageToDL(PluginType.Destination, new object[] { new object[] { "UpdateSession", string.Empty } });
                                 // Only FullSendEnd also asks the destination to remove old data,
@@ -216,7 +216,7 @@ namespace OBMETRO.CyroBex.Realization
                         new object[]{"OutPath", outPath},
                         new object[]{"IsPackageMode", action != CyroBexActionMode.Full},
                         new object[]{"IsSimpleMode", !isSynchronizationWithAS},
-                        new object[]{"DataMode", isSynchronizationWithAS ? SqliteTransferMode.LocalStorage_To_Mt3Client : SqliteTransferMode.Chicago_To_Mt3Client},
+                        new object[]{"DataMode", isSynchronizationWithAS ? SqliteTransferMode.AccountSystem_To_LocalStorage : SqliteTransferMode.Chicago_To_Mt3Client},
                     });
 
                 // The destination's table set is fetched here, before the source is configured,
@@ -327,7 +327,7 @@ namespace OBMETRO.CyroBex.Realization
                 // If that write fails, the partial output is removed.
                 if (isSynchronizationWithAS && action != CyroBexActionMode.MakeWithoutSend)
                 {
-                    SendMessageToDL(PluginType.Destination, new object[] { new object[] { "ChangeDataMode", SqliteTransferMode.PackSending2 } });
+                    SendMessageToDL(PluginType.Destination, new object[] { new object[] { "ChangeDataMode", SqliteTransferMode.LocalStorage_To_Mt3Client } });
 
                     //отправляем пустые данные
                     if (!SetData(new object()))
