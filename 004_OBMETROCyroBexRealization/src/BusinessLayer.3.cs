@@ -5,7 +5,6 @@ using OBMETRO.SharedInterfaces.Specification;
 using SharedInterfaces.Realization;
 using System.Data;
 using OBMETRO.SharedInterfaces;
-//using OBMETRO.SharedInterfaces.Specification.Configuration;
 
 
 namespace OBMETRO.CyroBex.Realization

@@ -12,7 +12,6 @@ using System.Xml.Serialization;
 using System.Windows.Forms;
 using SharedInterfaces.Realization;
 using System.Threading;
-//using OBMETRO.PluginInterfaces.Log;
 
 
 

@@ -1,12 +1,10 @@
 #if !WindowsCE
-//using OBMETRO.SharedInterfaces.Wcf;
 #endif
 
 namespace OBMETRO.CyroBex.Realization
 {
     using OBMETRO.SharedInterfaces.Realization;
     using OBMETRO.SharedInterfaces.Specification;
-//    using OBMETRO.SharedInterfaces.Specification.Classes;
     using System;
     using System.Data;
     using System.Linq;

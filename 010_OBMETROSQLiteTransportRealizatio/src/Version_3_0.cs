@@ -7,7 +7,6 @@ using System.Collections.Generic;
 
 using OBMETRO.SharedInterfaces.Realization;
 using SharedInterfaces.Realization;
-//using OBMETRO.SQLiteTransport.Realization.Provider;
 
 namespace OBMETRO.SQLiteTransport.Realization
 {
