@@ -292,7 +292,7 @@ namespace OBMETRO.CyroBex.Realization
                     if (isSynchronizationWithAS && data is DataSet)
                     {
                         LogAdapter.LogPerformance(PerformanceStatus.Start, "MapData", "Маппинг данных");
-                        data = _mappingPlugin.TransformData(data, MappingMode.InternalToExternal);
+                        data = _mappingPlugin.TransformData(data, MappingMode.ExternalToInternal);
                         LogAdapter.LogPerformance(PerformanceStatus.Finish, "MapData", "Маппинг данных");
                         // A null mapping result skips this item without writing anything, and the
                         // loop moves on to the next block.

@@ -186,7 +186,7 @@ namespace OBMETRO.CyroBex.Realization
                             {
                                 LogAdapter.LogPerformance(PerformanceStatus.Start,
                                                                                        "MapData", "Маппинг данных");
-                                obj = _mappingPlugin.TransformData(obj, MappingMode.ExternalToInternal);
+                                obj = _mappingPlugin.TransformData(obj, MappingMode.InternalToExternal);
                                 LogAdapter.LogPerformance(PerformanceStatus.Finish,
                                                                       "MapData", "Маппинг данных");
                                 // When mapping yields null, the object is skipped and nothing is

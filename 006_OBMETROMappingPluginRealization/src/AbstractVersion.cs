@@ -61,7 +61,7 @@ namespace OBMETRO.MappingPlugin.Realization
         {
             // Clone copies only the schema, so each transform starts from empty tables.
             object td = ((DataSet)(this._DstDataSet)).Clone();
-            if ((this.InternalMappingMode == MappingMode.Published))
+            if ((this.InternalMappingMode == MappingMode.ExternalToInternal))
             {
                 ((DataSet)(td)).Relations.Clear();
             }

@@ -69,9 +69,9 @@ namespace OBMETRO.MappingPlugin.Realization
                 }
                 switch (this._owner.ProtocolVersion)
                 {
-                    case SyncProtocolVersion.PocketPC121:
+                    case SyncProtocolVersion.Version_1_2_1:
                         return "MappingRule_1_2_1.xml";
-                    case SyncProtocolVersion.PocketPC301:
+                    case SyncProtocolVersion.Version_3_0_1:
                         return "MappingRule_3_0_1.xml";
                     default:
                         throw new NotSupportedException("This version is not supported");
@@ -201,7 +201,7 @@ namespace OBMETRO.MappingPlugin.Realization
             // iterating the array receive nulls.
             var arTableName = new string[bosCache.Count];
             var i = 0;
-            if (MappingMode.Common == this.InternalMappingMode)
+            if (MappingMode.InternalToExternal == this.InternalMappingMode)
             {//Common to Mobile
                 foreach (var boMap in bosCache)
                 {
@@ -280,8 +280,8 @@ namespace OBMETRO.MappingPlugin.Realization
 
             // In Published mode the member name is the destination column and persistent/@mapto is
             // the source column; Common mode swaps them.
-            var realFromPublishedColumn = this.InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Published ? dstColumnName : columnName;
-            var strColNamePersistent = this.InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Published ? columnName : dstColumnName;
+            var realFromPublishedColumn = this.InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.ExternalToInternal ? dstColumnName : columnName;
+            var strColNamePersistent = this.InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.ExternalToInternal ? columnName : dstColumnName;
             var mappedBo = GetMappedBo(this.CurrentBOName);
             foreach (var boMap in mappedBo)
             {
@@ -289,11 +289,11 @@ namespace OBMETRO.MappingPlugin.Realization
                 var dq = boMap.MaptoMappingName;
                 switch (this.InternalMappingMode)
                 {
-                    case MappingMode.Published: // from Published
+                    case MappingMode.ExternalToInternal: // from Published
                         if (dq != tablename) continue; // search column from current BOMapping and current table
                         if (name != dstTableName) continue;
                         break;
-                    case MappingMode.Common: // from Common
+                    case MappingMode.InternalToExternal: // from Common
                         if (name != tablename || dq != dstTableName) continue;
                         break;
                 }
@@ -336,7 +336,7 @@ namespace OBMETRO.MappingPlugin.Realization
                     {
                         mapformTable = mapfrom.Attribute("name").Value;
                         this._parentdsttable = mapformTable;
-                        if (MappingMode.Common == this.InternalMappingMode)
+                        if (MappingMode.InternalToExternal == this.InternalMappingMode)
                         {
                             if (persistElement == null)
                             {
@@ -373,7 +373,7 @@ namespace OBMETRO.MappingPlugin.Realization
                         }
                         else
                         {
-                            if (this.InternalMappingMode == MappingMode.Published)
+                            if (this.InternalMappingMode == MappingMode.ExternalToInternal)
                             {
                                 string strClassifierkey = string.Empty;
                                 // Classifier lookups need a code key built from the column, the BO
@@ -477,7 +477,7 @@ namespace OBMETRO.MappingPlugin.Realization
             string mappedis = string.Empty;
             switch (this.InternalMappingMode)
             {
-                case MappingMode.Published:
+                case MappingMode.ExternalToInternal:
                     foreach (var boMap in this.GetMappedBo(this.CurrentBOName))//save Published table Name
                     {                    
                             var name = boMap.MaptoMappingName;
@@ -493,7 +493,7 @@ namespace OBMETRO.MappingPlugin.Realization
                             }
                     }
                     break;
-                case MappingMode.Common:
+                case MappingMode.InternalToExternal:
                     foreach (var boMap in this.GetMappedBo(this.CurrentBOName))//save Common table Name
                     {
                         if (boMap.Name == tableName)
@@ -552,7 +552,7 @@ namespace OBMETRO.MappingPlugin.Realization
             List<string> alista = new List<string>();
             switch (this.InternalMappingMode)
             {
-                case MappingMode.Published:
+                case MappingMode.ExternalToInternal:
                     var boCache = this.GetMappedBo(this.CurrentBOName);
                     foreach (var boMap in boCache)
                     {
@@ -573,8 +573,8 @@ namespace OBMETRO.MappingPlugin.Realization
                                 // mode name throws.
                                 var modeopt = (MappingMode)Enum.Parse(typeof(MappingMode), useformode.Value, true);
                                 if (modeopt == this.InternalMappingMode || 
-                                    (this._owner.ProtocolVersion == SyncProtocolVersion.PocketPC301 && 
-                                                modeopt == MappingMode.Common))
+                                    (this._owner.ProtocolVersion == SyncProtocolVersion.Version_3_0_1 && 
+                                                modeopt == MappingMode.InternalToExternal))
                                 {
                                     continue;
                                 }
@@ -583,7 +583,7 @@ namespace OBMETRO.MappingPlugin.Realization
                         }
                     }
                     break;
-                case MappingMode.Common:
+                case MappingMode.InternalToExternal:
                     var bosCache = this.GetMappedBo(this.CurrentBOName);
                     foreach (var boMap in bosCache)
                     {

@@ -74,7 +74,7 @@ namespace OBMETRO.MappingPlugin.Realization
 
         public object SortData(object Data, object Rules, MappingMode MapMode)
         {
-            this.Log(LogLevel.DEBUG, ResourcesManager.Instance().GetMember("galneVia", "StartSortingData"), "galneVia.StartSortingData");
+            this.Log(LogLevel.Debug, ResourcesManager.Instance().GetMember("galneVia", "StartSortingData"), "galneVia.StartSortingData");
             var retObject = new ArrayList();
 
             // The mode is set before the loop because GetMappedBONames is called on the version
@@ -112,7 +112,7 @@ namespace OBMETRO.MappingPlugin.Realization
                 }
             }
 
-            this.Log(retObject.Count > 0 ? LogLevel.DEBUG : LogLevel.WARN, ResourcesManager.Instance().GetMember("galneVia", retObject.Count > 0 ? "DataSortedSuccessfully" : "DataNotSorted"), retObject.Count > 0 ? "galneVia.DataSortedSuccessfully" : "galneVia.DataNotSorted");
+            this.Log(retObject.Count > 0 ? LogLevel.Debug : LogLevel.Warn, ResourcesManager.Instance().GetMember("galneVia", retObject.Count > 0 ? "DataSortedSuccessfully" : "DataNotSorted"), retObject.Count > 0 ? "galneVia.DataSortedSuccessfully" : "galneVia.DataNotSorted");
 
             return retObject;
         }
@@ -123,7 +123,7 @@ namespace OBMETRO.MappingPlugin.Realization
         /// <returns>Transformed data</returns>
         public object TransformData(object Data, MappingMode MapMode)
         {
-            this.Log(LogLevel.INFO, ResourcesManager.Instance().GetMember("galneVia", "StartTransformationData"), "galneVia.StartTransformationData");
+            this.Log(LogLevel.Info, ResourcesManager.Instance().GetMember("galneVia", "StartTransformationData"), "galneVia.StartTransformationData");
             try
             {
                 // The four external modes collapse to two internal directions; whether the pass is
@@ -131,23 +131,23 @@ namespace OBMETRO.MappingPlugin.Realization
                 switch (MapMode)
                 {
                         // DATA BY PROTOCOL ==> APPLICATION
-                    case MappingMode.ServerToConfirm:
-                    case MappingMode.ServerToClient: 
-                       this._version.InternalMappingMode = MappingMode.ServerToClient;
+                    case MappingMode.ExternalToInternalConfirm:
+                    case MappingMode.ExternalToInternal: 
+                       this._version.InternalMappingMode = MappingMode.ExternalToInternal;
                         break;
 
                         // DATA BY APPLICATION ==> PROTOCOL
-                    case MappingMode.ClientToServer:
-                    case MappingMode.ConfirmToServer:
-                        this._version.InternalMappingMode = MappingMode.ClientToServer;
+                    case MappingMode.InternalToExternal:
+                    case MappingMode.InternalToExternalConfirm:
+                        this._version.InternalMappingMode = MappingMode.InternalToExternal;
                         break;
                 }
 
-                this._version.MapConfirm = MapMode == MappingMode.ConfirmToServer || MapMode == MappingMode.ServerToConfirm;
+                this._version.MapConfirm = MapMode == MappingMode.InternalToExternalConfirm || MapMode == MappingMode.ExternalToInternalConfirm;
 
                 switch (this._version.InternalMappingMode)
                 {
-                    case MappingMode.ServerToClient:
+                    case MappingMode.ExternalToInternal:
                         {
                             // Server-to-client uses the target dataset set earlier through
                             // SetDstDataSet.
@@ -160,7 +160,7 @@ namespace OBMETRO.MappingPlugin.Realization
                             break;
                         }
                     
-                    case MappingMode.ClientToServer:
+                    case MappingMode.InternalToExternal:
                         {
                             var msg = new SubjectState();
                             msg.SetAttribute("SrcName", this.Name);
@@ -180,7 +180,7 @@ namespace OBMETRO.MappingPlugin.Realization
 
                                 // Confirmation data already carries protocol names, so the name is
                                 // used without mapping.
-                                if (MapMode == MappingMode.ConfirmToServer)
+                                if (MapMode == MappingMode.InternalToExternalConfirm)
                                 {
                                     boMappedName = boName;
                                 }
@@ -206,7 +206,7 @@ namespace OBMETRO.MappingPlugin.Realization
                             // is not reused when no name matches.
                             if (this._version.DstDataSet == null)
                             {
-                                this.Log(LogLevel.ERROR, string.Format(ResourcesManager.Instance().GetMember("galneVia", "BOIsAbsentInProtocol"), ((DataSet)Data).DataSetName), "galneVia.BOIsAbsentInProtocol");
+                                this.Log(LogLevel.Error, string.Format(ResourcesManager.Instance().GetMember("galneVia", "BOIsAbsentInProtocol"), ((DataSet)Data).DataSetName), "galneVia.BOIsAbsentInProtocol");
                                 return null;
                             }
 
@@ -225,11 +225,11 @@ namespace OBMETRO.MappingPlugin.Realization
             {
                 // Any failure in the transform is logged with the mapping mode and reported as a
                 // null result, the same as a missing business object.
-                this.Log(LogLevel.ERROR, ResourcesManager.Instance().GetMember("galneVia", "TransformDataComparingDataError") + MapMode.ToString() + ". ", "galneVia.TransformDataComparingDataError", ex);
+                this.Log(LogLevel.Error, ResourcesManager.Instance().GetMember("galneVia", "TransformDataComparingDataError") + MapMode.ToString() + ". ", "galneVia.TransformDataComparingDataError", ex);
                 return null;
             }
 
-            this.Log(LogLevel.INFO, ResourcesManager.Instance().GetMember("galneVia", "DataComparedSuccessfully"), "galneVia.DataComparedSuccessfully");
+            this.Log(LogLevel.Info, ResourcesManager.Instance().GetMember("galneVia", "DataComparedSuccessfully"), "galneVia.DataComparedSuccessfully");
             
             return Data;
         }
@@ -272,7 +272,7 @@ namespace OBMETRO.MappingPlugin.Realization
                     // Only RPlus is set up as soon as the protocol arrives; other protocols wait
                     // for SetContextNodeId, because Version1_2_1 is initialised with the context
                     // ID.
-                    if (this.ProtocolVersion == SyncProtocolVersion.RPlus)
+                    if (this.ProtocolVersion == SyncProtocolVersion.Version_3_0_1)
                     {
                         this.InitVersion();
                     }
@@ -301,11 +301,11 @@ namespace OBMETRO.MappingPlugin.Realization
         {
             switch (this.ProtocolVersion)
             {
-                case SyncProtocolVersion.RPlusMobileMultiTable:
+                case SyncProtocolVersion.Version_1_2_1:
                     this._version = new Version1_2_1();
                     this._version.Init(this, this._mappingRulePath, ObmetroHelper.ContextId);
                     break;
-                case SyncProtocolVersion.RPlus:
+                case SyncProtocolVersion.Version_3_0_1:
                     this._version = new Version_3_0();
                     this._version.Init(this, this._mappingRulePath);
                     break;
@@ -355,7 +355,7 @@ namespace OBMETRO.MappingPlugin.Realization
             msg.SetAttribute("SrcName", this.Name);
             // RPlus values come from the SQLite transport, other protocols from the MSSQL
             // transport.
-            msg.SetAttribute("DstName", this.ProtocolVersion == SyncProtocolVersion.RPlus ? "obmetro_SQLiteTransport" : "obmetro_MSSQLTransport");
+            msg.SetAttribute("DstName", this.ProtocolVersion == SyncProtocolVersion.Version_3_0_1 ? "obmetro_SQLiteTransport" : "obmetro_MSSQLTransport");
             msg.SetAttribute("RequestSQLValue", true);
             msg.SetAttribute("TableName", tableName);
             msg.SetAttribute("SearchCol", colName);

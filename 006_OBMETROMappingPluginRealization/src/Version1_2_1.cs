@@ -76,14 +76,14 @@ namespace OBMETRO.MappingPlugin.Realization
             if (((DataSet)SrcData).Tables.Count > 0)
                 delta = 100 / ((DataSet)SrcData).Tables.Count;
                        
-            if (InternalMappingMode == MappingMode.МодельРФНСИ)
+            if (InternalMappingMode == MappingMode.ExternalToInternal)
                 ((DataSet)DstData).DataSetName = _mapper.CurrentBOName; // для получения записей из доп. свойства
 
             CultureInfo oldCultureInfo = Thread.CurrentThread.CurrentCulture;
             CultureInfo customCI;
             // In this mode numbers are read with the owner's decimal separator, through a ru-RU
             // culture set on the current thread.
-            if (InternalMappingMode == MappingMode.НСИСпецодежды)
+            if (InternalMappingMode == MappingMode.InternalToExternal)
             {
                 customCI = new CultureInfo("ru-RU", false);
                 customCI.NumberFormat.NumberDecimalSeparator = _owner.DecimalSeparator;
@@ -98,7 +98,7 @@ namespace OBMETRO.MappingPlugin.Realization
             foreach (DataTable SrcTable in ((DataSet)SrcData).Tables)
             {
                 _currTable = SrcTable;
-                Log(LogLevel.DEBUG, ResourcesManager.Instance().GetMember("obmetro_MappingPlugin", "ReadSRCTable", true) + _currTable + "'.", "obmetro_MappingPlugin.ReadSRCTable");
+                Log(LogLevel.Debug, ResourcesManager.Instance().GetMember("obmetro_MappingPlugin", "ReadSRCTable", true) + _currTable + "'.", "obmetro_MappingPlugin.ReadSRCTable");
                 
                 var DstTableArr = _mapper.GetMappedTableName(_currTable.TableName.ToLower());
                 foreach (string DstTableName in DstTableArr)
@@ -108,7 +108,7 @@ namespace OBMETRO.MappingPlugin.Realization
                     DstTable = ((DataSet)DstData).Tables[DstTableName];
                     if (DstTable != null)
                     {
-                        Log(LogLevel.DEBUG, string.Format(ResourcesManager.Instance().GetMember("obmetro_MappingPlugin", "SrcTableMapTo", true), _currTable, DstTableName), "obmetro_MappingPlugin.SrcTableMapTo");
+                        Log(LogLevel.Debug, string.Format(ResourcesManager.Instance().GetMember("obmetro_MappingPlugin", "SrcTableMapTo", true), _currTable, DstTableName), "obmetro_MappingPlugin.SrcTableMapTo");
 
                         if (_currTable.ExtendedProperties.ContainsKey("outercodesHash"))
                         {
@@ -125,7 +125,7 @@ namespace OBMETRO.MappingPlugin.Realization
                             if (columnNameArr.Count != 0)
                             {
                                 mappedColumnsHT[SrcColumn.ColumnName] = columnNameArr;
-                                if (InternalMappingMode == MappingMode.МодельРФНСИ)
+                                if (InternalMappingMode == MappingMode.ExternalToInternal)
                                 {
 
                                     if (columnNameArr.Contains("outercode"))
@@ -162,7 +162,7 @@ namespace OBMETRO.MappingPlugin.Realization
                                         if (!DstTable.Columns.Contains(DstColumnName))
                                         {
                                             #region Создание временных столбцов
-                                            if (InternalMappingMode == MappingMode.МодельРФНСИ && DstTable.TableName.Equals("refDiscountList"))
+                                            if (InternalMappingMode == MappingMode.ExternalToInternal && DstTable.TableName.Equals("refDiscountList"))
                                             {
                                                 var col = new DataColumn();
 
@@ -184,7 +184,7 @@ namespace OBMETRO.MappingPlugin.Realization
 
                                         // Для модели "НСИ спецодежды" необходимо округлять дробные числа
                                         int scale = -1;
-                                        if (InternalMappingMode == MappingMode.НСИСпецодежды)
+                                        if (InternalMappingMode == MappingMode.InternalToExternal)
                                         {
                                             if (DstTable.Columns[DstColumnName].ExtendedProperties.ContainsKey("Scale"))
                                                 scale = (int)DstTable.Columns[DstColumnName].ExtendedProperties["Scale"];
@@ -197,7 +197,7 @@ namespace OBMETRO.MappingPlugin.Realization
                                             // In МодельРФНСИ, code columns mapped onto id columns
                                             // are limited to 50 characters, because an id column
                                             // has no string MaxLength of its own.
-                                            if ((InternalMappingMode == MappingMode.МодельРФНСИ) && (SrcColumn.ColumnName.Contains("code") && DstColumnName.StartsWith("id")))
+                                            if ((InternalMappingMode == MappingMode.ExternalToInternal) && (SrcColumn.ColumnName.Contains("code") && DstColumnName.StartsWith("id")))
                                                 maxLength = 50;
                                             else
                                                 maxLength = DstTable.Columns[DstColumnName].MaxLength;
@@ -232,7 +232,7 @@ namespace OBMETRO.MappingPlugin.Realization
                                                                   _mapper.CurrentBOName, _mapper.InternalParentColumn), DstColumnName);
                                             }
 
-                                            if (_mapper.InternalParent && InternalMappingMode == MappingMode.МодельРФНСИ)
+                                            if (_mapper.InternalParent && InternalMappingMode == MappingMode.ExternalToInternal)
                                             {
                                               
                                                 var parentDstTableName = "";
@@ -253,11 +253,11 @@ namespace OBMETRO.MappingPlugin.Realization
                                                         // тогда связь родитель-порожденный в модели destination осуществляется с использованием outercode.
                                                         // В противном случае проверка наличия outercode у родителя родительской таблицы
 
-                                                        _mapper.InternalMappingMode = MappingMode.НСИСпецодежды;
+                                                        _mapper.InternalMappingMode = MappingMode.InternalToExternal;
                                                         var parentCodeCName =
                                                             _mapper.GetMappedColumnName(_mapper.InternalParentDstTableName,
                                                                                         "outercode");
-                                                        _mapper.InternalMappingMode = MappingMode.МодельРФНСИ;
+                                                        _mapper.InternalMappingMode = MappingMode.ExternalToInternal;
 
                                                         if (srcRow.Table.Columns.Contains(parentCodeCName))
                                                             parentOuterCode = srcRow[parentCodeCName];
@@ -270,9 +270,9 @@ namespace OBMETRO.MappingPlugin.Realization
                                                                 {
                                                                     parentDstTableName = p2.ParentTable.TableName;
 
-                                                                    _mapper.InternalMappingMode = MappingMode.НСИСпецодежды;
+                                                                    _mapper.InternalMappingMode = MappingMode.InternalToExternal;
                                                                     parentCodeCName = _mapper.GetMappedColumnName(_mapper.InternalParentDstTableName, "outercode");
-                                                                    _mapper.InternalMappingMode = MappingMode.МодельРФНСИ;
+                                                                    _mapper.InternalMappingMode = MappingMode.ExternalToInternal;
 
                                                                     if (!string.IsNullOrEmpty(parentCodeCName))
                                                                         parentOuterCode = srcRow2[parentCodeCName];
@@ -367,7 +367,7 @@ namespace OBMETRO.MappingPlugin.Realization
                                                 }
                                             }
 
-                                            if (_mapper.InternalParent && InternalMappingMode == MappingMode.НСИСпецодежды && _currTable.TableName.ToLower() != "refattributes")
+                                            if (_mapper.InternalParent && InternalMappingMode == MappingMode.InternalToExternal && _currTable.TableName.ToLower() != "refattributes")
                                             {
                                                 var parentDstTableName = string.Empty;
                                                 object parentOuterCode = "";
@@ -455,7 +455,7 @@ namespace OBMETRO.MappingPlugin.Realization
                                                 }
                                             }
 
-                                            if (InternalMappingMode == MappingMode.НСИСпецодежды && _currTable.TableName.ToLower() == "refattributes")
+                                            if (InternalMappingMode == MappingMode.InternalToExternal && _currTable.TableName.ToLower() == "refattributes")
                                             {
                                                 // проверка массива связей между порожденными и баллами атрибутов для старых объектов с ID = null
                                                 foreach (DataRelation relation in SrcTable.ChildRelations)
@@ -509,9 +509,9 @@ namespace OBMETRO.MappingPlugin.Realization
                                         }
                                         catch (Exception Ex)
                                         {
-                                            Log(LogLevel.ERROR, Ex.Message + ":" + Ex.StackTrace, "");
+                                            Log(LogLevel.Error, Ex.Message + ":" + Ex.StackTrace, "");
                                             foreach (DataColumn c in SrcRow.Table.Columns)
-                                                Log(LogLevel.DEBUG, string.Format("[{0}] = {1}", c.ColumnName, SrcRow[c.ColumnName]), ""); // передана ошибочная запись или таблица
+                                                Log(LogLevel.Debug, string.Format("[{0}] = {1}", c.ColumnName, SrcRow[c.ColumnName]), ""); // передана ошибочная запись или таблица
 
                                             DataRow parentRow = GetParentObjectRow(SrcRow, ref parentOutercodeName);
                                             if (!string.IsNullOrEmpty(parentOutercodeName))
@@ -535,7 +535,7 @@ namespace OBMETRO.MappingPlugin.Realization
                             // parent object, so that a failed or missing object can be removed as
                             // a whole. processingOuterCode keeps its last value when no parent
                             // outercode column is found.
-                            if (InternalMappingMode == MappingMode.МодельРФНСИ && !MapConfirm)
+                            if (InternalMappingMode == MappingMode.ExternalToInternal && !MapConfirm)
                             {
                                 DataRow parentRow = GetParentObjectRow(SrcRow, ref parentOutercodeName);
                                 if (!string.IsNullOrEmpty(parentOutercodeName))
@@ -618,7 +618,7 @@ namespace OBMETRO.MappingPlugin.Realization
                             }
                         }
 
-                        Log(LogLevel.OPERATION, string.Format(ResourcesManager.Instance().GetMember("obmetro_MappingPlugin", "MappingTableStatus", true), DstTableName), null);
+                        Log(LogLevel.Info, string.Format(ResourcesManager.Instance().GetMember("obmetro_MappingPlugin", "MappingTableStatus", true), DstTableName), null);
 #region Mapping.Первая таблица ссылается на вторую.
                         // Self-references that were left at 0 are resolved after all rows of the
                         // table exist. First, placeholders are created for references that point
@@ -681,7 +681,7 @@ namespace OBMETRO.MappingPlugin.Realization
 
             // The thread culture is restored only after all tables have been processed. An
             // exception thrown earlier would leave the custom culture in place.
-            if (InternalMappingMode == MappingMode.НСИСпецодежды)
+            if (InternalMappingMode == MappingMode.InternalToExternal)
             {
                 Thread.CurrentThread.CurrentCulture = oldCultureInfo;
             }
@@ -695,7 +695,7 @@ namespace OBMETRO.MappingPlugin.Realization
                     foreach (var d in processingDataRows[failedOuterCode])
                         d.Delete();
                 }
-                Log(LogLevel.WARN, string.Format(ResourcesManager.Instance().GetMember("obmetro_MappingPlugin", "FailedObject", true), _mapper.CurrentBOName, failedOuterCode), "obmetro_MappingPlugin.FailedObject");
+                Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("obmetro_MappingPlugin", "FailedObject", true), _mapper.CurrentBOName, failedOuterCode), "obmetro_MappingPlugin.FailedObject");
             }
 
             foreach (var notExistingOuterCode in notExistingRowsOutercodes)
@@ -707,7 +707,7 @@ namespace OBMETRO.MappingPlugin.Realization
                         foreach (var d in processingDataRows[notExistingOuterCode])
                             d.Delete();
                     }
-                    Log(LogLevel.WARN, string.Format(ResourcesManager.Instance().GetMember("obmetro_MappingPlugin", "NotExistingObject", true), _mapper.CurrentBOName, notExistingOuterCode), "obmetro_MappingPlugin.FailedObject");
+                    Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("obmetro_MappingPlugin", "NotExistingObject", true), _mapper.CurrentBOName, notExistingOuterCode), "obmetro_MappingPlugin.FailedObject");
                 }
             }
 
@@ -731,7 +731,7 @@ namespace OBMETRO.MappingPlugin.Realization
                 if (((string)colvalue).Length > len && (len != -1))
                 {
                     string newValue = ((string)colvalue).Substring(0, len);
-                    Log(LogLevel.WARN, string.Format(ResourcesManager.Instance().
+                    Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().
                         GetMember("obmetro_MappingPlugin", "ValueCutDownTo", true), colvalue, newValue), "obmetro_MappingPlugin.ValueCutDownTo");
                     colvalue = newValue;
                 }
@@ -781,7 +781,7 @@ namespace OBMETRO.MappingPlugin.Realization
                     {
                         // An unparsable flag is logged and the original value falls through
                         // unchanged.
-                        Log(LogLevel.WARN, string.Format(ResourcesManager.Instance().GetMember("obmetro_MappingPlugin", "NotValidBoolean", true),
+                        Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("obmetro_MappingPlugin", "NotValidBoolean", true),
                    _currTable.TableName, _currColumnName, svalue), "obmetro_MappingPlugin.NotValidBoolean", (Exception)null);
                     }
                     else
@@ -862,7 +862,7 @@ namespace OBMETRO.MappingPlugin.Realization
                             (int.TryParse(GlobalDstData.Tables[dstTableName].Columns[colName].ExtendedProperties[
                                                "NUMERIC_SCALE"].ToString(), out colNumScale))))
                     {
-                        Log(LogLevel.WARN, string.Format(ResourcesManager.Instance().GetMember("obmetro_MappingPlugin", "AbsenceOfFieldParameters", true),
+                        Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("obmetro_MappingPlugin", "AbsenceOfFieldParameters", true),
                                             dstTableName,colName), "obmetro_MappingPlugin.AbsenceOfFieldParameters");
                     }
 
@@ -1006,7 +1006,7 @@ namespace OBMETRO.MappingPlugin.Realization
         {
             // In МодельРФНСИ, when the source has a classifiertype column, each row brings its own
             // type. Otherwise a single type is found by the classifier code key.
-            var flagValusInternalValue = _currTable.Columns.Contains("classifiertype") && _mapper.InternalMappingMode == MappingMode.МодельРФНСИ;
+            var flagValusInternalValue = _currTable.Columns.Contains("classifiertype") && _mapper.InternalMappingMode == MappingMode.ExternalToInternal;
 
             // Выборки из ProDCore_MSSQL кешируется на уровне плагина
             // Запись в кеш осуществляется если найдены все отсутствующие объекты из агрегирующей их записи
@@ -1277,7 +1277,7 @@ namespace OBMETRO.MappingPlugin.Realization
                                 }
                             }
                             else
-                                Log(LogLevel.WARN, ResourcesManager.Instance().GetMember(
+                                Log(LogLevel.Warn, ResourcesManager.Instance().GetMember(
                                     "obmetro_MappingPlugin", "ErrorParseDBversion", true), "");
                         }
 

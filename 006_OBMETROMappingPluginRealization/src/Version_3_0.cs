@@ -6,10 +6,8 @@ using System.Globalization;
 using System.Linq;
 using System.Threading;
 using OBMETRO.SharedInterfaces.Realization;
-using SharedInterfaces.Specification;
-using OBMETRO.SharedInterfaces.Realization.Collections;
+using OBMETRO.SharedInterfaces.Specification;
 using Wintellect.PowerCollections;
-using OBMETRO.MappingPlugin.Properties;
 
 namespace OBMETRO.MappingPlugin.Realization
 {
@@ -128,7 +126,7 @@ namespace OBMETRO.MappingPlugin.Realization
             if (((DataSet)SrcData).Tables.Count > 0)
                 ii = 100 / ((DataSet)SrcData).Tables.Count;
 
-            if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Confirm)
+            if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.ExternalToInternal)
                 ((DataSet)DstData).DataSetName = _mapper.CurrentBOName;
 
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;
@@ -137,7 +135,7 @@ namespace OBMETRO.MappingPlugin.Realization
 
             // In Send mode, numbers are formatted and parsed with the owner's decimal separator
             // for the whole run, by replacing the thread culture.
-            if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Send)
+            if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.InternalToExternal)
             {
                 cultureRU = new CultureInfo("ru-RU", false);
                 cultureRU.NumberFormat.NumberDecimalSeparator = _owner.DecimalSeparator;
@@ -177,7 +175,7 @@ namespace OBMETRO.MappingPlugin.Realization
                                 if (dstcol.Count != 0)
                                 {
                                     dstcols[srccolumnmap.ColumnName] = dstcol;
-                                    if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Confirm)
+                                    if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.ExternalToInternal)
                                     {
                                         // The source column that maps to outercode is remembered.
                                         // It is later used to find ids by outercode and for the
@@ -215,23 +213,23 @@ namespace OBMETRO.MappingPlugin.Realization
                                             // down.
                                             if (!dstTable.Columns.Contains(dstcolname))
                                             {
-                                                if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Confirm &&
+                                                if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.ExternalToInternal &&
                                                     dstTable.TableName.Equals("refDiscountList"))
                                                 {
                                                    AddTempColumn(dstTable, dstcolname, typeof(Int64));
                                                 }
-                                                else if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Confirm &&
+                                                else if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.ExternalToInternal &&
                                                          (dstTable.TableName.Equals("dhSales") || dstTable.TableName.Equals("dhPreOrder")) &&
                                                          dstcolname.Equals("IncludeVAT", StringComparison.OrdinalIgnoreCase))
                                                 {
                                                     AddTempColumn(dstTable, dstcolname, typeof(bool));
                                                 }
-                                                else if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Confirm &&
+                                                else if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.ExternalToInternal &&
                                                         dstTable.TableName.Equals("refAgentWorkflowTasks", StringComparison.OrdinalIgnoreCase))
                                                 {
                                                     AddTempColumn(dstTable, dstcolname, typeof(Int64));
                                                 }
-                                                else if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Confirm &&
+                                                else if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.ExternalToInternal &&
                                                         dstTable.TableName.Equals("refAgentTasks", StringComparison.OrdinalIgnoreCase))
                                                 {
                                                     AddTempColumn(dstTable, dstcolname, typeof(Int64));
@@ -246,7 +244,7 @@ namespace OBMETRO.MappingPlugin.Realization
                                             // -1 means no rounding. Scale is read only in Send
                                             // mode.
                                             int scale = -1;
-                                            if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Send && dstTable.Columns[dstcolname].ExtendedProperties.ContainsKey("Scale"))
+                                            if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.InternalToExternal && dstTable.Columns[dstcolname].ExtendedProperties.ContainsKey("Scale"))
                                             {
                                                 scale = (int)dstTable.Columns[dstcolname].ExtendedProperties["Scale"];
                                             }
@@ -285,7 +283,7 @@ namespace OBMETRO.MappingPlugin.Realization
                                                     value = AddWaitField(ref wait, value, dstcolname);
                                                 }
 
-                                                if (_mapper.InternalParent && InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Confirm)
+                                                if (_mapper.InternalParent && InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.ExternalToInternal)
                                                 {
                                                     string parenttablename = "";
                                                     object parentid = "";
@@ -300,7 +298,7 @@ namespace OBMETRO.MappingPlugin.Realization
                                                             // the opposite direction. The mode is switched back
                                                             // right after. Any new mapper call placed between
                                                             // the two assignments runs in Send mode.
-                                                            _mapper.InternalMappingMode = OBMETRO.SharedInterfaces.Specification.MappingMode.Send;
+                                                            _mapper.InternalMappingMode = OBMETRO.SharedInterfaces.Specification.MappingMode.InternalToExternal;
 
                                                             string parentColname;
                                                             if (_mapper.InternalParentDstTableName.Equals("refSets", StringComparison.OrdinalIgnoreCase))
@@ -313,7 +311,7 @@ namespace OBMETRO.MappingPlugin.Realization
                                                             else
                                                                 parentColname = _mapper.GetMappedColumnName(_mapper.InternalParentDstTableName, "outercode");
 
-                                                            _mapper.InternalMappingMode = OBMETRO.SharedInterfaces.Specification.MappingMode.Confirm;
+                                                            _mapper.InternalMappingMode = OBMETRO.SharedInterfaces.Specification.MappingMode.ExternalToInternal;
                                                             if (parentRow.Table.Columns.Contains(parentColname))
                                                             {
                                                                 parentid = parentRow[parentColname];
@@ -326,10 +324,10 @@ namespace OBMETRO.MappingPlugin.Realization
                                                                     if (parentRow_parent != null)
                                                                     {
                                                                         parenttablename = relation_parent.ParentTable.TableName;
-                                                                        _mapper.InternalMappingMode = OBMETRO.SharedInterfaces.Specification.MappingMode.Send;
+                                                                        _mapper.InternalMappingMode = OBMETRO.SharedInterfaces.Specification.MappingMode.InternalToExternal;
                                                                         parentColname = _mapper.GetMappedColumnName(_mapper.InternalParentDstTableName,
                                                                                                                 "outercode");
-                                                                        _mapper.InternalMappingMode = OBMETRO.SharedInterfaces.Specification.MappingMode.Confirm;
+                                                                        _mapper.InternalMappingMode = OBMETRO.SharedInterfaces.Specification.MappingMode.ExternalToInternal;
                                                                         if (!String.IsNullOrEmpty(parentColname))
                                                                         {
                                                                             parentid = parentRow_parent[parentColname];
@@ -397,7 +395,7 @@ namespace OBMETRO.MappingPlugin.Realization
                                                         }
                                                     }
                                                 }
-                                                if (_mapper.InternalParent && InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Send &&
+                                                if (_mapper.InternalParent && InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.InternalToExternal &&
                                                     tbl.TableName.ToLower() != "refattributes")
                                                 {
                                                     string parenttablename = "";
@@ -564,7 +562,7 @@ namespace OBMETRO.MappingPlugin.Realization
 
                                                 // При отправке по омн связь c refAttrubutes идет не по внешнему ключу refAttributes.id = AttributesValues.idAttribute
                                                 // а по refAttributes.outercode = AttributesValuesPatterns.idParent.outercode
-                                                if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Send &&
+                                                if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.InternalToExternal &&
                                                     tbl.TableName.ToLower() == "refattributes")
                                                 {
                                                     // For refAttributes in Send mode, the value is
@@ -620,7 +618,7 @@ namespace OBMETRO.MappingPlugin.Realization
                                                 // The value held in a temporary column is copied
                                                 // into the real link column. A null value leaves the
                                                 // link column untouched.
-                                                if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Confirm &&
+                                                if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.ExternalToInternal &&
                                                     dstTable.TableName.Equals("refDiscountList")
                                                     && dstTable.Columns[dstcolname].ExtendedProperties.ContainsKey("TemporaryColumn")
                                                     && dstTable.Columns.Contains("idItem")
@@ -628,7 +626,7 @@ namespace OBMETRO.MappingPlugin.Realization
                                                 {
                                                     newrow["idItem"] = value;
                                                 }
-                                                else if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Confirm &&
+                                                else if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.ExternalToInternal &&
                                                         dstTable.TableName.Equals("refAgentWorkflowTasks")
                                                         && dstTable.Columns[dstcolname].ExtendedProperties.ContainsKey("TemporaryColumn")
                                                         && dstTable.Columns.Contains("idObject")
@@ -666,7 +664,7 @@ namespace OBMETRO.MappingPlugin.Realization
                                 // its root object's outercode. parentOuterCode carries over to
                                 // following rows, so a row whose root has no outercode column
                                 // joins the previous group.
-                                if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Confirm && !MapConfirm)
+                                if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.ExternalToInternal && !MapConfirm)
                                 {
                                     DataRow parentRow = GetParentObjectRow(Row, ref parentCol);
                                     if (!String.IsNullOrEmpty(parentCol))
@@ -734,7 +732,7 @@ namespace OBMETRO.MappingPlugin.Realization
 
                                 #region Присвоение
                                 //Присвоение id refScheduleObjects и refAgentTasks
-                                if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Confirm &&
+                                if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.ExternalToInternal &&
                                     dstTable.TableName.Equals("refAgentTasks") && dstTable.Columns.Contains("idParent") &&
                                     !newrow["id"].ToString().Equals(newrow["idParent"]))
                                 {
@@ -800,7 +798,7 @@ namespace OBMETRO.MappingPlugin.Realization
                             }
 
 
-                            Log(LogLevel.Success, string.Format(ResourcesManager.Instance().GetMember("galneVia", "MappingTableStatus"), d_tablename), null);
+                            Log(LogLevel.Info, string.Format(ResourcesManager.Instance().GetMember("galneVia", "MappingTableStatus"), d_tablename), null);
                             // This is the self-relation pass, run once the whole table is mapped.
                             // Rows whose self-reference is still 0, other than placeholder rows,
                             // are first resolved through a placeholder or an existing row with the
@@ -861,7 +859,7 @@ namespace OBMETRO.MappingPlugin.Realization
             }
 
             _currTable = null;
-            if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.Send)
+            if (InternalMappingMode == OBMETRO.SharedInterfaces.Specification.MappingMode.InternalToExternal)
             {
                 // The culture changed for Send is restored only after every table has been
                 // converted.

@@ -94,7 +94,7 @@ namespace OBMETRO.SyncTransport.Realization
                                     //что оно ссыается на существующее задание, которое просто
                                     //удалено
                                     dr["deleted"] = true;
-                                    _transport.Log(LogLevel.Warning, string.Format(ResourcesManager.Instance().GetMember
+                                    _transport.Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember
                                         ("solriTor", "WarnAgentWorkflowTaskCreatedAsDeleted", true),
                                         dr["code"], dr["objectcode"]));
                                 }

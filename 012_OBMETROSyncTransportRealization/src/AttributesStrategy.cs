@@ -19,7 +19,7 @@ namespace OBMETRO.SyncTransport.Realization
 
         internal override object ProcessingFromXml(object obj)
         {
-            if (_transport.CurrentDeMode == DEMode.Srv)
+            if (_transport.CurrentDeMode == DEMode.Services)
                 return obj;
             DataTable dataTable = ((DataSet)obj).Tables["attributes_listvalue"];
             DataTable dataTableGlossaries = ((DataSet)obj).Tables["attributes_listvalues"];
@@ -44,7 +44,7 @@ namespace OBMETRO.SyncTransport.Realization
                     // If the list or attribute row is missing the warning uses an empty code
                     // instead of failing.
                     int indexR = indexRow >= 0 ? dataViewGlossaruManager.Find(dataViewGlossaries[indexRow]["attribute_id"]) : -1;
-                    LogAdapter.Log(LogLevel.Warning, _transport.Name,
+                    LogAdapter.Log(LogLevel.Warn, _transport.Name,
                                  String.Format(ResourcesManager.Instance().GetMember("solriTor",
                                                  "DoublesInAttributeList", true), indexR >= 0 ? dataViewGlossaruManager[indexR]["code"]:"", dataRow["value"]));
                     rowsToRemove.Add(dataRow);

@@ -16,7 +16,7 @@ namespace OBMETRO.SyncTransport.Realization
 
         internal override object ProcessingFromXml(object obj)
         {
-            if (_transport.CurrentDeMode != OBMETRO.SharedInterfaces.Realization.DEMode.Srv)
+            if (_transport.CurrentDeMode != OBMETRO.SharedInterfaces.Realization.DEMode.Services)
                 return obj;
             List<DataRow> rowsToRemove = new List<DataRow>();
 

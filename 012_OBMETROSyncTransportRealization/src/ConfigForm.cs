@@ -149,7 +149,7 @@ namespace OBMETRO.SyncTransport.Realization
         // Инициализация списка доступных настроек
         public void InitSettingsList(long ContextNodeId)
         {
-            lbSettings.DataSource = Settings.Instance<SyncTransportSettings>(ContextNodeId, DEMode.Default).GetSettingsList();
+            lbSettings.DataSource = Settings.Instance<SyncTransportSettings>(ContextNodeId, DEMode.None).GetSettingsList();
             InitPropertyGrid();
         }
 
@@ -246,7 +246,7 @@ namespace OBMETRO.SyncTransport.Realization
                 }
                 // Recreates the settings instance for the new node, then reloads the profile list,
                 // which also rebuilds the grid. NewValue must parse as a long.
-                Settings.Instance<SyncTransportSettings>(e.NewValue.ToString(), DEMode.ReCreate);
+                Settings.Instance<SyncTransportSettings>(e.NewValue.ToString(), DEMode.None);
                 InitSettingsList(long.Parse(e.NewValue.ToString()));
             }
         }

@@ -55,7 +55,7 @@ namespace OBMETRO.SyncTransport.Realization
                         // and dropped with no lookup.
                         if (rowdoc["chicagocode"].ToString() == "0") // Пришел нулевой chicagocode - пропускаем
                         {
-                            _transport.Log(LogLevel.Alert,
+                            _transport.Log(LogLevel.Warn,
                                     string.Format(ResourcesManager.Instance().GetMember("solriTor", "ConfirmEmptyChicagoCode", true),
                                         rowdoc["chicagocode"],
                                         rowdoc["outercode"]));
@@ -98,7 +98,7 @@ namespace OBMETRO.SyncTransport.Realization
                                 if (list.Count == 0)
                                 {
                                     string log = ResourcesManager.Instance().GetMember("solriTor", "AbsentChicagocode", true) + rowdoc["outercode"];
-                                    _transport.Log(LogLevel.Alert, log);
+                                    _transport.Log(LogLevel.Warn, log);
                                     _transport.SendLogDataExchangeAuditFail(System.DateTime.Now, log);                                   
                                     table.Rows.Remove(rowdoc); // В документе нет полей для поиска chicagocode - пропускаем
                                     continue;

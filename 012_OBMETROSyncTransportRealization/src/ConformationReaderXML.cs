@@ -168,7 +168,7 @@ namespace OBMETRO.SyncTransport.Realization
         private void ValidationEventHandle(object sender, ValidationEventArgs e)
         {
             // Вывод ошибки
-            _transport.Log(LogLevel.Warning, e.Message + " (line number - " + e.Exception.LineNumber + ", line position - " + e.Exception.LinePosition + ")");
+            _transport.Log(LogLevel.Warn, e.Message + " (line number - " + e.Exception.LineNumber + ", line position - " + e.Exception.LinePosition + ")");
         }
 
         /// <summary>

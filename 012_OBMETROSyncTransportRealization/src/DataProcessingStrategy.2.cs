@@ -130,7 +130,7 @@ namespace OBMETRO.SyncTransport.Realization
                         {
                             string outerCode = row["buypointcode"].ToString();
                             rowToDelete.Add(row);
-                            _transport.Log(LogLevel.ERROR, string.Format(ResourcesManager.Instance().GetMember("solriTor", "CheckBpOutercodesDoubles"), outerCode));
+                            _transport.Log(LogLevel.Error, string.Format(ResourcesManager.Instance().GetMember("solriTor", "CheckBpOutercodesDoubles"), outerCode));
                             cntErrToSend++;
                             if (((DataSet)obj).Tables[0].Rows.Count == cntErrToSend)
                             {
@@ -162,7 +162,7 @@ namespace OBMETRO.SyncTransport.Realization
                             {
                                 if (dtVal <= closedDocumentsDate)
                                 {
-                                    _transport.Log(LogLevel.WARN, string.Format(ResourcesManager.Instance().GetMember("solriTor", "DocumentWillNotBeImportedDateIsClosed"), row[_columnOutercodeName], row["date"]), null, "solriTor.DocumentWillNotBeImportedDateIsClosed");
+                                    _transport.Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("solriTor", "DocumentWillNotBeImportedDateIsClosed"), row[_columnOutercodeName], row["date"]), null, "solriTor.DocumentWillNotBeImportedDateIsClosed");
                                     rowToDelete.Add(row);
                                     continue;
                                 }
@@ -174,7 +174,7 @@ namespace OBMETRO.SyncTransport.Realization
                                     var dt = _transport.GetOldOpDateForDoc((string)row["outercode"], ((DataSet)obj).DataSetName.ToLower());
                                     if ((DateTime)dt <= closedDocumentsDate)
                                     {
-                                        _transport.Log(LogLevel.WARN, string.Format(ResourcesManager.Instance().GetMember("obmetro_MSSQLTransport", "DocumentInDBHasDateInClosedPeriod"), row["outercode"], row["prndocnum"], row["date"], dt), null, "solriTor.DocumentInDBHasDateInClosedPeriod");
+                                        _transport.Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("obmetro_MSSQLTransport", "DocumentInDBHasDateInClosedPeriod"), row["outercode"], row["prndocnum"], row["date"], dt), null, "solriTor.DocumentInDBHasDateInClosedPeriod");
                                         rowToDelete.Add(row);
                                         continue;
                                     }
@@ -186,7 +186,7 @@ namespace OBMETRO.SyncTransport.Realization
                             }
                             else
                             {
-                                _transport.Log(LogLevel.WARN, string.Format(ResourcesManager.Instance().GetMember("solriTor", "DateNotFound"), row[_columnOutercodeName], row["date"]));
+                                _transport.Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("solriTor", "DateNotFound"), row[_columnOutercodeName], row["date"]));
 
                                 rowToDelete.Add(row);
                                 continue;
@@ -195,7 +195,7 @@ namespace OBMETRO.SyncTransport.Realization
                         else if ((docIncludesDRows && drowsCount == 0) && (row["businessstatuscode"] == null || row["businessstatuscode"] == DBNull.Value))
                         {
                             rowToDelete.Add(row);
-                            _transport.Log(LogLevel.WARN, string.Format(ResourcesManager.Instance().GetMember("solriTor", "NoDRowsInDoc"), row[_columnOutercodeName]));
+                            _transport.Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("solriTor", "NoDRowsInDoc"), row[_columnOutercodeName]));
                         }
                     }
                     else
@@ -208,7 +208,7 @@ namespace OBMETRO.SyncTransport.Realization
                         {
                             if ((DateTime)re["OpDate"] <= closedDocumentsDate)
                             {
-                                _transport.Log(LogLevel.WARN, string.Format(ResourcesManager.Instance().GetMember("solriTor", "DocumentWillNotBeImportedDateIsClosed"), row[_columnOutercodeName], row["date"]), null, "solriTor.DocumentWillNotBeImportedDateIsClosed");
+                                _transport.Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("solriTor", "DocumentWillNotBeImportedDateIsClosed"), row[_columnOutercodeName], row["date"]), null, "solriTor.DocumentWillNotBeImportedDateIsClosed");
                                 if (!rowToDelete.Contains(row))
                                 {
                                     rowToDelete.Add(row);
@@ -230,7 +230,7 @@ namespace OBMETRO.SyncTransport.Realization
                     if (row.Table.Columns.Contains("innercode") && !string.IsNullOrEmpty(row["innercode"].ToString()))
                         if (!Int64.TryParse(row["innercode"].ToString(), out innercode) || _transport.CheckIfDocNotExists(row["innercode"].ToString()))
                         {
-                            _transport.Log(LogLevel.DEBUG, string.Format(ResourcesManager.Instance().GetMember("solriTor", "InnercodeIsWrongOrNotExistsInDeletedDoc"), row["outercode"]));
+                            _transport.Log(LogLevel.Debug, string.Format(ResourcesManager.Instance().GetMember("solriTor", "InnercodeIsWrongOrNotExistsInDeletedDoc"), row["outercode"]));
                             rowToDelete.Add(row);
                         }
 
@@ -260,7 +260,7 @@ namespace OBMETRO.SyncTransport.Realization
                     }
                     catch (Exception ex)
                     {
-                        _transport.Log(LogLevel.WARN, string.Format(ResourcesManager.Instance().GetMember("solriTor", "ErrorPreProcessingVAT"), ex.Message, row[_columnOutercodeName]));
+                        _transport.Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("solriTor", "ErrorPreProcessingVAT"), ex.Message, row[_columnOutercodeName]));
                     }
                 }
 
@@ -337,7 +337,7 @@ namespace OBMETRO.SyncTransport.Realization
                         }
                         catch (Exception e)
                         {
-                            _transport.Log(LogLevel.ERROR,
+                            _transport.Log(LogLevel.Error,
                                            ResourcesManager.Instance().GetMember("solriTor",
                                                                                  "priceInvalidValue"));
                             foreach (
@@ -345,7 +345,7 @@ namespace OBMETRO.SyncTransport.Realization
                             {
                                 try
                                 {
-                                    _transport.Log(LogLevel.INFO,
+                                    _transport.Log(LogLevel.Info,
                                                    string.Format("[{0}] = {1}", column.ColumnName,
                                                                  rowI[column.ColumnName]));
                                 }
@@ -585,7 +585,7 @@ namespace OBMETRO.SyncTransport.Realization
                         doubleHashCodesCopy.Remove((string)mainRow["outercode"]);
                     }
 
-                    _transport.Log(LogLevel.WARN,
+                    _transport.Log(LogLevel.Warn,
                         string.Format(
                             ResourcesManager.Instance().GetMember("solriTor", "SKUdeleteByIgnoreUnmatchedSKUs"),
                             row["SKUcode"], mainRow["outercode"]));
@@ -596,7 +596,7 @@ namespace OBMETRO.SyncTransport.Realization
                     if (((DataSet)obj).Tables[_itemClientTableFromXml].Select("body_Id = " +
                                                                               row["body_Id"]).Length == 1)
                     {
-                        _transport.Log(LogLevel.WARN,
+                        _transport.Log(LogLevel.Warn,
                             string.Format(
                                 ResourcesManager.Instance().GetMember("solriTor", "DocDeleteByIgnoreUnmatchedSKUs"),
                                 mainRow["outercode"]));

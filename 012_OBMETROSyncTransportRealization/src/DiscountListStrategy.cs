@@ -65,7 +65,7 @@ namespace OBMETRO.SyncTransport.Realization
                  * не найден по внешнему коду в refOutercodes
                  * */
 
-                if (_transport.CurrentDeMode == DEMode.Service)
+                if (_transport.CurrentDeMode == DEMode.Services)
                 {
                     // Service mode: rows whose receiver outercode is not found in refOutercodes
                     // for the matching table are dropped before any other checks.
@@ -163,7 +163,7 @@ namespace OBMETRO.SyncTransport.Realization
                         isBuyerOrBuyPoint = true;
                         string typeCode = ((DataRow)row)["itemtypecode"].ToString();
                         // Клиент получает ID NameKeyActionItems, сервер оставляет как есть.
-                        if (_transport.CurrentDeMode != DEMode.Service)
+                        if (_transport.CurrentDeMode != DEMode.Services)
                         {
                             // The unboxing cast expects the id to be a boxed int; any other type
                             // throws.
@@ -284,7 +284,7 @@ namespace OBMETRO.SyncTransport.Realization
                     /* Определяем получателя скидки
                      * обрабатывая поле conditioncode
                      * */
-                    if (_transport.CurrentDeMode != DEMode.Service)
+                    if (_transport.CurrentDeMode != DEMode.Services)
                     {
                         // On the client conditioncode must resolve to an enum id, or the row is
                         // dropped.

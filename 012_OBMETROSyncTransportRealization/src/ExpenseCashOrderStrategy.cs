@@ -28,7 +28,7 @@ namespace OBMETRO.SyncTransport.Realization
                     // empty doctype, is logged and the row is dropped.
                     if (row["doctype"].ToString() != "4" && row["doctype"].ToString() != "29")
                     {
-                        _transport.Log(LogLevel.Alert,
+                        _transport.Log(LogLevel.Warn,
                             ResourcesManager.Instance().GetMember("solriTor", "ExpenseCashOrderDocTypeError", true));
 
                         // Rows are collected first and removed afterwards, because removing from

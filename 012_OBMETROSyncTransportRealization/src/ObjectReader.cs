@@ -189,7 +189,7 @@ namespace OBMETRO.SyncTransport.Realization
                         for (int i = 0; i < obj.Value.Count - 1; i++)
                         {
                             rowsToDelete.Add(obj.Value[i]);
-                            _transport.Log(LogLevel.Warning, String.Format(ResourcesManager.Instance().GetMember("solriTor", "ObjectIsRepeated"), obj.Key));
+                            _transport.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("solriTor", "ObjectIsRepeated"), obj.Key));
                         }
                     }
 
@@ -238,7 +238,7 @@ namespace OBMETRO.SyncTransport.Realization
                                     // register format or the general format, chosen the same way
                                     // as the format array.
                                     string dateFormat = _transport.RegistersObjects.Any(c => c.Equals(_returnObj.DataSetName, StringComparison.OrdinalIgnoreCase)) ? Settings.Instance<SyncTransportSettings>().SyncDateFormatForRegisters.ToString() : Settings.Instance<SyncTransportSettings>().SyncDateFormat.ToString();
-                                    _transport.Log(LogLevel.Warning, string.Format(ResourcesManager.Instance().GetMember("solriTor", "CheckForDateFormat"),
+                                    _transport.Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("solriTor", "CheckForDateFormat"),
                                                    row[column.ColumnName], dateFormat, _returnObj.DataSetName, tableName));
                                     // A row with an unparseable date is queued for deletion, not
                                     // removed here, because the caller is still enumerating the
@@ -391,10 +391,10 @@ namespace OBMETRO.SyncTransport.Realization
                     _returnObj.AcceptChanges();
                 }
                 else
-                    _transport.Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("solriTor", "NotFoundMainTable"));
+                    _transport.Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("solriTor", "NotFoundMainTable"));
             }
             else
-                _transport.Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("solriTor", "ObjectNotCountainsField"));
+                _transport.Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("solriTor", "ObjectNotCountainsField"));
         }
 
         /// <summary>
@@ -433,25 +433,25 @@ namespace OBMETRO.SyncTransport.Realization
                 // is then logged to help locate the record.
                 if (dataRow[col] == DBNull.Value || dataRow[col].ToString() == string.Empty)
                 {
-                    _transport.Log(LogLevel.Warning, string.Format(ResourcesManager.Instance().GetMember("solriTor", "FieldValueCodeIsEmpty"), col.ColumnName.ToLower()));
+                    _transport.Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("solriTor", "FieldValueCodeIsEmpty"), col.ColumnName.ToLower()));
                     foreach (DataColumn debugCol in dataRow.Table.Columns)
                     {
                         // Reading a single cell can throw. The column is then logged with an empty
                         // value so the dump can go on.
                         try
                         {
-                            _transport.Log(LogLevel.Warning, dataRow.Table.TableName + "[" + debugCol.ColumnName + "] = " + dataRow[debugCol.ColumnName]);
+                            _transport.Log(LogLevel.Warn, dataRow.Table.TableName + "[" + debugCol.ColumnName + "] = " + dataRow[debugCol.ColumnName]);
                         }
                         catch
                         {
-                            _transport.Log(LogLevel.Warning, dataRow.Table.TableName + "[" + debugCol.ColumnName + "] = ");
+                            _transport.Log(LogLevel.Warn, dataRow.Table.TableName + "[" + debugCol.ColumnName + "] = ");
                         }
                     }
                     return false;
                 }
                 else if (dataRow[col].ToString().Length > outercodeMaxlenght)
                 {
-                    _transport.Log(LogLevel.Warning, string.Format(ResourcesManager.Instance().GetMember("solriTor", "FieldValueCodeIsTooLong"), dataRow[col].ToString(), col.ColumnName.ToLower(), outercodeMaxlenght));
+                    _transport.Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("solriTor", "FieldValueCodeIsTooLong"), dataRow[col].ToString(), col.ColumnName.ToLower(), outercodeMaxlenght));
                     return false;
                 }
             }
@@ -464,7 +464,7 @@ namespace OBMETRO.SyncTransport.Realization
         internal void FilterByHash()
         {
             // In Initial mode nothing is filtered by hash, so every record is loaded.
-            if (_transport.CurrentDeMode == DEMode.Initial)
+            if (_transport.CurrentDeMode == DEMode.InitialImport)
             {
                 return;
             }
@@ -484,7 +484,7 @@ namespace OBMETRO.SyncTransport.Realization
             // so every record is kept.
             if (!_transport.IsHashInOutercodesTable)
             {
-                _transport.Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("solriTor", "TableRefOutercodesMissingColumnHash"));
+                _transport.Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("solriTor", "TableRefOutercodesMissingColumnHash"));
                 return;
             }
 
@@ -690,7 +690,7 @@ namespace OBMETRO.SyncTransport.Realization
             {// Справочники, которые загружаются всегда, не фильтруются.
                 if (rowsToDelete.Count > 0)
                 {
-                    _transport.Log(LogLevel.Warning, String.Format(ResourcesManager.Instance().GetMember("solriTor", "ObjectWillNotBeImportedTheHashIsSame"), _returnObj.DataSetName, rowsToDelete.Count, dtOuterCodes.Rows.Count));
+                    _transport.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("solriTor", "ObjectWillNotBeImportedTheHashIsSame"), _returnObj.DataSetName, rowsToDelete.Count, dtOuterCodes.Rows.Count));
                 }
 
                 // Удаление дубликатов
@@ -790,12 +790,12 @@ namespace OBMETRO.SyncTransport.Realization
                         {
                             if (outercodeCol != null)
                             {
-                                LogAdapter.Log(LogLevel.Warning, _transport.Name, string.Format(ResourcesManager.Instance().GetMember("solriTor", "CheckFieldHasValueMessage1"), Object.Name,
+                                LogAdapter.Log(LogLevel.Warn, _transport.Name, string.Format(ResourcesManager.Instance().GetMember("solriTor", "CheckFieldHasValueMessage1"), Object.Name,
                                     row[outercodeCol], String.Join(", ", nullFields)));
                             }
                             else
                             {
-                                LogAdapter.Log(LogLevel.Warning, _transport.Name, string.Format(ResourcesManager.Instance().GetMember("solriTor", "CheckFieldHasValueMessage2"), Object.Name,
+                                LogAdapter.Log(LogLevel.Warn, _transport.Name, string.Format(ResourcesManager.Instance().GetMember("solriTor", "CheckFieldHasValueMessage2"), Object.Name,
                                     GetColValueString(row), String.Join(", ", nullFields)));
                             }
                         }
@@ -806,12 +806,12 @@ namespace OBMETRO.SyncTransport.Realization
 
                             if (outercodeCol != null)
                             {
-                                LogAdapter.Log(LogLevel.Warning, _transport.Name, string.Format(ResourcesManager.Instance().GetMember("solriTor", "CheckFieldHasValueMessage3"), Object.Name,
+                                LogAdapter.Log(LogLevel.Warn, _transport.Name, string.Format(ResourcesManager.Instance().GetMember("solriTor", "CheckFieldHasValueMessage3"), Object.Name,
                                         mainParentRow[outercodeMainCol], tableName, row[outercodeCol], String.Join(", ", nullFields)));
                             }
                             else
                             {
-                                LogAdapter.Log(LogLevel.Warning, _transport.Name, string.Format(ResourcesManager.Instance().GetMember("solriTor", "CheckFieldHasValueMessage4"), Object.Name,
+                                LogAdapter.Log(LogLevel.Warn, _transport.Name, string.Format(ResourcesManager.Instance().GetMember("solriTor", "CheckFieldHasValueMessage4"), Object.Name,
                                         mainParentRow[outercodeMainCol], tableName, GetColValueString(row), String.Join(", ", nullFields)));
                             }
                         }

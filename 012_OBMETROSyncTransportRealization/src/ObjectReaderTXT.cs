@@ -219,7 +219,7 @@ namespace OBMETRO.SyncTransport.Realization
                 _transport.Log(LogLevel.Error, "ObjectReaderTXT init unsuccessfully.", ex);
                 return false;
             }
-            _transport.Log(LogLevel.Normal, "ObjectReaderTXT init successfully (business objects - " + _busObj.DataSetName + ").");
+            _transport.Log(LogLevel.Info, "ObjectReaderTXT init successfully (business objects - " + _busObj.DataSetName + ").");
             return true;
         }
 
@@ -484,7 +484,7 @@ namespace OBMETRO.SyncTransport.Realization
                         // A line containing a single quote is only logged here; it is still split
                         // and added below.
                         if (str.IndexOfAny(new []{ '\'' }) != -1)
-                            _transport.Log(LogLevel.Warning, string.Format(ResourcesManager.Instance().GetMember("solriTor", "RowWillNotBeImportedForbiddenCharacters", true), numberRow, syncTable.TXTName, '\''));
+                            _transport.Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("solriTor", "RowWillNotBeImportedForbiddenCharacters", true), numberRow, syncTable.TXTName, '\''));
                         // разбиение строки
                         var splitString = Splitter(str, dt, null);
 
@@ -517,7 +517,7 @@ namespace OBMETRO.SyncTransport.Realization
                             if (splitString[index].Length > dataRow.Table.Columns[str2].MaxLength)
                             {
                                 value = splitString[index].Remove(dataRow.Table.Columns[str2].MaxLength);
-                                _transport.Log(LogLevel.Warning, string.Format(ResourcesManager.Instance().GetMember("obmetro_MappingPlugin", "ValueCutDownTo", true), splitString[index], value));
+                                _transport.Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("obmetro_MappingPlugin", "ValueCutDownTo", true), splitString[index], value));
                             }
 
                             dataRow[str2] = value;
@@ -656,7 +656,7 @@ namespace OBMETRO.SyncTransport.Realization
                 if (!syncTable.ContainsTXTField(str))
                 {
                     _unknownColumns.Add(index);
-                    _transport.Log(LogLevel.Warning,
+                    _transport.Log(LogLevel.Warn,
                         string.Format(
                             ResourcesManager.Instance().GetMember("solriTor", "SyncFieldIsNotExist", true),
                             syncTable.TXTName, str));

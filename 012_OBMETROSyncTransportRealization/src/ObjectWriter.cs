@@ -74,7 +74,7 @@ namespace OBMETRO.SyncTransport.Realization
             }
             catch (Exception ex)
             {
-                _transport.Log(LogLevel.Head,ex.Message,ex);
+                _transport.Log(LogLevel.Error,ex.Message,ex);
                 return false;
             }
 
@@ -82,10 +82,10 @@ namespace OBMETRO.SyncTransport.Realization
             // close writes none.
             if ((!errorReason) && (_counters.Count > 0))
             {
-                _transport.Log(LogLevel.Notice,string.Format(ResourcesManager.Instance().
+                _transport.Log(LogLevel.Info,string.Format(ResourcesManager.Instance().
                     GetMember("solriTor", "NumberOfSavedObjects", true), _currentPath));
                 foreach (KeyValuePair<string, int> p in _counters)
-                    _transport.Log(LogLevel.Notice,string.Format("{0} - {1}", p.Key, p.Value));
+                    _transport.Log(LogLevel.Info,string.Format("{0} - {1}", p.Key, p.Value));
             }
 
             // Clearing path, previous name and counters lets TotalCount read zero after a

@@ -71,7 +71,7 @@ namespace OBMETRO.SyncTransport.Realization {
                 ex);
                 return false;
             }
-            _transport.Log(LogLevel.Information,
+            _transport.Log(LogLevel.Info,
                            string.Format(
                                ResourcesManager.Instance().GetMember("solriTor", "ObjectWriterInitSuccessfully", true), xmlFile));
             return true;

@@ -87,7 +87,7 @@ namespace OBMETRO.SyncTransport.Realization
                         // relative to the images folder.
                         row["photofilename"] = Path.GetFileName(destinationPath);
                     }
-                    else if (_transport.CurrentDeMode != DEMode.Service)
+                    else if (_transport.CurrentDeMode != DEMode.Services)
                     {
                         // Если фотографии не существует, подставляем пустую строку
                         row["photofilename"] = "";

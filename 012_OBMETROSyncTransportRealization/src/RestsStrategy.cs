@@ -30,7 +30,7 @@ namespace OBMETRO.SyncTransport.Realization
         {
 
             // In Service mode rests are never filtered by date.
-            if (_transport.CurrentDeMode != DEMode.Service && ((DataSet)obj).Tables["rests_SKU"] != null)
+            if (_transport.CurrentDeMode != DEMode.Services && ((DataSet)obj).Tables["rests_SKU"] != null)
             {
                 // Получение даты последнего закрытого документа
                 var dateClosedDocuments = _transport.GetConstant<DateTime>("ClosedDocumentsDateRests");

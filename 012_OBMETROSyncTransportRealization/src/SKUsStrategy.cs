@@ -54,7 +54,7 @@ namespace OBMETRO.SyncTransport.Realization
                             if (skuRow != null)
                             {
                                 LogAdapter.Log(
-                                        LogLevel.Alert,
+                                        LogLevel.Warn,
                                         _transport.Name,
                                         string.Format(ResourcesManager.Instance().GetMember("solriTor", "NotFoundMatchForGoodsUnits", true),
                                             skuRow["code"]),
@@ -88,7 +88,7 @@ namespace OBMETRO.SyncTransport.Realization
                             if (skuRow != null)
                             {
                                 LogAdapter.Log(
-                                        LogLevel.Alert,
+                                        LogLevel.Warn,
                                         _transport.Name,
                                         string.Format(ResourcesManager.Instance().GetMember("solriTor", "NotFoundMatchForPriseList", true), skuRow["code"]),
                                         "solriTor.NotFoundMatchForPriseList");

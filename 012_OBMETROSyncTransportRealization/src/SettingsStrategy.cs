@@ -20,7 +20,7 @@ namespace OBMETRO.SyncTransport.Realization
         }
         internal override object ProcessingFromXml(object obj)
         {
-            if (!_transport.CurrentDeMode.Equals(DEMode.Srv))
+            if (!_transport.CurrentDeMode.Equals(DEMode.Services))
                 return obj;
 
             DataTable dataTableSettings = ((DataSet)obj).Tables["settings_setting"];
@@ -34,7 +34,7 @@ namespace OBMETRO.SyncTransport.Realization
                 // counts as an empty code.
                 if (rows.Contains(row["code"].ToString()))
                 {
-                    LogAdapter.Log(LogLevel.Warning, _transport.Name,
+                    LogAdapter.Log(LogLevel.Warn, _transport.Name,
                                  String.Format(ResourcesManager.Instance().GetMember(_transport.Name,
                                                 "ValidationSettingsForDoubles", true), row["code"]),
                                                 _transport.Name + "ValidationErrorGoodActivity");

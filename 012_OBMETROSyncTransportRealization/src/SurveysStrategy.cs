@@ -48,7 +48,7 @@ namespace OBMETRO.SyncTransport.Realization
                         if (Convert.ToInt64(templateRowId) == 0)
                         {
                             l1.Add(row);
-                            _transport.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Alert,
+                            _transport.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Warn,
                                 string.Format(ResourcesManager.Instance().GetMember("solriTor", "QstTemplateRowNotFound", true),
                                     row[_columnOutercodeName],
                                     item["qsttemplaterowcode"]));

@@ -126,7 +126,7 @@ namespace OBMETRO.SyncTransport.Realization
                     if (String.IsNullOrEmpty(_lastContextNodeID) ||
                       _lastContextNodeID.Equals(ObmetroHelper.OurNodeId.ToString(CultureInfo.InvariantCulture), StringComparison.OrdinalIgnoreCase))
                     {
-                      SetContextNodeId(ObmetroHelper.OurNodeId.ToString(CultureInfo.InvariantCulture), String.Empty, false, DEMode.Sync);
+                      SetContextNodeId(ObmetroHelper.OurNodeId.ToString(CultureInfo.InvariantCulture), String.Empty, false, DEMode.Synchronization);
                     }
                     MergeLog(sourcePath, distPath);
 
@@ -175,19 +175,23 @@ namespace OBMETRO.SyncTransport.Realization
                     if (state.GetAttribute("LastDate") != null)
                     {
                         Dictionary<string, DateTime> tmp = (Dictionary<string, DateTime>) state.GetAttribute("LastDate");
+                        // The getter builds a new dictionary on every call, so the dates are set
+                        // on one copy that is then stored back.
+                        Dictionary<string, DateTime> lastToDateTime = SettingsGetUniqueInstance().LastToDateTime;
                         foreach (KeyValuePair<string, DateTime> pair in tmp)
                         {
                             // An existing group's date is overwritten and a missing group is
                             // added. Groups absent from the message keep their old dates.
-                            if (this.SettingsGetUniqueInstance().LastToDateTime.ContainsKey(pair.Key))
+                            if (lastToDateTime.ContainsKey(pair.Key))
                             {
-                                SettingsGetUniqueInstance().LastToDateTime[pair.Key] = pair.Value;
+                                lastToDateTime[pair.Key] = pair.Value;
                             }
                             else
                             {
-                                SettingsGetUniqueInstance().LastToDateTime.Add(pair.Key, pair.Value);
+                                lastToDateTime.Add(pair.Key, pair.Value);
                             }
                         }
+                        SettingsGetUniqueInstance().LastToDateTime = lastToDateTime;
                     }
                     // if state contains NewLastDBTS - update LastDBTS
                     if (state.GetAttribute("NewLastDBTS") != null)
@@ -198,14 +202,16 @@ namespace OBMETRO.SyncTransport.Realization
                         // seen. `Save` runs either way, so the dates set above are still written.
                         if (!_hasError)
                         {
-                            if (SettingsGetUniqueInstance().LastDBTS.ContainsKey(group))
+                            Dictionary<string, string> lastDBTS = SettingsGetUniqueInstance().LastDBTS;
+                            if (lastDBTS.ContainsKey(group))
                             {
-                                SettingsGetUniqueInstance().LastDBTS[group] = newLastTS;
+                                lastDBTS[group] = newLastTS;
                             }
                             else
                             {
-                                SettingsGetUniqueInstance().LastDBTS.Add(group, newLastTS);
+                                lastDBTS.Add(group, newLastTS);
                             }
+                            SettingsGetUniqueInstance().LastDBTS = lastDBTS;
                         }
                         SettingsGetUniqueInstance().Save();
                     }
@@ -235,7 +241,7 @@ namespace OBMETRO.SyncTransport.Realization
                                           ? (ObmetroHelper.ContextId > 0 ? ObmetroHelper.ContextId : ObmetroHelper.OurNodeId)
                                           : ObmetroHelper.OurNodeId;
                     // Outside Sync mode, the context string is used instead of a numeric node id.
-                    var contextOurNodeId = deMode.Equals(DEMode.Sync)
+                    var contextOurNodeId = deMode.Equals(DEMode.Synchronization)
                                              ? ourNodeId.ToString(CultureInfo.InvariantCulture)
                                              : ObmetroHelper.ContextString;
 
@@ -263,7 +269,7 @@ namespace OBMETRO.SyncTransport.Realization
                 }
 
                 // The file log is updated only in TicketMd mode.
-                if (state.GetAttribute("UpdateFileLog") != null && CurrentDeMode == DEMode.TicketMd)
+                if (state.GetAttribute("UpdateFileLog") != null && CurrentDeMode == DEMode.SynchronizationMT)
                 {
                     _syncVersion.UpdateLog((String)state.GetAttribute("UpdateFileLog"));
                 }
@@ -275,7 +281,7 @@ namespace OBMETRO.SyncTransport.Realization
 
                 // This check exists only for protocol 3.0 in TicketMd mode and needs the
                 // business-object list in the message.
-                if (state.GetAttribute("RequestCheckDataForMt") != null && CurrentDeMode == DEMode.TicketMd
+                if (state.GetAttribute("RequestCheckDataForMt") != null && CurrentDeMode == DEMode.SynchronizationMT
                     && _syncVersion is Version_3_0 && state.GetAttribute("BOs") != null)
                 {
                     _hostEnvinrovment.publisher.ResponseMessage(((Version_3_0)_syncVersion).CheckDataForMT((ArrayList)state.GetAttribute("BOs")));
@@ -302,7 +308,7 @@ namespace OBMETRO.SyncTransport.Realization
                     if (String.IsNullOrEmpty(_lastContextNodeID) ||
                         _lastContextNodeID.Equals(ObmetroHelper.OurNodeId.ToString(CultureInfo.InvariantCulture), StringComparison.OrdinalIgnoreCase))
                     {
-                        SetContextNodeId(ObmetroHelper.OurNodeId.ToString(CultureInfo.InvariantCulture), String.Empty, false, DEMode.Sync);
+                        SetContextNodeId(ObmetroHelper.OurNodeId.ToString(CultureInfo.InvariantCulture), String.Empty, false, DEMode.Synchronization);
                     }
                     if (_syncVersion is Version_1_2_1)
                     {
@@ -331,7 +337,7 @@ namespace OBMETRO.SyncTransport.Realization
             // this transport as failed. The check is case-insensitive through `ToLower`. Nothing
             // shown here clears `_hasError` again.
             if (state.GetAttribute("DstName").ToString() == "Log")
-                if (state.GetAttribute("Level") != null && (LogLevel)state.GetAttribute("Level") == LogLevel.ERR)
+                if (state.GetAttribute("Level") != null && (LogLevel)state.GetAttribute("Level") == LogLevel.Error)
                     if (state.GetAttribute("Exception") != null)
                         if (state.GetAttribute("Exception").ToString().ToLower().Contains("timeout") || state.GetAttribute("Exception").ToString().ToLower().Contains("deadlock"))
                             _hasError = true;
@@ -372,11 +378,11 @@ namespace OBMETRO.SyncTransport.Realization
                         case SyncProtocolVersion.Version_1_2_1:
                             _syncVersion = new Version_1_2_1(this, contextNodeId);
                             break;
-                        case SyncProtocolVersion.Version_3_0:
+                        case SyncProtocolVersion.Version_3_0_1:
                             _syncVersion = new Version_3_0(this, contextNodeId);
                             break;
                         default:
-                            Log(LogLevel.ERR, ResourcesManager.Instance().GetMember(
+                            Log(LogLevel.Error, ResourcesManager.Instance().GetMember(
                                 "solriTor", "VersionSyncProtocolError", true));
                             throw new Exception(ResourcesManager.Instance().GetMember(
                                 "solriTor", "VersionSyncProtocolError", true));
@@ -386,7 +392,7 @@ namespace OBMETRO.SyncTransport.Realization
                 }
                 catch (Exception ex)
                 {
-                    Log(LogLevel.ERR, ResourcesManager.Instance().GetMember("solriTor", "ConfigFileIsDamage", true), ex);
+                    Log(LogLevel.Error, ResourcesManager.Instance().GetMember("solriTor", "ConfigFileIsDamage", true), ex);
                     throw;
                 }
                 // The selectors are stored only after `Init` has succeeded. If construction or
@@ -407,7 +413,7 @@ namespace OBMETRO.SyncTransport.Realization
                 // false for it, so the call still ends in the "not exist" exception.
                 if (string.IsNullOrEmpty(syncDirectory) || syncDirectory == "")
                 {
-                    Log(LogLevel.WRN, string.Format(ResourcesManager.Instance().GetMember(
+                    Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember(
                         "solriTor", "SyncDirNotSpecified", true), contextNodeId, settings, Settings.Instance<SyncTransportSettings>().ConfigPath));
                 }
                 if (!Directory.Exists(syncDirectory))
@@ -423,10 +429,10 @@ namespace OBMETRO.SyncTransport.Realization
             // Modes other than these two leave the log untouched.
             switch (_syncMode)
             {
-                case SyncMode.FrameWorkIsSender:
+                case SyncMode.Confirmation:
                     _syncVersion.UpdateConfirmationLog(obj);
                     break;
-                case SyncMode.TransprotIsSender:
+                case SyncMode.Data:
                     _syncVersion.ClearLog(obj);
                     break;
             }
@@ -498,11 +504,11 @@ namespace OBMETRO.SyncTransport.Realization
             {
                 switch (_syncMode)
                 {
-                    case SyncMode.TransprotIsSender:
+                    case SyncMode.Data:
                         return _syncVersion.GetData(boArray);
-                    case SyncMode.FrameWorkIsSender:
+                    case SyncMode.Confirmation:
                         return _syncVersion.GetConformation();
-                    case SyncMode.ConfigIsSender:
+                    case SyncMode.Schema:
                         return _syncVersion.GetSchema();
                     default:
                         // Any other mode yields null.
@@ -514,9 +520,9 @@ namespace OBMETRO.SyncTransport.Realization
             {
                 switch (_syncMode)
                 {
-                    case SyncMode.TransprotIsSender:
+                    case SyncMode.Data:
                         return _syncVersion.SendData(Buffer);
-                    case SyncMode.FrameWorkIsSender:
+                    case SyncMode.Confirmation:
                         // Outside transport output mode, sending a confirmation is skipped and
                         // reported as success.
                         if (SettingsGetUniqueInstance().SyncOutputMode == SyncOutputMode.TransportMode)
@@ -579,7 +585,7 @@ namespace OBMETRO.SyncTransport.Realization
                 _publishSubject.SetState(state);
             }
 
-            public virtual void Log(LogLevel level, string message, Exception ex, string msgcode)
+            public virtual void Log(LogLevel level, string message, Exception ex = null, string exceptionID = null)
             {
                 ISubjectState state = new SubjectState();
 
@@ -587,7 +593,7 @@ namespace OBMETRO.SyncTransport.Realization
                 state.SetAttribute("DstName", "Log");
                 state.SetAttribute("Level", level);
                 state.SetAttribute("Message", message);
-                state.SetAttribute("MsgCode", msgcode);
+                state.SetAttribute("MsgCode", exceptionID);
 
                 if (ex != null)
                     state.SetAttribute("Exception", ex);
@@ -948,7 +954,7 @@ namespace OBMETRO.SyncTransport.Realization
                 {
                     // Every database request goes to the SQLite transport in TicketMd mode and to
                     // the MSSQL transport in all other modes.
-                    return CurrentDeMode != DEMode.TicketMd
+                    return CurrentDeMode != DEMode.SynchronizationMT
                                ? "obmetro_MSSQLTransport"
                                : "obmetro_SQLiteTransport";
                 }

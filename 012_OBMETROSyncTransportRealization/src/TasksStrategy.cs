@@ -20,7 +20,7 @@ namespace OBMETRO.SyncTransport.Realization
 
         internal override object ProcessingFromXml(object obj)
         {
-            if (!_transport.CurrentDeMode.Equals(DEMode.Srv))
+            if (!_transport.CurrentDeMode.Equals(DEMode.Services))
                 return obj;
 
             DataTable taskTable = ((DataSet)obj).Tables["tasks_task"];
@@ -50,7 +50,7 @@ namespace OBMETRO.SyncTransport.Realization
                     // outside that range are logged and dropped.
                     if (taskRow["DaysOfWeek"] == null || taskRow["DaysOfWeek"] == DBNull.Value || Convert.ToInt32(taskRow["DaysOfWeek"]) > 127 || Convert.ToInt32(taskRow["DaysOfWeek"])<1)
                     {
-                        LogAdapter.Log(LogLevel.Warning, _transport.Name, String.Format(ResourcesManager.Instance().GetMember("solriTor", "InvalidValueDaysOfWeek", true), taskRow["code"]));
+                        LogAdapter.Log(LogLevel.Warn, _transport.Name, String.Format(ResourcesManager.Instance().GetMember("solriTor", "InvalidValueDaysOfWeek", true), taskRow["code"]));
                         rowsToRemove.Add(taskRow);
                     }
                 }
@@ -61,7 +61,7 @@ namespace OBMETRO.SyncTransport.Realization
                     DataRowView[] taskScheduleDayRows = taskScheduleDaysView.FindRows(taskRow["task_Id"]);
                     foreach (var dayRow in taskScheduleDayRows.Select(days => taskScheduleDayView.FindRows(days["ScheduleDays_Id"])).SelectMany(dayView => dayView.Where(day => Convert.ToInt32(day["DayOfMonth"]) > 31 || Convert.ToInt32(day["DayOfMonth"]) < 1)))
                       {
-                            LogAdapter.Log(LogLevel.Warning, _transport.Name, String.Format(ResourcesManager.Instance().GetMember("solriTor", "InvalidValueDayOfMonth", true), taskRow["code"]));
+                            LogAdapter.Log(LogLevel.Warn, _transport.Name, String.Format(ResourcesManager.Instance().GetMember("solriTor", "InvalidValueDayOfMonth", true), taskRow["code"]));
                             scheduleDayRowsToRemove.Add(dayRow.Row);
                       }
                     continue;

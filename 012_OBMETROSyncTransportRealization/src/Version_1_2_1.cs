@@ -169,7 +169,7 @@ namespace OBMETRO.SyncTransport.Realization
         {
             if (confirmation == null)
             {
-				_transport.Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("solriTor", "ConfiramtionDataIsEmpty"));
+				_transport.Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("solriTor", "ConfiramtionDataIsEmpty"));
                 return true;
             }
 			if (_conformationWriter == null)
@@ -191,7 +191,7 @@ namespace OBMETRO.SyncTransport.Realization
 						break;
 				}
 				_conformationWriter.Init(fileNamePath);
-                RequestInsertLDEAuditConfirmationSync(AuditEventType.SendingConfirmationData);
+                RequestInsertLDEAuditConfirmationSync(AuditEventType.Audit_Type_Send_Confirmations);
             }
             if (!_conformationWriter.WriteConformation((DataSet)confirmation))
             {
@@ -217,7 +217,7 @@ namespace OBMETRO.SyncTransport.Realization
 			if (_confirmationFileList != null)
 			{
 				_workConformationFile = (String)_confirmationFileList[0];
-				_transport.Log(LogLevel.Message, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StartConfirmRead"), _workConformationFile));
+				_transport.Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StartConfirmRead"), _workConformationFile));
 				switch (_dataFormat)
 				{
 					case SyncDataFormat.TXT:
@@ -238,7 +238,7 @@ namespace OBMETRO.SyncTransport.Realization
                     UpdateConfirmationLog(dataSet);
                     return GetConformation();
                 }
-                RequestInsertLDEAuditConfirmationSync(AuditEventType.GetConfirmationData);
+                RequestInsertLDEAuditConfirmationSync(AuditEventType.Audit_Type_Get_Confirmations);
 
                 //LDE Аудит обработки квитанции
                 String errorMessage = String.Empty;
@@ -290,7 +290,7 @@ namespace OBMETRO.SyncTransport.Realization
 				_transport.Log(LogLevel.Error, exc.Message, exc);
 				throw;
 			}
-			_transport.Log(LogLevel.Message, ResourcesManager.Instance().GetMember("solriTor", "UpdateConfirmationLogOk"));
+			_transport.Log(LogLevel.Info, ResourcesManager.Instance().GetMember("solriTor", "UpdateConfirmationLogOk"));
 		
 		}
 
@@ -396,13 +396,13 @@ namespace OBMETRO.SyncTransport.Realization
 					}
 				}
 				else
-					_transport.Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("solriTor", "CONFLOGtxtNotFind"));
+					_transport.Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("solriTor", "CONFLOGtxtNotFind"));
 			}
 			catch (Exception exc)
 			{
 				_transport.Log(LogLevel.Error, ResourcesManager.Instance().GetMember("solriTor", "ErrorAnalysingСonfirmationFileLog"), exc);
 			}
-			_transport.Log(LogLevel.Message, String.Format(ResourcesManager.Instance().GetMember("solriTor", "AnalyseConfirmationLogOk"), _confirmationFileList.Count));
+			_transport.Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember("solriTor", "AnalyseConfirmationLogOk"), _confirmationFileList.Count));
 			return true;
 		}
 
@@ -421,7 +421,7 @@ namespace OBMETRO.SyncTransport.Realization
 			String confFileName = _workDir + "\\" + m_sConfirmLogName;
 			if (!File.Exists(confFileName))
 			{
-				_transport.Log(LogLevel.Warning, String.Format(ResourcesManager.Instance().GetMember("solriTor", "FileIsNotExist"), confFileName), exceptionID: "solriTor.FileIsNotExist");
+				_transport.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("solriTor", "FileIsNotExist"), confFileName), exceptionID: "solriTor.FileIsNotExist");
 				return false;
 			}
             #endregion
@@ -442,7 +442,7 @@ namespace OBMETRO.SyncTransport.Realization
                         }
                         catch (XmlException)
                         {
-                            _transport.Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("solriTor", "CorruptedConfirmLogXml"));
+                            _transport.Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("solriTor", "CorruptedConfirmLogXml"));
                             doc.LoadXml("<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
                                   "<confirmationslog>" +
                                     "<confirmations> " +
@@ -471,7 +471,7 @@ namespace OBMETRO.SyncTransport.Realization
 					incorrectNodes = confirmations.SelectNodes("*[@status='false']");
 				else
 				{
-					_transport.Log(LogLevel.Warning, String.Format(ResourcesManager.Instance().GetMember("solriTor", "NotFoundElementInFile"), confFileName));
+					_transport.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("solriTor", "NotFoundElementInFile"), confFileName));
 					return true;
 				}
 
@@ -485,7 +485,7 @@ namespace OBMETRO.SyncTransport.Realization
                     // kept.
                     if ( _dataFormat == SyncDataFormat.XML && !File.Exists(confFullName))
 					{
-						_transport.Log(LogLevel.Warning, String.Format(ResourcesManager.Instance().GetMember("solriTor", "FileIsNotExist"), confFullName));
+						_transport.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("solriTor", "FileIsNotExist"), confFullName));
 						continue;
 					}
                     _confirmationFileList.Add(confFullName);
@@ -498,7 +498,7 @@ namespace OBMETRO.SyncTransport.Realization
 			}
             #endregion
 
-			_transport.Log(LogLevel.Message,
+			_transport.Log(LogLevel.Info,
 				String.Format(ResourcesManager.Instance().GetMember("solriTor", "AnalyseConfirmationLogOk"),
 						_confirmationFileList.Count));
 			return true;
@@ -613,10 +613,10 @@ namespace OBMETRO.SyncTransport.Realization
                     {
                         using (ObmetroLocker.Create(filePath))
                         {
-                            _transport.Log(LogLevel.Message, "InsertToConfirmationLog_XML2 Блокирую лог " + filePath);
+                            _transport.Log(LogLevel.Info, "InsertToConfirmationLog_XML2 Блокирую лог " + filePath);
                             using (XmlWriter writer = XmlWriter.Create(filePath, settings))
                                 doc.Save(writer);
-                            _transport.Log(LogLevel.Message, "InsertToConfirmationLog_XML2 Сняли блокировку " + filePath);
+                            _transport.Log(LogLevel.Info, "InsertToConfirmationLog_XML2 Сняли блокировку " + filePath);
                         }
                         break;
                     }
@@ -631,7 +631,7 @@ namespace OBMETRO.SyncTransport.Realization
 				_transport.Log(LogLevel.Error, ResourcesManager.Instance().GetMember("solriTor", "ErrorUpdateLogFile") + _workDir + "\\confirmationslog.xml", ex);
 				throw;
 			}
-			_transport.Log(LogLevel.Message, String.Format(ResourcesManager.Instance().GetMember("solriTor", "UpdateLogOk"), m_sConfirmLogName));
+			_transport.Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember("solriTor", "UpdateLogOk"), m_sConfirmLogName));
 		}
         public override void ClearLog(object obj)
         {
@@ -655,7 +655,7 @@ namespace OBMETRO.SyncTransport.Realization
 
             if (BOList == null)
 			{
-				_transport.Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("solriTor", "ListBOIsNull"));
+				_transport.Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("solriTor", "ListBOIsNull"));
 				return null;
 			}
 
@@ -663,7 +663,7 @@ namespace OBMETRO.SyncTransport.Realization
 			// rules.
 			if ( ((ArrayList)BOList).Count == 0 )
 			{
-				_transport.Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("solriTor", "ListBOIsNull"));
+				_transport.Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("solriTor", "ListBOIsNull"));
 				return null;
 			}
 
@@ -737,7 +737,7 @@ namespace OBMETRO.SyncTransport.Realization
                     FileInfo info = new FileInfo(fileName);
                     FileAttributes attr = System.IO.File.GetAttributes(fileName);
 
-                    _transport.Log(LogLevel.Message,
+                    _transport.Log(LogLevel.Info,
                         (attr & FileAttributes.Directory) == FileAttributes.Directory ?
                         String.Format(ResourcesManager.Instance().GetMember("solriTor", "ReadDirectory"), fileName) :
                         String.Format(ResourcesManager.Instance().GetMember("solriTor", "ReadFile"),
@@ -827,7 +827,7 @@ namespace OBMETRO.SyncTransport.Realization
 							if ( _dataFormat == SyncDataFormat.XML && 
 								!Path.GetFileNameWithoutExtension(fileName.ToLower()).Contains(syncGroup.Name.ToLower()) )
 							{
-								_transport.Log(LogLevel.Service, String.Format(ResourcesManager.Instance().GetMember("solriTor", "FileNameDontMatchGroup"), Path.GetFileName(fileName), syncGroup.Name), exceptionID: "solriTor.FileNameDontMatchGroup");
+								_transport.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("solriTor", "FileNameDontMatchGroup"), Path.GetFileName(fileName), syncGroup.Name), exceptionID: "solriTor.FileNameDontMatchGroup");
 								continue;
 							}
 							try
@@ -850,7 +850,7 @@ namespace OBMETRO.SyncTransport.Realization
 						}
 						catch (Exception ex)
 						{
-							_transport.Log(LogLevel.Warning, ex.Message, ex);
+							_transport.Log(LogLevel.Warn, ex.Message, ex);
 						}
 
 						// Returns with the position saved and the start time recorded so the next
@@ -900,12 +900,12 @@ namespace OBMETRO.SyncTransport.Realization
 							}
 							catch (DataProcessingException err)
 							{
-								_transport.Log(LogLevel.Warning, err.Message, err);
+								_transport.Log(LogLevel.Warn, err.Message, err);
 							}
 							catch ( Exception ex )
 							{ //Если файл сломан (обрезан) и мы пытаемся его прочитать - упадём, поэтому цикл по чтению надо прервать
 								continueReading = false;
-								_transport.Log(LogLevel.Warning, ex.Message, ex);
+								_transport.Log(LogLevel.Warn, ex.Message, ex);
 							}
 						}
                         // After an object is exhausted the next object needs a fresh reader init
@@ -980,7 +980,7 @@ namespace OBMETRO.SyncTransport.Realization
 					_currentCountPackages = dsr.Tables[0].Rows.Count;
 					_transport.SendCountOfBOforImport(_currentCountPackages);
 
-					_transport.Log(LogLevel.Message, String.Format(ResourcesManager.Instance().GetMember("solriTor", "SyncObjectsMessage"), _currentPackageName, _currentCountPackages.ToString()));
+					_transport.Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember("solriTor", "SyncObjectsMessage"), _currentPackageName, _currentCountPackages.ToString()));
 												   
 				}
 			}
@@ -990,7 +990,7 @@ namespace OBMETRO.SyncTransport.Realization
 		private void ExecutSPBefore(string path, string skriptBefore, bool abortIfError)
 		{
 
-			_transport.Log(LogLevel.Message, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StoredProcedureBeforeStart"), _obmetroRulesGroup.ScriptBefore));
+			_transport.Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StoredProcedureBeforeStart"), _obmetroRulesGroup.ScriptBefore));
 
 			try
 			{
@@ -1002,10 +1002,10 @@ namespace OBMETRO.SyncTransport.Realization
 				if (_obmetroRulesGroup.AbortIfError)
 					throw new Exception(String.Format(ResourcesManager.Instance().GetMember("solriTor", "StoredProcedureBeforeStart"), _obmetroRulesGroup.ScriptBefore, ex.Message));
 				else
-					_transport.Log(LogLevel.Warning, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StoredProcedureBeforeStart"), _obmetroRulesGroup.ScriptBefore, ex.Message));
+					_transport.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StoredProcedureBeforeStart"), _obmetroRulesGroup.ScriptBefore, ex.Message));
 			}
 
-			_transport.Log(LogLevel.Message, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StoredProcedureBeforeFinish"), _obmetroRulesGroup.ScriptBefore, _transport.ScriptBeforeRes ? ResourcesManager.Instance().GetMember("solriTor", "StoredProcedureBeforeSuccess") : ResourcesManager.Instance().GetMember("solriTor", "StoredProcedureBeforeFail")));
+			_transport.Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StoredProcedureBeforeFinish"), _obmetroRulesGroup.ScriptBefore, _transport.ScriptBeforeRes ? ResourcesManager.Instance().GetMember("solriTor", "StoredProcedureBeforeSuccess") : ResourcesManager.Instance().GetMember("solriTor", "StoredProcedureBeforeFail")));
 		}
 
 		/// <summary>
@@ -1060,7 +1060,7 @@ namespace OBMETRO.SyncTransport.Realization
 					foreach (LoadedFile l in _loadedExistedLog)
 					{
 						if (l.Rule.Equals(_transport.GroupName, StringComparison.OrdinalIgnoreCase))
-							_transport.Log(LogLevel.Warning, String.Format(ResourcesManager.Instance().GetMember("solriTor", "FilesAlreadyLoaded"), _transport.GroupName, l.FileName, l.LastTimeWrite.ToString("yyyy-MM-dd HH:mm:ss")));
+							_transport.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("solriTor", "FilesAlreadyLoaded"), _transport.GroupName, l.FileName, l.LastTimeWrite.ToString("yyyy-MM-dd HH:mm:ss")));
 						// -1 is sent once per entry in the existing log, not once per group.
 						_transport.SendCountOfBOforImport(-1);
 					}
@@ -1412,7 +1412,7 @@ namespace OBMETRO.SyncTransport.Realization
 
         private void CheckOldFilesXML()
         {
-            _transport.Log(LogLevel.Message, ResourcesManager.Instance().GetMember("solriTor", "CleanOldFiles"));
+            _transport.Log(LogLevel.Info, ResourcesManager.Instance().GetMember("solriTor", "CleanOldFiles"));
             // filelog.xml is cleaned first and confirmationslog.xml second, each under its own
             // lock with retries.
             for (uint i = 0; i < FilelogHelper.Retries; i++)
@@ -1460,7 +1460,7 @@ namespace OBMETRO.SyncTransport.Realization
                             }
                             catch (XmlException)
                             {
-                                _transport.Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("solriTor", "CorruptedConfirmLogXml"));
+                                _transport.Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("solriTor", "CorruptedConfirmLogXml"));
                                 xmlDocumentConfirmationLog.LoadXml("<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
                                      "<confirmationslog>" +
                                        "<confirmations> " +
@@ -1519,7 +1519,7 @@ namespace OBMETRO.SyncTransport.Realization
 		private void AnalyseXmlNodeForCheckOldFiles(XmlNode rootFiles, String childNodeName, String dirName)
         {
 			//сообщение о запуске очистки старых файлов и nodeов
-            _transport.Log(LogLevel.Service, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StartCheckingXMLNodeOldFiles"), (dirName == "confirmation") ? "confirmation.xml" : "filelog.xml", childNodeName, Settings.Instance<OBMETRO.SharedInterfaces.Realization.SyncTransportSettings>().RetentionPeriod.TotalDays));
+            _transport.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StartCheckingXMLNodeOldFiles"), (dirName == "confirmation") ? "confirmation.xml" : "filelog.xml", childNodeName, Settings.Instance<OBMETRO.SharedInterfaces.Realization.SyncTransportSettings>().RetentionPeriod.TotalDays));
             XmlNode forAnalysis = rootFiles.SelectSingleNode(childNodeName);
             if (forAnalysis != null)
             {//анализ файлов в nodeе, если таковой существует
@@ -1540,7 +1540,7 @@ namespace OBMETRO.SyncTransport.Realization
                                     //срок храниения вышел удаляем
                                 {
                                     fileInfo.Delete();
-                                    _transport.Log(LogLevel.Service, String.Format(ResourcesManager.Instance().GetMember("solriTor", "OldFileDeleted"), fileInfo.FullName, Settings.Instance<OBMETRO.SharedInterfaces.Realization.SyncTransportSettings>().RetentionPeriod.TotalDays));
+                                    _transport.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("solriTor", "OldFileDeleted"), fileInfo.FullName, Settings.Instance<OBMETRO.SharedInterfaces.Realization.SyncTransportSettings>().RetentionPeriod.TotalDays));
                                     deletedList.Add(tmpNode);
 									//удаляем картинки
 
@@ -1587,7 +1587,7 @@ namespace OBMETRO.SyncTransport.Realization
                             }
                             catch
                             {
-                                _transport.Log(LogLevel.Service, dirName == "confirmation" ? "confirmation.xml" : "filelog.xml содержит ошибки.");
+                                _transport.Log(LogLevel.Debug, dirName == "confirmation" ? "confirmation.xml" : "filelog.xml содержит ошибки.");
                             }
                         }
                     }
@@ -1596,7 +1596,7 @@ namespace OBMETRO.SyncTransport.Realization
                 // ChildNodes would break the enumeration.
                 foreach (var deletedXml in deletedList)
                 {
-					_transport.Log(LogLevel.Warning, String.Format(ResourcesManager.Instance().GetMember("solriTor", "NodeHasBeenDeleted"), deletedXml.Name, dirName == "confirmation" ? m_sConfirmLogName : "filelog.xml", childNodeName + "\\" + deletedXml.Name + ".xml"), exceptionID: "solriTor.NodeHasBeenDeleted");
+					_transport.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("solriTor", "NodeHasBeenDeleted"), deletedXml.Name, dirName == "confirmation" ? m_sConfirmLogName : "filelog.xml", childNodeName + "\\" + deletedXml.Name + ".xml"), exceptionID: "solriTor.NodeHasBeenDeleted");
                     forAnalysis.RemoveChild(deletedXml);
                 }
             }
@@ -1623,11 +1623,11 @@ namespace OBMETRO.SyncTransport.Realization
                     try
                     {
 						directoryInfo.Delete();
-                    	_transport.Log(LogLevel.Message, String.Format(ResourcesManager.Instance().GetMember("solriTor", "OldDirDeleted"), directoryInfo.FullName, retentionPeriod.TotalDays));
+                    	_transport.Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember("solriTor", "OldDirDeleted"), directoryInfo.FullName, retentionPeriod.TotalDays));
                     }
 					catch (Exception exc)
 					{
-						_transport.Log(LogLevel.Warning, String.Format(ResourcesManager.Instance().GetMember("solriTor", "ErrorDeletingDir"), directoryInfo.FullName), exc);
+						_transport.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("solriTor", "ErrorDeletingDir"), directoryInfo.FullName), exc);
 					}
                 }
 		    }
@@ -1649,7 +1649,7 @@ namespace OBMETRO.SyncTransport.Realization
 														 ,"filelog.txt"
 			};
 			//сообщение о запуске очистки старых файлов
-			_transport.Log(LogLevel.Service, String.Format(
+			_transport.Log(LogLevel.Debug, String.Format(
 					ResourcesManager.Instance().GetMember("solriTor", "StartCheckingOldFilesByMask"),
 					retentionPeriod.TotalDays,
 					_transport.FileMask.Aggregate(String.Empty, (rez, fmask) => { return rez + fmask + ", "; }).Trim(',', ' ')
@@ -1658,8 +1658,9 @@ namespace OBMETRO.SyncTransport.Realization
 			if (Directory.Exists(folderPath))
 			{
 				var dirWork = new DirectoryInfo(folderPath);
-				// пропускаем служебные файлы
-				foreach (string retentionMaskIgnore in Settings.Instance<OBMETRO.SharedInterfaces.Realization.SyncTransportSettings>().GetListRetentionMaskIgnore())
+				// пропускаем служебные файлы (an empty mask, which an unset setting gives, names no
+				// file; Mono rejects it as a search pattern)
+				foreach (string retentionMaskIgnore in Settings.Instance<OBMETRO.SharedInterfaces.Realization.SyncTransportSettings>().GetListRetentionMaskIgnore().Where(mask => mask.Length > 0))
 				{
 					skipFiles.AddRange(dirWork.GetFiles(retentionMaskIgnore, SearchOption.AllDirectories).Select(file => file.Name.ToLower()));
 				}
@@ -1677,17 +1678,17 @@ namespace OBMETRO.SyncTransport.Realization
                                 // never opens them.
                                 if(list.Contains(info.FullName))
                                     list.Remove(info.FullName);
-								_transport.Log(LogLevel.Service, String.Format(ResourcesManager.Instance().GetMember("solriTor", "OldFileDeletedByMask"), info.FullName, retentionPeriod.TotalDays, fmask));
+								_transport.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("solriTor", "OldFileDeletedByMask"), info.FullName, retentionPeriod.TotalDays, fmask));
 							}
 							catch (Exception exc)
 							{
-								_transport.Log(LogLevel.Warning, String.Format(ResourcesManager.Instance().GetMember("solriTor", "ErrorDeletingFile"), info.FullName), exc);
+								_transport.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("solriTor", "ErrorDeletingFile"), info.FullName), exc);
 							}
 						}
 					}
 				}
 				//check folders and remove empty
-				_transport.Log(LogLevel.Service, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StartCheckingOldDirsByMask"), retentionPeriod.TotalDays));
+				_transport.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StartCheckingOldDirsByMask"), retentionPeriod.TotalDays));
 				CheckOldDirsByFileMask(dirWork, retentionPeriod);
 			}
 			return list;
@@ -1699,7 +1700,7 @@ namespace OBMETRO.SyncTransport.Realization
 
 		private void AnalyseTXTNodeForCheckOldFiles(String filename)
 		{
-			_transport.Log(LogLevel.Service, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StartCheckingTXTNodeOldFiles"), filename, Settings.Instance<OBMETRO.SharedInterfaces.Realization.SyncTransportSettings>().RetentionPeriod.TotalDays));
+			_transport.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StartCheckingTXTNodeOldFiles"), filename, Settings.Instance<OBMETRO.SharedInterfaces.Realization.SyncTransportSettings>().RetentionPeriod.TotalDays));
 			string deletedFiles = String.Empty;
 			try
 			{
@@ -1732,7 +1733,7 @@ namespace OBMETRO.SyncTransport.Realization
 										foreach (FileInfo file in files)
 										{
 											file.Delete();
-											_transport.Log(LogLevel.Service, String.Format(ResourcesManager.Instance().GetMember("solriTor", "OldFileDeleted"), file.FullName, Settings.Instance<OBMETRO.SharedInterfaces.Realization.SyncTransportSettings>().RetentionPeriod.TotalDays));
+											_transport.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("solriTor", "OldFileDeleted"), file.FullName, Settings.Instance<OBMETRO.SharedInterfaces.Realization.SyncTransportSettings>().RetentionPeriod.TotalDays));
 										}
 										toDelete = true;
 										dataRows.Add(row);
@@ -1756,7 +1757,7 @@ namespace OBMETRO.SyncTransport.Realization
 									{
 										String delDeclaration = row["creator"] + ";" + row["Dir"] + ";" + row["Status"];
 										String dirsToDelRow = row["creator"] + "\\" + row["Dir"];
-										_transport.Log(LogLevel.Service, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StringHasBeenDeleted"), delDeclaration, filename, dirsToDelRow));
+										_transport.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StringHasBeenDeleted"), delDeclaration, filename, dirsToDelRow));
 										dataRows.Add(row);
 									}
 								}
@@ -1823,7 +1824,7 @@ namespace OBMETRO.SyncTransport.Realization
 				if (Directory.Exists(path))
 					returnList.Add(path);
 				else
-					_transport.Log(LogLevel.Warning, String.Format(ResourcesManager.Instance().GetMember("solriTor", "DirectoryNotFind"), path));
+					_transport.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("solriTor", "DirectoryNotFind"), path));
 
 			if (attentionSync) //А если долго идущий фулл, то только необработанные последним транспортом
 				try
@@ -1847,7 +1848,7 @@ namespace OBMETRO.SyncTransport.Realization
 				{
 					_transport.Log(LogLevel.Error, ResourcesManager.Instance().GetMember("solriTor", "ErrorAnalysingFileLog"), exc);
 				}
-			_transport.Log(LogLevel.Message, String.Format(ResourcesManager.Instance().GetMember("solriTor", "AnalyseFileLogOk"), returnList.Count));
+			_transport.Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember("solriTor", "AnalyseFileLogOk"), returnList.Count));
 			return returnList;
 		}
         /// <summary>
@@ -1880,7 +1881,7 @@ namespace OBMETRO.SyncTransport.Realization
 				{
 					// A missing group file stops the scan, except for the separate register groups
 					// when SeparatedFileRegisters is on.
-					_transport.Log(LogLevel.Warning, String.Format(ResourcesManager.Instance().GetMember("solriTor", "FileNotFind"), path));//хотя бы один из файлов не найден//если хоть один файл не найден - будем читать таблицу полностью
+					_transport.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("solriTor", "FileNotFind"), path));//хотя бы один из файлов не найден//если хоть один файл не найден - будем читать таблицу полностью
 					if (_transport.SettingsGetUniqueInstance().SeparatedFileRegisters 
 						&& (syncGroup.Name.Equals("debts", StringComparison.OrdinalIgnoreCase) 
 							|| syncGroup.Name.Equals("rests", StringComparison.OrdinalIgnoreCase)
@@ -1895,7 +1896,7 @@ namespace OBMETRO.SyncTransport.Realization
 			if (attentionSync)
 			{
                 notActualFiles.AddRange(FilelogHelper.NotProcessed(_workDir, "filelog.xml", "client", false));
-				_transport.Log(LogLevel.Message, String.Format(ResourcesManager.Instance().GetMember("solriTor", "FindNotLoadFile"),notActualFiles.Count));//после попытки найти, какие файлы установлены, список не был очищен
+				_transport.Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember("solriTor", "FindNotLoadFile"),notActualFiles.Count));//после попытки найти, какие файлы установлены, список не был очищен
 			}
 
             return notActualFiles;
@@ -1931,7 +1932,7 @@ namespace OBMETRO.SyncTransport.Realization
 				_transport.Log(LogLevel.Error, ResourcesManager.Instance().GetMember("solriTor", "ErrorDuringUpdateFileLog"), exc);
 				throw;
 			}
-			_transport.Log(LogLevel.Message, ResourcesManager.Instance().GetMember("solriTor", "updateLogStatus"));
+			_transport.Log(LogLevel.Info, ResourcesManager.Instance().GetMember("solriTor", "updateLogStatus"));
 		}
 		/// <summary>
         /// Отмечает в логе загруженный файл как обработанный
@@ -1955,7 +1956,7 @@ namespace OBMETRO.SyncTransport.Realization
 			String fileName = "SyncProtocolRules_1_2_1.xml";
 			if (String.IsNullOrEmpty(syncProtocolRulesPath))
 			{
-				_transport.Log(LogLevel.Service, ResourcesManager.Instance().GetMember("solriTor", "SyncProtocolRulesNotFound"));
+				_transport.Log(LogLevel.Debug, ResourcesManager.Instance().GetMember("solriTor", "SyncProtocolRulesNotFound"));
 				// Lookup order: the given path, then the per-node config, then the shared config.
 				// If none exists, Init returns with no rules and GetSchema returns null.
 				path = String.Format("{0}{1}Config{1}{3}{1}{2}", syncBasePath, Path.DirectorySeparatorChar, fileName, _contextNodeId);
@@ -2007,7 +2008,7 @@ namespace OBMETRO.SyncTransport.Realization
                         }
                     }
                 }
-                _transport.Log(LogLevel.Service, ResourcesManager.Instance().GetMember("solriTor", "SyncProtocolFile") + path);
+                _transport.Log(LogLevel.Debug, ResourcesManager.Instance().GetMember("solriTor", "SyncProtocolFile") + path);
 
 
             }
@@ -2083,7 +2084,7 @@ namespace OBMETRO.SyncTransport.Realization
                         using (FileStream fs = new FileStream(metaDataFilePath, FileMode.Create))
                             _syncProtocolRulesMetaDataSerializer.Serialize(fs, (object)oldSprMetaData);
 
-                        this._transport.Log(LogLevel.Service, String.Format(ResourcesManager.Instance().GetMember("solriTor", "FileIsOverwritten"), metaDataFilePath));
+                        this._transport.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("solriTor", "FileIsOverwritten"), metaDataFilePath));
                     }
                     catch(Exception exc)
                     {
@@ -2546,7 +2547,7 @@ namespace OBMETRO.SyncTransport.Realization
 		/// </summary>
 		private Dictionary<String, Dictionary<String, Boolean>> ReadTXTLogsToDict(String filePathName)
 		{
-			_transport.Log(LogLevel.Service, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StartReadingFileTXT"), filePathName));
+			_transport.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StartReadingFileTXT"), filePathName));
 			if (!File.Exists(filePathName))
 				return null;
 			StreamReader reader = new StreamReader(filePathName, _transport.SettingsGetUniqueInstance().GetEncoding());
@@ -2618,7 +2619,7 @@ namespace OBMETRO.SyncTransport.Realization
 		}
 		private void WriteTXTLogsFromDict(Dictionary<String, Dictionary<String, Boolean>> dict, String filePath)
 		{
-			_transport.Log(LogLevel.Service, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StartSavingFileTXT"), filePath));
+			_transport.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StartSavingFileTXT"), filePath));
 			String textSeparator;
 			String savedTextSeparator = _transport.SettingsGetUniqueInstance().GetTXTColumnsSeparator();
 			switch (savedTextSeparator)
@@ -2677,7 +2678,7 @@ namespace OBMETRO.SyncTransport.Realization
 		/// </summary>
 		private void MergeLog_TXT(String sourcePath, String distPath)
 		{
-			_transport.Log(LogLevel.Service, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StartMergingFileTXT"), sourcePath, distPath));
+			_transport.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("solriTor", "StartMergingFileTXT"), sourcePath, distPath));
 			if ( !File.Exists( distPath ) )
 				CopyFile(sourcePath, distPath);
 			else

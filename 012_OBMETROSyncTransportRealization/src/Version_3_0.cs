@@ -126,6 +126,7 @@ namespace OBMETRO.SyncTransport.Realization
             
             // Clearing the list makes the next GetData rebuild it from filelog.xml.
             _pathList = null;
+            _confirmationFileList = null;
             return true;
         }
 
@@ -145,7 +146,7 @@ namespace OBMETRO.SyncTransport.Realization
         {
             switch (_dataFormat)
             {
-                case SyncDataFormat.TxtData:
+                case SyncDataFormat.TXT:
                     return AnalyseFileLog_Version_3_0_1_TXT(tablesArray);
                 default:
                     return AnalyseFileLog_Version_3_0_1_XML(_workDir);
@@ -231,7 +232,7 @@ namespace OBMETRO.SyncTransport.Realization
 
             string archiveFolderName = Settings.Instance<SyncTransportSettings>().ArchiveFolderName;
 
-            if (archiveCommand == ArchiveCommand.MoveToArchive)
+            if (archiveCommand == ArchiveCommand.Archive)
             {
                 if (string.IsNullOrEmpty(archiveFolderName))
                 {
@@ -304,7 +305,7 @@ namespace OBMETRO.SyncTransport.Realization
                                     {
                                         if (dirInfo.LastWriteTime < DateTime.Now.Subtract(retentionPeriod))
                                         {
-                                            if (archiveCommand == ArchiveCommand.MoveToArchive)
+                                            if (archiveCommand == ArchiveCommand.Archive)
                                             {
                                                 string workDirParent = new DirectoryInfo(_workDir).Parent.FullName;
                                                 string archiveFolderPath = CreateNewDir(workDirParent, archiveFolderName);
@@ -504,7 +505,7 @@ namespace OBMETRO.SyncTransport.Realization
                             // after the table's sync group is opened; the others are skipped.
                             if (_needInitObjRead)
                             {
-                            	if (_dataFormat == SyncDataFormat.XmlData && !string.Equals(Path.GetFileName(fileName), syncGroup.Name + ".xml", StringComparison.OrdinalIgnoreCase))
+                            	if (_dataFormat == SyncDataFormat.XML && !string.Equals(Path.GetFileName(fileName), syncGroup.Name + ".xml", StringComparison.OrdinalIgnoreCase))
                             	{
                             		continue;
                             	}
@@ -655,7 +656,7 @@ namespace OBMETRO.SyncTransport.Realization
         {
             switch (_dataFormat)
             {
-                case SyncDataFormat.TxtData:
+                case SyncDataFormat.TXT:
                     UpdateLog_TXT(fileName);
                     break;
 
@@ -764,7 +765,7 @@ namespace OBMETRO.SyncTransport.Realization
             {
                 switch (_dataFormat)
                 {
-                    case SyncDataFormat.TxtData:
+                    case SyncDataFormat.TXT:
                         objectWriter = new ObjectWriterTXT(_transport);
                         break;
                     default:
@@ -806,7 +807,7 @@ namespace OBMETRO.SyncTransport.Realization
 
             switch (_dataFormat)
             {
-                case SyncDataFormat.TxtData:
+                case SyncDataFormat.TXT:
                     return InsertToLog_3_0_1_TXT(fileNameWithoutExt);
 
                 default:
@@ -927,7 +928,7 @@ namespace OBMETRO.SyncTransport.Realization
 
             if (string.IsNullOrEmpty(sprFilePath))
             {
-                _transport.Log(LogLevel.Fatal, ResourcesManager.Instance().GetMember("solriTor", "SyncProtocolRulesNotFound"));
+                _transport.Log(LogLevel.Error, ResourcesManager.Instance().GetMember("solriTor", "SyncProtocolRulesNotFound"));
                 sprFilePath = _syncProtocolRulesFileName;
             }
 
@@ -961,7 +962,7 @@ namespace OBMETRO.SyncTransport.Realization
                         .Select(rule => rule.Objects).ToList()
                         .SelectMany(objects => objects, (objects, syncObject) => syncObject.Name).ToList();
                 }
-                _transport.Log(LogLevel.Fatal, ResourcesManager.Instance().GetMember("solriTor", "SyncProtocolFile") + syncProtocolRulesPath2);
+                _transport.Log(LogLevel.Error, ResourcesManager.Instance().GetMember("solriTor", "SyncProtocolFile") + syncProtocolRulesPath2);
             }
             catch (Exception exception)
             {
@@ -977,7 +978,7 @@ namespace OBMETRO.SyncTransport.Realization
 
             switch (_dataFormat)
             {
-                case SyncDataFormat.TxtData:
+                case SyncDataFormat.TXT:
                     _objectReader = new ObjectReaderTXT(_transport);
                     break;
 

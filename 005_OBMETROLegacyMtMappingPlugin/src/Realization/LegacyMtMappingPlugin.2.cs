@@ -1,10 +1,7 @@
-using DBReferencesService;
-using OleDbWrapper;
-using OBMETRO.LegacyMtMappingPlugin.DB;
 using OBMETRO.SharedInterfaces.Realization;
 using OBMETRO.SharedInterfaces.Specification;
 using System;
-using System.Data.OleDb;
+using LegacyMtMappingPlugin;
 using System.Linq;
 using System.Reflection;
 

@@ -1,4 +1,5 @@
 using System;
+using LegacyMtMappingPlugin;
 using System.Linq;
 using System.Linq.Expressions;
 using OBMETRO.SharedInterfaces.Specification;
@@ -63,7 +64,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 {
                     // A failing seller is logged and skipped so that the remaining sellers still
                     // convert. The log entry does not identify the row.
-                    Log(LogLevel.Exception, ResourcesManager.Instance().GetMember("caldeVex", "RefOwnJuridicalPersonsError", true));
+                    Log(LogLevel.Error, ResourcesManager.Instance().GetMember("caldeVex", "RefOwnJuridicalPersonsError", true));
                 }
             }
 
@@ -98,7 +99,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 catch
                 {
-                    Log(LogLevel.Exception, ResourcesManager.Instance().GetMember("caldeVex", "RefFirmsError", true));
+                    Log(LogLevel.Error, ResourcesManager.Instance().GetMember("caldeVex", "RefFirmsError", true));
                 }
             }
 
@@ -127,8 +128,8 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 catch
                 {
-                    Log(LogLevel.Exception, ResourcesManager.Instance().GetMember("caldeVex", "RefBuypoyintTypesError", true));
-                    Log(LogLevel.Exception, GetErrorDataDescription(t));
+                    Log(LogLevel.Error, ResourcesManager.Instance().GetMember("caldeVex", "RefBuypoyintTypesError", true));
+                    Log(LogLevel.Error, GetErrorDataDescription(t));
                 }
             }
 
@@ -164,7 +165,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 catch
                 {
-                    Log(LogLevel.Exception, ResourcesManager.Instance().GetMember("caldeVex", "RefBuyerCAgentsError", true));
+                    Log(LogLevel.Error, ResourcesManager.Instance().GetMember("caldeVex", "RefBuyerCAgentsError", true));
                 }
             }
 
@@ -202,8 +203,8 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 catch
                 {
-                    Log(LogLevel.Exception, ResourcesManager.Instance().GetMember("caldeVex", "RefPriceTypesClientsError", true));
-                    Log(LogLevel.Exception, GetErrorDataDescription(p));
+                    Log(LogLevel.Error, ResourcesManager.Instance().GetMember("caldeVex", "RefPriceTypesClientsError", true));
+                    Log(LogLevel.Error, GetErrorDataDescription(p));
                 }
             }
 
@@ -268,7 +269,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 catch
                 {
-                    Log(LogLevel.Exception, ResourcesManager.Instance().GetMember("caldeVex", "RefPriceTypesClientsError", true));
+                    Log(LogLevel.Error, ResourcesManager.Instance().GetMember("caldeVex", "RefPriceTypesClientsError", true));
                 }
             }
 
@@ -306,8 +307,8 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 catch
                 {
-                    Log(LogLevel.Exception, ResourcesManager.Instance().GetMember("caldeVex", "RefPriceTypesError", true));
-                    Log(LogLevel.Exception, GetErrorDataDescription(r));
+                    Log(LogLevel.Error, ResourcesManager.Instance().GetMember("caldeVex", "RefPriceTypesError", true));
+                    Log(LogLevel.Error, GetErrorDataDescription(r));
                 }
             }
 
@@ -346,7 +347,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 catch
                 {
-                    Log(LogLevel.Exception, ResourcesManager.Instance().GetMember("caldeVex", "RefPayTypesError", true));
+                    Log(LogLevel.Error, ResourcesManager.Instance().GetMember("caldeVex", "RefPayTypesError", true));
                 }
             }
 

@@ -1,4 +1,5 @@
 using System;
+using LegacyMtMappingPlugin;
 using System.Collections.Generic;
 using OBMETRO.LegacyMtMappingPlugin.Realization;
 using System.Linq;
@@ -155,7 +156,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 catch
                 {
-                    Log(OBMETRO.SharedInterfaces.Realization.LogLevel.ERROR, OBMETRO.SharedInterfaces.Realization.ResourcesManager.Instance().GetMember("caldeVex", "RefRouteTerritoryError", true));
+                    Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Error, OBMETRO.SharedInterfaces.Realization.ResourcesManager.Instance().GetMember("caldeVex", "RefRouteTerritoryError", true));
                 }
             }
 
@@ -285,7 +286,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
             }
             catch
             {
-                Log(OBMETRO.SharedInterfaces.Realization.LogLevel.ERROR, OBMETRO.SharedInterfaces.Realization.ResourcesManager.Instance().GetMember("caldeVex", "RefRoutesError", true));
+                Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Error, OBMETRO.SharedInterfaces.Realization.ResourcesManager.Instance().GetMember("caldeVex", "RefRoutesError", true));
             }
             return res;
         }
@@ -332,7 +333,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
             }
             catch
             {
-                Log(OBMETRO.SharedInterfaces.Realization.LogLevel.ERROR, OBMETRO.SharedInterfaces.Realization.ResourcesManager.Instance().GetMember("caldeVex", "RefDistributorsError", true));
+                Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Error, OBMETRO.SharedInterfaces.Realization.ResourcesManager.Instance().GetMember("caldeVex", "RefDistributorsError", true));
             }
             return res;
         }
@@ -370,8 +371,8 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 catch
                 {
-                    Log(OBMETRO.SharedInterfaces.Realization.LogLevel.ERROR, OBMETRO.SharedInterfaces.Realization.ResourcesManager.Instance().GetMember("caldeVex", "RefDistributorsError", true));
-                    Log(OBMETRO.SharedInterfaces.Realization.LogLevel.ERROR, GetErrorDataDescription(drow));
+                    Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Error, OBMETRO.SharedInterfaces.Realization.ResourcesManager.Instance().GetMember("caldeVex", "RefDistributorsError", true));
+                    Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Error, GetErrorDataDescription(drow));
                 }
             }
             return res;
@@ -518,8 +519,8 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 catch
                 {
-                    Log(OBMETRO.SharedInterfaces.Realization.LogLevel.ERROR, OBMETRO.SharedInterfaces.Realization.ResourcesManager.Instance().GetMember("caldeVex", "RefClassifiersError", true));
-                    Log(OBMETRO.SharedInterfaces.Realization.LogLevel.ERROR, GetErrorDataDescription(crow));
+                    Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Error, OBMETRO.SharedInterfaces.Realization.ResourcesManager.Instance().GetMember("caldeVex", "RefClassifiersError", true));
+                    Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Error, GetErrorDataDescription(crow));
                 }
             }
             return res;
@@ -557,8 +558,8 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 catch
                 {
-                    Log(OBMETRO.SharedInterfaces.Realization.LogLevel.ERROR, OBMETRO.SharedInterfaces.Realization.ResourcesManager.Instance().GetMember("caldeVex", "RefClassifierNamesError", true));
-                    Log(OBMETRO.SharedInterfaces.Realization.LogLevel.ERROR, GetErrorDataDescription(crow));
+                    Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Error, OBMETRO.SharedInterfaces.Realization.ResourcesManager.Instance().GetMember("caldeVex", "RefClassifierNamesError", true));
+                    Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Error, GetErrorDataDescription(crow));
                 }
             }
             return res;
@@ -586,12 +587,12 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
 
         /// <summary>
         /// Maps buyer ids between the 32-bit and 64-bit forms by moving the value into the upper 32
-        /// bits. Zero stays zero in both directions. The result is an int for MT3_MT2 and a long
-        /// otherwise, hence dynamic.
+        /// bits. Zero stays zero in both directions. The result is an int for ExternalToInternal (MT3
+        /// to MT2) and a long otherwise, hence dynamic.
         /// </summary>
         private dynamic ConvertBuyerId(long idBuyer)
         {
-            if (_mapMode == OBMETRO.SharedInterfaces.Specification.MappingMode.MT3_MT2)
+            if (_mapMode == OBMETRO.SharedInterfaces.Specification.MappingMode.ExternalToInternal)
             {
                 if (idBuyer != 0)
                 {
@@ -626,7 +627,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
         /// </summary>
         private dynamic ConvertBuypointId(long idBuypoint)
         {
-            if (_mapMode == OBMETRO.SharedInterfaces.Specification.MappingMode.MT3_MT2)
+            if (_mapMode == OBMETRO.SharedInterfaces.Specification.MappingMode.ExternalToInternal)
             {
                 if (idBuypoint != 0)
                 {

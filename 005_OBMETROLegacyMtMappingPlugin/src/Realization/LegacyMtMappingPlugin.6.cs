@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using OBMETRO.SharedInterfaces.Specification;
-using OBMETRO.LegacyMtMappingPlugin.Realization.Mt2DataSetTableAdapters;
 using System.Data;
 using OBMETRO.SharedInterfaces.Realization;
-using OBMETRO.LegacyMtMappingPlugin.Realization.Mt3DataSetTableAdapters;
 namespace OBMETRO.LegacyMtMappingPlugin.Realization
 {
     public partial class LegacyMtMappingPlugin : MarshalByRefObject, IMappingPlugin
@@ -70,7 +68,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
 
         private Mt3 ConvertPackageDocJournal(Mt2 mt2db, Mt3 res)
         {
-            Log(LogLevel.Trace, string.Format(
+            Log(LogLevel.Debug, string.Format(
                     ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_LogBegin"),
                     res.DocJournal.TableName));
             // Info rows carrying the all-zero GUID are the placeholder rows this plugin writes
@@ -116,7 +114,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 res.DocJournal.AddDocJournalRow(newrow);
             }
 
-            Log(LogLevel.Trace, string.Format(
+            Log(LogLevel.Debug, string.Format(
                     ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_SelectRowsFromMt3Table"),
                     mt2docs.Count(), mt2db.Info.TableName));
 
@@ -125,7 +123,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
 
         private Mt3 ConvertPackageRgRests(Mt2 mt2db, Mt3 res)
         {
-            Log(LogLevel.Trace, string.Format(
+            Log(LogLevel.Debug, string.Format(
                     ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_LogBegin"),
                     res.rgRests.TableName));
             int i = 1;
@@ -178,7 +176,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                  }
             }
 
-            Log(LogLevel.Trace, string.Format(
+            Log(LogLevel.Debug, string.Format(
                     ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_SelectRowsFromMt3Table"),
                     mt2db.StorageRests.Count, mt2db.StorageRests.TableName));
 
@@ -221,7 +219,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
 
         private Mt3 ConvertRefMessages(Mt2 mt2db, Mt3 res)
         {
-            Log(LogLevel.Trace, string.Format(
+            Log(LogLevel.Debug, string.Format(
                     ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_LogBegin"),
                     res.refMessages.TableName));
 
@@ -289,7 +287,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
             }
 
-            Log(LogLevel.Trace, string.Format(
+            Log(LogLevel.Debug, string.Format(
                     ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_SelectRowsFromMt3Table"),
                     mt2db.Messages.Count, mt2db.Messages.TableName));
             return res;
@@ -387,7 +385,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
 
         private Mt2 ConvertMt2PCO(Mt3 db3, Mt2 res)
         {
-            Log(LogLevel.Trace, string.Format(
+            Log(LogLevel.Debug, string.Format(
                     ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_LogBegin"),
                     res.PkoHead.TableName));
 
@@ -400,7 +398,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                          && dj.deleted == false
                       group new { dj, dh, dr }
                             by dj;
-            Log(LogLevel.Trace, string.Format(
+            Log(LogLevel.Debug, string.Format(
                     ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_SelectRowsFromMt3Table"),
                     pco.Count(), db3.dhReceiptCashOrder.TableName));
 
@@ -480,7 +478,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                     res = PrepareMt2Info(res, phrow.idDoc, drow.Type);
                 }
             }
-            Log(LogLevel.Trace, string.Format(
+            Log(LogLevel.Debug, string.Format(
                     ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_LogEnd"),
                     res.PkoHead.TableName));
             return res;

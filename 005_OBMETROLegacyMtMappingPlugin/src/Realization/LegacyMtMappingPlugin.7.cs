@@ -7,7 +7,6 @@ using System.Linq;
 
 using OBMETRO.SharedInterfaces.Specification;
 using OBMETRO.SharedInterfaces.Realization;
-using OBMETRO.SharedInterfaces.Realization.DB;
 
 namespace OBMETRO.LegacyMtMappingPlugin.Realization
 {
@@ -19,7 +18,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
 
         private Mt2 ConvertMt2Merch(Mt3 db3, Mt2 res)
         {
-            Log(LogLevel.Normal, String.Format(ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_LogBegin"),
+            Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_LogBegin"),
                     res.MerchHead.TableName));
             var q = from rus in
                         from rus in
@@ -36,7 +35,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                         select new { rus.dj, rus.dh, dr }
                     group rus by rus.dj into g
                     select g;
-            Log(LogLevel.Normal, String.Format(ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_SelectRowsFromMt3Table"),
+            Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_SelectRowsFromMt3Table"),
                     q.Count(), db3.dhMerchandise.TableName));
             foreach (var res3 in q)
             {
@@ -111,7 +110,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 res = PrepareMt2Info(res, merchheadrow.idDoc, docrow.Type);
             }
 
-            Log(LogLevel.Normal, String.Format(ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_LogEnd"),
+            Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_LogEnd"),
                                          res.MerchHead.TableName));
             return res;
         }
@@ -123,7 +122,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
 
         private Mt2 ConvertMt2Invoices(Mt3 db3, Mt2 res)
         {
-            Log(LogLevel.Normal, String.Format(ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_LogBegin"),
+            Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_LogBegin"),
                     res.RNBPHead.TableName));
             // This uses the same selection and grouping as the merchandising query, but over sales
             // headers and rows.
@@ -142,7 +141,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                         select new { rus.dj, rus.dh, dr }
                     group rus by rus.dj into g
                     select g;
-            Log(LogLevel.Normal, String.Format(ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_SelectRowsFromMt3Table"),
+            Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_SelectRowsFromMt3Table"),
                     q.Count(), db3.dhSales.TableName));
             foreach (var res3 in q)
             {
@@ -285,7 +284,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
 
                 res = PrepareMt2Info(res, rnbpheadrow.idDoc, docrow.Type);
             }
-            Log(LogLevel.Normal, String.Format(ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_LogEnd"),
+            Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember("caldeVex", "ConvertMt2Table_LogEnd"),
                                     res.RNBPHead.TableName));
             return res;
         }

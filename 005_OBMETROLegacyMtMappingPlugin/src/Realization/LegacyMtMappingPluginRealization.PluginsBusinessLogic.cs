@@ -1,4 +1,5 @@
 using System;
+using LegacyMtMappingPlugin;
 using System.Data;
 using System.Linq;
 using OBMETRO.SharedInterfaces.Specification;
@@ -199,7 +200,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 else
                 {
-                    Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("caldeVex", "AllowChangeRouteError", true));
+                    Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("caldeVex", "AllowChangeRouteError", true));
                 }
                 #endregion
                 #region OrgStructure_Right_AllowSaveLimitOutDoc
@@ -219,7 +220,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 else
                 {
-                    Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("caldeVex", "AllowSaveLimitOutDocError", true));
+                    Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("caldeVex", "AllowSaveLimitOutDocError", true));
                 }
                 #endregion
                 #region OrgStructure_Right_BeginWorkPDAWithAgentWorkDayDoc
@@ -239,7 +240,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 else
                 {
-                    Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("caldeVex", "BeginWorkPDAWithAgentWorkDayDocError", true));
+                    Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("caldeVex", "BeginWorkPDAWithAgentWorkDayDocError", true));
                 }
                 #endregion
                 #region OrgStructure_Right_CheckPreOrderSumOnUpLimitDebt
@@ -259,7 +260,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 else
                 {
-                    Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("caldeVex", "CheckPreOrderSumOnUpLimitDebtError", true));
+                    Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("caldeVex", "CheckPreOrderSumOnUpLimitDebtError", true));
                 }
                 #endregion
                 #region OrgStructure_Right_ForbidSavePreOrdWithUpLimitDebt
@@ -279,7 +280,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 else
                 {
-                    Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("caldeVex", "ForbidSavePreOrdWithUpLimitDebtError", true));
+                    Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("caldeVex", "ForbidSavePreOrdWithUpLimitDebtError", true));
                 }
                 #endregion
                 #region OrgStructure_Right_LoadGoodAtExceedLimit
@@ -299,7 +300,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 else
                 {
-                    Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("caldeVex", "LoadGoodAtExceedLimitError", true));
+                    Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("caldeVex", "LoadGoodAtExceedLimitError", true));
                 }
                 #endregion
                 #region OrgStructure_Right_ShowAllGoodsGroup
@@ -319,7 +320,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 else
                 {
-                    Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("caldeVex", "ShowAllGoodsGroupError", true));
+                    Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("caldeVex", "ShowAllGoodsGroupError", true));
                 }
                 #endregion
                 #region OrgStructure_Right_StartBuyPointPDAUseStartButton
@@ -339,7 +340,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 else
                 {
-                    Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("caldeVex", "StartBuyPointPDAUseStartButtonError", true));
+                    Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("caldeVex", "StartBuyPointPDAUseStartButtonError", true));
                 }
                 #endregion
                 #region OrgStructure_Right_UseCamera
@@ -359,7 +360,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 else
                 {
-                    Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("caldeVex", "UseCameraError", true));
+                    Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("caldeVex", "UseCameraError", true));
                 }
                 #endregion
                 #region OrgStructure_Right_WorkAddAttributes
@@ -383,7 +384,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
                 else
                 {
-                    Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("caldeVex", "WorkAddAttributesError", true));
+                    Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("caldeVex", "WorkAddAttributesError", true));
                 }
                 #endregion
             }

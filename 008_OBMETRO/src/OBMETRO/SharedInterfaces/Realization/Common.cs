@@ -1150,7 +1150,9 @@ namespace OBMETRO.SharedInterfaces.Realization
 
         public ObmetroProcess(Task task_, string routeId, ulong session, Version mtVersion):this()
         {
-            StartInfo.FileName = "obmetro_Client.exe";
+            // The client beside the running program, as Windows finds it; Mono looks a bare name
+            // up only on the PATH.
+            StartInfo.FileName = ObmetroHelper.GetConfigPath("obmetro_Client.exe");
             // UseShellExecute must be false both to redirect standard error and to set environment
             // variables.
             StartInfo.UseShellExecute = false;
