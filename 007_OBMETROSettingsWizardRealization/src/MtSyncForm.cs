@@ -35,7 +35,7 @@ namespace OBMETRO.SettingsWizard.Realization
 		public MtSyncForm()
 		{
 			InitializeComponent();
-			this.Text = ResourcesManager.Instance().GetMember(LocalizationObject);
+			this.Text = ResourcesManager.Instance().GetMember(LocalizationObject, null);
 			// Must follow InitializeComponent, because the button is created on the wizard.
 			CreateButtonForCheckConnection();
 		}
@@ -211,7 +211,7 @@ namespace OBMETRO.SettingsWizard.Realization
 			cmbArchiveCommand.Properties.EditValueChanged += syncSettingsChanged;
 
 			//Имя папки для сохранения архивируемых данных
-			btnArchiveFolderName.Text = Path.Combine(btnSyncFolderPath.Text, _syncSettings.ArchiveFolderName);
+			btnArchiveFolderName.Text = Path.Combine(_syncSettings.Path ?? String.Empty, _syncSettings.ArchiveFolderName);
 			btnArchiveFolderName.TextChanged += syncSettingsChanged;
 			btnArchiveFolderName.ButtonClick += btnArchiveFolderName_ButtonClick;
 
@@ -318,7 +318,7 @@ namespace OBMETRO.SettingsWizard.Realization
 			// EditValue is null before the data source is bound, and then no visibility is
 			// changed.
 			if (cmbArchiveCommand.EditValue == null) return;
-			if ((ArchiveCommand)cmbArchiveCommand.EditValue == ArchiveCommand.Move)
+			if ((ArchiveCommand)cmbArchiveCommand.EditValue == ArchiveCommand.Archive)
 			{
 				btnArchiveFolderName.Visible = true;
 				lblArchiveFolderName.Visible = true;
@@ -327,7 +327,7 @@ namespace OBMETRO.SettingsWizard.Realization
 				lblDays.Visible = true;
 				lblRetentionPeriod.Text = ResourcesManager.Instance().GetMember(LocalizationObject, "lblArchivePeriod", true);
 			}
-			else if ((ArchiveCommand)cmbArchiveCommand.EditValue == ArchiveCommand.Remove)
+			else if ((ArchiveCommand)cmbArchiveCommand.EditValue == ArchiveCommand.Delete)
 			{
 				btnArchiveFolderName.Visible = false;
 				lblArchiveFolderName.Visible = false;
@@ -336,7 +336,7 @@ namespace OBMETRO.SettingsWizard.Realization
 				lblDays.Visible = true;
 				lblRetentionPeriod.Text = ResourcesManager.Instance().GetMember(LocalizationObject, "lblDeletePeriod", true);
 			}
-			else if ((ArchiveCommand)cmbArchiveCommand.EditValue == ArchiveCommand.NoAction)
+			else if ((ArchiveCommand)cmbArchiveCommand.EditValue == ArchiveCommand.None)
 			{
 				btnArchiveFolderName.Visible = false;
 				lblArchiveFolderName.Visible = false;
@@ -379,11 +379,11 @@ namespace OBMETRO.SettingsWizard.Realization
 
 			this.rgUTVersion.Properties.Items.AddRange(new[]
 				{
-					new DevExpress.XtraEditors.Controls.RadioGroupItem(TradeManagementVersion.ut_11, "1С Управление торговлей 11"),
-					new DevExpress.XtraEditors.Controls.RadioGroupItem(TradeManagementVersion.ut_10_3, "1С Управление торговлей 10.3"),
+					new DevExpress.XtraEditors.Controls.RadioGroupItem(TradeManagementVersion.V_11, "1С Управление торговлей 11"),
+					new DevExpress.XtraEditors.Controls.RadioGroupItem(TradeManagementVersion.V_10_3, "1С Управление торговлей 10.3"),
 				});
 
-			this.rgUTVersion.EditValue = TradeManagementVersion.ut_11;
+			this.rgUTVersion.EditValue = TradeManagementVersion.V_11;
 
 			foreach (DevExpress.XtraEditors.Controls.RadioGroupItem item in this.rgUTVersion.Properties.Items)
 			{
@@ -461,7 +461,7 @@ namespace OBMETRO.SettingsWizard.Realization
 
 			// V_OTHER is always added last, so the list is never empty. Index 0 is 8.1 if found,
 			// else 8.2, else V_OTHER.
-			avilableASVersions.Add(AccountSystemVersion.V_OTHER, ResourcesManager.Instance().GetMember(LocalizationObject, "AccountSystemVersion_V_7_7"));
+			avilableASVersions.Add(AccountSystemVersion.V_7_7, ResourcesManager.Instance().GetMember(LocalizationObject, "AccountSystemVersion_V_7_7"));
 
 			this.cmbAsVersions.Properties.DataSource = new BindingSource(avilableASVersions, null);
 			this.cmbAsVersions.Properties.DisplayMember = "Value";
@@ -483,9 +483,9 @@ namespace OBMETRO.SettingsWizard.Realization
 			}
 
 			Dictionary<SettingsAction, string> actionList = new Dictionary<SettingsAction, string>();
-			actionList.Add(SettingsAction.UseNewSetting, "Использовать указанные настройки");
-			actionList.Add(SettingsAction.NoChange, "Не менять настройки");
-			actionList.Add(SettingsAction.NoAS, "Нет связи с УС");
+			actionList.Add(SettingsAction.UseSettings, "Использовать указанные настройки");
+			actionList.Add(SettingsAction.DoNothing, "Не менять настройки");
+			actionList.Add(SettingsAction.ClearSettings, "Нет связи с УС");
 
 			this.cmbSettingAction.Properties.DataSource = new BindingSource(actionList, null);
 			this.cmbSettingAction.Properties.DisplayMember = "Value";
@@ -520,12 +520,12 @@ namespace OBMETRO.SettingsWizard.Realization
 			// NoChange returns before anything else, so the MT version, the replication address,
 			// the schedule folder and the service restart are all skipped too, even when those
 			// fields were edited.
-			if ((SettingsAction)this.cmbSettingAction.EditValue == SettingsAction.NoChange)
+			if ((SettingsAction)this.cmbSettingAction.EditValue == SettingsAction.DoNothing)
 			{
 				return;
 			}
 
-			if ((SettingsAction)this.cmbSettingAction.EditValue == SettingsAction.NoAS)
+			if ((SettingsAction)this.cmbSettingAction.EditValue == SettingsAction.ClearSettings)
 			{
 				// With no accounting system, both the exchange file path and the queue name are
 				// cleared, so the scheduler is left with no connection.
@@ -543,7 +543,7 @@ namespace OBMETRO.SettingsWizard.Realization
 				_shedulerSettings.TimeoutASexchange = (int)TimeSpan.FromMinutes(Convert.ToDouble(this.spinTimeoutExchangeWithAC.Value)).TotalSeconds;
 				_shedulerSettings.QueuePath = String.Empty;
 			}
-			else if (((AccountSystemVersion)this.cmbAsVersions.EditValue == AccountSystemVersion.V_OTHER))
+			else if (((AccountSystemVersion)this.cmbAsVersions.EditValue == AccountSystemVersion.V_7_7))
 			{
 				AccountSystemUtils.DeleteLastExchangeSettings();
 				_shedulerSettings.QueuePath = this.txtQueuePath.Text;
@@ -560,7 +560,7 @@ namespace OBMETRO.SettingsWizard.Realization
 			}
 
 			_shedulerSettings.BaseAddress = this.txtObmetroServicePath.Text;
-			_shedulerSettings.MtTaskShedulePath = btnMtShedulePath.EditValue.ToString();
+			_shedulerSettings.MtTaskShedulePath = Convert.ToString(btnMtShedulePath.EditValue);
 			_shedulerSettings.Save();
 
 
@@ -655,10 +655,10 @@ namespace OBMETRO.SettingsWizard.Realization
 				// Если последних настроек нет, то пробуем сделать запись "Нет связи с УС"
 				if (!String.IsNullOrEmpty(_shedulerSettings.QueuePath))
 				{
-					this.cmbAsVersions.EditValue = AccountSystemVersion.V_OTHER;
+					this.cmbAsVersions.EditValue = AccountSystemVersion.V_7_7;
 					return;
 				}
-				this.cmbSettingAction.EditValue = SettingsAction.NoAS;
+				this.cmbSettingAction.EditValue = SettingsAction.ClearSettings;
 				return;
 			}
 
@@ -717,7 +717,7 @@ namespace OBMETRO.SettingsWizard.Realization
 				this.txtUserName.CausesValidation = true;
 				this.txtQueuePath.CausesValidation = false;
 			}
-			else if ((AccountSystemVersion)(this.cmbAsVersions.EditValue) == AccountSystemVersion.V_OTHER)
+			else if ((AccountSystemVersion)(this.cmbAsVersions.EditValue) == AccountSystemVersion.V_7_7)
 			{
 				this.tlpDbConnection.Visible = false;
 				this.tlpQueueSettings.Visible = true;
@@ -731,7 +731,7 @@ namespace OBMETRO.SettingsWizard.Realization
 
 		private void cmbSettingAction_EditValueChanged(object sender, EventArgs e)
 		{
-			if ((SettingsAction)this.cmbSettingAction.EditValue == SettingsAction.UseNewSetting)
+			if ((SettingsAction)this.cmbSettingAction.EditValue == SettingsAction.UseSettings)
 			{
 				this.cmbAsVersions.Visible = true;
 				// Called directly to restore the panels of the version already selected.
@@ -773,7 +773,7 @@ namespace OBMETRO.SettingsWizard.Realization
 			if ((AccountSystemVersion)this.cmbAsVersions.EditValue == AccountSystemVersion.V_8_1)
 			{
 				result = _db_8_1_ConnSettings.Find(s => s.Path.Equals(this.cmbDbSettings.EditValue.ToString(), StringComparison.OrdinalIgnoreCase));
-				result.TMVersion = TradeManagementVersion.ut_10_3; // нет возможности выбрать версию УТ, поэтому всегда 1С 10.3
+				result.TMVersion = TradeManagementVersion.V_10_3; // нет возможности выбрать версию УТ, поэтому всегда 1С 10.3
 			}
 			else if ((AccountSystemVersion)this.cmbAsVersions.EditValue == AccountSystemVersion.V_8_2)
 			{

@@ -63,7 +63,8 @@ namespace OBMETRO.Sheduler
         /// </summary>
         public bool ExecuteTask()
         {
-            StartTask();
+            if (!StartTask())
+                return false;
             _process.WaitForExit();
             return ProcessSucceed;
         }
@@ -90,7 +91,7 @@ namespace OBMETRO.Sheduler
 
             // Only one mass-transfer agent may run per context; a second request kills the
             // processes of this context and group instead of starting.
-            if (_det == DEMode.MassTransfer)
+            if (_det == DEMode.SynchronizationMT)
             {
                 if (MTRequests.Contains(_contextId))
                 {
@@ -98,12 +99,12 @@ namespace OBMETRO.Sheduler
                     ProcessManager.Instance.KillByContext(new TaskContext(_contextId,TaskWrapper.Task.groupName));
                     return false;
                 }
-                if (TaskWrapper.Task.action == ActionType.Send)
+                if (TaskWrapper.Task.action == ActionType.send)
                 {
                     LogDataExchangeAudit audit = null;
                     if (ObmetroHelper.MtExchangeType == ObmetroHelper.MTExchangeType.NetEnv)
                     {
-                        audit = MtExhangeUtils.CreateAndSendLogAudit(AuditEventType.MassTransferConfiguration, _contextId.ToString(), ActionType.Send);
+                        audit = MtExhangeUtils.CreateAndSendLogAudit(AuditEventType.Audit_Type_Chicago_to_MT_Auto, _contextId.ToString(), ActionType.send);
                     }
                     MtDatatKeeper.AddTaskData(TaskWrapper.Task, _contextId);
                     // Exit code -206 keeps the queued task data so the send can be retried once
@@ -223,7 +224,7 @@ namespace OBMETRO.Sheduler
 
                 // After a receive, a sender queued for the same node is woken, and handed this
                 // group, once its slot is free.
-                if (e.DET == DEMode.Input && e.action == ActionType.Get)
+                if (e.DET == DEMode.Synchronization && e.action == ActionType.get)
                 {
                     long contextNodeId = Convert.ToInt64(e.ContextNodeID.First().ContextNodeID);
                     bool lockTaken = false;

@@ -73,7 +73,7 @@ namespace OBMETRO.Sheduler
             LogDataExchangeAudit exchangeLog = null;
             try
             {
-                SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "DexOnlineRequest"), thisSession, status, folderIn, folderOut, loginId));
+                SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "DexOnlineRequest"), thisSession, status, folderIn, folderOut, loginId));
                 //Если данный тип запроса contextText = DIFFERENCE или FULL_DOWNLOAD, и обрабатывается другой запрос с контекстом dexBefore или difference,
                 //то необходимо ждать его окончания перед текущим запросом и копировать результаты предыдущего запроса во фронт - контроллер.
                 if (ProcessNextRequestOnConnectionInterrupt(ExchangeType.Difference, thisSession, loginId, folderOut, folderIn, status))
@@ -97,7 +97,7 @@ namespace OBMETRO.Sheduler
                 {
                     case "TRANSACTION_BEGIN":
                         {
-                            task.action = ActionType.STATUS_BEGIN;
+                            task.action = ActionType.get;
                             break;
                         }
                     // TRANSACTION_END and TRANSACTION_FAILED only forward the status (and for END
@@ -124,12 +124,12 @@ namespace OBMETRO.Sheduler
                         }
                     case "STATUS_END":
                         {
-                            task.action = ActionType.STATUS_END;
+                            task.action = ActionType.send_end;
                             break;
                         }
                     case "STATUS_FAILED":
                         {
-                            task.action = ActionType.STATUS_FAILED;
+                            task.action = ActionType.send_fail;
                             break;
                         }
                     // Any other status is ignored and returns without error.
@@ -138,13 +138,13 @@ namespace OBMETRO.Sheduler
                 }
                 if (ObmetroHelper.MtExchangeType == ObmetroHelper.MTExchangeType.Chicago)
                 {
-                    exchangeLog = MtExhangeUtils.CreateAndSendLogAudit(AuditEventType.MobileToServerMt3ExchangeStart, loginId, task.action);
+                    exchangeLog = MtExhangeUtils.CreateAndSendLogAudit(AuditEventType.Audit_Type_MT_to_Chicago_Online_Res, loginId, task.action);
                 }
                 task.creatorId = 0;
                 task.FromDate = DateTime.Now.AddMinutes(1);
                 task.ToDate = task.FromDate;
                 task.period = new Period();
-                task.period.periodicity = Periodicity.Once;
+                task.period.periodicity = Periodicity.once;
                 task.period.writeOnceTime(System.DateTime.Now);
                 task.isRemoute = false;
                 if (clientVersion != null)
@@ -155,7 +155,7 @@ namespace OBMETRO.Sheduler
                 }
                 // Version 2.0 imports an upload into a fresh random temp folder; the result is
                 // copied back into the input folder after the task.
-                if ((task.action == ActionType.STATUS_BEGIN) && (_mtVersion == "2.0") && !String.IsNullOrEmpty(folderIn))
+                if ((task.action == ActionType.get) && (_mtVersion == "2.0") && !String.IsNullOrEmpty(folderIn))
                 {
                     task.groupType = "SynchronizationSTDB";
                     task.inpath = folderIn;
@@ -163,7 +163,7 @@ namespace OBMETRO.Sheduler
                     // the system one.
                     if (ObmetroHelper.GetTempPath().Equals(Path.GetTempPath()))
                     {
-                        SheduleWorker.Log(LogLevel.WARNING, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorGetTempPath"), ObmetroHelper.GetTempPath()));
+                        SheduleWorker.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorGetTempPath"), ObmetroHelper.GetTempPath()));
                     }
                     task.outpath = ObmetroHelper.GetTempPath() + Path.GetRandomFileName();
                     Directory.CreateDirectory(task.outpath);
@@ -194,7 +194,7 @@ namespace OBMETRO.Sheduler
                 // Only the Chicago mode of version 3.0 starts the import without waiting, so that
                 // the export can run at the same time in sendHandler; every other case waits for
                 // the task to finish.
-                if (status == "TRANSACTION_BEGIN" && (ObmetroHelper.MtExchangeType == ObmetroHelper.MTExchangeType.Chicago) && (task.action == ActionType.STATUS_BEGIN) && _mtVersion == "3.0")
+                if (status == "TRANSACTION_BEGIN" && (ObmetroHelper.MtExchangeType == ObmetroHelper.MTExchangeType.Chicago) && (task.action == ActionType.get) && _mtVersion == "3.0")
                 {
                     createdSyncFolders = true;
                     // Sync data for this login is cleared before the import and again in finally,
@@ -203,7 +203,7 @@ namespace OBMETRO.Sheduler
                     procGet = Task.AsyncTask(task, loginId, thisSession, task.MTVersion, ProcessExited);
                     if (procGet == null)
                     {
-                        throw new FaultException(ResourcesManager.Instance().GetMember(ObmetroErrorCode.UnknownError));
+                        throw new FaultException(ResourcesManager.Instance().GetMember(ObmetroErrorCode.UndefinedError));
                     }
                 }
                 else
@@ -216,7 +216,7 @@ namespace OBMETRO.Sheduler
                     }
                 }
                 // For BEGIN the uploaded package is logged, for other actions the produced one.
-                MtPackageLogger.Instance.LogPackage(loginId, task.action == ActionType.STATUS_BEGIN ? task.inpath : task.outpath);
+                MtPackageLogger.Instance.LogPackage(loginId, task.action == ActionType.get ? task.inpath : task.outpath);
                 if (task.groupType == "SynchronizationSTDB")
                 {
                     // Version 2.0 replaces the upload with the processed result: the input folder
@@ -255,7 +255,7 @@ namespace OBMETRO.Sheduler
                 {
                     MtExhangeUtils.LogFailExchange(exchangeLog, loginId, ex.Message);
                 }
-                SheduleWorker.Log(LogLevel.ERROR, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "DexOnlineError"), thisSession, status, folderIn, folderOut, loginId, ex.Message));
+                SheduleWorker.Log(LogLevel.Error, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "DexOnlineError"), thisSession, status, folderIn, folderOut, loginId, ex.Message));
                 throw new FaultException(string.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "DexOnlineError"), thisSession, status, folderIn, folderOut, loginId, ex.Message));
             }
             finally
@@ -296,7 +296,7 @@ namespace OBMETRO.Sheduler
                 {
                     try
                     {
-                        SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "DexAfterUploadRequest"), thisSession, FolderIn, loginID));
+                        SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "DexAfterUploadRequest"), thisSession, FolderIn, loginID));
                         if (MTRequests.Contains(loginID))
                         {
                             throw new FaultException(String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorCantRunMoreThanOneRequestWithSameContext"), thisSession));
@@ -309,7 +309,7 @@ namespace OBMETRO.Sheduler
                         task.FromDate = DateTime.Now.AddMinutes(1);
                         task.ToDate = task.FromDate;
                         task.period = new Period();
-                        task.period.periodicity = Periodicity.Once;
+                        task.period.periodicity = Periodicity.once;
                         task.period.writeOnceTime(System.DateTime.Now);
                         task.isRemoute = false;
                         task.groupType = "SynchronizationSTDB";
@@ -320,7 +320,7 @@ namespace OBMETRO.Sheduler
                         // Input and output are the same folder, so the upload is processed in
                         // place.
                         task.outpath = FolderIn;
-                        task.action = ActionType.STATUS_BEGIN;
+                        task.action = ActionType.get;
                         task.exitHandler = emptyHandler;
                         int retCode = Task.WaitTask(task, loginID, thisSession, null, ProcessTimeout);
                         if (retCode != 0)
@@ -330,13 +330,13 @@ namespace OBMETRO.Sheduler
                     }
                     catch (FaultException fe)
                     {
-                        SheduleWorker.Log(LogLevel.ERROR, fe.Message);
+                        SheduleWorker.Log(LogLevel.Error, fe.Message);
                         throw;
                     }
                     catch (Exception e)
                     {
                         string msg = String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "DexAfterUploadError"), thisSession, FolderIn, loginID, e.Message);
-                        SheduleWorker.Log(LogLevel.ERROR, msg);
+                        SheduleWorker.Log(LogLevel.Error, msg);
                         throw new FaultException(msg);
                     }
                 }
@@ -363,7 +363,7 @@ namespace OBMETRO.Sheduler
             bool marked = false;
             try
             {
-                SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "DexBeforeDownloadRequest"), thisSession, folderIn, folderOut, loginId));
+                SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "DexBeforeDownloadRequest"), thisSession, folderIn, folderOut, loginId));
                 //Если данный тип запроса contextText = DIFFERENCE или FULL_DOWNLOAD, и обрабатывается другой запрос с контекстом dexBefore или difference,
                 //то необходимо ждать его окончания перед текущим запросом и копировать результаты предыдущего запроса во фронт - контроллер.
                 if (ProcessNextRequestOnConnectionInterrupt(ExchangeType.FullDownload, thisSession, loginId, folderOut))
@@ -382,16 +382,16 @@ namespace OBMETRO.Sheduler
                 {
                     if (ObmetroHelper.MtExchangeType == ObmetroHelper.MTExchangeType.Chicago)
                     {
-                        exchangeLog = MtExhangeUtils.CreateAndSendLogAudit(AuditEventType.ServerToMobileMt3ExchangeStart, loginId, ActionType.STATUS_FULL);
+                        exchangeLog = MtExhangeUtils.CreateAndSendLogAudit(AuditEventType.Audit_Type_Chicago_to_MT_Manual, loginId, ActionType.full_send);
                     }
                     Task task = new Task();
                     task.creatorId = 0;
-                    task.action = ActionType.STATUS_FULL;
+                    task.action = ActionType.full_send;
                     task.exitHandler = emptyHandler;
                     task.FromDate = DateTime.Now.AddMinutes(1);
                     task.ToDate = task.FromDate;
                     task.period = new Period();
-                    task.period.periodicity = Periodicity.Once;
+                    task.period.periodicity = Periodicity.once;
                     task.period.writeOnceTime(System.DateTime.Now);
                     task.isRemoute = false;
                     task.groupType = "SynchronizationMT";
@@ -420,7 +420,7 @@ namespace OBMETRO.Sheduler
                 {
                     MtExhangeUtils.LogFailExchange(exchangeLog, loginId, ex.Message);
                 }
-                SheduleWorker.Log(LogLevel.ERROR, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "DexBeforeDownloadError"), thisSession, folderIn, folderOut, loginId, ex.Message));
+                SheduleWorker.Log(LogLevel.Error, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "DexBeforeDownloadError"), thisSession, folderIn, folderOut, loginId, ex.Message));
                 throw new FaultException(String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "DexBeforeDownloadError"), thisSession, folderIn, folderOut, loginId, ex.Message));
             }
             finally
@@ -452,7 +452,7 @@ namespace OBMETRO.Sheduler
                 // mode.
                 MTRequests.Register(request.LoginID, ExchangeType.FullDownloadComplete, true, null);
                 marked = true;
-                SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "DexAfterDownloadRequest"), thisSession, request.LoginID));
+                SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "DexAfterDownloadRequest"), thisSession, request.LoginID));
                 RunTaskForSendEnd(request.LoginID, thisSession, false);
             }
             catch (Exception ex)
@@ -492,7 +492,7 @@ namespace OBMETRO.Sheduler
             String sessionId = String.Empty;
             if (ObmetroHelper.MtExchangeType == ObmetroHelper.MTExchangeType.Xml)
             {
-                SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ASTransformEnd"), session, login));
+                SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ASTransformEnd"), session, login));
                 // With the external tool configured it is run first, with the login and action as
                 // arguments; only if it does not finish in time is the message queue tried.
                 if (_outerASexchange)
@@ -508,27 +508,27 @@ namespace OBMETRO.Sheduler
                             conv.StartInfo.WorkingDirectory = spawn;
                         }
                         conv.Start();
-                        SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "StartRequestExtCommand"), session, _pathASexchange, login, conv.Id));
+                        SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "StartRequestExtCommand"), session, _pathASexchange, login, conv.Id));
                         // The tool's timeout is set in seconds; 120 gives a 120000 ms wait. The
                         // tool's exit code is not checked: finishing in time counts as success.
                         if (conv.WaitForExit(_timeoutASexchange * 1000))
                         {
                             success = true;
-                            SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "EndRequestExtCommand"), session));
+                            SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "EndRequestExtCommand"), session));
                         }
                         else
                         {
-                            SheduleWorker.Log(LogLevel.WARNING, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "TimeoutExtCommand"), session));
+                            SheduleWorker.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "TimeoutExtCommand"), session));
                             if (!conv.HasExited)
                             {
                                 conv.Kill();
-                                SheduleWorker.Log(LogLevel.WARNING, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "TimeoutCommandKilled"), session));
+                                SheduleWorker.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "TimeoutCommandKilled"), session));
                             }
                         }
                     }
                     catch (Exception ex)
                     {
-                        SheduleWorker.Log(LogLevel.ERROR, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorExtCommand"), session, ex.Message));
+                        SheduleWorker.Log(LogLevel.Error, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorExtCommand"), session, ex.Message));
                         throw new FaultException(String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorExtCommand"), session, ex.Message));
                     }
                 }
@@ -544,7 +544,7 @@ namespace OBMETRO.Sheduler
                             // outside version 2.0, otherwise the task's output folder; a full
                             // download is sent as REQUEST_DOWNLOAD and everything else as
                             // TRANSACTION_BEGIN.
-                            msg = new Message(login, etask.inpath, (ObmetroHelper.MtExchangeType == ObmetroHelper.MTExchangeType.Xml && _mtVersion != "2.0") ? (_ASexchangePath + '\\' + etask.ContextNodeID[0].ContextNodeID.ToString()) : etask.outpath, action == ActionType.STATUS_FULL ? "REQUEST_DOWNLOAD" : "TRANSACTION_BEGIN", new TimeSpan(0, 0, _queueTimeout));
+                            msg = new Message(login, etask.inpath, (ObmetroHelper.MtExchangeType == ObmetroHelper.MTExchangeType.Xml && _mtVersion != "2.0") ? (_ASexchangePath + '\\' + etask.ContextNodeID[0].ContextNodeID.ToString()) : etask.outpath, action == ActionType.full_send ? "REQUEST_DOWNLOAD" : "TRANSACTION_BEGIN", new TimeSpan(0, 0, _queueTimeout));
                             // The queue's session id is kept so that any failure notice sent back
                             // below refers to the same session, and so that it can be stored for
                             // the login once the send is done.
@@ -554,7 +554,7 @@ namespace OBMETRO.Sheduler
                             if (mq == null)
                             {
                                 success = false;
-                                SheduleWorker.Log(LogLevel.ERROR, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueNotAvail"), session, _queuePath));
+                                SheduleWorker.Log(LogLevel.Error, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueNotAvail"), session, _queuePath));
                                 // Version 2.0 logs queue failures and goes on; every other version
                                 // turns them into a fault for the client.
                                 if (_mtVersion != "2.0")
@@ -567,7 +567,7 @@ namespace OBMETRO.Sheduler
                                 if (!mq.Add(msg))
                                 {
                                     success = false;
-                                    SheduleWorker.Log(LogLevel.ERROR, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueBusy"), session, _queuePath));
+                                    SheduleWorker.Log(LogLevel.Error, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueBusy"), session, _queuePath));
                                     if (_mtVersion != "2.0")
                                     {
                                         throw new FaultException(String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueBusy"), session, _queuePath));
@@ -575,12 +575,12 @@ namespace OBMETRO.Sheduler
                                 }
                                 else
                                 {
-                                    SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueRequestSent"), session, _queuePath, msg.ToString()));
+                                    SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueRequestSent"), session, _queuePath, msg.ToString()));
                                     String answer = mq.WaitResponse(msg);
                                     if ((answer == null) || (answer.Length == 0))
                                     {
                                         success = false;
-                                        SheduleWorker.Log(LogLevel.ERROR, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueEmptyAnswer"), session, _queuePath, msg.ToString()));
+                                        SheduleWorker.Log(LogLevel.Error, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueEmptyAnswer"), session, _queuePath, msg.ToString()));
                                         // On an empty answer a TRANSACTION_FAILED message with the
                                         // same session is sent so that the other side can drop the
                                         // transaction.
@@ -596,7 +596,7 @@ namespace OBMETRO.Sheduler
                                     }
                                     else
                                     {
-                                        SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueAnswered1"), session, _queuePath, answer));
+                                        SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueAnswered1"), session, _queuePath, answer));
                                         if (answer == "ANSWER=SUCCESS")
                                         {
                                             // A success answer counts only if the output folder
@@ -604,7 +604,7 @@ namespace OBMETRO.Sheduler
                                             if (!Directory.Exists(msg.Outbox))
                                             {
                                                 success = false;
-                                                SheduleWorker.Log(LogLevel.ERROR, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueAnswered2"), session, _queuePath, msg.Outbox));
+                                                SheduleWorker.Log(LogLevel.Error, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueAnswered2"), session, _queuePath, msg.Outbox));
                                                 msg.Status = "TRANSACTION_FAILED";
                                                 msg.Inbox = null;
                                                 msg.Outbox = null;
@@ -621,7 +621,7 @@ namespace OBMETRO.Sheduler
                                                 if (files.Length == 0)
                                                 {
                                                     success = false;
-                                                    SheduleWorker.Log(LogLevel.ERROR, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueExportEmpty"), session, msg.Outbox));
+                                                    SheduleWorker.Log(LogLevel.Error, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueExportEmpty"), session, msg.Outbox));
                                                     msg.Status = "TRANSACTION_FAILED";
                                                     msg.Inbox = null;
                                                     msg.Outbox = null;
@@ -641,7 +641,7 @@ namespace OBMETRO.Sheduler
                                         else
                                         {
                                             success = false;
-                                            SheduleWorker.Log(LogLevel.ERROR, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueExportFailed"), session));
+                                            SheduleWorker.Log(LogLevel.Error, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueExportFailed"), session));
                                             if (_mtVersion != "2.0")
                                             {
                                                 throw new FaultException(String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueExportFailed"), session));
@@ -654,7 +654,7 @@ namespace OBMETRO.Sheduler
                         catch (ArgumentException argEx)
                         {
                             success = false;
-                            SheduleWorker.Log(LogLevel.ERROR, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueArgumentException"), session, _queuePath, argEx.Message));
+                            SheduleWorker.Log(LogLevel.Error, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueArgumentException"), session, _queuePath, argEx.Message));
                             if (_mtVersion != "2.0")
                             {
                                 throw new FaultException(String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueArgumentException"), session, _queuePath, argEx.Message));
@@ -663,7 +663,7 @@ namespace OBMETRO.Sheduler
                         catch (MessageQueueException msgqEx)
                         {
                             success = false;
-                            SheduleWorker.Log(LogLevel.ERROR, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueMessageException"), session, _queuePath, msgqEx.Message, msgqEx.MessageQueueErrorCode));
+                            SheduleWorker.Log(LogLevel.Error, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueMessageException"), session, _queuePath, msgqEx.Message, msgqEx.MessageQueueErrorCode));
                             if (_mtVersion != "2.0")
                             {
                                 throw new FaultException(String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueMessageException"), session, _queuePath, msgqEx.Message, msgqEx.MessageQueueErrorCode));
@@ -672,7 +672,7 @@ namespace OBMETRO.Sheduler
                         catch (Exception ex)
                         {
                             success = false;
-                            SheduleWorker.Log(LogLevel.ERROR, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueException"), session, _queuePath, ex.Message));
+                            SheduleWorker.Log(LogLevel.Error, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueException"), session, _queuePath, ex.Message));
                             if (mq != null && msg != null)
                             {
                                 try
@@ -688,7 +688,7 @@ namespace OBMETRO.Sheduler
                                         msg.Outbox = null;
                                         msg.Session = sessionId;
                                         mq.SendMessage(msg);
-                                        SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueTransactionCancel"), _session, _queuePath, msg.ToString()));
+                                        SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueTransactionCancel"), session, _queuePath, msg.ToString()));
                                     }
                                 }
                                 catch { };
@@ -708,7 +708,7 @@ namespace OBMETRO.Sheduler
                     }
                     else
                     {
-                        SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "TaskEndNoQueue"), session, login));
+                        SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "TaskEndNoQueue"), session, login));
                     }
                 }
             }
@@ -738,7 +738,7 @@ namespace OBMETRO.Sheduler
                     // gets an empty template database instead.
                     if ((Directory.Exists(etask.outpath) && Directory.GetFiles(etask.outpath).Count() == 0) || !Directory.Exists(etask.outpath))
                     {
-                        SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "EmptyASExchange"), Application.StartupPath + "\\MT\\MT_Protocols\\template_Send.db3", etask.outpath + "\\stmobile.db3"));
+                        SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "EmptyASExchange"), Application.StartupPath + "\\MT\\MT_Protocols\\template_Send.db3", etask.outpath + "\\stmobile.db3"));
                         File.Copy(Application.StartupPath + "\\MT\\MT_Protocols\\template_Send.db3", etask.outpath + "\\stmobile.db3");
                         return;
                     }
@@ -748,7 +748,7 @@ namespace OBMETRO.Sheduler
                 task.FromDate = DateTime.Now.AddMinutes(1);
                 task.ToDate = task.FromDate;
                 task.period = new Period();
-                task.period.periodicity = Periodicity.Once;
+                task.period.periodicity = Periodicity.once;
                 task.period.writeOnceTime(System.DateTime.Now);
                 task.isRemoute = false;
                 task.groupType = "SynchronizationSTDB";
@@ -758,7 +758,7 @@ namespace OBMETRO.Sheduler
                 task.inpath = etask.outpath;
                 if (ObmetroHelper.GetTempPath().Equals(Path.GetTempPath()))
                 {
-                    SheduleWorker.Log(LogLevel.WARNING, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorGetTempPath"), ObmetroHelper.GetTempPath()));
+                    SheduleWorker.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorGetTempPath"), ObmetroHelper.GetTempPath()));
                 }
                 task.outpath = ObmetroHelper.GetTempPath() + Path.GetRandomFileName();
                 Directory.CreateDirectory(task.outpath);
@@ -771,7 +771,7 @@ namespace OBMETRO.Sheduler
                 }
                 // A repeated full download keeps storagerests.db in the output folder while
                 // everything else is replaced.
-                if (action == ActionType.STATUS_FULL)
+                if (action == ActionType.full_send)
                 {
                     // Повторное обращение к серверу на полную выгрузку - не очищаем файл решений
                     ObmetroHelper.EmptyDir(task.inpath, false, new List<string> { "storagerests.db" });
@@ -802,7 +802,7 @@ namespace OBMETRO.Sheduler
             task2.FromDate = DateTime.Now.AddMinutes(1);
             task2.ToDate = task2.FromDate;
             task2.period = new Period();
-            task2.period.periodicity = Periodicity.Once;
+            task2.period.periodicity = Periodicity.once;
             task2.period.writeOnceTime(System.DateTime.Now);
             task2.isRemoute = false;
             task2.groupType = "SynchronizationMT";
@@ -905,7 +905,7 @@ namespace OBMETRO.Sheduler
             // export's own exit code is checked below.
             if (procGet.HasExited && procGet.ExitCode != 0 && !procSend.HasExited)
             {
-                LogAdapter.Log(LogLevel.WARNING, "МТ3", String.Format("Процесс импорта pid={0} завершен принудительно. Прерываем обработку всего задания {1}.", procGet.Id, session));
+                LogAdapter.Log(LogLevel.Warn, "МТ3", String.Format("Процесс импорта pid={0} завершен принудительно. Прерываем обработку всего задания {1}.", procGet.Id, session));
                 procSend.Kill();
                 throw new FaultException(ResourcesManager.Instance().GetMember((ObmetroErrorCode)procGet.ExitCode));
             }
@@ -916,7 +916,7 @@ namespace OBMETRO.Sheduler
             {
                 if (!procGet.HasExited)
                 {
-                    LogAdapter.Log(LogLevel.WARNING, "МТ3", String.Format("Процесс экспорта pid={0} завершен принудительно. Прерываем обработку всего задания {1}.", procSend.Id, session));
+                    LogAdapter.Log(LogLevel.Warn, "МТ3", String.Format("Процесс экспорта pid={0} завершен принудительно. Прерываем обработку всего задания {1}.", procSend.Id, session));
                     procGet.Kill();
                 }
                 throw new FaultException(String.Format("Процесс импорта pid={0} завершился с кодом {1}. Обработка задания {2} прервана. См.лог для выяснения причин.", procSend.Id, procSend.ExitCode, session));
@@ -925,12 +925,12 @@ namespace OBMETRO.Sheduler
 
         private static void exchangeHandler(object sender, Task etask, UInt64 session, ObmetroProcess p = null)
         {
-            sendHandler(sender, etask, ActionType.STATUS_SEND, session, p);
+            sendHandler(sender, etask, ActionType.send, session, p);
         }
 
         private static void sendFullHandler(object sender, Task etask, UInt64 session)
         {
-            sendHandler(sender, etask, ActionType.STATUS_FULL, session);
+            sendHandler(sender, etask, ActionType.full_send, session);
         }
 
         private static void sendEndHandler(object sender, Task args)
@@ -1029,7 +1029,7 @@ namespace OBMETRO.Sheduler
             {
                 if (ObmetroHelper.MtExchangeType == ObmetroHelper.MTExchangeType.Chicago)
                 {
-                    SheduleWorker.Log(LogLevel.ERROR, ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorMt2CanNotRunWithChicago"));
+                    SheduleWorker.Log(LogLevel.Error, ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorMt2CanNotRunWithChicago"));
                     throw new FaultException(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorMt2CanNotRunWithChicago"));
                 }
             }
@@ -1045,7 +1045,7 @@ namespace OBMETRO.Sheduler
                 }
                 else
                 {
-                    SheduleWorker.Log(LogLevel.ERROR, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorCantKillProcessWithSameContext"), route));
+                    SheduleWorker.Log(LogLevel.Error, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorCantKillProcessWithSameContext"), route));
                     throw new FaultException(String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorCantKillProcessWithSameContext"), route));
                 }
             }
@@ -1059,7 +1059,7 @@ namespace OBMETRO.Sheduler
             {
                 if (_logDoNotSendStatusesToAs)
                 {
-                    SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "DoNotSendStatusesToAs"), session));
+                    SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "DoNotSendStatusesToAs"), session));
                     _logDoNotSendStatusesToAs = false;
                 }
                 return;
@@ -1086,19 +1086,19 @@ namespace OBMETRO.Sheduler
                 QueueBuffer mq = QueueBuffer.Create(_queuePath);
                 if (mq == null)
                 {
-                    SheduleWorker.Log(LogLevel.ERROR, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueNotAvail"), session, _queuePath));
+                    SheduleWorker.Log(LogLevel.Error, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueNotAvail"), session, _queuePath));
                     return;
                 }
                 else
                 {
                     if (!mq.Add(msg))
                     {
-                        SheduleWorker.Log(LogLevel.ERROR, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueBusy"), session, _queuePath));
+                        SheduleWorker.Log(LogLevel.Error, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueBusy"), session, _queuePath));
                         return;
                     }
                     else
                     {
-                        SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueRequestSent"), session, _queuePath, msg.ToString()));
+                        SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "QueueRequestSent"), session, _queuePath, msg.ToString()));
                     }
                 }
             }
@@ -1126,11 +1126,11 @@ namespace OBMETRO.Sheduler
                         conv.StartInfo.WorkingDirectory = spawn;
                     }
                     conv.Start();
-                    SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "StartRequestExtCommand"), session, _pathASexchange, loginId, conv.Id));
+                    SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "StartRequestExtCommand"), session, _pathASexchange, loginId, conv.Id));
                 }
                 catch (Exception ex)
                 {
-                    SheduleWorker.Log(LogLevel.ERROR, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorExtCommand"), session, ex.Message));
+                    SheduleWorker.Log(LogLevel.Error, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorExtCommand"), session, ex.Message));
                 }
             }
         }
@@ -1142,14 +1142,14 @@ namespace OBMETRO.Sheduler
             task.FromDate = DateTime.Now.AddMinutes(1);
             task.ToDate = task.FromDate;
             task.period = new Period();
-            task.period.periodicity = Periodicity.Once;
+            task.period.periodicity = Periodicity.once;
             task.period.writeOnceTime(System.DateTime.Now);
             task.isRemoute = false;
             task.groupName = null;
             task.groupType = "SynchronizationMT";
             // Package mode ends a difference exchange; otherwise the end of a full download is
             // marked.
-            task.action = isPackegeMode ? ActionType.STATUS_END : ActionType.STATUS_FULL_END;
+            task.action = isPackegeMode ? ActionType.send_end : ActionType.full_send_end;
             task.ContextNodeID = new List<ContextNode>();
             task.ContextNodeID.Add(new ContextNode(loginId, ""));
             int retCode = Task.WaitTask(task, loginId, session, task.MTVersion, ProcessTimeout);
@@ -1195,7 +1195,7 @@ namespace OBMETRO.Sheduler
                         if (!String.IsNullOrEmpty(outPath))
                         {
                             //ждем окончания обработки предыдущего запроса
-                            SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "WaitingWhenPreviousRequestEnds"), session, routeContext));
+                            SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "WaitingWhenPreviousRequestEnds"), session, routeContext));
                             // Waits with no time limit, checking every five seconds, until the
                             // earlier request unregisters its login.
                             while (MTRequests.Contains(routeContext))
@@ -1205,20 +1205,20 @@ namespace OBMETRO.Sheduler
                             //копируем результаты обработки предыдущего запроса во фронт, если запрос был DIFFERENCE, либо просто оставляем ссылку на архив данных, если произошел breakConnection
                             if (requestType == ExchangeType.Difference)
                             {
-                                SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "CopyingPreviousRequestData"), session, outPath, folderOut, routeContext));
+                                SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "CopyingPreviousRequestData"), session, outPath, folderOut, routeContext));
                                 try
                                 {
                                     ObmetroHelper.CopyDir(outPath, folderOut, true);
                                 }
                                 catch (Exception ex)
                                 {
-                                    SheduleWorker.Log(LogLevel.WARNING, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorDuringCopyDataFromPrevRequest"), session, routeContext), ex);
+                                    SheduleWorker.Log(LogLevel.Warn, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorDuringCopyDataFromPrevRequest"), session, routeContext), ex);
                                     //Таким образом мы не учитываем исключения в тех местах, где копирование может произойти без ошибок, но сам запрос обработан в результате обработки
                                     //предыдущего запроса от МТ. Например, так бывает при связке FULL_DOWNLOAD + transit.dll.
                                     return false;
                                 }
                             }
-                            SheduleWorker.Log(LogLevel.DEBUG, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "RequestThatWaitPrevRequestSucceed"), session, routeContext));
+                            SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "RequestThatWaitPrevRequestSucceed"), session, routeContext));
                             // True tells the caller the earlier request has already produced the
                             // result and nothing more is to be sent.
                             return true;

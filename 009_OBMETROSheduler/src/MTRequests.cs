@@ -112,7 +112,7 @@ namespace OBMETRO.Sheduler
                     LogAdapter.Log(LogLevel.Debug, "Sheduler", string.Format(ResourcesManager.Instance().GetMember("brasaLix", "EnqueueAgent"), context, timeout));
 
                     foreach(var qCntxt in _waitQueue)
-                        LogAdapter.Log(LogLevel.Trace, "Sheduler", string.Format("{0} / {1}", qCntxt.Key, qCntxt.Value));
+                        LogAdapter.Log(LogLevel.Debug, "Sheduler", string.Format("{0} / {1}", qCntxt.Key, qCntxt.Value));
                 }
 
                 int pollInterval = 5;
@@ -123,12 +123,12 @@ namespace OBMETRO.Sheduler
                 {
                     lock(_waitQueue)
                     {
-                        LogAdapter.Log(LogLevel.Trace, "Sheduler", "Топ очереди: " + _topQ.ToString() + "; я " + context + " / " + timeout.ToString());
+                        LogAdapter.Log(LogLevel.Debug, "Sheduler", "Топ очереди: " + _topQ.ToString() + "; я " + context + " / " + timeout.ToString());
 
                         if(!_waitQueue.ContainsKey(context))
                         {
                             //! Негоже ж без очереди правилам
-                            LogAdapter.Log(LogLevel.Warning, "Sheduler", string.Format(ResourcesManager.Instance().GetMember("brasaLix", "AmbContextQueue"), context));
+                            LogAdapter.Log(LogLevel.Warn, "Sheduler", string.Format(ResourcesManager.Instance().GetMember("brasaLix", "AmbContextQueue"), context));
                             // Restores the entry if something removed it while waiting, with a
                             // fresh time, though the ticket captured earlier is kept for
                             // comparison.
@@ -162,7 +162,7 @@ namespace OBMETRO.Sheduler
                             // skipped; it leaves the queue and the client gets a fault.
                             if (timeout < _topQ && (_topQ - timeout) > _fivemin)
                             {
-                                LogAdapter.Log(LogLevel.Trace, "Sheduler", string.Format("Контекст {0} / {1} пропустил свою очередь; выход", context, timeout));
+                                LogAdapter.Log(LogLevel.Debug, "Sheduler", string.Format("Контекст {0} / {1} пропустил свою очередь; выход", context, timeout));
                                 _waitQueue.Remove(context);
                                 throw new FaultException(ResourcesManager.Instance().GetMember("brasaLix", "QueueTimeoutAgent"));
                             }
@@ -189,7 +189,7 @@ namespace OBMETRO.Sheduler
                                     else
                                         _topQ = timeout;
 
-                                    LogAdapter.Log(LogLevel.Warning, "Sheduler", string.Format(ResourcesManager.Instance().GetMember("brasaLix", "NewQueueTop"), _topQ, prev));
+                                    LogAdapter.Log(LogLevel.Warn, "Sheduler", string.Format(ResourcesManager.Instance().GetMember("brasaLix", "NewQueueTop"), _topQ, prev));
 
                                     _sleepyTopQ = DateTime.MaxValue;
                                 }
@@ -299,11 +299,11 @@ namespace OBMETRO.Sheduler
                 return null;
             }
 
-            // Only incremental and full-download requests yield a folder; other types return null
+            // Only difference and full-download requests yield a folder; other types return null
             // even when a path was stored.
             lock(_requestList)
             {
-                if(_requestList[context.ToLower()].Key == ExchangeType.Incremental)
+                if(_requestList[context.ToLower()].Key == ExchangeType.Difference)
                 {
                     return _requestList[context.ToLower()].Value;
                 }

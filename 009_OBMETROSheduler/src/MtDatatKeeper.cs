@@ -76,7 +76,7 @@ namespace OBMETRO.Sheduler
             }
             catch(Exception exception)
             {
-                SheduleWorker.Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("brasaLix", "ErrorCheckingOrCopingMtData"), exception);
+                SheduleWorker.Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("brasaLix", "ErrorCheckingOrCopingMtData"), exception);
                 return false;
             }
         }
@@ -108,14 +108,14 @@ namespace OBMETRO.Sheduler
 
             if (string.IsNullOrEmpty(root))
             {
-                SheduleWorker.Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("brasaLix", "ErrorMtTaskShedulePathNotExists"));
+                SheduleWorker.Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("brasaLix", "ErrorMtTaskShedulePathNotExists"));
                 return null;
             }
 
             if(!Directory.Exists(root))
             {
                 //! Если папки настроек Планировщика не существует: лог и идем домой
-                SheduleWorker.Log(LogLevel.Warning, ResourcesManager.Instance().GetMember("brasaLix", "ErrorMtTaskShedulePathNotExists"));
+                SheduleWorker.Log(LogLevel.Warn, ResourcesManager.Instance().GetMember("brasaLix", "ErrorMtTaskShedulePathNotExists"));
                 return null;
             }
 

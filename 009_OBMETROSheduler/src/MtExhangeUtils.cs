@@ -30,7 +30,7 @@ namespace OBMETRO.Sheduler
 
             // Every audit starts as processing-started with a new GUID; the fail and success
             // methods later resend this same object as an update.
-            var audit = new LogDataExchangeAudit(AuditState.ProcessingStarted, auditType, DateTime.Now, null, action == ActionType.Export ? ResourcesManager.Instance().GetMember("brasaLix", "LogAuditCODesc") : partnerDescription, action == ActionType.Export ? partnerDescription : ResourcesManager.Instance().GetMember("brasaLix", "LogAuditCODesc"), Guid.NewGuid().ToString(), ResourcesManager.Instance().GetMember("brasaLix", "ExchangeWithMTDesc"), AuditReason.NormalProcessing);
+            var audit = new LogDataExchangeAudit(AuditState.Audit_State_Progress, auditType, DateTime.Now, null, action == ActionType.send ? ResourcesManager.Instance().GetMember("brasaLix", "LogAuditCODesc") : partnerDescription, action == ActionType.send ? partnerDescription : ResourcesManager.Instance().GetMember("brasaLix", "LogAuditCODesc"), Guid.NewGuid().ToString(), ResourcesManager.Instance().GetMember("brasaLix", "ExchangeWithMTDesc"), AuditReason.Audit_Reason_Null);
 
             SheduleWorker.SendSaveLogDataExchangeAudit(audit, routeCode); 
 
@@ -52,8 +52,8 @@ namespace OBMETRO.Sheduler
                 audit.Processed = false;
                 audit.IsUpdate = true;
                 audit.EndDate = DateTime.Now; 
-                audit.Reason = AuditReason.UnexpectedError;
-                audit.State = AuditState.ProcessingInError_;
+                audit.Reason = AuditReason.Audit_Reason_Error;
+                audit.State = AuditState.Audit_State_Fail;
                 audit.Description = string.Empty;
 
                 SheduleWorker.SendSaveLogDataExchangeAudit(audit, routeCode);
@@ -72,7 +72,7 @@ namespace OBMETRO.Sheduler
             audit.Processed = false;
             audit.IsUpdate = true;
             audit.EndDate = DateTime.Now;             
-            audit.State = AuditState.ProcessingCompleted;
+            audit.State = AuditState.Audit_State_Success;
             audit.Description = string.Empty;
 
             SheduleWorker.SendSaveLogDataExchangeAudit(audit, routeCode);
@@ -105,7 +105,7 @@ namespace OBMETRO.Sheduler
             {
                 // Any failure, including a missing key node, is logged and yields an empty string
                 // rather than an exception.
-                SheduleWorker.Log(LogLevel.Warning, string.Format(ResourcesManager.Instance().GetMember("brasaLix", "UnknownASExchangePath"), ex.Message));
+                SheduleWorker.Log(LogLevel.Warn, string.Format(ResourcesManager.Instance().GetMember("brasaLix", "UnknownASExchangePath"), ex.Message));
                 return string.Empty;
             }
         }        

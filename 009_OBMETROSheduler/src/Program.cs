@@ -179,7 +179,7 @@ namespace OBMETRO.Sheduler
             }
             else
             {
-                MessageBox.Show(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "OpeningMtSheduleFormPleaseWait"), ResourcesManager.Instance().GetMember("MtSheduleForm"));
+                MessageBox.Show(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "OpeningMtSheduleFormPleaseWait"), ResourcesManager.Instance().GetMember("MtSheduleForm", null));
                 // The form runs on its own STA thread, because Windows Forms needs a
                 // single-threaded apartment. The thread takes its culture from ResourcesManager so
                 // the form's text is localized. Join keeps the process alive until the dialog
@@ -279,7 +279,7 @@ namespace OBMETRO.Sheduler
                 if (!IsServiceInstalled(SERVICENAME))
                 {
                     StringBuilder szMessage = new StringBuilder(string.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ServiceNotInstalled"), SERVICENAME));
-                    szMessage.Append(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "UsingEXE"));
+                    szMessage.Append(string.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "UsingEXE"), SERVICENAME));
                     szMessage.Append(string.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "InstallationService"), "\""));
                     szMessage.Append(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "StartService"));
                     szMessage.Append(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "StopService"));
@@ -292,7 +292,7 @@ namespace OBMETRO.Sheduler
 
                 // The loop waits up to 30 one-second polls, about 30 seconds, for any pending
                 // state to settle. It then continues with the uninstall whether or not the state
-                // has settled. Status is a cached value and is not refreshed inside this loop.
+                // has settled. Status is a cached value, so it is refreshed on every poll.
                 ServiceController ctrl = new ServiceController(SERVICENAME);
                 int f = 0;
                 while (ctrl.Status == ServiceControllerStatus.StartPending ||
@@ -301,6 +301,7 @@ namespace OBMETRO.Sheduler
                        ctrl.Status == ServiceControllerStatus.StopPending)
                 {
                     Thread.Sleep(1000);
+                    ctrl.Refresh();
                     f++;
                     if (f >= 30)
                         break;

@@ -175,7 +175,7 @@ namespace OBMETRO.Sheduler
                 objCMessage.Label = "ACKNOWLEDGE";
                 objCMessage.Formatter = new ActiveXMessageFormatter();
                 queue.Send(objCMessage, MessageQueueTransactionType.Single);
-                SheduleWorker.Log(LogLevel.Notification, String.Format(ResourcesManager.Instance().GetMember(@"brasaLix", "QueueRequestSent", true), string.Empty, _queuePath, objCMessage.Label));
+                SheduleWorker.Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember(@"brasaLix", "QueueRequestSent", true), string.Empty, _queuePath, objCMessage.Label));
             }
             finally
             {
@@ -391,7 +391,7 @@ namespace OBMETRO.Sheduler
                 _message.MessageSendTime = DateTime.Now;
 
                 outbox.Send(objCMessage, MessageQueueTransactionType.Single);
-                SheduleWorker.Log(LogLevel.Notification, String.Format(ResourcesManager.Instance().GetMember(@"brasaLix", "QueueRequestSent", true), string.Empty, _queuePath, objCMessage.Label));
+                SheduleWorker.Log(LogLevel.Info, String.Format(ResourcesManager.Instance().GetMember(@"brasaLix", "QueueRequestSent", true), string.Empty, _queuePath, objCMessage.Label));
                 AutoResetEvent responseReceived = new AutoResetEvent(false);
                 WaitHandle[] handles = new WaitHandle[] { _senderStop, responseReceived };
                 bool disposing = false;

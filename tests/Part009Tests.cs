@@ -1,0 +1,233 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Xml;
+using System.Xml.Serialization;
+using OBMETRO.Sheduler;
+using OBMETRO.SharedInterfaces.Realization;
+using Xunit;
+using Task = OBMETRO.SharedInterfaces.Realization.Task;
+
+namespace Tests
+{
+    // The scheduler (009) as the service runs it: its SheduleWorker in an application domain
+    // based in a copy of bin/ (the current directory, its obmetro_Sheduler.exe.config there with
+    // free ports on 127.0.0.1), starting that copy's obmetro_Client.exe.
+    public class Part009Tests
+    {
+        private const string TaskArgs = "-det=Synchronization -action=get -group=ExportRefs -contextNodeID=5";
+        private static SheduleWorker _worker;
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        // A copy of bin/ whose scheduler listens on free ports; the MT exchange folder is in it.
+        private static string NewSchedulerFolder(out string address, out int remotingPort)
+        {
+            string folder = TestHost.NewProgramFolder();
+            if (Directory.Exists(Path.Combine(folder, "Logs")))
+                Directory.Delete(Path.Combine(folder, "Logs"), true);
+            address = string.Format("http://127.0.0.1:{0}/obmetro_Sheduler/", FreePort());
+            remotingPort = FreePort();
+            string config = Path.Combine(folder, "obmetro_Sheduler.exe.config");
+            var doc = new XmlDocument();
+            doc.Load(config);
+            doc.SelectSingleNode("//baseAddresses/add/@baseAddress").Value = address;
+            doc.SelectSingleNode("//system.runtime.remoting//channel/@port").Value = remotingPort.ToString();
+            doc.Save(config);
+            string syncConfig = Path.Combine(folder, "Synchronization", "Config", "obmetro_SyncTransport.dll.config");
+            if (!File.Exists(syncConfig))
+                File.WriteAllText(syncConfig, "<configuration><asmSettings><add key=\"Path\" value=\"\" /></asmSettings></configuration>");
+            doc.Load(syncConfig);
+            doc.SelectSingleNode("/configuration/asmSettings/add[@key='Path']/@value").Value = Path.Combine(folder, "sync");
+            doc.Save(syncConfig);
+            return folder;
+        }
+
+        private static AppDomain StartWorker(string folder)
+        {
+            var domain = AppDomain.CreateDomain("sheduler", null, new AppDomainSetup
+            {
+                ApplicationBase = folder,
+                ConfigurationFile = Path.Combine(folder, "obmetro_Sheduler.exe.config")
+            });
+            domain.SetData("cwd", Environment.CurrentDirectory);
+            domain.DoCallBack(() =>
+            {
+                // As the service does: the program's folder is the current directory.
+                Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+                _worker = new SheduleWorker();
+                _worker.StartWork();
+            });
+            return domain;
+        }
+
+        // The domain is left loaded: Mono now and then crashes unloading a domain whose WCF host
+        // and Remoting channel had sockets open.
+        private static void StopWorker(AppDomain domain)
+        {
+            domain.DoCallBack(() =>
+            {
+                _worker.StopWork();
+                Environment.CurrentDirectory = (string)AppDomain.CurrentDomain.GetData("cwd");
+            });
+        }
+
+        private static int RunClient(string folder, string args)
+        {
+            using (var process = Process.Start(new ProcessStartInfo(Path.Combine(folder, "obmetro_Client.exe"), args) { UseShellExecute = false }))
+            {
+                Assert.True(process.WaitForExit(120000));
+                return process.ExitCode;
+            }
+        }
+
+        private static bool LogMatches(string folder, string pattern)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(60); DateTime.Now < end; Thread.Sleep(200))
+                foreach (string file in Directory.Exists(Path.Combine(folder, "Logs")) ? Directory.GetFiles(Path.Combine(folder, "Logs")) : new string[0])
+                    using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                        if (Regex.IsMatch(reader.ReadToEnd(), pattern))
+                            return true;
+            return false;
+        }
+
+        // The worker's line for a finished task: the text of the exit code the client returns
+        // when run with args, as the scheduler's resources give it.
+        private static string DonePattern(AppDomain domain, string args, int exitCode)
+        {
+            domain.SetData("code", exitCode);
+            domain.DoCallBack(() => AppDomain.CurrentDomain.SetData("text", string.Format(
+                ResourcesManager.Instance().GetMember("obmetro_Sheduler", "OperationDone", true), "ARGS", "PID",
+                ResourcesManager.Instance().GetMember((ObmetroErrorCode)(int)AppDomain.CurrentDomain.GetData("code")), "NUM")));
+            return Regex.Escape((string)domain.GetData("text")).Replace("ARGS", Regex.Escape(args)).Replace("PID", @"\d+").Replace("NUM", @"\d+");
+        }
+
+        [Fact]
+        public void TaskDueNowInTheScheduleStartsTheClientAndItsResultIsLogged()
+        {
+            string address;
+            int remotingPort;
+            string folder = NewSchedulerFolder(out address, out remotingPort);
+            var task = new Task
+            {
+                groupType = "Synchronization",
+                groupName = "ExportRefs",
+                action = ActionType.get,
+                period = new Period { periodicity = Periodicity.minutely, timeMask = "* * * * *" },
+                ContextNodeID = new List<ContextNode> { new ContextNode("5", "") }
+            };
+            using (var writer = new StreamWriter(Path.Combine(folder, "Sheduler.xml")))
+                new XmlSerializer(typeof(Filials)).Serialize(writer, new Filials { new Filial { id = 5, tasks = new[] { task } } });
+            int exitCode = RunClient(folder, TaskArgs);
+
+            AppDomain domain = StartWorker(folder);
+            try
+            {
+                Assert.True(LogMatches(folder, DonePattern(domain, TaskArgs, exitCode)));
+            }
+            finally
+            {
+                StopWorker(domain);
+            }
+        }
+
+        [Fact]
+        public void DexOnlineStartsTheExchangeForTheLoginAndRefusesASecondCallForItWhileItRuns()
+        {
+            string address;
+            int remotingPort;
+            string folder = NewSchedulerFolder(out address, out remotingPort);
+            string folderIn = Directory.CreateDirectory(Path.Combine(folder, "in")).FullName;
+            AppDomain domain = StartWorker(folder);
+            try
+            {
+                var factory = new ChannelFactory<IWebService>(new WSHttpBinding(SecurityMode.None), address);
+                var first = new Thread(() =>
+                {
+                    try
+                    {
+                        factory.CreateChannel().dexOnline(new OnlineDExParams { LoginID = "agent7", FolderIn = folderIn, FolderOut = folderIn, Status = "TRANSACTION_BEGIN" });
+                    }
+                    catch (FaultException)
+                    {
+                    }
+                });
+                first.Start();
+                domain.DoCallBack(() =>
+                {
+                    // Mono's WCF host answers the calls of an endpoint one after another, so the
+                    // second request, made while the first one holds the login, goes to the
+                    // service object here.
+                    for (DateTime end = DateTime.Now.AddSeconds(60); !MTRequests.Contains("agent7") && DateTime.Now < end; )
+                        Thread.Sleep(1);
+                    try
+                    {
+                        new WebService().dexOnline(new OnlineDExParams { LoginID = "agent7", FolderIn = "missing", FolderOut = "missing", Status = "TRANSACTION_BEGIN" });
+                        AppDomain.CurrentDomain.SetData("refusal", "accepted");
+                    }
+                    catch (FaultException ex)
+                    {
+                        AppDomain.CurrentDomain.SetData("refusal", ex.Message);
+                    }
+                    AppDomain.CurrentDomain.SetData("template", ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorCantRunMoreThanOneRequestWithSameContext", true));
+                });
+                Assert.True(first.Join(180000));
+                string refusal = Regex.Escape((string)domain.GetData("template")).Replace(@"\{0}", @"\d+");
+                Assert.Matches(refusal, (string)domain.GetData("refusal"));
+                Assert.True(LogMatches(folder, Regex.Escape("-det=SynchronizationMT -action=get -contextID=agent7 -inpath=" + folderIn)));
+            }
+            finally
+            {
+                StopWorker(domain);
+            }
+        }
+
+        [Fact]
+        public void ClientHandsItsTaskToTheRunningSchedulerAndReturnsTheTaskResult()
+        {
+            string address;
+            int remotingPort;
+            string folder = NewSchedulerFolder(out address, out remotingPort);
+            string clientFolder = TestHost.NewProgramFolder();
+            string clientConfig = Path.Combine(clientFolder, "obmetro_Client.exe.config");
+            var doc = new XmlDocument();
+            doc.Load(clientConfig);
+            foreach (XmlNode old in doc.DocumentElement.SelectNodes("system.runtime.remoting"))
+                doc.DocumentElement.RemoveChild(old);
+            var remoting = doc.CreateDocumentFragment();
+            remoting.InnerXml = string.Format(
+                "<system.runtime.remoting><application><client>" +
+                "<wellknown type=\"OBMETRO.SharedInterfaces.Specification.IRemoteSheduler, obmetro_SharedInterfaces\" url=\"tcp://127.0.0.1:{0}/RemoteSheduler.rem\" />" +
+                "</client><channels><channel ref=\"tcp\" /></channels></application></system.runtime.remoting>", remotingPort);
+            doc.DocumentElement.AppendChild(remoting);
+            doc.Save(clientConfig);
+            int exitCode = RunClient(folder, TaskArgs);
+
+            AppDomain domain = StartWorker(folder);
+            try
+            {
+                int handedOver = RunClient(clientFolder, TaskArgs);
+                Assert.True(LogMatches(folder, DonePattern(domain, TaskArgs, exitCode)));
+                Assert.Equal(exitCode == 0 ? 0 : (int)ObmetroErrorCode.RemoteTaskError & 0xFF, handedOver);
+            }
+            finally
+            {
+                StopWorker(domain);
+            }
+        }
+    }
+}
