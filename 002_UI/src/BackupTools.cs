@@ -13,14 +13,17 @@ namespace UI {
     /// </summary>
     public class BackupHelper {
 
-        static private string commonFolder = Directory.GetParent(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments)).FullName;
+        static private string commonDocuments = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments);
+        // Mono gives no common documents folder (an empty path, which has no parent): the backup
+        // folders are then looked for relative to the working folder, where none are found.
+        static private string commonFolder = commonDocuments.Length == 0 ? commonDocuments : Directory.GetParent(commonDocuments).FullName;
 
         public static string BackupFolder { get; private set; }
 
         public static List<BackupStructure> FindBacks(ProductType prodType, string serviceName, string thisVersion = null) {
             List<BackupStructure> backs = new List<BackupStructure>();
-            // Any product type other than Mt3Sync or ReplCorp maps to the ObmetroDistr folder.
-            string backPath = Path.Combine(commonFolder, "Northwind Software Ltd", prodType == ProductType.Mt3Sync ? "MT3Sync" : prodType == ProductType.ReplCorp ? "ObmetroCO" : "ObmetroDistr");
+            // Any product type other than Mt3Sync or ReplicationCO maps to the ObmetroDistr folder.
+            string backPath = Path.Combine(commonFolder, "Northwind Software Ltd", prodType == ProductType.Mt3Sync ? "MT3Sync" : prodType == ProductType.ReplicationCO ? "ObmetroCO" : "ObmetroDistr");
             if (!Directory.Exists(backPath)) return backs;
             string[] fileNames = Directory.GetFiles(backPath, "*.bak");
             if (fileNames == null) return backs;
@@ -41,7 +44,7 @@ namespace UI {
             // Produces "name~version~ddMMyyyy", the same shape BackupStructure parses. Two backups
             // of one version on the same day share this name.
             string arcName = string.Format("{0}~{1}~{2}", serviceName, version, DateTime.Now.ToString("ddMMyyyy"));
-            string backPath = Path.Combine(commonFolder, "Northwind Software Ltd", prodType == ProductType.Mt3Sync ? "MT3Sync" : prodType == ProductType.ReplCorp ? "ObmetroCO" : "ObmetroDistr");
+            string backPath = Path.Combine(commonFolder, "Northwind Software Ltd", prodType == ProductType.Mt3Sync ? "MT3Sync" : prodType == ProductType.ReplicationCO ? "ObmetroCO" : "ObmetroDistr");
             // Set before any check, so BackupFolder holds the target path even when the method
             // returns false.
             BackupFolder = Path.Combine(backPath, arcName);

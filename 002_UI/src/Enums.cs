@@ -42,5 +42,9 @@ namespace UI
         None,
         Downgrade,
         Restore,
+        More,
+        RemoveCopySelect,
+        ExternalDBPage,
+        ExternalDBInstallPage
     }
 }

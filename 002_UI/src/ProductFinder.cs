@@ -154,11 +154,16 @@ namespace UI
             //совпадает с которой-нибудь в нашей директории инсталяции Msi то сопоставляем их и 
             //полнимаем
             //поиск установленных служб
-            ManagementClass managementClass = new ManagementClass("Win32_Service");
             ManagementObjectCollection managementObjectCollection = null;
             try
             {
+                ManagementClass managementClass = new ManagementClass("Win32_Service");
                 managementObjectCollection = managementClass.GetInstances();
+            }
+            catch (NotImplementedException)
+            {
+                // Mono has no WMI (the class throws when made): no service is matched, and the
+                // registry findings stay.
             }
             catch (ManagementException)
             {
@@ -179,6 +184,7 @@ namespace UI
 
             // PathName may be quoted, giving a trailing quote, or unquoted. A PathName with
             // arguments after the exe matches neither test and is ignored.
+            if (managementObjectCollection != null)
             foreach (ManagementObject managementObject in managementObjectCollection)
                 if (managementObject.GetPropertyValue("PathName") != null)
                     if (managementObject.GetPropertyValue("PathName").ToString().EndsWith("obmetro_Sheduler.exe\"", StringComparison.OrdinalIgnoreCase) ||

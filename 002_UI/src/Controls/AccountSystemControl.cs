@@ -65,9 +65,9 @@ namespace UI.Controls
             }
             
             var dataSource = new Dictionary<SettingsAction, string>();
-            dataSource.Add(SettingsAction.UseSpecifyed, "Использовать указанные настройки");
-            dataSource.Add(SettingsAction.DontUse, "Не менять настройки");
-            dataSource.Add(SettingsAction.NoAvailable, "Нет связи с УС");
+            dataSource.Add(SettingsAction.UseSettings, "Использовать указанные настройки");
+            dataSource.Add(SettingsAction.DoNothing, "Не менять настройки");
+            dataSource.Add(SettingsAction.ClearSettings, "Нет связи с УС");
             cmbSettinsAction.DataSource = new BindingSource(dataSource, null);
             cmbSettinsAction.DisplayMember = "Value";
             cmbSettinsAction.ValueMember = "Key";
@@ -92,8 +92,8 @@ namespace UI.Controls
 
         private void FillControlsWithASConnectionSettings()
         {
-            _db_8_1_ConnSettings = AccountSystemUtils.GetDbListByServer(AccountSystemVersion.VanessaAdditional);
-            _db_8_2_ConnSettings = AccountSystemUtils.GetDbListByServer(AccountSystemVersion.VanessaBase);
+            _db_8_1_ConnSettings = AccountSystemUtils.GetDbListByServer(AccountSystemVersion.V_8_1);
+            _db_8_2_ConnSettings = AccountSystemUtils.GetDbListByServer(AccountSystemVersion.V_8_2);
             // The registry key is set only when at least one database was found.
             if (_db_8_1_ConnSettings.Count > 0 || _db_8_2_ConnSettings.Count > 0)
             {
@@ -104,14 +104,14 @@ namespace UI.Controls
 
             if (_db_8_1_ConnSettings.Count > 0)
             {
-                dataSource.Add(AccountSystemVersion.VanessaAdditional, ResourcesManager.Instance().GetMember(LocalizationObject, "AccountSystemVersion_V_8_1", true));
+                dataSource.Add(AccountSystemVersion.V_8_1, ResourcesManager.Instance().GetMember(LocalizationObject, "AccountSystemVersion_V_8_1", true));
             }
             if (_db_8_2_ConnSettings.Count > 0)
             {
-                dataSource.Add(AccountSystemVersion.VanessaBase, ResourcesManager.Instance().GetMember(LocalizationObject, "AccountSystemVersion_V_8_2", true));
+                dataSource.Add(AccountSystemVersion.V_8_2, ResourcesManager.Instance().GetMember(LocalizationObject, "AccountSystemVersion_V_8_2", true));
             }
             // Classic is always offered, so the list is never empty.
-            dataSource.Add(AccountSystemVersion.Classic, ResourcesManager.Instance().GetMember(LocalizationObject, "AccountSystemVersion_V_7_7", true));
+            dataSource.Add(AccountSystemVersion.V_7_7, ResourcesManager.Instance().GetMember(LocalizationObject, "AccountSystemVersion_V_7_7", true));
             
             cmbASType.DataSource = new BindingSource(dataSource, null);
             cmbASType.DisplayMember = "Value";
@@ -130,18 +130,18 @@ namespace UI.Controls
         {
             // DontUse returns before anything is written, so even the MT version choice is not
             // saved.
-            if ((SettingsAction)cmbSettinsAction.SelectedValue == SettingsAction.DontUse)
+            if ((SettingsAction)cmbSettinsAction.SelectedValue == SettingsAction.DoNothing)
             {
                 return;
             }
             // NoAvailable clears both exchange paths but keeps the stored timeouts, and still
             // saves the MT version below.
-            if ((SettingsAction)cmbSettinsAction.SelectedValue == SettingsAction.NoAvailable)
+            if ((SettingsAction)cmbSettinsAction.SelectedValue == SettingsAction.ClearSettings)
             {
                 _shedulerSettings.PathASexchange = string.Empty;
                 _shedulerSettings.QueuePath = string.Empty;
             }
-            else if ((AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.VanessaAdditional || (AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.VanessaBase)
+            else if ((AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.V_8_1 || (AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.V_8_2)
             {
                 AccountSystemUtils.CreateExchangeFile(GetASConnSettings());
                 _shedulerSettings.PathASexchange = AccountSystemUtils._exchangeFile;
@@ -149,7 +149,7 @@ namespace UI.Controls
                 // Minutes back to seconds, e.g. 5 gives 300.
                 _shedulerSettings.TimeoutASexchange = (int)TimeSpan.FromMinutes(Convert.ToDouble(spinTimeoutAS.Value)).TotalSeconds;
             }
-            else if ((AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.Classic)
+            else if ((AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.V_7_7)
             {
                 _shedulerSettings.QueuePath = txtQueuePath.Text;
                 _shedulerSettings.QueueTimeout = (int)TimeSpan.FromMinutes(Convert.ToDouble(spinTimeoutQueue.Value)).TotalSeconds;
@@ -179,33 +179,33 @@ namespace UI.Controls
                 return;
             }
 
-            if (lastUsedSettings.ServerVersion == AccountSystemVersion.VanessaAdditional && _db_8_1_ConnSettings.Count > 0)
+            if (lastUsedSettings.ServerVersion == AccountSystemVersion.V_8_1 && _db_8_1_ConnSettings.Count > 0)
             {
-                cmbASType.SelectedValue = AccountSystemVersion.VanessaAdditional;
+                cmbASType.SelectedValue = AccountSystemVersion.V_8_1;
             }
-            else if (lastUsedSettings.ServerVersion == AccountSystemVersion.VanessaBase && _db_8_2_ConnSettings.Count > 0)
+            else if (lastUsedSettings.ServerVersion == AccountSystemVersion.V_8_2 && _db_8_2_ConnSettings.Count > 0)
             {
-                cmbASType.SelectedValue = AccountSystemVersion.VanessaBase;
+                cmbASType.SelectedValue = AccountSystemVersion.V_8_2;
             }
-            else if (lastUsedSettings.ServerVersion == AccountSystemVersion.Classic && !string.IsNullOrEmpty(_shedulerSettings.QueuePath))
+            else if (lastUsedSettings.ServerVersion == AccountSystemVersion.V_7_7 && !string.IsNullOrEmpty(_shedulerSettings.QueuePath))
             {
-                cmbASType.SelectedValue = AccountSystemVersion.Classic;
+                cmbASType.SelectedValue = AccountSystemVersion.V_7_7;
             }
             else
             {
                 // The remembered edition is no longer offered, or Classic has no queue path, so
                 // existing settings are left as they are.
-                cmbSettinsAction.SelectedValue = SettingsAction.DontUse;
+                cmbSettinsAction.SelectedValue = SettingsAction.DoNothing;
             }
 
             // An empty stored login falls back to "ST".
             txtUserName.Text = string.IsNullOrEmpty(lastUsedSettings.User) ? "ST" : lastUsedSettings.User;
             txtPassword.Text = lastUsedSettings.Password;
-            if (lastUsedSettings.ServerVersion == AccountSystemVersion.VanessaBase)
+            if (lastUsedSettings.ServerVersion == AccountSystemVersion.V_8_2)
             {
                 // The configuration choice applies only to VanessaBase, the only edition that
                 // shows pnlUT.
-                if (lastUsedSettings.TMVersion == TradeManagementVersion.vtm1_1)
+                if (lastUsedSettings.TMVersion == TradeManagementVersion.V_11)
                 {
                     rbUT_11.Checked = true;
                 }
@@ -225,17 +225,17 @@ namespace UI.Controls
         {
             ASDbConnectionSettings connSets;
 
-            if ((AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.VanessaAdditional)
+            if ((AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.V_8_1)
             {
                 // Database names are matched case-insensitively against the selected item's text.
                 connSets = _db_8_1_ConnSettings.Find(s => s.Name.Equals(cmbDbSettings.SelectedItem.ToString(), StringComparison.OrdinalIgnoreCase));
-                // VanessaAdditional has no configuration choice and is always UNF.
-                connSets.TMVersion = TradeManagementVersion.UNF;
+                // The 8.1 edition has no configuration choice and always gets V_10_3.
+                connSets.TMVersion = TradeManagementVersion.V_10_3;
             }
-            else if ((AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.VanessaBase)
+            else if ((AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.V_8_2)
             {
                 connSets = _db_8_2_ConnSettings.Find(s => s.Name.Equals(cmbDbSettings.SelectedItem.ToString(), StringComparison.OrdinalIgnoreCase));
-                connSets.TMVersion = rbUT_11.Checked ? TradeManagementVersion.vtm1_1 : TradeManagementVersion.UNF;
+                connSets.TMVersion = rbUT_11.Checked ? TradeManagementVersion.V_11 : TradeManagementVersion.V_10_3;
             }
             else
             {
@@ -277,8 +277,8 @@ namespace UI.Controls
             // list never block Next.
             if (cmbDbSettings.SelectedItem != null && string.IsNullOrEmpty(txtUserName.Text))
             {
-                if ((AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.VanessaAdditional ||
-                    (AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.VanessaBase)
+                if ((AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.V_8_1 ||
+                    (AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.V_8_2)
                 {
                     errorProvider1.SetError(txtUserName, "Логин должен быть заполнен");
                     _wizard.Next.Enabled = false;
@@ -329,7 +329,7 @@ namespace UI.Controls
                 return;
             }
             
-            if ((AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.VanessaAdditional)
+            if ((AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.V_8_1)
             {
                 cmbDbSettings.DataSource = _db_8_1_ConnSettings;
                 tlpDbConnection.Visible = true;
@@ -343,7 +343,7 @@ namespace UI.Controls
                 txtUserName.CausesValidation = true;
                 txtQueuePath.CausesValidation = false;
             }
-            else if ((AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.VanessaBase)
+            else if ((AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.V_8_2)
             {
                 cmbDbSettings.DataSource = _db_8_2_ConnSettings;
                 tlpDbConnection.Visible = true;
@@ -355,7 +355,7 @@ namespace UI.Controls
                 txtUserName.CausesValidation = true;
                 txtQueuePath.CausesValidation = false;
             }
-            else if ((AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.Classic)
+            else if ((AccountSystemVersion)cmbASType.SelectedValue == AccountSystemVersion.V_7_7)
             {
                 tlpDbConnection.Visible = false;
                 tlpQueueSettings.Visible = true;
@@ -369,7 +369,7 @@ namespace UI.Controls
 
         private void cmbSettinsAction_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if ((SettingsAction)cmbSettinsAction.SelectedValue == SettingsAction.UseSpecifyed)
+            if ((SettingsAction)cmbSettinsAction.SelectedValue == SettingsAction.UseSettings)
             {
                 cmbASType.Visible = true;
                 // Called directly to restore the panels for the current edition after they were

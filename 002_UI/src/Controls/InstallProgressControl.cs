@@ -11,7 +11,7 @@ using Microsoft.Deployment.WindowsInstaller;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Microsoft.Win32;
 using OBMETRO.SharedInterfaces.Realization;
-using OBMETRO.SharedInterfaces.Realization.ObmetroPluginSupport;
+using FileAttributes = System.IO.FileAttributes;
 using SharedInterfaces.Realization;
 using GarreNix;
 using GarreNix.ChangeSetCreator;
@@ -547,7 +547,7 @@ namespace UI.Controls
                             }
                             catch (Exception exc)
                             {
-                                LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Warning, "Setup", "Ошибка копирования шаблонов.", exc);
+                                LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Warn, "Setup", "Ошибка копирования шаблонов.", exc);
                             }
                         }
 
@@ -637,14 +637,16 @@ namespace UI.Controls
                                 Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "vcredist_x64.exe") :
                                 Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "vcredist_x86.exe");
                             proc.StartInfo.Arguments = "/q /norestart";
-                            proc.Start();
+                            // Without the runtime's installer beside the UI nothing starts, which
+                            // is reported as a failed install below.
+                            bool started = File.Exists(proc.StartInfo.FileName) && proc.Start();
                             LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Debug, "Setup", "Запустили установку MS VS 2010 Redistributable" );
                             this.lstProgres.Items.Add("Подождите устанавливаем MS VS 2010 Redistributable.");
 
                             // Waits up to 600 * 1000 ms, which is 10 minutes. Any exit within that
                             // time is reported as completed whatever the exit code. On timeout the
                             // process is not killed, and the user is told to run the file by hand.
-                            if (proc.WaitForExit(600 * 1000)) //Надеемся, за 10 минут установится
+                            if (started && proc.WaitForExit(600 * 1000)) //Надеемся, за 10 минут установится
                             {
                                 LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Debug, "Setup", "MS VS 2010 Redistributable - установка завершена" );
                                 this.lstProgres.Items.Add("MS VS 2010 Redistributable - установка завершена.");
@@ -709,12 +711,12 @@ namespace UI.Controls
                                 }
                                 else
                                 {
-                                    LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Warning, "Setup", "Инсталлятор СОД не обнаружен.");
+                                    LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Warn, "Setup", "Инсталлятор СОД не обнаружен.");
                                 }
                             }
                             else
                             {
-                                LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Warning, "Setup", "СОД не устанавливаем, т.к. на компьютере уже установлена служба той же или более новой версии.");
+                                LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Warn, "Setup", "СОД не устанавливаем, т.к. на компьютере уже установлена служба той же или более новой версии.");
                                 this.lstProgres.Items.Add("Установка Службы обмена данными не производится,");
                                 this.lstProgres.Items.Add("    т.к. уже установлена служба той же или более новой версии " + installedSODVersion.ToString());
                             }
@@ -865,14 +867,24 @@ namespace UI.Controls
                                     proc.StartInfo = new ProcessStartInfo("MsiExec.exe", args);
                                     proc.StartInfo.UseShellExecute = false;
                                     proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                                    proc.Start();
-                                    proc.WaitForExit();
+                                    int exitCode;
+                                    try
+                                    {
+                                        proc.Start();
+                                        proc.WaitForExit();
+                                        exitCode = proc.ExitCode;
+                                    }
+                                    catch (System.ComponentModel.Win32Exception msiExecMissing)
+                                    {
+                                        // No Windows Installer here (Mono): a failed removal.
+                                        exitCode = msiExecMissing.NativeErrorCode;
+                                    }
 
                                     // A non-zero exit is only logged. Removal of registry keys,
                                     // backups and the folder goes ahead anyway.
-                                    if (proc.ExitCode != 0)
+                                    if (exitCode != 0)
                                     {
-                                        LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Error, "Setup", String.Format("Ошибка выполнения удаления пакета с помошью команды - {0} . Код возврата - {1}. ", "MsiExec.exe " + args, proc.ExitCode));
+                                        LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Error, "Setup", String.Format("Ошибка выполнения удаления пакета с помошью команды - {0} . Код возврата - {1}. ", "MsiExec.exe " + args, exitCode));
                                     }
 
                                     this.barProgress.Value = 40;
@@ -1213,7 +1225,7 @@ namespace UI.Controls
         }
 
         /// <summary>
-        /// obmetro_sheduler.exe runs only if it exists in workDir; otherwise just the two messages are
+        /// obmetro_Sheduler.exe runs only if it exists in workDir; otherwise just the two messages are
         /// shown. With shell execute, a relative FileName is resolved against WorkingDirectory.
         /// After the process exits, the method waits another 500 ms.
         /// </summary>
@@ -1223,7 +1235,7 @@ namespace UI.Controls
 
             var proc = new Process();
             proc.StartInfo.WorkingDirectory = workDir;
-            proc.StartInfo.FileName = "obmetro_sheduler.exe";
+            proc.StartInfo.FileName = "obmetro_Sheduler.exe";
             switch (cmd)
             {
                 case ShedulerServiceCommand.Stop:
@@ -1348,7 +1360,7 @@ namespace UI.Controls
             }
             catch (Exception e)
             {
-                LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Warning, "Setup", "Ошибка копирования файла: " + e.Message) ;
+                LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Warn, "Setup", "Ошибка копирования файла: " + e.Message) ;
             }
         }
 
@@ -1454,7 +1466,7 @@ namespace UI.Controls
                 }
                 else
                 {
-                    LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Warning, "Setup", String.Format("Не существует файла {0} в шаблонах.", nFrom));
+                    LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Warn, "Setup", String.Format("Не существует файла {0} в шаблонах.", nFrom));
                 }
             }
         }
@@ -1640,7 +1652,7 @@ namespace UI.Controls
             }
             else
             {
-                LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Warning, "Setup", String.Format("Не существует файла {0} в шаблонах.", nt));
+                LogAdapter.Log(OBMETRO.SharedInterfaces.Realization.LogLevel.Warn, "Setup", String.Format("Не существует файла {0} в шаблонах.", nt));
             }
         }
 

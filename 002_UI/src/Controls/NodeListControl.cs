@@ -206,7 +206,7 @@ namespace UI.Controls
 
                     filial.tasks[0] = new Task
                     {
-                        action = ActionType.Action_InitFull,
+                        action = ActionType.send,
                         ContextNodeID = new List<ContextNode> { new ContextNode { ContextNodeID = node.Id.ToString(CultureInfo.InvariantCulture) } },
                         creatorId = 1,
                         FromDate = new DateTime(0001, 01, 01),
@@ -229,7 +229,7 @@ namespace UI.Controls
                                 },
                             m_year = 0,
                             m_wDays = new ArrayList { 1, 2, 3, 4, 5 },
-                            periodicity = Periodicity.Journal,
+                            periodicity = Periodicity.daily,
                             m_period = 0
                         }
                     };
@@ -239,7 +239,7 @@ namespace UI.Controls
 
                     filial.tasks[1] = new Task
                     {
-                        action = ActionType.Action_InitFull,
+                        action = ActionType.send,
                         ContextNodeID = new List<ContextNode> { new ContextNode { ContextNodeID = node.Id.ToString(CultureInfo.InvariantCulture) } },
                         creatorId = 1,
                         FromDate = new DateTime(0001, 01, 01),
@@ -262,7 +262,7 @@ namespace UI.Controls
                                 },
                             m_year = 0,
                             m_wDays = new ArrayList { 1, 2, 3, 4, 5 },
-                            periodicity = Periodicity.Journal,
+                            periodicity = Periodicity.daily,
                             m_period = 0
                         }
                     };
@@ -270,7 +270,7 @@ namespace UI.Controls
 
                     filial.tasks[2] = new Task
                     {
-                        action = ActionType.Action_InitFull,
+                        action = ActionType.send,
                         ContextNodeID = new List<ContextNode> { new ContextNode { ContextNodeID = node.Id.ToString(CultureInfo.InvariantCulture) } },
                         creatorId = 1,
                         FromDate = new DateTime(0001, 01, 01),
@@ -293,7 +293,7 @@ namespace UI.Controls
                                 },
                             m_year = 0,
                             m_wDays = new ArrayList { 1, 2, 3, 4, 5 },
-                            periodicity = Periodicity.Journal,
+                            periodicity = Periodicity.daily,
                             m_period = 0
                         }
                     };
@@ -301,7 +301,7 @@ namespace UI.Controls
 
                     filial.tasks[3] = new Task
                     {
-                        action = ActionType.Action_LoadItem,
+                        action = ActionType.get,
                         ContextNodeID = new List<ContextNode> { new ContextNode { ContextNodeID = node.Id.ToString(CultureInfo.InvariantCulture) } },
                         creatorId = 1,
                         FromDate = new DateTime(0001, 01, 01),
@@ -324,7 +324,7 @@ namespace UI.Controls
                                 },
                             m_year = 0,
                             m_wDays = new ArrayList { 1, 2, 3, 4, 5 },
-                            periodicity = Periodicity.Journal,
+                            periodicity = Periodicity.daily,
                             m_period = 0
                         }
                     };
@@ -332,7 +332,7 @@ namespace UI.Controls
 
                     filial.tasks[4] = new Task
                     {
-                        action = ActionType.Action_LoadItem,
+                        action = ActionType.get,
                         ContextNodeID = new List<ContextNode> { new ContextNode { ContextNodeID = node.Id.ToString(CultureInfo.InvariantCulture) } },
                         creatorId = 1,
                         FromDate = new DateTime(0001, 01, 01),
@@ -355,7 +355,7 @@ namespace UI.Controls
                                 },
                             m_year = 0,
                             m_wDays = new ArrayList { 1, 2, 3, 4, 5 },
-                            periodicity = Periodicity.Journal,
+                            periodicity = Periodicity.daily,
                             m_period = 0
                         }
                     };
@@ -363,7 +363,7 @@ namespace UI.Controls
 
                     filial.tasks[5] = new Task
                     {
-                        action = ActionType.Action_LoadItem,
+                        action = ActionType.get,
                         ContextNodeID = new List<ContextNode> { new ContextNode { ContextNodeID = node.Id.ToString(CultureInfo.InvariantCulture) } },
                         creatorId = 1,
                         FromDate = new DateTime(0001, 01, 01),
@@ -386,7 +386,7 @@ namespace UI.Controls
                                 },
                             m_year = 0,
                             m_wDays = new ArrayList { 1, 2, 3, 4, 5 },
-                            periodicity = Periodicity.Journal,
+                            periodicity = Periodicity.daily,
                             m_period = 0
                         }
                     };
@@ -408,7 +408,7 @@ namespace UI.Controls
                         tw.Close();
                     }
 
-                    SharedInterfaces.Realization.LogAdapter.Log(LogLevel.Success, "Setup", ResourcesManager.Instance().GetMember("cyroBex", "NewScheduleFileSaved", true));
+                    SharedInterfaces.Realization.LogAdapter.Log(LogLevel.Info, "Setup", ResourcesManager.Instance().GetMember("cyroBex", "NewScheduleFileSaved", true));
                 }
                 catch (Exception ex)
                 {

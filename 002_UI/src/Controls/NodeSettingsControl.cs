@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using BootstrapperCore;
 using OBMETRO.SharedInterfaces.Realization;
 using System.IO;
 using UI.Forms;
@@ -84,7 +83,7 @@ namespace UI.Controls
         {
             // Any item other than the localized "comma" text counts as Point.
             NodeSettings.DecimalSeparator = cmbDecimalSeparator.SelectedItem.ToString().Equals(ResourcesManager.Instance().GetMember("obmetro_SyncTransport", "DecimalSeparator_Coma", true), StringComparison.OrdinalIgnoreCase)
-                                               ? DecimalSeparator.Coma
+                                               ? DecimalSeparator.Comma
                                                : DecimalSeparator.Point;
         }
 
@@ -122,7 +121,7 @@ namespace UI.Controls
             // Selection depends on the enum name matching the item text exactly, and the change
             // handler then parses it back into NodeSettings.
             cmbDataFormat.SelectedIndex = cmbDataFormat.Items.IndexOf(NodeSettings.DataFormat.ToString());
-            cmbDecimalSeparator.SelectedIndex = NodeSettings.DecimalSeparator.Equals(DecimalSeparator.Coma)
+            cmbDecimalSeparator.SelectedIndex = NodeSettings.DecimalSeparator.Equals(DecimalSeparator.Comma)
                                                     ? cmbDecimalSeparator.Items.IndexOf(ResourcesManager.Instance().GetMember("obmetro_SyncTransport", "DecimalSeparator_Coma", true))
                                                     : cmbDecimalSeparator.Items.IndexOf(ResourcesManager.Instance().GetMember("obmetro_SyncTransport", "DecimalSeparator_Point", true));
             cmbSyncDateFormat.SelectedIndex = cmbSyncDateFormat.Items.IndexOf(NodeSettings.SyncDateFormat.ToString());

@@ -9,7 +9,6 @@ using System.Linq;
 
 namespace UI.Controls
 {
-    public enum StepType { Direct, ReplicationCO, ReplicationDistr, DemoDirect }
     public class ProfileControl : WizardPage
     {
         public override string NavigationName

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Bootstrapper;
-using DBUpdate;
 using OBMETRO.SharedInterfaces.Realization;
+using SharedInterfaces.Realization;
 using GarreNix;
 using System.Diagnostics;
 using System.IO;
@@ -147,11 +147,11 @@ namespace UI.Controls
 
                     // These labels are parsed back into ProductType in
                     // gridInstaledVersions_SelectionChanged, so both places must use the same
-                    // strings. Any type other than Mt3Sync or TransportMS shows as the distributor
+                    // strings. Any type other than Mt3Sync or ReplicationCO shows as the distributor
                     // label.
                     var type = keyValuePair.Key.ProductType == ProductType.Mt3Sync
                          ? "Прямая интеграция"
-                         : keyValuePair.Key.ProductType == ProductType.TransportMS
+                         : keyValuePair.Key.ProductType == ProductType.ReplicationCO
                                     ? "Репликация ЦО"
                                     : "Репликация Дистрибьютора";
 
@@ -165,7 +165,7 @@ namespace UI.Controls
                 {
                     var type = keyValuePair.Key.ProductType == ProductType.Mt3Sync
                         ? "Прямая интеграция"
-                        : keyValuePair.Key.ProductType == ProductType.TransportMS
+                        : keyValuePair.Key.ProductType == ProductType.ReplicationCO
                                    ? "Репликация ЦО"
                                    : "Репликация Дистрибьютора";
 
@@ -243,7 +243,7 @@ namespace UI.Controls
             }
             catch (Exception ex)
             {
-                LogAdapter.Log(LogLevel.PrivateError, "Setup", "Ошибка в работе сетапа: " + ex.Message + Environment.NewLine + ex.StackTrace);
+                LogAdapter.Log(LogLevel.Error, "Setup", "Ошибка в работе сетапа: " + ex.Message + Environment.NewLine + ex.StackTrace);
                 // Logged with the stack trace, then rethrown so the failure still reaches the
                 // caller.
                 throw;
@@ -471,8 +471,8 @@ namespace UI.Controls
                 var mode = gridInstaledVersions.SelectedRows[0].Cells[3].Value.ToString().Equals("Прямая интеграция", StringComparison.OrdinalIgnoreCase)
                                    ? ProductType.Mt3Sync
                                    : gridInstaledVersions.SelectedRows[0].Cells[3].Value.ToString().Equals("Репликация ЦО", StringComparison.OrdinalIgnoreCase)
-                                          ? ProductType.TransportMS
-                                          : ProductType.TransportSlave;
+                                          ? ProductType.ReplicationCO
+                                          : ProductType.ReplicationDistr;
 
                 // Restore is offered only when at least one backup exists for this type, service
                 // name and version.
