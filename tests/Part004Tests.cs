@@ -41,6 +41,9 @@ namespace Tests
 
         private static string LogText()
         {
+            // The log worker writes queued lines on its own thread; Dispose aborts it, so it gets
+            // a moment to write what is queued first.
+            System.Threading.Thread.Sleep(1000);
             LogAdapter.Instance.Dispose();
             return string.Concat(Directory.GetFiles(ObmetroHelper.GetConfigPath() + "Logs", "*.log").Select(File.ReadAllText));
         }
