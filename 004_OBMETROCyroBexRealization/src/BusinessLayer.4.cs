@@ -121,8 +121,9 @@ namespace OBMETRO.CyroBex.Realization
                 }
                 
                 SortBOsForMt(boCollection, boCollectionForMT);
-                // The destination is set to test mode before any business object is transferred.
-                SendMessageToDL(PluginType.Destination, new object[] { new object[] { "SetSyncMode", SyncMode.Test } }); // выставляем режим - тестовый
+                // The destination is set to data mode (the only mode in which a transport writes
+                // data) before any business object is transferred.
+                SendMessageToDL(PluginType.Destination, new object[] { new object[] { "SetSyncMode", SyncMode.Data } });
                 // делаем в SQلite обновление таблицы MTSession
                 if (!isDirectGet && !isSynchronizationWithAs)
                 {

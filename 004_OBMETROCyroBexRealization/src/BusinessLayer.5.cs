@@ -361,7 +361,7 @@ namespace OBMETRO.CyroBex.Realization
         #region Вспомогательные методы
         private void SendSetContextNodeId(string nodeId, string settings = "", bool checkDir = false)
         {
-            if (_DEMode.Equals(DEMode.SynchronizationSTDB))
+            if (_DEMode.Equals(DEMode.SynchronizationSTDB) || _DEMode.Equals(DEMode.SynchronizationMT))
             {
                 ObmetroHelper.ContextString = nodeId;
             }     

@@ -817,17 +817,17 @@ namespace OBMETRO.CyroBex.Realization
         {
             get
             {
-                // Each read issues a new RequestAllTables request through the transport. In Func
-                // and FullReplication modes the plugin choice is the reverse of the other modes:
-                // GetAndUpdate reads from the source there and from the destination otherwise.
+                // Each read issues a new RequestAllTables request through the transport. In the MT
+                // modes (the SQLite transport is the destination of a send and the source of a get)
+                // the plugin choice is the reverse of the other modes.
                 _sqlData = null;
 
                 _subjectState = new SubjectState();
                 _subjectState.SetAttribute("SrcName", "BusinessLayer");
                 _subjectState.SetAttribute("RequestAllTables", "true");
 
-                PluginType pluginType = _DEMode == DEMode.Func ||
-                                        _DEMode == DEMode.FullReplication ?
+                PluginType pluginType = _DEMode == DEMode.SynchronizationMT ||
+                                        _DEMode == DEMode.SynchronizationSTDB ?
                                         _actionMode == CyroBexActionMode.GetAndUpdate ?
                                          PluginType.Source : PluginType.Destination :
                                         _actionMode == CyroBexActionMode.GetAndUpdate ?

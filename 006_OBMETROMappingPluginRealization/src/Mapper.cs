@@ -385,7 +385,7 @@ namespace OBMETRO.MappingPlugin.Realization
                                 object personid = DBNull.Value;
                                 if (Value != DBNull.Value)
                                 {
-                                    personid = this._owner.GetFieldValue(mapformTable, "outercode", mapfromField, Value, false, strClassifierkey);
+                                    personid = this._owner.GetFieldValue(mapformTable, "outercode", mapfromField, Value, false, strClassifierkey) ?? DBNull.Value;
 
                                     // For SKUclassifier case when personid number passed to OwnerCode and refclassifier not exists
                                     if ("refclassifiers".Equals(mapformTable, StringComparison.OrdinalIgnoreCase) && this.InternalParentColumn.Contains("skuclassifier") && !string.IsNullOrEmpty(strClassifierkey))

@@ -17,7 +17,7 @@ CREATE TABLE [dhMovement] ([id] integer, [ReplicationVerstamp] integer, PRIMARY 
 CREATE TABLE [dhOtherTurnover] ([id] integer, [ReplicationVerstamp] integer, PRIMARY KEY ([id]), FOREIGN KEY ([id]) REFERENCES [DocJournal] ([id]));
 CREATE TABLE [dhPhotoReport] ([id] integer, [ReplicationVerstamp] integer, PRIMARY KEY ([id]), FOREIGN KEY ([id]) REFERENCES [DocJournal] ([id]));
 CREATE TABLE [dhPOSM] ([id] integer, [ReplicationVerstamp] integer, PRIMARY KEY ([id]), FOREIGN KEY ([id]) REFERENCES [DocJournal] ([id]));
-CREATE TABLE [dhPreOrder] ([id] integer, [ReplicationVerstamp] integer, PRIMARY KEY ([id]), FOREIGN KEY ([id]) REFERENCES [DocJournal] ([id]));
+CREATE TABLE [dhPreOrder] ([id] integer, [Amount] numeric, [DeliveryDate] datetime, [idBuyer] integer, [idCounteragent] integer, [idFirm] integer, [idPayType] integer, [idStore] integer, [OpDate] datetime, [ReplicationVerstamp] integer, PRIMARY KEY ([id]), FOREIGN KEY ([id]) REFERENCES [DocJournal] ([id]));
 CREATE TABLE [dhReceiptCashOrder] ([id] integer, [ReplicationVerstamp] integer, PRIMARY KEY ([id]), FOREIGN KEY ([id]) REFERENCES [DocJournal] ([id]));
 CREATE TABLE [dhReturnToSupplier] ([id] integer, [ReplicationVerstamp] integer, PRIMARY KEY ([id]), FOREIGN KEY ([id]) REFERENCES [DocJournal] ([id]));
 CREATE TABLE [dhSales] ([id] integer, [ReplicationVerstamp] integer, PRIMARY KEY ([id]), FOREIGN KEY ([id]) REFERENCES [DocJournal] ([id]));
@@ -31,7 +31,7 @@ CREATE TABLE [drMerchandise] ([id] integer, [idDoc] integer, [ReplicationVerstam
 CREATE TABLE [drMovement] ([id] integer, [idDoc] integer, [ReplicationVerstamp] integer, PRIMARY KEY ([id]), FOREIGN KEY ([idDoc]) REFERENCES [dhMovement] ([id]));
 CREATE TABLE [drPhotoReport] ([id] integer, [idDoc] integer, [photoFileName] nvarchar(250), [ReplicationVerstamp] integer, PRIMARY KEY ([id]), FOREIGN KEY ([idDoc]) REFERENCES [dhPhotoReport] ([id]));
 CREATE TABLE [drPOSM] ([id] integer, [idDoc] integer, [ReplicationVerstamp] integer, PRIMARY KEY ([id]), FOREIGN KEY ([idDoc]) REFERENCES [dhPOSM] ([id]));
-CREATE TABLE [drPreOrder] ([id] integer, [idDoc] integer, [ReplicationVerstamp] integer, PRIMARY KEY ([id]), FOREIGN KEY ([idDoc]) REFERENCES [dhPreOrder] ([id]));
+CREATE TABLE [drPreOrder] ([id] integer, [Amount] numeric, [idDoc] integer, [idGoods] integer, [idPriceType] integer, [idUnit] integer, [Price] numeric, [Quantity] numeric, [UnitFactor] numeric, [ReplicationVerstamp] integer, PRIMARY KEY ([id]), FOREIGN KEY ([idDoc]) REFERENCES [dhPreOrder] ([id]));
 CREATE TABLE [drReceiptCashOrder] ([id] integer, [idDoc] integer, [ReplicationVerstamp] integer, PRIMARY KEY ([id]), FOREIGN KEY ([idDoc]) REFERENCES [dhReceiptCashOrder] ([id]));
 CREATE TABLE [drSales] ([id] integer, [idDoc] integer, [ReplicationVerstamp] integer, PRIMARY KEY ([id]), FOREIGN KEY ([idDoc]) REFERENCES [dhSales] ([id]));
 CREATE TABLE [drSurvey] ([id] integer, [idDoc] integer, [ReplicationVerstamp] integer, PRIMARY KEY ([id]), FOREIGN KEY ([idDoc]) REFERENCES [dhSurvey] ([id]));
@@ -43,8 +43,9 @@ CREATE TABLE [Enums] ([id] integer, [CodeKey] nvarchar(250), [MTCode] integer, P
 CREATE TABLE [FilePathInfo] ([id] integer, PRIMARY KEY ([id]));
 CREATE TABLE [jrnAgentEvents] ([id] integer, [EventDate] datetime, [EventTime] datetime, [idBPReason] integer, [idBuyPoint] integer, [idEvent] integer, [idPhysicalPerson] integer, [idRoute] integer, [ReplicationVerstamp] integer, PRIMARY KEY ([id]));
 CREATE TABLE [jrnVisits] ([id] integer, [idBuyPoint] integer, [idEventEnd] integer, [idPhysicalPerson] integer, [idPosition] integer, [idReason] integer, [idRoute] integer, [ReplicationVerstamp] integer, [StartDate] datetime, PRIMARY KEY ([id]));
-CREATE TABLE [obmetroExchangeStatus] ([idExchangeCommand] integer, [idLastSession] integer, [idPhotoSession] integer, [idRoute] integer, PRIMARY KEY ([idRoute]));
+CREATE TABLE [obmetroExchangeStatus] ([idRoute] integer, [idLastSession] integer, [idPhotoSession] integer, [idExchangeCommand] integer, PRIMARY KEY ([idRoute]));
 CREATE TABLE [refAgentTasks] ([id] integer, [ReplicationVerstamp] integer, [verstamp] integer, PRIMARY KEY ([id]));
+CREATE TABLE [refAgentWorkflows] ([id] integer, [deleted] bit, [ReplicationVerstamp] integer, PRIMARY KEY ([id]));
 CREATE TABLE [refAttributes] ([id] integer, [idValueType] integer, [ReplicationVerstamp] integer, PRIMARY KEY ([id]));
 CREATE TABLE [refAttributesDefValues] ([id] integer, [ReplicationVerstamp] integer, PRIMARY KEY ([id]));
 CREATE TABLE [refAttributesListValues] ([id] integer, [idAttribute] integer, [ReplicationVerstamp] integer, [Value] nvarchar(250), PRIMARY KEY ([id]));

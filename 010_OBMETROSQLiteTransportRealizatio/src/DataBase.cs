@@ -1460,8 +1460,9 @@ namespace OBMETRO.SQLiteTransport.Realization
 
         public object GetSqlMultiValues(string tableName, string resCol, string searchCol, DataTable searchValue, bool genNew)
         {
-            // Several search columns switch to the multi-criteria join on a temp table.
-            if (searchValue.Columns.Count > 1)
+            // Several search columns switch to the multi-criteria join on a temp table; a hash
+            // search (outercode and hash pairs) is answered from refOutercodes below.
+            if (searchValue.Columns.Count > 1 && searchCol.ToLower() != "hash")
                 return GetSqlMultiValuesMultiCriteria(tableName, resCol, searchCol, searchValue);
 
             if (tableName.ToLower() == "docjournal" && resCol.ToLower() == "id" && searchCol.ToLower() == "outercode")

@@ -1256,6 +1256,12 @@ namespace OBMETRO.SQLiteTransport.Realization
                                                 "ErrorUpdatingDatabaseReplicatedData"), tableName), e);
                         return false;
                     }
+                    finally
+                    {
+                        // Disposing the adapter would dispose its commands, which the cache keeps.
+                        da.InsertCommand = null;
+                        da.UpdateCommand = null;
+                    }
 
                     _transport.Log(LogLevel.Debug,
                                           "Updating DB with replica data from " + tableName + " - Ok.");
@@ -1353,6 +1359,8 @@ namespace OBMETRO.SQLiteTransport.Realization
 
                     LogAdapter.LogPerformance(PerformanceStatus.Start, "SendTable_UpdateData", "Вставка\\обновление записей.");
                     da.Update(rows);
+                    da.InsertCommand = null;
+                    da.UpdateCommand = null;
                     LogAdapter.LogPerformance(PerformanceStatus.Finish, "SendTable_UpdateData", "Вставка\\обновление записей.");
                 }
             }

@@ -684,9 +684,10 @@ namespace OBMETRO.SyncTransport.Realization
                 }
             }
 
-            // References whose replication rule ignores hashes are never removed here. The warning
-            // reports how many records were removed out of how many were sent.
-            if (isDoc || (isRef && !((Group)_busObj.ExtendedProperties["GroupReplRule"]).IgnoreHashRefs))
+            // References whose replication rule ignores hashes are never removed here (an MT
+            // exchange has no replication rule). The warning reports how many records were removed
+            // out of how many were sent.
+            if (isDoc || (isRef && !(((Group)_busObj.ExtendedProperties["GroupReplRule"])?.IgnoreHashRefs ?? false)))
             {// Справочники, которые загружаются всегда, не фильтруются.
                 if (rowsToDelete.Count > 0)
                 {

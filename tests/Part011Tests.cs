@@ -1,0 +1,233 @@
+using System;
+using System.Data;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml;
+using ass_base;
+using OBMETRO.SharedInterfaces.Realization;
+using SharedInterfaces.Realization;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The MT exchanges run as a user runs them: the client's Main in a copy of bin/ holding the
+    /// sample exchange set of example/ (route R1 of company ACME), the engine loading the plugins
+    /// that cyroBex.dll.config lists for the mode. Each step runs in its own application domain.
+    /// </summary>
+    public class Part011Tests
+    {
+        private static string Dir(string name)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name);
+        }
+
+        // A copy of bin/ with the sample set in it, as the README's first commands make it.
+        private static string Sample()
+        {
+            string folder = TestHost.NewProgramFolder(), example = Path.Combine(TestHost.RootBin, "..", "example");
+            foreach (string file in Directory.GetFiles(example, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(folder, file.Substring(example.Length + 1).Replace("bin" + Path.DirectorySeparatorChar, ""));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            string config = Path.Combine(folder, "Synchronization", "Config", "obmetro_SyncTransport.dll.config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("EXCHANGE_FOLDER", Path.Combine(folder, "exchange")));
+            return folder;
+        }
+
+        private static int Client(params string[] args)
+        {
+            string cwd = Environment.CurrentDirectory;
+            try
+            {
+                return AppDomain.CurrentDomain.ExecuteAssembly(Dir("obmetro_Client.exe"), args);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+        }
+
+        // An MT database: a copy of the full MT schema, then the SQL (relative paths from the program folder).
+        private static void MtDatabase(string folder, string sql)
+        {
+            Directory.CreateDirectory(Dir(folder));
+            File.Copy(Dir("MT/MT_Protocols/template_FullSend.db3"), Dir(folder + "/stmobile.db3"));
+            Environment.CurrentDirectory = Dir("");
+            Execute(Dir(folder + "/stmobile.db3"), sql);
+        }
+
+        private static void Execute(string db, string sql)
+        {
+            using (var conn = new SQLiteConnection("Data Source=" + db))
+            {
+                conn.Open();
+                new SQLiteCommand(sql, conn).ExecuteNonQuery();
+            }
+        }
+
+        private static object[] Column(string db, string sql)
+        {
+            using (var conn = new SQLiteConnection("Data Source=" + db))
+            {
+                conn.Open();
+                var table = new DataTable();
+                table.Load(new SQLiteCommand(sql, conn).ExecuteReader());
+                return table.Rows.Cast<DataRow>().Select(r => r[0]).ToArray();
+            }
+        }
+
+        private static XmlDocument Xml(string path)
+        {
+            var doc = new XmlDocument();
+            doc.Load(path);
+            return doc;
+        }
+
+        private static void SendSample()
+        {
+            Directory.CreateDirectory(Dir("MT/MT_Protocols/R1"));
+            File.Copy(Dir("MT/MT_Protocols/LocalStorage.db3"), Dir("MT/MT_Protocols/R1/LocalStorage.db3"));
+            Assert.Equal(0, Client("-det=synchronizationmt", "-action=send", "-contextid=R1", "-outpath=" + Dir("mt-package")));
+        }
+
+        [SqliteFact]
+        public void SendMakesTheRoutesMtPackageFromTheAccountingFiles()
+        {
+            TestHost.Run(Sample(), () =>
+            {
+                SendSample();
+                string db = Dir("mt-package/stmobile.db3");
+                Assert.Equal(new object[] { "R1" }, Column(db, "SELECT Code FROM refRoutes"));
+                Assert.Equal(new object[] { "Кофе", "Чай" }, Column(db, "SELECT Name FROM refGoods ORDER BY Name"));
+                Assert.Equal(new object[] { "ООО Ромашка" }, Column(db, "SELECT b.Name FROM refBuyPoints p JOIN refBuyers b ON b.id = p.idBuyer WHERE p.Name = 'Магазин у леса'"));
+                Assert.Equal("true", Xml(Dir("exchange/R1/filelog.xml")).SelectSingleNode("/fileslog/ToMT/Data20240101120000/@completed").Value);
+            });
+        }
+
+        // The routed get is the path the MT licence check doesn't guard: the client database is of a
+        // 3.0.20 core without a route key, and its order still comes back.
+        [SqliteFact]
+        public void GetBringsTheOrderOfTheMtBackAsADocumentFileInTheFileLog()
+        {
+            string folder = Sample();
+            TestHost.Run(folder, SendSample);
+            TestHost.Run(folder, () => MtDatabase("mt-client", File.ReadAllText(Dir("order.sql"))));
+            TestHost.Run(folder, () =>
+            {
+                Assert.Equal(0, Client("-det=synchronizationmt", "-action=get", "-contextid=R1", "-inpath=" + Dir("mt-client")));
+                string package = Directory.GetDirectories(Dir("exchange/R1/FromMT")).Single();
+                XmlNode order = Xml(Path.Combine(package, "documents.xml")).SelectSingleNode("/documents/preorders/preorder");
+                Assert.Equal("BP1", order["buypointcode"].InnerText);
+                Assert.Equal("G1 3", order["item"]["SKUcode"].InnerText + " " + order["item"]["quantity"].InnerText);
+                Assert.NotNull(Xml(Dir("exchange/R1/filelog.xml")).SelectSingleNode("/fileslog/FromMT/" + Path.GetFileName(package)));
+            });
+        }
+
+        [SqliteFact]
+        public void DirectGetFromA3020ClientWithoutRouteKeyIsRefusedByTheLicenceCheck()
+        {
+            TestHost.Run(Sample(), () =>
+            {
+                MtDatabase("mt-client", "INSERT INTO Consts (id, CodeKey, Value) VALUES (1, 'CompanyID', 'ACME');" +
+                                        "INSERT INTO Settings (id, CodeKey, Value) VALUES (2, 'runCoreVersion', 'core-3.0.20');");
+                Assert.Equal((int)ObmetroErrorCode.FacadeInitError, Client("-det=synchronizationmt", "-action=get", "-inpath=" + Dir("mt-client")));
+                Thread.Sleep(1000);
+                LogAdapter.Instance.Dispose();
+                Assert.Contains(ResourcesManager.Instance().GetMember("cyroBex", "ErrorMtLicenseIncorrect"),
+                    string.Concat(Directory.GetFiles(Dir("Logs"), "*.log").Select(File.ReadAllText)));
+            });
+        }
+
+        [SqliteFact]
+        public void StdbSendMakesAnMt3DatabaseAndStdbGetWritesItsOrderAsStdbaseFiles()
+        {
+            TestHost.Run(Sample(), () =>
+            {
+                var mt2 = new DataSet();
+                mt2.ReadXml(Dir("mt2.xml"));
+                Directory.CreateDirectory(Dir("mt2"));
+                foreach (DataTable table in mt2.Tables)
+                    new STDBase().PutTable(Dir("mt2/" + table.TableName + ".db"), table);
+                Assert.Equal(0, Client("-det=synchronizationstdb", "-action=send", "-contextid=R1", "-inpath=" + Dir("mt2"), "-outpath=" + Dir("mt3")));
+                Assert.Equal(new object[] { 25m, 40m }, Column(Dir("mt3/stmobile.db3"), "SELECT Quantity FROM rgRests ORDER BY Quantity"));
+
+                MtDatabase("mt3-client", "INSERT INTO DocJournal (id, idBuyPoint, OpDate, DateTimeStamp, PrintDocNum, Comment, idStatus, deleted) VALUES (11, 9 << 32, '2024-01-02', '2024-01-02', 15, '', 1, 0);" +
+                    "INSERT INTO dhPreOrder (id, DeliveryDate, idBuyer, idCounteragent, idPayType, idFirm, idStore, Amount) VALUES (11, '2024-01-03', 5 << 32, 0, 1, 1, 1, 360);" +
+                    "INSERT INTO drPreOrder (id, idDoc, idGoods, idUnit, idPriceType, UnitFactor, Quantity, Price, Amount) VALUES (12, 11, 3, 1, 1, 1, 3, 120, 360);");
+                Assert.Equal(0, Client("-det=synchronizationstdb", "-action=get", "-contextid=R1", "-inpath=" + Dir("mt3-client"), "-outpath=" + Dir("mt2-docs")));
+                DataRow line = new STDBase().GetData(Dir("mt2-docs/OrderRow.db")).Rows.Cast<DataRow>().Single();
+                Assert.Equal("3 3", line["idGoods"] + " " + line["Quant"]);
+                Assert.Equal("9", new STDBase().GetData(Dir("mt2-docs/OrderHead.db")).Rows[0]["idBuyPoint"].ToString());
+            });
+        }
+
+        [SqliteFact]
+        public void UpdateMtLocalStorageRunsTheUpdateScriptsOnTheRoutesStore()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                Directory.CreateDirectory(Dir("MT/MT_Protocols/R1"));
+                File.Copy(Dir("MT/MT_Protocols/LocalStorage.db3"), Dir("MT/MT_Protocols/R1/LocalStorage.db3"));
+                Directory.CreateDirectory(Dir("MT/Updates"));
+                File.WriteAllText(Dir("MT/Updates/3.0.41.sql"), "CREATE TABLE refNotes (id integer); UPDATE Settings SET Value = '3.0.41.0' WHERE CodeKey = 'BuildVersion';");
+                Assert.Equal(0, Client("-action=update_mt_local_storage"));
+                Assert.Equal(new object[] { "3.0.41.0" }, Column(Dir("MT/MT_Protocols/R1/LocalStorage.db3"),
+                    "SELECT Value FROM Settings WHERE CodeKey = 'BuildVersion' AND EXISTS (SELECT * FROM sqlite_master WHERE name = 'refNotes')"));
+            });
+        }
+
+        [SqliteFact]
+        public void UpdateMtExtensionsRunsTheExtensionScriptsOnTheProtocolDatabases()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                Directory.CreateDirectory(Dir("MT/Extensions"));
+                File.WriteAllText(Dir("MT/Extensions/GeneralScheme.sql"), "CREATE TABLE refNotes (id integer); INSERT INTO refNotes VALUES (7);");
+                Assert.Equal(0, Client("-action=update_mt_extensions"));
+                Assert.Equal(new object[] { 7L }, Column(Dir("MT/MT_Protocols/GeneralScheme.db3"), "SELECT id FROM refNotes"));
+            });
+        }
+
+        // The engine's ExchangeDSNMissmatch is 008's SynchronizationMTCompanyIdIsEmpty: the check
+        // asks whether the settings hold a company id.
+        [SqliteFact]
+        public void SendWithoutTheCompanyIdOfTheSettingsIsRefused()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+                Assert.Equal((int)ObmetroErrorCode.SynchronizationMTCompanyIdIsEmpty,
+                    Client("-det=synchronizationmt", "-action=send", "-contextid=R1", "-outpath=" + Dir("mt-package"))));
+        }
+
+        // The engine's ExclusiveReplicationExecuting is 008's FacadeTimeOutError: the run waits a
+        // minute for the route's exchange lock and gives up.
+        [SqliteFact]
+        public void RunWhileAnotherHoldsTheExchangeLockEndsAfterItsWait()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                var release = new ManualResetEvent(false);
+                var held = new ManualResetEvent(false);
+                var holder = new Thread(() =>
+                {
+                    using (var mutex = new Mutex(true, ObmetroLocker.CreateMutexString("SynchronizationMT/MakeAndSend/R1", false, true)))
+                    {
+                        held.Set();
+                        release.WaitOne();
+                        mutex.ReleaseMutex();
+                    }
+                });
+                holder.Start();
+                held.WaitOne();
+                Assert.Equal((int)ObmetroErrorCode.FacadeTimeOutError,
+                    Client("-det=synchronizationmt", "-action=send", "-contextid=R1", "-outpath=" + Dir("mt-package")));
+                release.Set();
+                holder.Join();
+            });
+        }
+    }
+}
