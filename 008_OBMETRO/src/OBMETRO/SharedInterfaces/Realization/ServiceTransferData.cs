@@ -159,8 +159,6 @@ namespace OBMETRO.SharedInterfaces.Realization
         HistoryLazy,
         Destination,
         Basic,
-        Func,
-        FullReplication,
         Transport,
         // Modes named by the sync transport (012) that no member above stands for.
         OnlyNew,
@@ -394,15 +392,7 @@ namespace OBMETRO.SharedInterfaces.Realization
         /// <summary>
         /// С клиента МТ3 в МТ2
         /// </summary>
-        Mt3Client_To_Mt2 = 8,
-        /// <summary>
-        /// Пакетная отправка (завершение пакета обмена с МТ3)
-        /// </summary>
-        PackSending = 9,
-        /// <summary>
-        /// Пакетная отправка: запись завершающего блока пакета
-        /// </summary>
-        PackSending2 = 10
+        Mt3Client_To_Mt2 = 8
     }
 
     /// <summary>
@@ -617,11 +607,7 @@ namespace OBMETRO.SharedInterfaces.Realization
         /// <summary>
         /// Данные схемы (сторона приема, если данные в виде файлов)
         /// </summary>
-        Schema,
-        /// <summary>
-        /// Тестовый режим: данные принимаются, но не записываются
-        /// </summary>
-        Test
+        Schema
     }
 
     /// <summary>
