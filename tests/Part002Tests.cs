@@ -145,25 +145,8 @@ namespace Tests
         /// </summary>
         private static void RunInBundleDomain(string folder, CrossAppDomainDelegate action)
         {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "home"));
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(folder, "registry"));
-            var domain = AppDomain.CreateDomain("bundle", null, new AppDomainSetup
-            {
-                ApplicationBase = folder,
-                ConfigurationFile = Path.Combine(folder, "Burn.exe.config")
-            });
-            try
-            {
-                domain.DoCallBack(action);
-            }
-            catch (Exception e)
-            {
-                throw new Exception(e.ToString());
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            TestHost.Run(folder, action, Path.Combine(folder, "Burn.exe.config"));
         }
 
         /// <summary>

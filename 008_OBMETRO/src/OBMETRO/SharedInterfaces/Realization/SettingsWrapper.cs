@@ -75,44 +75,11 @@ namespace OBMETRO.SharedInterfaces.Realization
     }
 
     /// <summary>
-    /// A property of a settings object, with its name, category and description looked up in the
-    /// localized texts of the plugin; a text not found there stays as the code names it.
-    /// </summary>
-    public class MyPropDesc : PropertyDescriptor
-    {
-        private readonly PropertyDescriptor _pd;
-        private readonly string _pluginName;
-
-        public MyPropDesc(PropertyDescriptor pd, string pluginName) : base(pd)
-        {
-            _pd = pd;
-            _pluginName = pluginName;
-        }
-
-        private string Localize(string key)
-        {
-            return string.IsNullOrEmpty(key) ? key : ResourcesManager.Instance().GetMember(_pluginName, key, false);
-        }
-
-        public override string DisplayName { get { return Localize(_pd.Name); } }
-        public override string Category { get { return Localize(_pd.Category); } }
-        public override string Description { get { return Localize(_pd.Description); } }
-        public override Type ComponentType { get { return _pd.ComponentType; } }
-        public override bool IsReadOnly { get { return _pd.IsReadOnly; } }
-        public override Type PropertyType { get { return _pd.PropertyType; } }
-        public override bool CanResetValue(object component) { return _pd.CanResetValue(component); }
-        public override object GetValue(object component) { return _pd.GetValue(component); }
-        public override void ResetValue(object component) { _pd.ResetValue(component); }
-        public override void SetValue(object component, object value) { _pd.SetValue(component, value); }
-        public override bool ShouldSerializeValue(object component) { return _pd.ShouldSerializeValue(component); }
-    }
-
-    /// <summary>
     /// A property descriptor to which attributes (such as an editor) can be added.
     /// </summary>
     public class ExtPropDesc : PropertyDescriptor
     {
-        private readonly PropertyDescriptor _pd;
+        protected readonly PropertyDescriptor _pd;
         private readonly List<Attribute> _added = new List<Attribute>();
 
         public ExtPropDesc(PropertyDescriptor pd) : base(pd)
@@ -134,6 +101,29 @@ namespace OBMETRO.SharedInterfaces.Realization
         public override void ResetValue(object component) { _pd.ResetValue(component); }
         public override void SetValue(object component, object value) { _pd.SetValue(component, value); }
         public override bool ShouldSerializeValue(object component) { return _pd.ShouldSerializeValue(component); }
+    }
+
+    /// <summary>
+    /// A property of a settings object, with its name, category and description looked up in the
+    /// localized texts of the plugin; a text not found there stays as the code names it.
+    /// </summary>
+    public class MyPropDesc : ExtPropDesc
+    {
+        private readonly string _pluginName;
+
+        public MyPropDesc(PropertyDescriptor pd, string pluginName) : base(pd)
+        {
+            _pluginName = pluginName;
+        }
+
+        private string Localize(string key)
+        {
+            return string.IsNullOrEmpty(key) ? key : ResourcesManager.Instance().GetMember(_pluginName, key, false);
+        }
+
+        public override string DisplayName { get { return Localize(_pd.Name); } }
+        public override string Category { get { return Localize(_pd.Category); } }
+        public override string Description { get { return Localize(_pd.Description); } }
     }
 
     /// <summary>
