@@ -143,16 +143,22 @@ namespace Tests
             });
         }
 
+        // The legacy MT's files of the sample (mt2.xml), as the README's csharp line writes them.
+        private static void Mt2Files()
+        {
+            var mt2 = new DataSet();
+            mt2.ReadXml(Dir("mt2.xml"));
+            Directory.CreateDirectory(Dir("mt2"));
+            foreach (DataTable table in mt2.Tables)
+                new STDBase().PutTable(Dir("mt2/" + table.TableName + ".db"), table);
+        }
+
         [SqliteFact]
         public void StdbSendMakesAnMt3DatabaseAndStdbGetWritesItsOrderAsStdbaseFiles()
         {
             TestHost.Run(Sample(), () =>
             {
-                var mt2 = new DataSet();
-                mt2.ReadXml(Dir("mt2.xml"));
-                Directory.CreateDirectory(Dir("mt2"));
-                foreach (DataTable table in mt2.Tables)
-                    new STDBase().PutTable(Dir("mt2/" + table.TableName + ".db"), table);
+                Mt2Files();
                 Assert.Equal(0, Client("-det=synchronizationstdb", "-action=send", "-contextid=R1", "-inpath=" + Dir("mt2"), "-outpath=" + Dir("mt3")));
                 Assert.Equal(new object[] { 25m, 40m }, Column(Dir("mt3/stmobile.db3"), "SELECT Quantity FROM rgRests ORDER BY Quantity"));
 
@@ -163,6 +169,48 @@ namespace Tests
                 DataRow line = new STDBase().GetData(Dir("mt2-docs/OrderRow.db")).Rows.Cast<DataRow>().Single();
                 Assert.Equal("3 3", line["idGoods"] + " " + line["Quant"]);
                 Assert.Equal("9", new STDBase().GetData(Dir("mt2-docs/OrderHead.db")).Rows[0]["idBuyPoint"].ToString());
+            });
+        }
+
+        [SqliteFact]
+        public void StdbSendWritesTheAnswersToDocJournalAndTheMessagesWithTheirText()
+        {
+            TestHost.Run(Sample(), () =>
+            {
+                Mt2Files();
+                Assert.Equal(0, Client("-det=synchronizationstdb", "-action=send", "-contextid=R1", "-inpath=" + Dir("mt2"), "-outpath=" + Dir("mt3")));
+                Assert.Equal(new object[] { "1001 1" }, Column(Dir("mt3/stmobile.db3"), "SELECT id || ' ' || idState FROM DocJournal"));
+                Assert.Equal(new object[] { "Акция на чай до пятницы" }, Column(Dir("mt3/stmobile.db3"), "SELECT Text FROM refMessages"));
+            });
+        }
+
+        [SqliteFact]
+        public void StdbGetWritesTheDocumentTypesAndTheOrderWithoutAComment()
+        {
+            string folder = Sample();
+            TestHost.Run(folder, SendSample);
+            TestHost.Run(folder, () => MtDatabase("mt-client", File.ReadAllText(Dir("order.sql"))));
+            TestHost.Run(folder, () =>
+            {
+                Assert.Equal(0, Client("-det=synchronizationstdb", "-action=get", "-contextid=R1", "-inpath=" + Dir("mt-client"), "-outpath=" + Dir("mt2-docs")));
+                Assert.Equal(new[] { "1001 {5A78E315-C47A-47A9-89CA-4B1540AA2777} 1001", "1003 {5A78E315-C47A-47A9-89CA-4B1540AA2777} 0" },
+                    new STDBase().GetData(Dir("mt2-docs/Doc.db")).Rows.Cast<DataRow>().Select(r => r["idDoc"] + " " + r["Type"] + " " + r["idComment"]));
+                Assert.Equal(2, new STDBase().GetData(Dir("mt2-docs/OrderHead.db")).Rows.Count);
+            });
+        }
+
+        [SqliteFact]
+        public void StdbFullSendWritesTheRouteGoodsBuyersAndTheCompanyId()
+        {
+            TestHost.Run(Sample(), () =>
+            {
+                Mt2Files();
+                Assert.Equal(0, Client("-det=synchronizationstdb", "-action=full_send", "-contextid=R1", "-inpath=" + Dir("mt2"), "-outpath=" + Dir("mt3")));
+                string db = Dir("mt3/stmobile.db3");
+                Assert.Equal(new object[] { "7" }, Column(db, "SELECT Code FROM refRoutes"));
+                Assert.Equal(new object[] { 3L, 4L }, Column(db, "SELECT id FROM refGoods ORDER BY id"));
+                Assert.Equal(new object[] { 5L << 32, 6L << 32 }, Column(db, "SELECT id FROM refBuyers ORDER BY id"));
+                Assert.Equal(new object[] { "ACME" }, Column(db, "SELECT Value FROM Consts WHERE CodeKey = 'CompanyID'"));
             });
         }
 

@@ -152,7 +152,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
 
         public partial class BuyerDataTable : MtDataTable<BuyerRow> {
             public BuyerDataTable() : base("Buyer", "idBuyer", typeof(int), "Name", typeof(string),
-                "Address", typeof(string), "INN", typeof(string)) { }
+                "Address", typeof(string), "INN", typeof(string)) {
+                this.Columns["Name"].MaxLength = this.Columns["Address"].MaxLength = this.Columns["INN"].MaxLength = 255;
+            }
             internal BuyerDataTable(DataTable table) : base(table) { }
             public BuyerRow NewBuyerRow() { return this.NewTypedRow(); }
             public void AddBuyerRow(BuyerRow row) { this.Rows.Add(row); }
@@ -171,7 +173,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
         public partial class BuypointDataTable : MtDataTable<BuypointRow> {
             public BuypointDataTable() : base("Buypoint", "idBuyPoint", typeof(int), "idBuyer", typeof(int),
                 "Name", typeof(string), "Address", typeof(string), "idType", typeof(int),
-                "DebtsR", typeof(double), "MultyWeekRoute", typeof(int)) { }
+                "DebtsR", typeof(double), "MultyWeekRoute", typeof(int)) {
+                this.Columns["Name"].MaxLength = this.Columns["Address"].MaxLength = 255;
+            }
             internal BuypointDataTable(DataTable table) : base(table) { }
             public BuypointRow NewBuypointRow() { return this.NewTypedRow(); }
             public void AddBuypointRow(BuypointRow row) { this.Rows.Add(row); }
@@ -208,7 +212,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
 
         public partial class ClassifierDataTable : MtDataTable<ClassifierRow> {
             public ClassifierDataTable() : base("Classifier", "idClassifier", typeof(int),
-                "idType", typeof(int), "Name", typeof(string)) { }
+                "idType", typeof(int), "Name", typeof(string)) {
+                this.Columns["Name"].MaxLength = 255;
+            }
             internal ClassifierDataTable(DataTable table) : base(table) { }
             public ClassifierRow NewClassifierRow() { return this.NewTypedRow(); }
             public void AddClassifierRow(ClassifierRow row) { this.Rows.Add(row); }
@@ -223,7 +229,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
 
         public partial class ClassifierNameDataTable : MtDataTable<ClassifierNameRow> {
             public ClassifierNameDataTable() : base("ClassifierName", "idClassifierName", typeof(int),
-                "CodeKey", typeof(string), "Name", typeof(string)) { }
+                "CodeKey", typeof(string), "Name", typeof(string)) {
+                this.Columns["CodeKey"].MaxLength = this.Columns["Name"].MaxLength = 255;
+            }
             internal ClassifierNameDataTable(DataTable table) : base(table) { }
             public ClassifierNameRow NewClassifierNameRow() { return this.NewTypedRow(); }
             public void AddClassifierNameRow(ClassifierNameRow row) { this.Rows.Add(row); }
@@ -253,7 +261,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
         }
 
         public partial class CountryDataTable : MtDataTable<CountryRow> {
-            public CountryDataTable() : base("Country", "idCountry", typeof(int), "Name", typeof(string)) { }
+            public CountryDataTable() : base("Country", "idCountry", typeof(int), "Name", typeof(string)) {
+                this.Columns["Name"].MaxLength = 255;
+            }
             internal CountryDataTable(DataTable table) : base(table) { }
             public CountryRow NewCountryRow() { return this.NewTypedRow(); }
             public void AddCountryRow(CountryRow row) { this.Rows.Add(row); }
@@ -270,7 +280,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
                 "Code", typeof(string), "NameSV", typeof(string), "CodeSV", typeof(string),
                 "idDistributor", typeof(int), "idStore", typeof(int),
                 "BeginPoint", typeof(global::System.DateTime), "MultyWeekCount", typeof(int),
-                "PrivatePers", typeof(int)) { }
+                "PrivatePers", typeof(int)) {
+                this.Columns["Name"].MaxLength = this.Columns["Code"].MaxLength = this.Columns["NameSV"].MaxLength = this.Columns["CodeSV"].MaxLength = 255;
+            }
             internal DDRDataTable(DataTable table) : base(table) { }
             public DDRRow NewDDRRow() { return this.NewTypedRow(); }
             public void AddDDRRow(DDRRow row) { this.Rows.Add(row); }
@@ -324,7 +336,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
 
         public partial class DistributorDataTable : MtDataTable<DistributorRow> {
             public DistributorDataTable() : base("Distributor", "idDistributor", typeof(int),
-                "Name", typeof(string), "isPrimary", typeof(bool), "idStore", typeof(int)) { }
+                "Name", typeof(string), "isPrimary", typeof(bool), "idStore", typeof(int)) {
+                this.Columns["Name"].MaxLength = 255;
+            }
             internal DistributorDataTable(DataTable table) : base(table) { }
             public DistributorRow NewDistributorRow() { return this.NewTypedRow(); }
             public void AddDistributorRow(DistributorRow row) { this.Rows.Add(row); }
@@ -344,7 +358,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
                 "NumPrintRN", typeof(int), "NumPrintCheck", typeof(int), "NumPrintPKO", typeof(int),
                 "NumPrintPTO", typeof(int), "NumPrintRPTO", typeof(int), "NumPrintInvoice", typeof(int),
                 "SaveTime", typeof(global::System.DateTime), "IsValidate", typeof(byte),
-                "idComment", typeof(int)) { }
+                "idComment", typeof(int)) {
+                this.Columns["Type"].MaxLength = 38;
+            }
             internal DocDataTable(DataTable table) : base(table) { }
             public DocRow NewDocRow() { return this.NewTypedRow(); }
             public void AddDocRow(DocRow row) { this.Rows.Add(row); }
@@ -371,7 +387,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
         public partial class GoodsDataTable : MtDataTable<GoodsRow> {
             public GoodsDataTable() : base("Goods", "idGoods", typeof(int), "Name", typeof(string),
                 "Code", typeof(string), "idGroup", typeof(int), "idCountry", typeof(int),
-                "Stake", typeof(double)) { }
+                "Stake", typeof(double)) {
+                this.Columns["Name"].MaxLength = this.Columns["Code"].MaxLength = 255;
+            }
             internal GoodsDataTable(DataTable table) : base(table) { }
             public GoodsRow NewGoodsRow() { return this.NewTypedRow(); }
             public void AddGoodsRow(GoodsRow row) { this.Rows.Add(row); }
@@ -405,7 +423,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
 
         public partial class GroupGoodsDataTable : MtDataTable<GroupGoodsRow> {
             public GroupGoodsDataTable() : base("GroupGoods", "idGroup", typeof(int), "idParent", typeof(int),
-                "Name", typeof(string)) { }
+                "Name", typeof(string)) {
+                this.Columns["Name"].MaxLength = 255;
+            }
             internal GroupGoodsDataTable(DataTable table) : base(table) { }
             public GroupGoodsRow NewGroupGoodsRow() { return this.NewTypedRow(); }
             public void AddGroupGoodsRow(GroupGoodsRow row) { this.Rows.Add(row); }
@@ -436,7 +456,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
 
         public partial class InfoDataTable : MtDataTable<InfoRow> {
             public InfoDataTable() : base("Info", "idCommand", typeof(int), "GUID", typeof(string),
-                "idAnswer", typeof(int)) { }
+                "idAnswer", typeof(int)) {
+                this.Columns["GUID"].MaxLength = 38;
+            }
             internal InfoDataTable(DataTable table) : base(table) { }
             public InfoRow NewInfoRow() { return this.NewTypedRow(); }
             public void AddInfoRow(InfoRow row) { this.Rows.Add(row); }
@@ -490,7 +512,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
 
         public partial class MessagesDataTable : MtDataTable<MessagesRow> {
             public MessagesDataTable() : base("Messages", "idMsg", typeof(int), "msgText", typeof(string),
-                "idBuyPoint", typeof(int), "numShow", typeof(int)) { }
+                "idBuyPoint", typeof(int), "numShow", typeof(int)) {
+                this.Columns["msgText"].MaxLength = 255;
+            }
             internal MessagesDataTable(DataTable table) : base(table) { }
             public MessagesRow NewMessagesRow() { return this.NewTypedRow(); }
             public void AddMessagesRow(MessagesRow row) { this.Rows.Add(row); }
@@ -561,7 +585,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
                 "NumPrintPKO", typeof(int), "idBuyPoint", typeof(int), "idSaler", typeof(int),
                 "SummD", typeof(double), "SummR", typeof(double), "SummA", typeof(double),
                 "GetR", typeof(double), "GetD", typeof(double), "ChngR", typeof(double),
-                "ChngD", typeof(double), "Validate", typeof(int)) { }
+                "ChngD", typeof(double), "Validate", typeof(int)) {
+                this.Columns["Num1CNakl"].MaxLength = 50;
+            }
             internal PkoHeadDataTable(DataTable table) : base(table) { }
             public PkoHeadRow NewPkoHeadRow() { return this.NewTypedRow(); }
             public void AddPkoHeadRow(PkoHeadRow row) { this.Rows.Add(row); }
@@ -607,7 +633,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
         }
 
         public partial class PriceTypeDataTable : MtDataTable<PriceTypeRow> {
-            public PriceTypeDataTable() : base("PriceType", "idPriceType", typeof(int), "Name", typeof(string)) { }
+            public PriceTypeDataTable() : base("PriceType", "idPriceType", typeof(int), "Name", typeof(string)) {
+                this.Columns["Name"].MaxLength = 255;
+            }
             internal PriceTypeDataTable(DataTable table) : base(table) { }
             public PriceTypeRow NewPriceTypeRow() { return this.NewTypedRow(); }
             public void AddPriceTypeRow(PriceTypeRow row) { this.Rows.Add(row); }
@@ -638,7 +666,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
         public partial class QWHistDataTable : MtDataTable<QWHistRow> {
             public QWHistDataTable() : base("QWHist", "idBuyer", typeof(int), "idBuyPoint", typeof(int),
                 "idSaler", typeof(int), "DocDatTime", typeof(global::System.DateTime), "SumR", typeof(double),
-                "Num1CNakl", typeof(string)) { }
+                "Num1CNakl", typeof(string)) {
+                this.Columns["Num1CNakl"].MaxLength = 255;
+            }
             internal QWHistDataTable(DataTable table) : base(table) { }
             public QWHistRow NewQWHistRow() { return this.NewTypedRow(); }
             public void AddQWHistRow(QWHistRow row) { this.Rows.Add(row); }
@@ -844,7 +874,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
 
         public partial class SaleCondDataTable : MtDataTable<SaleCondRow> {
             public SaleCondDataTable() : base("SaleCond", "idSaleCond", typeof(int), "Name", typeof(string),
-                "OperationType", typeof(int)) { }
+                "OperationType", typeof(int)) {
+                this.Columns["Name"].MaxLength = 255;
+            }
             internal SaleCondDataTable(DataTable table) : base(table) { }
             public SaleCondRow NewSaleCondRow() { return this.NewTypedRow(); }
             public void AddSaleCondRow(SaleCondRow row) { this.Rows.Add(row); }
@@ -862,7 +894,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
             public SalerDataTable() : base("Saler", "idSaler", typeof(int), "Name", typeof(string),
                 "FullName", typeof(string), "INN", typeof(string), "KPP", typeof(string),
                 "OKPO", typeof(string), "Address", typeof(string), "BankName", typeof(string),
-                "NDSPayer", typeof(int), "Niger", typeof(int), "idDistributor", typeof(int)) { }
+                "NDSPayer", typeof(int), "Niger", typeof(int), "idDistributor", typeof(int)) {
+                this.Columns["Name"].MaxLength = this.Columns["FullName"].MaxLength = this.Columns["INN"].MaxLength = this.Columns["KPP"].MaxLength = this.Columns["OKPO"].MaxLength = this.Columns["Address"].MaxLength = this.Columns["BankName"].MaxLength = 255;
+            }
             internal SalerDataTable(DataTable table) : base(table) { }
             public SalerRow NewSalerRow() { return this.NewTypedRow(); }
             public void AddSalerRow(SalerRow row) { this.Rows.Add(row); }
@@ -908,7 +942,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
 
         public partial class StoreDataTable : MtDataTable<StoreRow> {
             public StoreDataTable() : base("Store", "idStore", typeof(int), "Name", typeof(string),
-                "FixedStore", typeof(int), "idDistributor", typeof(int)) { }
+                "FixedStore", typeof(int), "idDistributor", typeof(int)) {
+                this.Columns["Name"].MaxLength = 255;
+            }
             internal StoreDataTable(DataTable table) : base(table) { }
             public StoreRow NewStoreRow() { return this.NewTypedRow(); }
             public void AddStoreRow(StoreRow row) { this.Rows.Add(row); }
@@ -927,7 +963,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
             public TreatesDataTable() : base("Treates", "idTreaty", typeof(int), "idBuyer", typeof(int),
                 "idBuyPoint", typeof(int), "idFormBuyer", typeof(int), "idSaler", typeof(int),
                 "TreatyName", typeof(string), "StartDate", typeof(global::System.DateTime),
-                "EndDate", typeof(global::System.DateTime)) { }
+                "EndDate", typeof(global::System.DateTime)) {
+                this.Columns["TreatyName"].MaxLength = 255;
+            }
             internal TreatesDataTable(DataTable table) : base(table) { }
             public TreatesRow NewTreatesRow() { return this.NewTypedRow(); }
             public void AddTreatesRow(TreatesRow row) { this.Rows.Add(row); }
@@ -946,7 +984,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
         }
 
         public partial class TypeDataTable : MtDataTable<TypeRow> {
-            public TypeDataTable() : base("Type", "idType", typeof(int), "Name", typeof(string)) { }
+            public TypeDataTable() : base("Type", "idType", typeof(int), "Name", typeof(string)) {
+                this.Columns["Name"].MaxLength = 255;
+            }
             internal TypeDataTable(DataTable table) : base(table) { }
             public TypeRow NewTypeRow() { return this.NewTypedRow(); }
             public void AddTypeRow(TypeRow row) { this.Rows.Add(row); }
@@ -974,7 +1014,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
         }
 
         public partial class UnitNameDataTable : MtDataTable<UnitNameRow> {
-            public UnitNameDataTable() : base("UnitName", "idUnit", typeof(int), "Name", typeof(string)) { }
+            public UnitNameDataTable() : base("UnitName", "idUnit", typeof(int), "Name", typeof(string)) {
+                this.Columns["Name"].MaxLength = 255;
+            }
             internal UnitNameDataTable(DataTable table) : base(table) { }
             public UnitNameRow NewUnitNameRow() { return this.NewTypedRow(); }
             public void AddUnitNameRow(UnitNameRow row) { this.Rows.Add(row); }
@@ -1003,7 +1045,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
         public partial class FormBuyerDataTable : MtDataTable<FormBuyerRow> {
             public FormBuyerDataTable() : base("FormBuyer", "idBuyer", typeof(int),
                 "idFormBuyer", typeof(int), "Name", typeof(string), "INN", typeof(string),
-                "Address", typeof(string)) { }
+                "Address", typeof(string)) {
+                this.Columns["Name"].MaxLength = this.Columns["INN"].MaxLength = this.Columns["Address"].MaxLength = 255;
+            }
             internal FormBuyerDataTable(DataTable table) : base(table) { }
             public FormBuyerRow NewFormBuyerRow() { return this.NewTypedRow(); }
             public void AddFormBuyerRow(FormBuyerRow row) { this.Rows.Add(row); }
@@ -1039,7 +1083,9 @@ namespace OBMETRO.LegacyMtMappingPlugin {
         public partial class ActionLogDataTable : MtDataTable<ActionLogRow> {
             public ActionLogDataTable() : base("ActionLog", "idAction", typeof(int),
                 "DatTim", typeof(global::System.DateTime), "idBuyPoint", typeof(int),
-                "Comment", typeof(string)) { }
+                "Comment", typeof(string)) {
+                this.Columns["Comment"].MaxLength = 255;
+            }
             internal ActionLogDataTable(DataTable table) : base(table) { }
             public ActionLogRow NewActionLogRow() { return this.NewTypedRow(); }
             public void AddActionLogRow(ActionLogRow row) { this.Rows.Add(row); }

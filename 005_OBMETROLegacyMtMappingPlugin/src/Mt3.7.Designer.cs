@@ -406,6 +406,7 @@ namespace OBMETRO.LegacyMtMappingPlugin {
             public bool isEditOut { get { return (bool)this["isEditOut"]; } set { this["isEditOut"] = value; } }
             public bool deleted { get { return (bool)this["deleted"]; } set { this["deleted"] = value; } }
             public long verstamp { get { return (long)this["verstamp"]; } set { this["verstamp"] = value; } }
+            public bool IsCommentNull() { return this.IsNull("Comment"); }
         }
 
         public partial class drGoodsReturnDataTable : MtDataTable<drGoodsReturnRow> {
