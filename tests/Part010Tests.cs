@@ -73,6 +73,7 @@ namespace Tests
                     DataRow row = goods.NewRow();
                     row["id"] = pair[0];
                     row["Name"] = pair[1];
+                    row["deleted"] = false;
                     goods.Rows.Add(row);
                 }
                 Assert.True(transport.SendData(data));

@@ -88,10 +88,16 @@ namespace Tests
             return doc;
         }
 
-        private static void SendSample()
+        // The route's local store, as the README's update_mt_local_storage line makes it.
+        private static void LocalStore()
         {
             Directory.CreateDirectory(Dir("MT/MT_Protocols/R1"));
             File.Copy(Dir("MT/MT_Protocols/LocalStorage.db3"), Dir("MT/MT_Protocols/R1/LocalStorage.db3"));
+        }
+
+        private static void SendSample()
+        {
+            LocalStore();
             Assert.Equal(0, Client("-det=synchronizationmt", "-action=send", "-contextid=R1", "-outpath=" + Dir("mt-package")));
         }
 
@@ -106,6 +112,48 @@ namespace Tests
                 Assert.Equal(new object[] { "Кофе", "Чай" }, Column(db, "SELECT Name FROM refGoods ORDER BY Name"));
                 Assert.Equal(new object[] { "ООО Ромашка" }, Column(db, "SELECT b.Name FROM refBuyPoints p JOIN refBuyers b ON b.id = p.idBuyer WHERE p.Name = 'Магазин у леса'"));
                 Assert.Equal("true", Xml(Dir("exchange/R1/filelog.xml")).SelectSingleNode("/fileslog/ToMT/Data20240101120000/@completed").Value);
+            });
+        }
+
+        [SqliteFact]
+        public void FullSendGivesAPackageHoldingTheStoresRoutesGoodsBuyersAndBuypoints()
+        {
+            TestHost.Run(Sample(), () =>
+            {
+                LocalStore();
+                Assert.Equal(0, Client("-det=synchronizationmt", "-action=full_send", "-contextid=R1", "-outpath=" + Dir("mt-full")));
+                Assert.Equal(new object[] { "1 2 2 2" }, Column(Dir("mt-full/stmobile.db3"), "SELECT (SELECT COUNT(*) FROM refRoutes) || ' ' || " +
+                    "(SELECT COUNT(*) FROM refGoods) || ' ' || (SELECT COUNT(*) FROM refBuyers) || ' ' || (SELECT COUNT(*) FROM refBuyPoints)"));
+            });
+        }
+
+        [SqliteFact]
+        public void MakeOnlyLeavesTheNewDataInTheStoreMarksTheFileLogAndWritesNoPackage()
+        {
+            TestHost.Run(Sample(), () =>
+            {
+                LocalStore();
+                Assert.Equal(0, Client("-det=synchronizationmt", "-action=make_only", "-contextid=R1"));
+                Assert.Equal(new object[] { "Кофе", "Чай" }, Column(Dir("MT/MT_Protocols/R1/LocalStorage.db3"), "SELECT Name FROM refGoods ORDER BY Name"));
+                Assert.Equal("true", Xml(Dir("exchange/R1/filelog.xml")).SelectSingleNode("/fileslog/ToMT/Data20240101120000/@completed").Value);
+                Assert.Empty(Directory.GetFiles(Dir(""), "stmobile.db3", SearchOption.AllDirectories));
+            });
+        }
+
+        [SqliteFact]
+        public void SendFailLeavesCurrentVerstampSoTheNextSendCarriesTheSameRows()
+        {
+            string folder = Sample();
+            TestHost.Run(folder, SendSample);
+            TestHost.Run(folder, () =>
+            {
+                Assert.Equal(0, Client("-det=synchronizationmt", "-action=send_fail", "-contextid=R1"));
+                Assert.Equal(new object[] { "0" }, Column(Dir("MT/MT_Protocols/R1/LocalStorage.db3"), "SELECT Value FROM Settings WHERE CodeKey = 'CurrentVerstamp'"));
+            });
+            TestHost.Run(folder, () =>
+            {
+                Assert.Equal(0, Client("-det=synchronizationmt", "-action=send", "-contextid=R1", "-outpath=" + Dir("mt-package2")));
+                Assert.Equal(new object[] { "Кофе", "Чай" }, Column(Dir("mt-package2/stmobile.db3"), "SELECT Name FROM refGoods ORDER BY Name"));
             });
         }
 
@@ -178,6 +226,20 @@ namespace Tests
                 Assert.Equal(0, Client("-action=update_mt_local_storage"));
                 Assert.Equal(new object[] { "3.0.41.0" }, Column(Dir("MT/MT_Protocols/R1/LocalStorage.db3"),
                     "SELECT Value FROM Settings WHERE CodeKey = 'BuildVersion' AND EXISTS (SELECT * FROM sqlite_master WHERE name = 'refNotes')"));
+            });
+        }
+
+        [SqliteFact]
+        public void UpdateMtLocalStorageReplacesARouteStoreOlderThanTheProtocolsAndKeepsABackup()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                LocalStore();
+                Execute(Dir("MT/MT_Protocols/R1/LocalStorage.db3"), "UPDATE Settings SET Value = '3.0.39.0' WHERE CodeKey = 'BuildVersion'");
+                Assert.Equal(0, Client("-action=update_mt_local_storage"));
+                string version = "SELECT Value FROM Settings WHERE CodeKey = 'BuildVersion'";
+                Assert.Equal(new object[] { "3.0.40.0" }, Column(Dir("MT/MT_Protocols/R1/LocalStorage.db3"), version));
+                Assert.Equal(new object[] { "3.0.39.0" }, Column(Dir("MT/MT_Protocols/R1/LocalStorage.db3.bak"), version));
             });
         }
 

@@ -156,6 +156,11 @@ namespace OBMETRO.CyroBex.Realization
 
                             rec = ObmetroErrorCode.NoError;
                             break;
+                        case CyroBexActionMode.SendFail:
+                            // A failed exchange confirms nothing: the route's CurrentVerstamp
+                            // stays, so the next send carries the same data again.
+                            rec = ObmetroErrorCode.NoError;
+                            break;
                         default:
                             // An unknown action is caught by the general handler below, so it ends
                             // as InitPluginError after closing connections.
@@ -359,7 +364,9 @@ namespace OBMETRO.CyroBex.Realization
                     }
                 }
 
-                SendSessionNumberToMt();
+                // MakeWithoutSend with mapping makes no package, so no session goes to the MT.
+                if (!isSynchronizationWithAS || action != CyroBexActionMode.MakeWithoutSend)
+                    SendSessionNumberToMt();
 
                 // Empty tables are dropped from the destination database only in MakeAndSend.
                 if (action == CyroBexActionMode.MakeAndSend)

@@ -94,7 +94,7 @@ namespace OBMETRO.SQLiteTransport.Realization
             {
                 if (!directoryInfo.Exists) continue;
 
-                string fileNameDestination = string.Format(@"{0}\{1}", directoryInfo.FullName, _fileSource.Name);
+                string fileNameDestination = Path.Combine(directoryInfo.FullName, _fileSource.Name);
 
                 try
                 {
