@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -95,13 +96,20 @@ namespace Tests
             }
         }
 
+        private static string LogText(string folder)
+        {
+            string text = string.Empty;
+            foreach (string file in Directory.Exists(Path.Combine(folder, "Logs")) ? Directory.GetFiles(Path.Combine(folder, "Logs")) : new string[0])
+                using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                    text += reader.ReadToEnd();
+            return text;
+        }
+
         private static bool LogMatches(string folder, string pattern)
         {
             for (DateTime end = DateTime.Now.AddSeconds(60); DateTime.Now < end; Thread.Sleep(200))
-                foreach (string file in Directory.Exists(Path.Combine(folder, "Logs")) ? Directory.GetFiles(Path.Combine(folder, "Logs")) : new string[0])
-                    using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-                        if (Regex.IsMatch(reader.ReadToEnd(), pattern))
-                            return true;
+                if (Regex.IsMatch(LogText(folder), pattern))
+                    return true;
             return false;
         }
 
@@ -138,6 +146,55 @@ namespace Tests
             try
             {
                 Assert.True(LogMatches(folder, DonePattern(domain, TaskArgs, exitCode)));
+            }
+            finally
+            {
+                StopWorker(domain);
+            }
+        }
+
+        // Daily MT sends as /mtshedule writes them, in the sample set's copy: route R1's is due
+        // every minute, R2's only at 03:00 on January 1. The package goes to the prepared data's
+        // folder.
+        [SqliteFact]
+        public void DueMtSendTaskPreparesTheRoutesPackageAndATaskNotDueDoesNotRun()
+        {
+            string address;
+            int remotingPort;
+            string folder = Part011Tests.Sample(NewSchedulerFolder(out address, out remotingPort));
+            Directory.CreateDirectory(Path.Combine(folder, "MT", "MT_Protocols", "R1"));
+            File.Copy(Path.Combine(folder, "MT", "MT_Protocols", "LocalStorage.db3"), Path.Combine(folder, "MT", "MT_Protocols", "R1", "LocalStorage.db3"));
+            string config = Path.Combine(folder, "obmetro_Sheduler.exe.config");
+            var doc = new XmlDocument();
+            doc.Load(config);
+            doc.SelectSingleNode("//appSettings/add[@key='MtTaskShedulePath']/@value").Value = Directory.CreateDirectory(Path.Combine(folder, "prepared")).FullName;
+            doc.Save(config);
+            // The route keeps its case, as Sheduler.xml is read (ContextNode's constructor lowercases).
+            var tasks = new[] { "R1 * * * * *", "R2 0 3 1 1 *" }.Select(line => new Task
+            {
+                groupType = "SynchronizationMT",
+                action = ActionType.send,
+                period = new Period { periodicity = Periodicity.daily, timeMask = line.Substring(3) },
+                ContextNodeID = new List<ContextNode> { new ContextNode { ContextNodeID = line.Substring(0, 2), settingsName = "" } }
+            }).ToArray();
+            using (var writer = new StreamWriter(Path.Combine(folder, "Sheduler.xml")))
+                new XmlSerializer(typeof(Filials)).Serialize(writer, new Filials { new Filial { id = 0, tasks = tasks } });
+
+            AppDomain domain = StartWorker(folder);
+            try
+            {
+                Assert.True(LogMatches(folder, DonePattern(domain, "ARGS", 0).Replace("ARGS", Regex.Escape("-det=SynchronizationMT -action=send -contextID=R1 -outpath=") + ".+")));
+                Assert.DoesNotContain("-contextID=R2", LogText(folder));
+                domain.SetData("db", Path.Combine(folder, "prepared", "Preliminary", "R1", "stmobile.db3"));
+                domain.DoCallBack(() =>
+                {
+                    using (var conn = new SQLiteConnection("Data Source=" + AppDomain.CurrentDomain.GetData("db") + ";FailIfMissing=True"))
+                    {
+                        conn.Open();
+                        AppDomain.CurrentDomain.SetData("goods", new SQLiteCommand("SELECT group_concat(Name, ', ') FROM (SELECT Name FROM refGoods ORDER BY Name)", conn).ExecuteScalar());
+                    }
+                });
+                Assert.Equal("Кофе, Чай", domain.GetData("goods"));
             }
             finally
             {

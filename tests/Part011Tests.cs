@@ -24,15 +24,17 @@ namespace Tests
             return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name);
         }
 
-        // A copy of bin/ with the sample set in it, as the README's first commands make it.
-        private static string Sample()
+        // A copy of bin/ (or the given one) with the sample set in it, as the README's first
+        // commands make it.
+        internal static string Sample(string folder = null)
         {
-            string folder = TestHost.NewProgramFolder(), example = Path.Combine(TestHost.RootBin, "..", "example");
+            folder = folder ?? TestHost.NewProgramFolder();
+            string example = Path.Combine(TestHost.RootBin, "..", "example");
             foreach (string file in Directory.GetFiles(example, "*", SearchOption.AllDirectories))
             {
                 string target = Path.Combine(folder, file.Substring(example.Length + 1).Replace("bin" + Path.DirectorySeparatorChar, ""));
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
+                File.Copy(file, target, true);
             }
             string config = Path.Combine(folder, "Synchronization", "Config", "obmetro_SyncTransport.dll.config");
             File.WriteAllText(config, File.ReadAllText(config).Replace("EXCHANGE_FOLDER", Path.Combine(folder, "exchange")));

@@ -71,7 +71,7 @@ namespace OBMETRO.Sheduler
         
         /// <summary>
         /// Returns false without starting anything for an unknown action, a busy mass-transfer
-        /// context, missing -contextNodeId or any start exception.
+        /// context, a missing context switch or any start exception.
         /// </summary>
         public bool StartTask()
         {
@@ -140,15 +140,17 @@ namespace OBMETRO.Sheduler
 
                 string testArgs = args.ToLower();
 
-                // Send and get agents need the context node; the check runs on the lowercased
-                // argument string, so the key is matched case-insensitively.
+                // Send and get agents need the context, under the switch Task.ToString names for
+                // the mode; the check runs on the lowercased argument string, so the key is
+                // matched case-insensitively.
                 if (testArgs.Contains("-action=send") || testArgs.Contains("-action=get"))
                 {
-                    if (!testArgs.Contains("-contextnodeid"))
+                    string contextKey = _det == DEMode.SynchronizationMT || _det == DEMode.SynchronizationSTDB ? "-contextID" : "-contextNodeId";
+                    if (!testArgs.Contains(contextKey.ToLower()))
                     {
                         SheduleWorker.Log(LogLevel.Error, string.Format(
                             ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ParComStrIsNotValid", true),
-                            "-contextNodeId"));
+                            contextKey));
                         return false;
                     }
                 }

@@ -96,11 +96,12 @@ namespace OBMETRO.SharedInterfaces.Realization
         }
 
         /// <summary>
-        /// Quotes a command-line value that holds spaces or quotes.
+        /// Quotes a command-line value that holds spaces, quotes or backslashes (Mono drops a
+        /// backslash outside quotes when it splits a command line).
         /// </summary>
         public static string EscapeArguments(string value)
         {
-            if (value.IndexOfAny(new[] { ' ', '\t', '"' }) < 0)
+            if (value.IndexOfAny(new[] { ' ', '\t', '"', '\\' }) < 0)
                 return value;
             return "\"" + value.Replace("\"", "\\\"") + "\"";
         }
