@@ -23,13 +23,41 @@ namespace Tests
         private const string MT3Sync64 = "{3A1C0B8E-6F0D-4B9A-8E1C-5D2F7A9B0C12}";
 
         [Fact]
-        public void WizardInstallsThroughItsPagesFindsTheCopyAgainAndUninstallsIt()
+        public void WizardInstallsThroughItsPagesFindsTheCopyAgainAndUninstallsItStartedFromAnotherFolder()
         {
             string folder = TestHost.NewProgramFolder();
             string install = folder + "-installed";
             RunInBundleDomain(folder, InstallThroughThePages);
-            RunInBundleDomain(folder, FindAndUninstall);
+            string directory = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Directory.CreateDirectory(folder + "-elsewhere").FullName;
+            try
+            {
+                RunInBundleDomain(folder, FindAndUninstall);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = directory;
+            }
             Assert.False(Directory.Exists(install));
+        }
+
+        [Fact]
+        public void DemoProfilesCompanyPageShowsTheDemoIdAndLetsNextOn()
+        {
+            RunInBundleDomain(TestHost.NewProgramFolder(), () =>
+            {
+                var bundle = new Bundle("/install", "InstallFolder=" + AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + "-installed");
+                bundle.Next();
+                bundle.Next();
+                bundle.WaitFor(() => bundle.Wizard.InstallComponentsResult && bundle.NextButton.Enabled);
+                bundle.Next();
+                Assert.IsType<ReplicationControl>(bundle.Page);
+                // The settings wizard's demo id (MtSyncForm.DemoCompanyId).
+                Assert.Equal("bdd5cd1a-6353-4cdd-bb28-882f14513f82", bundle.Find("tbCompanyID").Text);
+                Assert.True(bundle.Ui(() => bundle.NextButton.Enabled));
+                bundle.Ui(() => bundle.Wizard.Close());
+                bundle.ExitCode();
+            });
         }
 
         [Fact]

@@ -150,12 +150,38 @@ namespace Tests
             {
                 RunWizard(form =>
                 {
+                    ((TextBox)Find(form, "txtCompanyId")).Text = "";
                     Press(form, "&Далее >");
                     Assert.Equal("pageCompanyInfo", Page(form));
                     Assert.Equal(ResourcesManager.Instance().GetMember("wizard_MtSyncForm", "FieldCompanyIdIsMandatory"), ((TextEdit)Find(form, "txtCompanyId")).ErrorText);
                     Press(form, "Отмена");
                 });
             });
+        }
+
+        [Fact]
+        public void WithAn82BaseListTheConnectionPageListsTheBases()
+        {
+            string folder = TestHost.NewProgramFolder();
+            // The 1C 8.2 base list of the user (ApplicationData is XDG_CONFIG_HOME, set by the host);
+            // the wizard then writes its Windows Script Host key into the folder's own registry.
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(folder, "registry"));
+            Directory.CreateDirectory(Path.Combine(folder, "home", "1C", "1CEStart"));
+            File.WriteAllText(Path.Combine(folder, "home", "1C", "1CEStart", "ibases.v8i"),
+                "[Trade]\r\nConnect=File=\"C:\\bases\\trade\";\r\nVersion=8.2\r\n[Stock]\r\nConnect=File=\"C:\\bases\\stock\";\r\nVersion=8.2.19\r\n");
+            TestHost.Run(folder, () => RunWizard(
+                form => Press(form, "&Далее >"),
+                form => Press(form, "&Далее >"),
+                form => Press(form, "&Далее >"),
+                form => Press(form, "&Далее >"),
+                form => Press(form, "&Далее >"),
+                form =>
+                {
+                    Assert.Equal("pageASConnectionSettings", Page(form));
+                    var bases = (ComboBox)Find(form, "cmbDbSettings");
+                    Assert.Equal(new[] { "Trade", "Stock" }, bases.Items.Cast<object>().Select(bases.GetItemText));
+                    Press(form, "Отмена");
+                }));
         }
 
         [Fact]

@@ -32,7 +32,7 @@ namespace Tests
             {
                 string target = Path.Combine(folder, file.Substring(example.Length + 1).Replace("bin" + Path.DirectorySeparatorChar, ""));
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
+                File.Copy(file, target, true);
             }
             string config = Path.Combine(folder, "Synchronization", "Config", "obmetro_SyncTransport.dll.config");
             File.WriteAllText(config, File.ReadAllText(config).Replace("EXCHANGE_FOLDER", Path.Combine(folder, "exchange")));
@@ -199,8 +199,12 @@ namespace Tests
         public void SendWithoutTheCompanyIdOfTheSettingsIsRefused()
         {
             TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                // The shipped MT settings hold the demo company id; this copy's have none.
+                File.Delete(Dir("MT/obmetro_SQLiteTransport.dll.config"));
                 Assert.Equal((int)ObmetroErrorCode.SynchronizationMTCompanyIdIsEmpty,
-                    Client("-det=synchronizationmt", "-action=send", "-contextid=R1", "-outpath=" + Dir("mt-package"))));
+                    Client("-det=synchronizationmt", "-action=send", "-contextid=R1", "-outpath=" + Dir("mt-package")));
+            });
         }
 
         // The engine's ExclusiveReplicationExecuting is 008's FacadeTimeOutError: the run waits a

@@ -125,6 +125,7 @@ namespace UI
             SQLiteTransportSettings.NullingUniqueInstance();
             SyncTransportSettings.BasePath = Path.Combine(basePath, "Synchronization", "Config");
             FTPTransportSettings.BasePath = basePath;
+            AccountSystemUtils.BasePath = basePath;
             MSSQLTransportSettings.FilePath = Path.Combine(basePath, MSSQLTransportSettings.CONFIG_FILE_NAME);
             MSSQLTransportSettings.NullingUniqueInstance();
 

@@ -1226,8 +1226,7 @@ namespace UI.Controls
 
         /// <summary>
         /// obmetro_Sheduler.exe runs only if it exists in workDir; otherwise just the two messages are
-        /// shown. With shell execute, a relative FileName is resolved against WorkingDirectory.
-        /// After the process exits, the method waits another 500 ms.
+        /// shown. After the process exits, the method waits another 500 ms.
         /// </summary>
         private void SendCommandToShedulerService(String workDir, String startMessage, String endMessage, ShedulerServiceCommand cmd)
         {
@@ -1235,7 +1234,7 @@ namespace UI.Controls
 
             var proc = new Process();
             proc.StartInfo.WorkingDirectory = workDir;
-            proc.StartInfo.FileName = "obmetro_Sheduler.exe";
+            proc.StartInfo.FileName = Path.Combine(workDir, "obmetro_Sheduler.exe");
             switch (cmd)
             {
                 case ShedulerServiceCommand.Stop:

@@ -25,7 +25,7 @@ namespace OBMETRO.SharedInterfaces.Realization
             Path = path;
             DbVersion = dbVersion;
 
-            if (serverVersion != AccountSystemVersion.V_8_1 &&
+            if (serverVersion != AccountSystemVersion.V_8_1 && serverVersion != AccountSystemVersion.V_8_2 &&
                 serverVersion != AccountSystemVersion.Undefined)
             {
                 throw new System.ArgumentException(ResourcesManager.Instance().GetMember("wizard_MtSyncForm", "ErrorServerASMustBeVersion8orLater", true));

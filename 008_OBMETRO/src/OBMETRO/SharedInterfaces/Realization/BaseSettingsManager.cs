@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -52,6 +53,8 @@ namespace OBMETRO.SharedInterfaces.Realization
         {
             _pathToConfig = pathToConfig;
             _settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            if (!File.Exists(pathToConfig))
+                throw new FileNotFoundException(null, pathToConfig);
             Load(pathToConfig);
         }
 
