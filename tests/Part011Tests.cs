@@ -311,8 +311,12 @@ namespace Tests
         public void SendWithoutTheCompanyIdOfTheSettingsIsRefused()
         {
             TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                // The shipped MT settings hold the demo company id; this copy's have none.
+                File.Delete(Dir("MT/obmetro_SQLiteTransport.dll.config"));
                 Assert.Equal((int)ObmetroErrorCode.SynchronizationMTCompanyIdIsEmpty,
-                    Client("-det=synchronizationmt", "-action=send", "-contextid=R1", "-outpath=" + Dir("mt-package"))));
+                    Client("-det=synchronizationmt", "-action=send", "-contextid=R1", "-outpath=" + Dir("mt-package")));
+            });
         }
 
         // The engine's ExclusiveReplicationExecuting is 008's FacadeTimeOutError: the run waits a
