@@ -204,13 +204,15 @@ namespace Tests
         }
 
         [SqliteFact]
-        public void StdbSendMakesAnMt3DatabaseAndStdbGetWritesItsOrderAsStdbaseFiles()
+        public void StdbSendMakesAnMt3DatabaseWithTheAnswersAndMessagesAndStdbGetWritesItsOrderAsStdbaseFiles()
         {
             TestHost.Run(Sample(), () =>
             {
                 Mt2Files();
                 Assert.Equal(0, Client("-det=synchronizationstdb", "-action=send", "-contextid=R1", "-inpath=" + Dir("mt2"), "-outpath=" + Dir("mt3")));
                 Assert.Equal(new object[] { 25m, 40m }, Column(Dir("mt3/stmobile.db3"), "SELECT Quantity FROM rgRests ORDER BY Quantity"));
+                Assert.Equal(new object[] { "1001 1" }, Column(Dir("mt3/stmobile.db3"), "SELECT id || ' ' || idState FROM DocJournal"));
+                Assert.Equal(new object[] { "Акция на чай до пятницы" }, Column(Dir("mt3/stmobile.db3"), "SELECT Text FROM refMessages"));
 
                 MtDatabase("mt3-client", "INSERT INTO DocJournal (id, idBuyPoint, OpDate, DateTimeStamp, PrintDocNum, Comment, idStatus, deleted) VALUES (11, 9 << 32, '2024-01-02', '2024-01-02', 15, '', 1, 0);" +
                     "INSERT INTO dhPreOrder (id, DeliveryDate, idBuyer, idCounteragent, idPayType, idFirm, idStore, Amount) VALUES (11, '2024-01-03', 5 << 32, 0, 1, 1, 1, 360);" +
@@ -219,18 +221,6 @@ namespace Tests
                 DataRow line = new STDBase().GetData(Dir("mt2-docs/OrderRow.db")).Rows.Cast<DataRow>().Single();
                 Assert.Equal("3 3", line["idGoods"] + " " + line["Quant"]);
                 Assert.Equal("9", new STDBase().GetData(Dir("mt2-docs/OrderHead.db")).Rows[0]["idBuyPoint"].ToString());
-            });
-        }
-
-        [SqliteFact]
-        public void StdbSendWritesTheAnswersToDocJournalAndTheMessagesWithTheirText()
-        {
-            TestHost.Run(Sample(), () =>
-            {
-                Mt2Files();
-                Assert.Equal(0, Client("-det=synchronizationstdb", "-action=send", "-contextid=R1", "-inpath=" + Dir("mt2"), "-outpath=" + Dir("mt3")));
-                Assert.Equal(new object[] { "1001 1" }, Column(Dir("mt3/stmobile.db3"), "SELECT id || ' ' || idState FROM DocJournal"));
-                Assert.Equal(new object[] { "Акция на чай до пятницы" }, Column(Dir("mt3/stmobile.db3"), "SELECT Text FROM refMessages"));
             });
         }
 
