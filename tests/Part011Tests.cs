@@ -204,7 +204,7 @@ namespace Tests
         }
 
         [SqliteFact]
-        public void StdbSendMakesAnMt3DatabaseWithTheAnswersAndMessagesAndStdbGetWritesItsOrderAsStdbaseFiles()
+        public void StdbSendMakesAnMt3DatabaseWithTheAnswersAndMessagesAndStdbGetWritesEachKindOfItsDocumentsAndJournalsAsStdbaseFiles()
         {
             TestHost.Run(Sample(), () =>
             {
@@ -214,13 +214,28 @@ namespace Tests
                 Assert.Equal(new object[] { "1001 1" }, Column(Dir("mt3/stmobile.db3"), "SELECT id || ' ' || idState FROM DocJournal"));
                 Assert.Equal(new object[] { "Акция на чай до пятницы" }, Column(Dir("mt3/stmobile.db3"), "SELECT Text FROM refMessages"));
 
-                MtDatabase("mt3-client", "INSERT INTO DocJournal (id, idBuyPoint, OpDate, DateTimeStamp, PrintDocNum, Comment, idStatus, deleted) VALUES (11, 9 << 32, '2024-01-02', '2024-01-02', 15, '', 1, 0);" +
+                // One held document of each kind the get converts (some without a comment), two
+                // agent events (one without a comment) and two GPS points.
+                MtDatabase("mt3-client", "INSERT INTO DocJournal (id, idBuyPoint, OpDate, DateTimeStamp, PrintDocNum, Comment, idStatus, deleted) VALUES (11, 9 << 32, '2024-01-02', '2024-01-02', 15, '', 1, 0)," +
+                    "(21, 9 << 32, '2024-01-02', '2024-01-02', 16, NULL, 1, 0), (31, 9 << 32, '2024-01-02', '2024-01-02', 17, NULL, 1, 0), (41, 9 << 32, '2024-01-02', '2024-01-02', 18, 'Сдача', 1, 0), (51, 9 << 32, '2024-01-02', '2024-01-02', 19, NULL, 1, 0);" +
                     "INSERT INTO dhPreOrder (id, DeliveryDate, idBuyer, idCounteragent, idPayType, idFirm, idStore, Amount) VALUES (11, '2024-01-03', 5 << 32, 0, 1, 1, 1, 360);" +
-                    "INSERT INTO drPreOrder (id, idDoc, idGoods, idUnit, idPriceType, UnitFactor, Quantity, Price, Amount) VALUES (12, 11, 3, 1, 1, 1, 3, 120, 360);");
+                    "INSERT INTO drPreOrder (id, idDoc, idGoods, idUnit, idPriceType, UnitFactor, Quantity, Price, Amount) VALUES (12, 11, 3, 1, 1, 1, 3, 120, 360);" +
+                    "INSERT INTO dhGoodsReturn (id, idBuyer, idCounteragent) VALUES (21, 5 << 32, 0);" +
+                    "INSERT INTO drGoodsReturn (id, idDoc, idGoods, idUnit, UnitFactor, Quantity, Price, Amount) VALUES (22, 21, 3, 1, 1, 1, 120, 120);" +
+                    "INSERT INTO dhReceiptCashOrder (id, OpDate, idBuyer, idCounterAgent) VALUES (31, '2024-01-02', 5 << 32, 0);" +
+                    "INSERT INTO drReceiptCashOrder (id, idDoc, idBuypoint, idFirm, Amount, RefDocInfo) VALUES (32, 31, 9 << 32, 1, 360, '15');" +
+                    "INSERT INTO dhSales (id, idBuyer, idCounteragent, idPayType, idFirm, idAgreement, isRetail, Discount, DiscountAmount) VALUES (41, 5 << 32, 0, 1, 1, 0, 0, 0, 0);" +
+                    "INSERT INTO drSales (id, idDoc, idGoods, idUnit, idPriceType, UnitFactor, Quantity, RecommendedQuantity, Price, PriceFact, DiscountRate, DiscountRateFact, VATRate, VATAmount, Amount) VALUES (42, 41, 3, 1, 1, 1, 2, 2, 120, 120, 0, 0, 0.2, 48, 240);" +
+                    "INSERT INTO dhMerchandise (id) VALUES (51);" +
+                    "INSERT INTO drMerchandise (id, idDoc, idGoods, idUnit, UnitFactor, Facing, Quantity, Price) VALUES (52, 51, 3, 1, 1, 4, 5, 120);" +
+                    "INSERT INTO jrnAgentEvents (id, EventDate, idBuyPoint, idEvent, idRoute, Comment) VALUES (1, '2024-01-02 09:00', 41 << 32, 3, 7, NULL), (2, '2024-01-02 09:30', 9 << 32, 4, 7, 'Закрыто');" +
+                    "INSERT INTO JrnAgentGPS (id, Date, Latitude, Longitude) VALUES (1, '2024-01-02 09:00', 55.75, 37.62), (2, '2024-01-02 09:30', 55.76, 37.63);");
                 Assert.Equal(0, Client("-det=synchronizationstdb", "-action=get", "-contextid=R1", "-inpath=" + Dir("mt3-client"), "-outpath=" + Dir("mt2-docs")));
                 DataRow line = new STDBase().GetData(Dir("mt2-docs/OrderRow.db")).Rows.Cast<DataRow>().Single();
                 Assert.Equal("3 3", line["idGoods"] + " " + line["Quant"]);
                 Assert.Equal("9", new STDBase().GetData(Dir("mt2-docs/OrderHead.db")).Rows[0]["idBuyPoint"].ToString());
+                Assert.Equal("OrderHead 1, RPTOHead 1, PkoHead 1, RNBPHead 1, MerchHead 1, ActionLog 2, GPSLog 2, Comment 1", string.Join(", ",
+                    new[] { "OrderHead", "RPTOHead", "PkoHead", "RNBPHead", "MerchHead", "ActionLog", "GPSLog", "Comment" }.Select(t => t + " " + new STDBase().GetData(Dir("mt2-docs/" + t + ".db")).Rows.Count)));
             });
         }
 

@@ -402,11 +402,10 @@ namespace OBMETRO.LegacyMtMappingPlugin {
             public long idVisit { get { return (long)this["idVisit"]; } set { this["idVisit"] = value; } }
             public long idAction { get { return (long)this["idAction"]; } set { this["idAction"] = value; } }
             public long idPosition { get { return (long)this["idPosition"]; } set { this["idPosition"] = value; } }
-            public string Comment { get { return (string)this["Comment"]; } set { this["Comment"] = value; } }
+            public string Comment { get { return this.IsNull("Comment") ? null : (string)this["Comment"]; } set { this["Comment"] = value; } }
             public bool isEditOut { get { return (bool)this["isEditOut"]; } set { this["isEditOut"] = value; } }
             public bool deleted { get { return (bool)this["deleted"]; } set { this["deleted"] = value; } }
             public long verstamp { get { return (long)this["verstamp"]; } set { this["verstamp"] = value; } }
-            public bool IsCommentNull() { return this.IsNull("Comment"); }
         }
 
         public partial class drGoodsReturnDataTable : MtDataTable<drGoodsReturnRow> {
@@ -553,7 +552,7 @@ namespace OBMETRO.LegacyMtMappingPlugin {
             public long idEvent { get { return (long)this["idEvent"]; } set { this["idEvent"] = value; } }
             public global::System.DateTime EventDate { get { return (global::System.DateTime)this["EventDate"]; } set { this["EventDate"] = value; } }
             public long idBuyPoint { get { return (long)this["idBuyPoint"]; } set { this["idBuyPoint"] = value; } }
-            public string Comment { get { return (string)this["Comment"]; } set { this["Comment"] = value; } }
+            public string Comment { get { return this.IsNull("Comment") ? null : (string)this["Comment"]; } set { this["Comment"] = value; } }
         }
 
         public partial class JrnAgentGPSDataTable : MtDataTable<JrnAgentGPSRow> {

@@ -669,7 +669,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 = docrow.NumPrintRPTO = docrow.NumPrintInvoice = 0;
             docrow.SaveTime = dj.DateTimeStamp;
             docrow.IsValidate = 1;
-            docrow.idComment = ConvertMt2AddDocComment(idDoc2, dj.IsCommentNull() ? null : dj.Comment, res);
+            docrow.idComment = ConvertMt2AddDocComment(idDoc2, dj.Comment, res);
             long num;
             if (long.TryParse(dj.PrintDocNum, out num))
                 docrow.NumDoc = num;
