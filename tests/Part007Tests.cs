@@ -139,6 +139,7 @@ namespace Tests
                 Assert.Equal("company-42", Setting(Path.Combine("MT", "obmetro_SQLiteTransport.dll.config"), "CompanyID"));
                 Assert.Equal("Point", Setting(SyncConfig, "DecimalSeparator"));
                 Assert.Equal(syncFolder, Setting(SyncConfig, "Path"));
+                Assert.Equal("Version_3_0_1", Setting(SyncConfig, "ProtocolVersion"));
                 Assert.Equal("queue", Setting("obmetro_Sheduler.exe.config", "queuePath"));
             });
         }

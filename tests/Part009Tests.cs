@@ -49,12 +49,7 @@ namespace Tests
             doc.SelectSingleNode("//baseAddresses/add/@baseAddress").Value = address;
             doc.SelectSingleNode("//system.runtime.remoting//channel/@port").Value = remotingPort.ToString();
             doc.Save(config);
-            string syncConfig = Path.Combine(folder, "Synchronization", "Config", "obmetro_SyncTransport.dll.config");
-            if (!File.Exists(syncConfig))
-                File.WriteAllText(syncConfig, "<configuration><asmSettings><add key=\"Path\" value=\"\" /></asmSettings></configuration>");
-            doc.Load(syncConfig);
-            doc.SelectSingleNode("/configuration/asmSettings/add[@key='Path']/@value").Value = Path.Combine(folder, "sync");
-            doc.Save(syncConfig);
+            Part011Tests.ShippedSyncSettings(folder, Path.Combine(folder, "sync"));
             return folder;
         }
 

@@ -41,6 +41,15 @@ namespace Tests
             return folder;
         }
 
+        // The sync settings that bin/ ships, with only the exchange folder's Path added (what the
+        // installer and the MT wizard write into them).
+        internal static void ShippedSyncSettings(string folder, string path)
+        {
+            string config = Path.Combine("Synchronization", "Config", "obmetro_SyncTransport.dll.config");
+            File.WriteAllText(Path.Combine(folder, config), File.ReadAllText(Path.Combine(TestHost.RootBin, config))
+                .Replace("</asmSettings>", "<add key=\"Path\" value=\"" + path + "\" /></asmSettings>"));
+        }
+
         private static int Client(params string[] args)
         {
             string cwd = Environment.CurrentDirectory;
@@ -106,7 +115,9 @@ namespace Tests
         [SqliteFact]
         public void SendMakesTheRoutesMtPackageFromTheAccountingFiles()
         {
-            TestHost.Run(Sample(), () =>
+            string folder = Sample();
+            ShippedSyncSettings(folder, Path.Combine(folder, "exchange"));
+            TestHost.Run(folder, () =>
             {
                 SendSample();
                 string db = Dir("mt-package/stmobile.db3");
