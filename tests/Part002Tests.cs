@@ -60,46 +60,68 @@ namespace Tests
             });
         }
 
-        [Fact]
-        public void UpdateMergeKeepsTheUsersSettingAndTakesTheNewKey()
+        [SqliteFact]
+        public void UpdateOfAnOlderCopyKeepsTheUsersSettingTakesTheNewKeyAndUpdatesTheLocalStores()
         {
-            RunInBundleDomain(TestHost.NewProgramFolder(), MergeConfigs);
+            RunInBundleDomain(TestHost.NewProgramFolder(), UpdateAnOlderCopy);
         }
 
-        private static void MergeConfigs()
+        private static void UpdateAnOlderCopy()
         {
-            string copy = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + "-copy";
-            WriteConfig(Path.Combine(copy, "Previous_Data_Template"), "<add key=\"Timeout\" value=\"30\" />");
-            WriteConfig(Path.Combine(copy, "Data_Templates"), "<add key=\"Timeout\" value=\"30\" /><add key=\"Retries\" value=\"3\" />");
-            WriteConfig(copy, "<add key=\"Timeout\" value=\"90\" />");
-            var bundle = new Bundle("/modify");
+            string copy = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + "-installed";
+            var bundle = new Bundle("/install", "InstallFolder=" + copy);
+            bundle.Next();
+            bundle.Next();
+            bundle.WaitFor(() => bundle.Wizard.InstallComponentsResult && bundle.NextButton.Enabled);
+            bundle.Ui(() => bundle.Wizard.Close());
+            bundle.ExitCode();
+
+            // The older copy: version 3.1, whose scheduler settings and their template lack the new
+            // key SMTPPort, with the user's service name and a route without its local store. Mono
+            // has no service manager, so the copy's scheduler, which the update asks to stop, goes.
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Uninstall + "MT3Sync_" + MT3Sync64, true))
+                key.SetValue("Version", "3.1.0.0");
+            string config = Path.Combine(copy, "obmetro_Sheduler.exe.config"), template = Path.Combine(copy, "Data_Templates", "obmetro_Sheduler.exe.config");
+            DateTime installed = File.GetLastWriteTimeUtc(template);
+            File.WriteAllText(template, File.ReadAllText(template).Replace("<add key=\"SMTPPort\" value=\"25\" />", ""));
+            File.SetLastWriteTimeUtc(template, installed);
+            File.WriteAllText(config, File.ReadAllText(template).Replace("\"obmetro_Sheduler\"", "\"obmetro_test\""));
+            File.Delete(Path.Combine(copy, "obmetro_Sheduler.exe"));
+            Directory.CreateDirectory(Path.Combine(copy, "MT", "MT_Protocols", "R1"));
+            Directory.CreateDirectory(Path.Combine(copy, "MT", "Extensions"));
+
             string directory = Environment.CurrentDirectory;
+            // The backup and the merged file are written in the current folder.
+            Environment.CurrentDirectory = Directory.CreateDirectory(copy + "-work").FullName;
             try
             {
-                Environment.CurrentDirectory = copy;
+                bundle = new Bundle("/modify");
                 bundle.Ui(() =>
                 {
-                    bundle.Wizard.BasePath = copy;
-                    typeof(InstallProgressControl).GetMethod("SoftwareUpdateProcess", BindingFlags.NonPublic | BindingFlags.Instance)
-                        .Invoke(new InstallProgressControl(bundle.Wizard), null);
-                    bundle.Wizard.Close();
+                    // The service name that WMI's Win32_Service gives on Windows.
+                    bundle.Wizard.FoundProduct.OldMsis.Keys.Single().ServiceName = "obmetro_test";
+                    var grid = (DataGridView)bundle.Find("gridInstaledVersions");
+                    grid.Rows[0].Cells[2].Value = "obmetro_test";
+                    grid.ClearSelection();
+                    grid.Rows[0].Selected = true;
                 });
+                bundle.Next();
+                Assert.Equal(SetupActions.Update, bundle.Wizard.CurrentAction);
+                bundle.Wizard.BeginInvoke((Action)(() => bundle.NextButton.PerformClick()));
+                // Yes to "При обновлении будет удалена старая версия продукта, хотите продолжить?"
+                bundle.WaitFor(() => Application.OpenForms.Cast<Form>().Any(f => f.Text == "Обновление"));
+                bundle.Ui(() => Application.OpenForms.Cast<Form>().First(f => f.Text == "Обновление").DialogResult = DialogResult.Yes);
+                bundle.WaitFor(() => bundle.Wizard.InstallComponentsResult && bundle.NextButton.Enabled);
+                bundle.Ui(() => bundle.Wizard.Close());
+                bundle.ExitCode();
             }
             finally
             {
                 Environment.CurrentDirectory = directory;
             }
-            bundle.ExitCode();
-            string merged = Path.Combine(copy, "obmetro_Client.exe.config");
-            Assert.Equal("90", ConfigValue(merged, "Timeout"));
-            Assert.Equal("3", ConfigValue(merged, "Retries"));
-        }
-
-        private static void WriteConfig(string folder, string settings)
-        {
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "obmetro_Client.exe.config"),
-                "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings>" + settings + "</appSettings></configuration>");
+            Assert.Equal("obmetro_test", ConfigValue(config, "serviceName"));
+            Assert.Equal("25", ConfigValue(config, "SMTPPort"));
+            Assert.True(File.Exists(Path.Combine(copy, "MT", "MT_Protocols", "R1", "LocalStorage.db3")));
         }
 
         private static void InstallThroughThePages()
@@ -240,6 +262,9 @@ namespace Tests
                 DateTime end = DateTime.Now.AddSeconds(60);
                 while (!(onUi ? Ui(condition) : condition()))
                 {
+                    // A message box left open would hold the wizard's thread and the domain's unload.
+                    if (DateTime.Now >= end && onUi)
+                        Ui(() => Application.OpenForms.Cast<Form>().Where(f => f != Wizard).ToList().ForEach(f => f.Close()));
                     Assert.True(DateTime.Now < end, "timed out");
                     Thread.Sleep(200);
                 }

@@ -4,11 +4,12 @@
 // and plays the Detect, Plan and Apply callbacks in Burn's order on its own (engine) thread. Its
 // "packages" are the MSIs listed in BootstrapperApplicationData.xml; applying one copies the
 // payload (the folder this program runs from, the built bin/) into the InstallFolder variable's
-// folder and registers it in the uninstall registry as Windows Installer and the MSI would;
-// removing one deletes both.
+// folder and registers it in the uninstall registry as Windows Installer and the MSI would (a
+// modify keeps the settings files changed since the install); removing one deletes both.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -218,11 +219,14 @@ namespace Burn
             string folder = _strings["InstallFolder"];
             string productCode = (string)package.Attribute("ProductCode");
             string version = (string)package.Attribute("Version");
-            CopyFolder(_payloadFolder, folder);
             using (RegistryKey uninstall = Registry.LocalMachine.CreateSubKey(UninstallKey))
             {
                 using (RegistryKey key = uninstall.CreateSubKey(productCode))
                 {
+                    // The first install's time, which a later one (a modify) keeps.
+                    if (key.GetValue("InstallTime") == null)
+                        key.SetValue("InstallTime", DateTime.UtcNow.Ticks, RegistryValueKind.QWord);
+                    CopyFolder(_payloadFolder, folder, new DateTime((long)key.GetValue("InstallTime"), DateTimeKind.Utc));
                     key.SetValue("DisplayName", (string)package.Attribute("DisplayName"));
                     key.SetValue("DisplayVersion", version);
                     key.SetValue("InstallLocation", folder);
@@ -291,13 +295,23 @@ namespace Burn
             return id.EndsWith("32") || id.EndsWith("64") ? id.Substring(0, id.Length - 2) : id;
         }
 
-        private static void CopyFolder(string source, string destination)
+        /// <summary>
+        /// Copies the payload as Windows Installer would: each file copied gets the install's time,
+        /// and an unversioned file changed after it (the user's settings) is left alone.
+        /// </summary>
+        private static void CopyFolder(string source, string destination, DateTime installed)
         {
             Directory.CreateDirectory(destination);
             foreach (string file in Directory.GetFiles(source))
-                File.Copy(file, Path.Combine(destination, Path.GetFileName(file)), true);
+            {
+                string target = Path.Combine(destination, Path.GetFileName(file));
+                if (File.Exists(target) && File.GetLastWriteTimeUtc(target) > installed && string.IsNullOrEmpty(FileVersionInfo.GetVersionInfo(target).FileVersion))
+                    continue;
+                File.Copy(file, target, true);
+                File.SetLastWriteTimeUtc(target, installed);
+            }
             foreach (string dir in Directory.GetDirectories(source))
-                CopyFolder(dir, Path.Combine(destination, Path.GetFileName(dir)));
+                CopyFolder(dir, Path.Combine(destination, Path.GetFileName(dir)), installed);
         }
 
         #endregion

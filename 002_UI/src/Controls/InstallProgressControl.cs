@@ -1380,8 +1380,8 @@ namespace UI.Controls
                 {
                     StartInfo =
                     {
-                        WorkingDirectory = this._wizard.BasePath,
-                        FileName = "obmetro_Client.exe",
+                        WorkingDirectory = Path.GetFullPath(this._wizard.BasePath),
+                        FileName = Path.GetFullPath(Path.Combine(this._wizard.BasePath, "obmetro_Client.exe")),
                         WindowStyle = ProcessWindowStyle.Hidden,
                         Arguments = "-action=update_mt_local_storage"
                     }
@@ -1406,8 +1406,8 @@ namespace UI.Controls
                 {
                     StartInfo =
                     {
-                        WorkingDirectory = this._wizard.BasePath,
-                        FileName = "obmetro_Client.exe",
+                        WorkingDirectory = Path.GetFullPath(this._wizard.BasePath),
+                        FileName = Path.GetFullPath(Path.Combine(this._wizard.BasePath, "obmetro_Client.exe")),
                         WindowStyle = ProcessWindowStyle.Hidden,
                         Arguments = "-action=update_mt_extensions"
                     }
