@@ -94,6 +94,8 @@ namespace Burn
             SetField(command, "relation", RelationType.None);
             Command cmd = (Command)command;
             _application = new BootstrapperApplicationFactory().Create(this, ref cmd);
+            // Windows always has the Uninstall key; the UI reads it while detection still runs.
+            Registry.LocalMachine.CreateSubKey(UninstallKey).Close();
             _application.OnStartup();
             while (!_quit)
                 _messages.Take()();
