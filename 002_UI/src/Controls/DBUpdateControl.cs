@@ -64,19 +64,22 @@ namespace UI.Controls
 				{
 					checkboxCountr++;
 					string hash = string.Empty;
+					bool hashFailed = false;
 
-					// A failed hash lookup leaves the hash empty, so the procedure is shown as
-					// missing instead of aborting the whole page.
+					// sp_helptext raises error 15009 for a missing procedure, which is shown as
+					// missing. Any other failed hash lookup treats the procedure as existing but
+					// unrecognised, so it is not preselected, instead of aborting the whole page.
 					try
 					{
 						hash = Utils.GetSPHash(proc.Name, conSql);
 					}
-					catch
+					catch (Exception ex)
 					{
+						hashFailed = !(ex is SqlException && ((SqlException)ex).Number == 15009);
 					}
 
 					bool isSerial = proc.Versions.ContainsKey(hash);
-					bool exists = !string.IsNullOrEmpty(hash);
+					bool exists = hashFailed || !string.IsNullOrEmpty(hash);
 
 					CheckBox checkbox = new CheckBox();
 					checkbox.Location = new Point(labelHeader.Location.X, labelHeader.Location.Y + labelHeader.Height + (checkboxCountr * 30));
@@ -84,7 +87,7 @@ namespace UI.Controls
 					// so customised procedures are never preselected for overwrite.
 					proc.isUpdate = checkbox.Checked = !isSerial && exists ? false : true;
 					checkbox.Text = (proc.Name + ": " +
-						(string.IsNullOrEmpty(hash) ? " отсутствует"
+						(!exists ? " отсутствует"
 						: isSerial ? "серийная (" + proc.Versions[hash] + ")"
 						: "несерийная"));
 
