@@ -100,6 +100,8 @@ namespace UI.Controls
                 IntegratedSecurity.Checked = cs.IntegratedSecurity;
                 MSSQLSecurity.Checked = !cs.IntegratedSecurity;
                 AppName.Text = cs.ApplicationName;
+                Timeout.Value = MSSQLTransportSettings.Instance.CommandTimeOut;
+                SyncPacketSize.Value = MSSQLTransportSettings.Instance.SyncPageSize;
             }
             // Only the batch size row is hidden. The timeout row stays visible.
             if ((_wizard as SetupWizard).AS2Chicago == false)
