@@ -17,6 +17,8 @@ namespace UI.Controls
 
         private bool _isNextClickSub;
 
+        private string _treeNodeId = "2";
+
         public ExchangeFolderControl(IWizardControl control)
             : base(control)
         {
@@ -251,12 +253,12 @@ namespace UI.Controls
 
             doc.Load(Path.Combine(_wizard.BasePath, "ReplicationTree.xml"));
             // The template node with id 2 is renumbered to the distributor number, and its
-            // children are removed. After that, a later call finds it only if the number chosen
-            // was 2.
-            node = doc.SelectSingleNode("descendant::Node[@id='2']");
+            // children are removed. A later call finds it by the number written last.
+            node = doc.SelectSingleNode("descendant::Node[@id='" + _treeNodeId + "']");
             if (node != null)
             {
                 node.Attributes["id"].Value = spinDistrNumber.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                _treeNodeId = node.Attributes["id"].Value;
                 while (node.ChildNodes.Count > 0)
                 {
 
