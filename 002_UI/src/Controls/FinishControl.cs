@@ -421,7 +421,7 @@ namespace UI.Controls
                     {
                         _wizard.Next.Enabled = CheckAvailableServerPort(Convert.ToInt32(HTTPPort.Value)) &&
                                                CheckAvailableServerPort(Convert.ToInt32(HTTPSPort.Value)) &&
-                                               CheckAvailableServerPort(Convert.ToInt32(nud.Value)) &&
+                                               (!port.Visible || CheckAvailableServerPort(Convert.ToInt32(port.Value))) &&
                                                ValidHostname(HTTP.Text) && ValidHostname(HTTPS.Text);
                         nud.ForeColor = SystemColors.WindowText;
 
