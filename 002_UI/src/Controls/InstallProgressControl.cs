@@ -64,8 +64,8 @@ namespace UI.Controls
         }
 
         /// <summary>
-        /// Engine events are subscribed once, when the control loads, and arrive on the engine
-        /// thread; the handlers marshal UI work through Invoke. Back_Click removes these
+        /// Engine events are subscribed when the control loads and again in Init, and arrive on the
+        /// engine thread; the handlers marshal UI work through Invoke. Back_Click removes these
         /// subscriptions.
         /// </summary>
         private void InstallProgressControl_Load(object sender, EventArgs e)
@@ -152,6 +152,21 @@ namespace UI.Controls
                 this._wizard.Back.Visible = true;
                 this._wizard.Back.Enabled = true;
                 this._wizard.BackClick += Back_Click;
+
+                _wizard.Bootstrapper.ApplyComplete -= Bootstrapper_ApplyComplete;
+                _wizard.Bootstrapper.ApplyComplete += Bootstrapper_ApplyComplete;
+                _wizard.Bootstrapper.Progress -= Bootstrapper_Progress;
+                _wizard.Bootstrapper.Progress += Bootstrapper_Progress;
+                _wizard.Bootstrapper.PlanPackageBegin -= Bootstrapper_PlanPackageBegin;
+                _wizard.Bootstrapper.PlanPackageBegin += Bootstrapper_PlanPackageBegin;
+                _wizard.Bootstrapper.PlanComplete -= Bootstrapper_PlanComplete;
+                _wizard.Bootstrapper.PlanComplete += Bootstrapper_PlanComplete;
+                _wizard.Bootstrapper.PlanPackageComplete -= Bootstrapper_PlanPackageComplete;
+                _wizard.Bootstrapper.PlanPackageComplete += Bootstrapper_PlanPackageComplete;
+                _wizard.Bootstrapper.CacheVerifyComplete -= Bootstrapper_CacheVerifyComplete;
+                _wizard.Bootstrapper.CacheVerifyComplete += Bootstrapper_CacheVerifyComplete;
+                _wizard.Bootstrapper.PlanRelatedBundle -= Bootstrapper_PlanRelatedBundle;
+                _wizard.Bootstrapper.PlanRelatedBundle += Bootstrapper_PlanRelatedBundle;
 
                 this._wizard.Cancel.Enabled = false;
                 this._wizard.Cancel.Visible = false;
@@ -295,27 +310,33 @@ namespace UI.Controls
 
                     //изменить код обновления
                     var upgradeCodes = db.ExecuteStringQuery("SELECT * FROM Upgrade");
-                    upgradeCodes[0] = upgradecode;
-                    // All rows are deleted, and the loop below fills the '?' placeholders of one
-                    // insert with successive values. When the placeholders run out the loop stops,
-                    // so only the first row is written back. For example, the Upgrade table has
-                    // seven columns; with two rows there are fourteen values, values 1–7 fill the
-                    // insert, and the second row is not restored.
+                    int columnCount = db.Tables["Upgrade"].Columns.Count;
+                    string oldUpgradeCode = upgradeCodes.Count > 0 ? upgradeCodes[0] : null;
+                    // All rows are deleted and each row is written back by its own insert, whose
+                    // '?' placeholders are filled with that row's values. Rows that carried the
+                    // first row's upgrade code get the new code.
                     db.Execute("DELETE FROM Upgrade");
-                    string insertSQL = db.Tables["Upgrade"].SqlInsertString;
-                    foreach (string item in upgradeCodes)
+                    string insertTemplate = db.Tables["Upgrade"].SqlInsertString;
+                    for (int row = 0; columnCount > 0 && row + columnCount <= upgradeCodes.Count; row += columnCount)
                     {
-                        int i = insertSQL.IndexOf('?');
-                        if (i >= 0)
+                        string insertSQL = insertTemplate;
+                        for (int col = 0; col < columnCount; col++)
                         {
-                            insertSQL = insertSQL.Remove(i, 1);
-                            insertSQL = insertSQL.Insert(i, String.Format("'{0}'", item));
+                            string item = upgradeCodes[row + col];
+                            if (col == 0 && item == oldUpgradeCode)
+                                item = upgradecode;
+                            int i = insertSQL.IndexOf('?');
+                            if (i >= 0)
+                            {
+                                insertSQL = insertSQL.Remove(i, 1);
+                                insertSQL = insertSQL.Insert(i, String.Format("'{0}'", item));
+                            }
+                            else
+                                break;
                         }
-                        else
-                            break;
+
+                        db.Execute(insertSQL);
                     }
-                    
-                    db.Execute(insertSQL);
 
                     // The summary RevisionNumber is the MSI package code. A new value keeps the
                     // rewritten file from sharing a package code with the file it was made from.
@@ -422,8 +443,8 @@ namespace UI.Controls
         /// <summary>
         /// Invoke holds this engine thread until the UI thread has logged and read the window
         /// handle that Apply needs as its owner. Apply itself is called off the UI thread. A
-        /// negative status is a failed HRESULT; in that case nothing is applied and only the
-        /// completion flag is set.
+        /// negative status is a failed HRESULT; in that case nothing is applied, the completion
+        /// flag is set and, as after a failed apply, the error is shown and the form closed.
         /// </summary>
         private void Bootstrapper_PlanComplete(object sender, PlanCompleteEventArgs e)
         {
@@ -442,6 +463,15 @@ namespace UI.Controls
             else
             {
                 _isComplete = true;
+                this.Invoke((MethodInvoker)(() =>
+                {
+                    MessageBox.Show(this, "Произошла ошибка установки репликации. Установка будет прекращена. Обратитесь в службу поддержки.",
+                        "", System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    this._wizard.CurrentStepType = StepType.None;
+                    var form = this.FindForm();
+                    if (form != null)
+                        form.Close();
+                }));
             }
         }
 
