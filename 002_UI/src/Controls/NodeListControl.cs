@@ -152,6 +152,7 @@ namespace UI.Controls
             // NodeDistr raises no change notifications, so the grid only shows the new Checked
             // values after the bindings are reset.
             bindingSourceNodes.ResetBindings(false);
+            btnSyncSettings.Enabled = _nodes.Any(c => c.Checked);
         }
 
         private void btnUnCheckAll_Click(object sender, EventArgs e)
@@ -420,9 +421,9 @@ namespace UI.Controls
 
             if (_nodeSettings.AutoImportNewFiles || _nodeSettings.StTransport)
             {
-                // Needs at least one checked node. With none, nodesStr is empty, Length - 1 is -1,
-                // and Substring throws. Example: "5,7," becomes "5,7".
-                nodesStr = nodesStr.Substring(0, nodesStr.Length - 1);
+                // Cuts the trailing comma; with no checked node, nodesStr stays empty.
+                // Example: "5,7," becomes "5,7".
+                nodesStr = nodesStr.TrimEnd(',');
 
                 XNamespace xsi = "http://www.w3.org/2001/XMLSchema-instance";
                 XNamespace xsd = "http://www.w3.org/2001/XMLSchema";
