@@ -126,6 +126,7 @@ namespace UI.Controls
                                                     : cmbDecimalSeparator.Items.IndexOf(ResourcesManager.Instance().GetMember("obmetro_SyncTransport", "DecimalSeparator_Point", true));
             cmbSyncDateFormat.SelectedIndex = cmbSyncDateFormat.Items.IndexOf(NodeSettings.SyncDateFormat.ToString());
             cbAutoImportNewFiles.Checked = NodeSettings.AutoImportNewFiles;
+            cbScheduleExchange.Checked = NodeSettings.ScheduleExchange;
             cbStTransport.Checked = NodeSettings.StTransport;
             // Setting Checked to its current value raises no CheckedChanged, so the handler is
             // called directly to bring ScheduleExchange and the enabled state of the schedule and
