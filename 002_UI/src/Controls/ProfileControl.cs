@@ -23,6 +23,8 @@ namespace UI.Controls
 
         DateTime lastTextChange = DateTime.MinValue;
 
+        bool restoreState;
+
         private IContainer components;
         private RadioButton radioCO;
         private RadioButton radioDirect;
@@ -50,6 +52,7 @@ namespace UI.Controls
         public override void Init()
         {
             base.Init();
+            restoreState = true;
             // Handlers are removed whenever the page is left by Back or by a valid Next, so Init
             // must run each time the page is shown. Otherwise Next and Back would do nothing here,
             // or handlers would be added twice.
@@ -67,13 +70,15 @@ namespace UI.Controls
         }
 
         /// <summary>
-        /// Restores the radio and checkbox state from the wizard on every repaint. Setting Checked
-        /// to its current value raises no event.
+        /// Restores the radio and checkbox state from the wizard on the first repaint after Init.
+        /// Setting Checked to its current value raises no event.
         /// </summary>
         private void ProfileControl_Paint(object sender, PaintEventArgs e)
         {
             _wizard.Back.Visible = true;
-            if (_wizard.CurrentStepType == StepType.ReplicationCO)
+            bool restore = restoreState;
+            restoreState = false;
+            if (restore && _wizard.CurrentStepType == StepType.ReplicationCO)
             {
                 radioCO.Checked = true;
 
@@ -86,16 +91,16 @@ namespace UI.Controls
                 if ((_wizard as SetupWizard).STTransport == true)
                     checkSTTransport.Checked = true;
             }
-            else if (_wizard.CurrentStepType == StepType.Direct)
+            else if (restore && _wizard.CurrentStepType == StepType.Direct)
             {
                 radioDirect.Checked = true;
             }
-            else if (_wizard.CurrentStepType == StepType.DemoDirect)
+            else if (restore && _wizard.CurrentStepType == StepType.DemoDirect)
             {
                 radioDirect.Checked = true;
                 checkDirectDemo.Checked = true;
             }
-            else if (_wizard.CurrentStepType == StepType.ReplicationDistr)
+            else if (restore && _wizard.CurrentStepType == StepType.ReplicationDistr)
                 radioDistr.Checked = true;
 
             // Разрешаем кнопку "далее"
