@@ -396,9 +396,8 @@ namespace CH_OBMETRO_Client
 					var shedObj = (IRemoteSheduler) Activator.GetObject(typeof (IRemoteSheduler), url);
 					var task = new OBMETRO.SharedInterfaces.Realization.Task();
 					// The scheduler's action is parsed from the raw -action text as an enum name,
-					// not through GetCyroBexActionMode. Because of that, the command-line
-					// spellings accepted locally may fail here.
-					if (!Enum.TryParse(arguments["action"], out task.action))
+					// ignoring case.
+					if (!Enum.TryParse(arguments["action"], true, out task.action))
 					{
 						LogError(string.Format(ResourcesManager.Instance().GetMember(PluginName, "IncorrectRemouteAction"), arguments["action"]));
 						return (int) ObmetroErrorCode.ConsoleArgsError;
@@ -447,7 +446,7 @@ namespace CH_OBMETRO_Client
 			}
 			catch (Exception exception)
 			{
-				// If the error can be logged, execution falls through to the run step below. Only
+				// If the error can be logged, FacadeInitError is returned. Only
 				// when logging itself throws is the original exception rethrown.
 				var isHandled = false;
 				try
@@ -457,6 +456,7 @@ namespace CH_OBMETRO_Client
 				}
 				catch {}
 				if (!isHandled) throw;
+				return (int) ObmetroErrorCode.FacadeInitError;
 			}
 
 			try
