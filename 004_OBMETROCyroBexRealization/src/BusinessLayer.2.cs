@@ -151,9 +151,9 @@ namespace OBMETRO.CyroBex.Realization
             }
             catch (Exception ex)
             {
-                // Errors while reading the rules are only written to the console, and the run goes
-                // on to the exchange-type lookup.
-                Console.Write(ex);
+                // Errors while reading the rules are logged and the run stops.
+                Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "Error", true), ex);
+                return ObmetroErrorCode.ErrorInConfigFiles;
             }
 
 			// HistoryLazy has no exchange type of its own and reads the Synchronization rules.
@@ -342,10 +342,12 @@ namespace OBMETRO.CyroBex.Realization
 			}
             catch(SocketException exc)
 		    {
+                syncResult = false;
                 Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "Error", true), exc);
 		    }
 			catch (Exception exc)
 			{
+                syncResult = false;
                 //Inform operator about error
                 this.SendLogDataExchangeAuditFail(DateTime.Now, exc.Message);
                 Log(LogLevel.Error, ResourcesManager.Instance().GetMember("cyroBex", "Error", true), exc);
@@ -358,7 +360,7 @@ namespace OBMETRO.CyroBex.Realization
                 SendMessageToDL(PluginType.Destination, new object[] { new object[] { "DataSession", false }, new object[] { "GroupName", _groupName } });
             }
 
-            // A socket error or an early exception leaves syncResult false, so this returns
+            // A socket error or any other exception leaves syncResult false, so this returns
             // ErrorSynchronization.
             return !syncResult ? ObmetroErrorCode.BusinessLogicGeneralError : ObmetroErrorCode.NoError;
         }
