@@ -610,10 +610,12 @@ namespace OBMETRO.CyroBex.Realization
                         {
                             var change = false;
                             // Teams and agents have their own rule: agents that come before teams
-                            // are swapped. The && means that when the first object is teams or the
-                            // second is agents, the relation check is skipped.
-                            if ((boCollectionTemp[icurrent].Name.ToLower() != "teams" &&
-                                boCollectionTemp[iswitch].Name.ToLower() != "agents"))
+                            // are swapped. The relation check is skipped only for a pair of agents
+                            // and teams, in either order.
+                            if (!(boCollectionTemp[icurrent].Name.ToLower() == "agents" &&
+                                boCollectionTemp[iswitch].Name.ToLower() == "teams") &&
+                                !(boCollectionTemp[icurrent].Name.ToLower() == "teams" &&
+                                boCollectionTemp[iswitch].Name.ToLower() == "agents"))
                             {
                                 foreach (ObmetroObject obmetroObject in boCollectionTemp[icurrent].Objects)
                                 {
@@ -714,10 +716,9 @@ namespace OBMETRO.CyroBex.Realization
                                 // важен порядок выгрузки - сначала фильтры, потом зоны.
                                 var filters = boCollectionTemp.GetByName("filters");
                                 boCollectionTemp.Remove(filters);
-                                // Removing filters before inserting at the old zones index puts
-                                // filters ahead of zones when filters came later; if filters came
-                                // earlier, it ends up just after zones.
-                                boCollectionTemp.Insert(zonesIndex, filters);
+                                // The zones index is taken again after filters are removed, so
+                                // filters always end up directly ahead of zones.
+                                boCollectionTemp.Insert(boCollectionTemp.IndexOf(zones), filters);
                             }
                         }
                     }
@@ -726,7 +727,7 @@ namespace OBMETRO.CyroBex.Realization
                         new[] { "BuypointSets", "PositionSets", "DistributorSets", "SkuSets", "addressSets" });
                     // В первую очередь обрабатывается БО BuypointSets т.к. в таблицы этого БО вставляет данные из 3с по заказам,
                     // фиксируемым на ТТ, которые могут быть как отправлены ранее, так и находиться в состоянии загружаемых.
-                    foreach (var preObj in from setBO in firstProcessingTablesNames where boCollectionTemp.ContainsByName(setBO) select boCollectionTemp.GetByName(setBO))
+                    foreach (var preObj in from setBO in Enumerable.Reverse(firstProcessingTablesNames) where boCollectionTemp.ContainsByName(setBO) select boCollectionTemp.GetByName(setBO))
                     {
                         boCollectionTemp.Remove(preObj);
                         boCollectionTemp.Insert(0, preObj);
