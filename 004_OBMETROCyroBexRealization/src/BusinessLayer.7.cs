@@ -952,11 +952,6 @@ namespace OBMETRO.CyroBex.Realization
                     if (_actionMode == CyroBexActionMode.MakeAndSend ||
                         _actionMode == CyroBexActionMode.Rollback)
                     {
-                        SendMessageToDL(PluginType.Destination,
-                                        new object[]
-                                            { "RequestDeleteRollbackReplica", true },
-                                        new object[] { "ReplicaLog", replicaLog });
-
                         bool delRollbackResult = (bool)GetResultFromDL(PluginType.Destination,
                                                         new object[]
                                                             {
@@ -969,11 +964,6 @@ namespace OBMETRO.CyroBex.Realization
                     }
                     else
                     {
-                        SendMessageToDL(PluginType.Source,
-                                        new object[]
-                                            { "RequestDeleteRollbackReplica", true },
-                                        new object[] { "ReplicaLog", replicaLog });
-
                         bool delRollbackResult = (bool)GetResultFromDL(PluginType.Source,
                                                         new object[]
                                                             {
