@@ -101,10 +101,10 @@ namespace OBMETRO.CyroBex.Realization
             var cKey = Mode + "_" + actionMode;
             if (!_dataLayerActionModeCash.Contains(cKey))
             {
-                // XPathSelectElement returns null when no Mode element has this Value, so the
-                // Elements call then throws; the failed lookup is not cached.
+                // When no Mode element has this Value, an empty list is built and cached.
                 var pns = _document
-                    .XPathSelectElement(string.Format("//configuration/{0}/DataLayer/Mode[@Value='{1}']", Mode, actionMode))
+                    .XPathSelectElements(string.Format("//configuration/{0}/DataLayer/Mode[@Value='{1}']", Mode, actionMode))
+                    .Take(1)
                     .Elements("UsePlugin")
                     .Select(node => (string)node.Attribute("Name"))
                     .ToList();
