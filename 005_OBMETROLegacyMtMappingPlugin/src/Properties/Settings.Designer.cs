@@ -14,8 +14,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Properties {
 
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("Data Source=dbsrv.example;Initial Catalog=mt3;Persist Security Info=True;User ID=sa;Pas" +
-            "sword=<password>")]
+        [global::System.Configuration.DefaultSettingValueAttribute("Data Source=dbsrv.example;Initial Catalog=mt3;Integrated Security=True")]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.ConnectionString)]
         public string mt3ConnectionString {
             get {
@@ -24,8 +23,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Properties {
         }
 
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("Data Source=dbsrv.example;Initial Catalog=ch_d_dbts;Persist Security Info=True;User ID" +
-            "=sa;Password=<password>")]
+        [global::System.Configuration.DefaultSettingValueAttribute("Data Source=dbsrv.example;Initial Catalog=ch_d_dbts;Integrated Security=True")]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.ConnectionString)]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         public string ch_d_dbtsConnectionString {
@@ -35,8 +33,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Properties {
         }
 
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("Data Source=dbsrv.example;Initial Catalog=chicago_kraft_mutant_26;Persist Security Inf" +
-            "o=True;User ID=sa;Password=<password>")]
+        [global::System.Configuration.DefaultSettingValueAttribute("Data Source=dbsrv.example;Initial Catalog=chicago_kraft_mutant_26;Integrated Security=True")]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.ConnectionString)]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         public string chicago_kraft_mutant_26ConnectionString {
@@ -46,8 +43,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Properties {
         }
 
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("Data Source=dbsrv.example;Initial Catalog=chicago_dev_2_6_0_xx;Persist Security Info=True" +
-            ";User ID=sa;Password=<password>")]
+        [global::System.Configuration.DefaultSettingValueAttribute("Data Source=dbsrv.example;Initial Catalog=chicago_dev_2_6_0_xx;Integrated Security=True")]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.ConnectionString)]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         public string chicago_dev_2_6_0_xxConnectionString {
