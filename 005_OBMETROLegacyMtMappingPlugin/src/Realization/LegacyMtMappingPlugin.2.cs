@@ -56,7 +56,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
             }
             //Учитывать документы как задолженности? берем Права один раз
-            bool rights = mt2db.Rights.FirstOrDefault(r => r.idRight == 65).Allow == 0;
+            bool rights = mt2db.Rights.FirstOrDefault(r => r.idRight == 65)?.Allow == 0;
 
             // Right 65 with `Allow == 0` takes debts per outlet from `DistribNet`. Any other value
             // takes debts per owner from `debts`.
@@ -214,7 +214,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
 
             // This reads right 65 once before the branch. It picks the same split as the v12
             // variant.
-            bool rights = mt2db.Rights.FirstOrDefault(r => r.idRight == 65).Allow == 0;
+            bool rights = mt2db.Rights.FirstOrDefault(r => r.idRight == 65)?.Allow == 0;
 
             if (rights)
             {
