@@ -546,7 +546,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 }
             }
             if (!hasEditPrice)
-                res = AddMt3ConstsRow(res, 53, 57, "EditPricePDAMode", "Режим редактирования цены", "Enums", 1);
+                res = AddMt3ConstsRow(res, 53, 57, "EditPricePDAMode", "Режим редактирования цены", "Enums", 335);
             if (mt2db.Saler.Count > 0)
             {
                 // This is a fallback only when right 39 did not create FirmWholeSale. It is not
