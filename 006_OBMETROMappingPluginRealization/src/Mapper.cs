@@ -231,6 +231,10 @@ namespace OBMETRO.MappingPlugin.Realization
             string[] mappedtablenames = this.GetMappedTableName(tablename);
             foreach (string mappedtablename in mappedtablenames)
             {
+                if (mappedtablename == null)
+                {
+                    continue;
+                }
                 List<string> mappedcolonames = this.GetMappedColumnName(tablename, column, mappedtablename);
                 if (mappedcolonames != null && mappedcolonames.Count != 0)
                 {
@@ -425,9 +429,9 @@ namespace OBMETRO.MappingPlugin.Realization
                                         this._isWaitRow = true;
                                         this._mapfrom = mapformTable;
                                     }
-                                    // Single throws when the member has more than one mapfrom
-                                    // element.
-                                    var lim = mapFromElements.Single().Attribute("name").Value;
+                                    // The table of the last mapfrom element is the one checked
+                                    // for a self-reference.
+                                    var lim = mapformTable;
                                     if (lim == dstTableName.ToLower())
                                     {
                                         // A reference to the row's own table is not a wait; 0 is
