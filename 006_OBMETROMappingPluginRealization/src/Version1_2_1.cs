@@ -125,6 +125,10 @@ namespace OBMETRO.MappingPlugin.Realization
                             if (columnNameArr.Count != 0)
                             {
                                 mappedColumnsHT[SrcColumn.ColumnName] = columnNameArr;
+                                if (columnNameArr.Contains("outercode"))
+                                {
+                                    oclmnName = SrcColumn.ColumnName;
+                                }
                                 if (InternalMappingMode == MappingMode.ExternalToInternal)
                                 {
 
@@ -876,9 +880,12 @@ namespace OBMETRO.MappingPlugin.Realization
                 }
 
                 // The index of the separator equals the number of characters before it, which is
-                // the integer digit count plus a minus sign if present. It is -1 when the text has
-                // no separator.
-                int valPrecision = colvalue.ToString().IndexOf(ci.NumberFormat.NumberDecimalSeparator);               
+                // the integer digit count plus a minus sign if present. The value is printed with
+                // the parse culture, and without a separator the whole text length is used.
+                string valText = ((decimal)colvalue).ToString(ci);
+                int valPrecision = valText.IndexOf(ci.NumberFormat.NumberDecimalSeparator);
+                if (valPrecision == -1)
+                    valPrecision = valText.Length;
                 // The integer part of the value may hold at most precision minus scale digits; a
                 // leading minus sign is not counted. For example, precision 10 and scale 2 allow 8
                 // digits, so 123456789.5 throws, while -12345678.5 passes.
