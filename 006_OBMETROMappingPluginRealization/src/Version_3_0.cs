@@ -363,7 +363,8 @@ namespace OBMETRO.MappingPlugin.Realization
                                                             // CheckLength cut it when that row was stored. For
                                                             // example, with MaxLength 10, the 14-character code
                                                             // "ABCDEFGHIJKLMN" is searched as "ABCDEFGHIJ".
-                                                            if (parentid.ToString().Length > dstInternalParent.Columns["outercode"].MaxLength)
+                                                            if (dstInternalParent.Columns["outercode"].MaxLength != -1 &&
+                                                                parentid.ToString().Length > dstInternalParent.Columns["outercode"].MaxLength)
                                                             {
                                                                 parenttableid = parentid.ToString().Substring(0, dstInternalParent.Columns["outercode"].MaxLength);
                                                             }
@@ -980,7 +981,7 @@ namespace OBMETRO.MappingPlugin.Realization
 
                     cul.NumberFormat.CurrencyDecimalSeparator = ".";
                     cul.NumberFormat.NumberDecimalSeparator = ".";
-                    if (!Decimal.TryParse(colvalue.ToString(), NumberStyles.Number, cul, out result))
+                    if (!Decimal.TryParse(colvalue.ToString(), NumberStyles.Number & ~NumberStyles.AllowThousands, cul, out result))
                     {
                         cul.NumberFormat.CurrencyDecimalSeparator = ",";
                         cul.NumberFormat.NumberDecimalSeparator = ",";
@@ -1038,7 +1039,8 @@ namespace OBMETRO.MappingPlugin.Realization
         /// <summary>
         /// Climbs from the row through the first parent relation of each table up to the topmost
         /// ancestor, which is the row returned. The out name is set to that table's column that
-        /// maps to outercode. If no column maps, the caller's value is left as it was.
+        /// maps to outercode. If no column maps, the caller's value is left as it was. The climb stops
+        /// at a row whose parent row is missing; that row is returned and the name is set to empty.
         /// </summary>
         private DataRow GetParentObjectRow(DataRow dr, ref string columnOutercodeName)
         {
@@ -1064,6 +1066,11 @@ namespace OBMETRO.MappingPlugin.Realization
                 {
                     sourceRow = sourceRowdt.GetParentRows(dtChild.ParentRelations[0]);
                     dr_r = dtChild.ParentRelations[0];
+                    if (sourceRow.Length == 0)
+                    {
+                        columnOutercodeName = string.Empty;
+                        return sourceRowdt;
+                    }
                 }
             } while (dtChild.ParentRelations.Count != 0);
 
