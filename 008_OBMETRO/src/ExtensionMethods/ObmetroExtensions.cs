@@ -18,17 +18,9 @@ namespace ExtensionMethods
             try
             {
                 //Фильтрация если ничего кроме первой части не заполнено
-                if (checkVer.Major >= ver1.Major && checkVer.Major <= ver2.Major)
+                if (CompareParts(checkVer, ver1, ver1, ver2) >= 0 && CompareParts(checkVer, ver2, ver1, ver2) <= 0)
                 {
-                    if (((checkVer.Minor >= ver1.Minor && checkVer.Minor <= ver2.Minor) 
-                        || (ver1.Minor == -1 && ver2.Minor == -1))
-                        && ((checkVer.Build >= ver1.Build && checkVer.Build <= ver2.Build) 
-                        || (ver1.Build == -1 && ver2.Build == -1))
-                        && ((checkVer.Revision >= ver1.Revision && checkVer.Revision <= ver2.Revision) 
-                        || (ver1.Revision == -1 && ver2.Revision == -1)))
-                    {
-                        return true;
-                    }
+                    return true;
                 }
             }
             catch
@@ -36,6 +28,15 @@ namespace ExtensionMethods
                 return false;
             }
             return false;
+        }
+
+        private static int CompareParts(Version a, Version b, Version ver1, Version ver2)
+        {
+            if (a.Major != b.Major) return a.Major.CompareTo(b.Major);
+            if (!(ver1.Minor == -1 && ver2.Minor == -1) && a.Minor != b.Minor) return a.Minor.CompareTo(b.Minor);
+            if (!(ver1.Build == -1 && ver2.Build == -1) && a.Build != b.Build) return a.Build.CompareTo(b.Build);
+            if (!(ver1.Revision == -1 && ver2.Revision == -1) && a.Revision != b.Revision) return a.Revision.CompareTo(b.Revision);
+            return 0;
         }
         
         /// <summary>
