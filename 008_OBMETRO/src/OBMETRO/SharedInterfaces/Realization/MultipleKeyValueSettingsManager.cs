@@ -219,9 +219,19 @@ namespace OBMETRO.SharedInterfaces.Realization
         /// </summary>
         public void AddNewAdditionalSetting()
         {
-            // The new ID is the group count plus one. This throws if that ID is already taken, for
-            // example after a group was deleted from the middle.
-            _additionalGroups.Add((_additionalGroups.Count + 1).ToString(), CloneDefSetting());
+            _additionalGroups.Add(NewGroupId(), CloneDefSetting());
+        }
+
+        /// <summary>
+        /// The group count plus one, or the next free number above it when a group already has
+        /// that ID (for example after a group was deleted from the middle).
+        /// </summary>
+        private string NewGroupId()
+        {
+            int id = _additionalGroups.Count + 1;
+            while (_additionalGroups.ContainsKey(id.ToString()))
+                id++;
+            return id.ToString();
         }
 
         /// <summary>
@@ -230,7 +240,7 @@ namespace OBMETRO.SharedInterfaces.Realization
         public void AddEmptyAdditionalSetting()
         {
             // The empty group is case-insensitive, matching groups loaded from file.
-            _additionalGroups.Add((_additionalGroups.Count + 1).ToString(), new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase));
+            _additionalGroups.Add(NewGroupId(), new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase));
         }
 
         /// <summary>
