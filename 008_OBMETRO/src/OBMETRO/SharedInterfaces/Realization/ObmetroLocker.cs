@@ -125,7 +125,7 @@ namespace OBMETRO.SharedInterfaces.Realization
         private void Dispose(bool disposing)
         {
             // The flag makes a repeated Dispose skip the release.
-            if (!_disposed)
+            if (!_disposed && disposing)
             {
                 UnLock();
             }
@@ -179,9 +179,9 @@ namespace OBMETRO.SharedInterfaces.Realization
             
             while (true)
             {
+                Mutex mutex = null;
                 try
                 {
-                    Mutex mutex;
                     bool createdNew;
                     mutex = new Mutex(false, mutexId, out createdNew, mSec);
                     if (!mutex.WaitOne(0, false))
@@ -194,9 +194,10 @@ namespace OBMETRO.SharedInterfaces.Realization
                 {
                     // An abandoned mutex is acquired by this thread, so it is released and the
                     // probe is repeated.
-                    if (exc.Mutex != null)
+                    Mutex abandoned = exc.Mutex ?? mutex;
+                    if (abandoned != null)
                     {
-                        exc.Mutex.ReleaseMutex();
+                        abandoned.ReleaseMutex();
                     }
                 }
             }
