@@ -158,7 +158,11 @@ namespace OBMETRO.SharedInterfaces.Realization
 
 				foreach (XmlNode resNode in doc.DocumentElement.ChildNodes)
 				{
-					XmlAttribute attr = resNode.Attributes["CultureName"];
+					XmlAttribute attr = resNode.Attributes == null ? null : resNode.Attributes["CultureName"];
+					if (attr == null)
+					{
+						continue;
+					}
 
 					if (attr.Value == "eng")
 					{
@@ -233,7 +237,7 @@ namespace OBMETRO.SharedInterfaces.Realization
 				foreach (XmlNode objNode in resNode.ChildNodes)
 				{
                     // если у узла есть атрибуты  Key и Value - это объект без полей
-					if (objNode.Attributes["Key"] != null && objNode.Attributes["Value"] != null)
+					if (objNode.Attributes != null && objNode.Attributes["Key"] != null && objNode.Attributes["Value"] != null)
 					{
 						string objCode = objNode.Attributes["Key"].Value;
 						// Turns the literal two-character sequence \r\n in the attribute into a
@@ -321,7 +325,7 @@ namespace OBMETRO.SharedInterfaces.Realization
 				{
 					// Fewer than two items means the object has no field table. The KeyIsNotFound
 					// template gets the object key as {0} and the field key as {1}.
-					return returnKeyIsNotFound ? (string.Format(GetMember("ResourcesManager", "KeyIsNotFound", true), key, fieldKey)) : fieldKey;
+					return returnKeyIsNotFound ? (string.Format(GetMember("ResourcesManager", "KeyIsNotFound", false), key, fieldKey)) : fieldKey;
 				}
 
 				var valueList = new object[_resObjectDict[key].Count];
@@ -335,7 +339,7 @@ namespace OBMETRO.SharedInterfaces.Realization
 				}
 			}
 
-			return returnKeyIsNotFound ? (string.Format(GetMember("ResourcesManager", "KeyIsNotFound", true), key, fieldKey)) : fieldKey;
+			return returnKeyIsNotFound ? (string.Format(GetMember("ResourcesManager", "KeyIsNotFound", false), key, fieldKey)) : fieldKey;
 		}
 
 		/// <summary>
@@ -367,7 +371,7 @@ namespace OBMETRO.SharedInterfaces.Realization
 
 				foreach (XmlNode resAttr in resNode.ChildNodes)
 				{
-					if (resAttr.Attributes["CultureName"] != null && resAttr.Attributes["CultureDescription"] != null
+					if (resAttr.Attributes != null && resAttr.Attributes["CultureName"] != null && resAttr.Attributes["CultureDescription"] != null
 						&& resAttr.Attributes["CultureName"].Value != null && resAttr.Attributes["CultureDescription"].Value != null)
 					{
 						string key = resAttr.Attributes["CultureName"].Value;
