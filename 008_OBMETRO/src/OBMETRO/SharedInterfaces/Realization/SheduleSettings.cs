@@ -86,7 +86,7 @@ namespace OBMETRO.SharedInterfaces.Realization
         /// Fills the key/value manager first, then parses the same file again for things the
         /// manager does not model. Those are the compatibility list, the per-role mail recipients,
         /// the WCF base address and the remoting port. Any failure is logged and rethrown, so
-        /// Instance fails and leaves _uniqueInstance holding an unread object.
+        /// Instance fails and leaves _uniqueInstance unset.
         /// </summary>
         private void Read()
         {
@@ -184,7 +184,7 @@ namespace OBMETRO.SharedInterfaces.Realization
                 // value is not a non-negative integer.
                 XmlNode rmtNode = doc.DocumentElement.SelectSingleNode("/configuration/system.runtime.remoting/application/channels/channel");
                 UInt64 RemotingPort = 0;
-                if (rmtNode != null && UInt64.TryParse(rmtNode.Attributes["port"].Value, out RemotingPort))
+                if (rmtNode != null && rmtNode.Attributes["port"] != null && UInt64.TryParse(rmtNode.Attributes["port"].Value, out RemotingPort))
                     this.RemotingPort = RemotingPort;
             }
             catch (Exception ex)
@@ -258,8 +258,9 @@ namespace OBMETRO.SharedInterfaces.Realization
             {
                 if (_uniqueInstance == null)
                 {
-                    _uniqueInstance = new SheduleSettings();
-                    _uniqueInstance.Read();
+                    var instance = new SheduleSettings();
+                    instance.Read();
+                    _uniqueInstance = instance;
                 }
                 return _uniqueInstance;
             }
