@@ -282,7 +282,7 @@ namespace OBMETRO.SharedInterfaces.Realization
                             {
                                 if (next < startTime)
                                 {
-                                    next = next.AddDays(1); // Сутки
+                                    next = next.AddHours(1); // Час
                                     next = GetNextExecutionDateByDays(period.m_wDays, next);
                                 }
                                 if (getNext > next && next != startTime)
@@ -354,7 +354,7 @@ namespace OBMETRO.SharedInterfaces.Realization
                                         {
                                             next = startTime.AddMinutes(-startTime.Minute + minute);
                                             if (next < startTime)
-                                                next = next.AddDays(1);
+                                                next = next.AddHours(1);
                                         }
                                         else
                                         {
@@ -372,8 +372,8 @@ namespace OBMETRO.SharedInterfaces.Realization
                                         // the result is before startTime it is pushed forward 7
                                         // days.
                                         DateTime temp = startTime.AddDays(-Period.DayOfWeekToNumber(startTime.DayOfWeek) + day);
-                                        temp = temp.AddHours(-startTime.Hour + hour);
-                                        next = temp.AddMinutes(-startTime.Minute + minute);
+                                        temp = temp.AddHours(-startTime.Hour + (hour == -1 ? startTime.Hour : hour));
+                                        next = temp.AddMinutes(-startTime.Minute + (minute == -1 ? startTime.Minute : minute));
                                         if (next < startTime)
                                             next = next.AddDays(7);
                                     }
@@ -405,7 +405,7 @@ namespace OBMETRO.SharedInterfaces.Realization
                                         {
                                             next = startTime.AddMinutes(-startTime.Minute + minute);
                                             if (next < startTime)
-                                                next = next.AddDays(1);
+                                                next = next.AddHours(1);
                                         }
                                         else
                                         {
@@ -454,10 +454,9 @@ namespace OBMETRO.SharedInterfaces.Realization
             if (checkStartTime == true && GetIsTaskForTime(startPeriod))
                 return true;
             DateTime nextTaskTime = GetNextTaskTime(startPeriod);
-            // With checkStartTime, any next time at or after startPeriod is a hit and endPeriod is
-            // ignored. Without it, the next time must fall in (startPeriod, endPeriod].
-            // DateTime.MaxValue, meaning no next time, still satisfies the first branch.
-            if ((checkStartTime == true && startPeriod <= nextTaskTime) ||
+            // With checkStartTime, the next time must fall in [startPeriod, endPeriod]. Without
+            // it, the next time must fall in (startPeriod, endPeriod].
+            if ((checkStartTime == true && startPeriod <= nextTaskTime && nextTaskTime <= endPeriod) ||
                     (checkStartTime == false && (startPeriod < nextTaskTime && nextTaskTime <= endPeriod)))
             {
                 return true;
@@ -549,9 +548,18 @@ namespace OBMETRO.SharedInterfaces.Realization
                 global::SharedInterfaces.Realization.LogAdapter.Log(LogLevel.Info, "obmetro_Sheduler", ResourcesManager.Instance().GetMember("obmetro_Sheduler", "ErrorStartingProcess", true), exp, true);
             }
             // After a caught exception, ExitCode is read from a process that may not have started
-            // or exited. -1 is returned only when the constructor itself threw.
+            // or exited. -1 is returned when no exit code is available.
             if (p != null)
-                return p.ExitCode;
+            {
+                try
+                {
+                    return p.ExitCode;
+                }
+                catch (InvalidOperationException)
+                {
+                    return -1;
+                }
+            }
             else
                 return -1;
         }
