@@ -122,6 +122,10 @@ namespace SharedInterfaces.Realization
 
         public static void Log(LogLevel level, string source, string message, Exception ex, params string[] par)
         {
+            if (_instance == null)
+            {
+                _instance = new LogAdapter();
+            }
             var subjState = new SubjectState();
             subjState.SetAttribute("SrcName", source);
             subjState.SetAttribute("DstName", "Log");
