@@ -36,11 +36,11 @@ namespace SharedInterfaces.Realization
                     // Records the largest gap between the newest queued same-code message and the
                     // incoming one; the later quiet-period check scales this gap by the filter
                     // count.
-                    if (_maxFilteredMessageTime == null) _maxFilteredMessageTime = sameMessages.Last().CrDate - message.CrDate;
+                    if (_maxFilteredMessageTime == null) _maxFilteredMessageTime = message.CrDate - sameMessages.Last().CrDate;
                     else
                     {
-                        var itemFilteredMessageTime = sameMessages.Last().CrDate - message.CrDate;
-                        if (itemFilteredMessageTime > _maxFilteredMessageTime) _maxFilteredMessageTime = sameMessages.Last().CrDate - message.CrDate;
+                        var itemFilteredMessageTime = message.CrDate - sameMessages.Last().CrDate;
+                        if (itemFilteredMessageTime > _maxFilteredMessageTime) _maxFilteredMessageTime = message.CrDate - sameMessages.Last().CrDate;
                     }
                 }
                 
