@@ -68,7 +68,10 @@ namespace SharedInterfaces.Realization
             // The MaxLogFiles element is optional. When it is absent, the default of 30 stays.
             if (!(node is null))
             {
-                int.TryParse(node.Attributes["value"].Value, out _maxLogFiles);
+                if (int.TryParse(node.Attributes["value"].Value, out int maxLogFiles))
+                {
+                    _maxLogFiles = maxLogFiles;
+                }
             }
 
             _addTimer = new System.Timers.Timer(_checkInterval);
