@@ -1145,7 +1145,7 @@ namespace SharedInterfaces.Realization
             List<DataRow> removedRows = new List<DataRow>();
             // For set objects, child rows with idSet = 0 are logged as sets with a missing code
             // and are removed before reconciliation.
-            if (dataSet.DataSetName.ToLower().EndsWith("sets"))
+            if (dataSet.DataSetName.ToLower().EndsWith("sets") && additionalSetTypeTables.Count > 0)
             {
                 var errorLoadSetCodeKeys = from set in dataSet.Tables[additionalSetTypeTables[0]].AsEnumerable()
                                            where Convert.ToInt64(set["idSet"]) == 0
@@ -1363,6 +1363,7 @@ namespace SharedInterfaces.Realization
                 }
 
                 if (notFoundRows.Contains(findString)) continue;
+                notFoundRows.Add(findString);
 
                 // All rows equal on the non-ignored columns, this row included.
                 DataRowView[] rows = setView.FindRows(valueColumns.ToArray());
@@ -1642,7 +1643,7 @@ namespace SharedInterfaces.Realization
                 foreach (var row in foundedSets)
                 {
                     row["Field"] = item.Key;
-                    if (string.IsNullOrEmpty(row["Name"].ToString()) || row["Name"].ToString() != WaitNameRow)
+                    if (string.IsNullOrEmpty(row["Name"].ToString()) || row["Name"].ToString() == WaitNameRow)
                         row["Name"] = SetNames[tableName.ToLower()][item.Key];
                 }
 
