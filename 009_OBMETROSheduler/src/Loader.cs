@@ -19,13 +19,13 @@ namespace OBMETRO.Sheduler
         static System.Reflection.Assembly FindAssem(object sender, ResolveEventArgs args)
         {
             string assemblyName = new System.Reflection.AssemblyName(args.Name).Name;
-            string path = System.IO.Path.Combine(@"synchronization\", string.Concat(new[] { assemblyName + ".dll" }));
+            string path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, System.IO.Path.Combine(@"synchronization\", string.Concat(new[] { assemblyName + ".dll" })));
 
             // Returning null lets other resolvers or the default failure apply.
             if (!System.IO.File.Exists(path))
                 return null;
 
-            // LoadFrom uses the relative path, resolved against the current directory.
+            // LoadFrom uses the path under the application base directory.
             return System.Reflection.Assembly.LoadFrom(path);
         }
     }

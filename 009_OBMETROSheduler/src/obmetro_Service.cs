@@ -29,8 +29,8 @@ namespace OBMETRO.Sheduler
         {
             InitializeComponent();
             string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            // Sets the working directory to the executable's folder, which the relative
-            // "synchronization\" path in Loader depends on.
+            // Sets the working directory to the executable's folder, against which relative
+            // paths are resolved.
             Environment.CurrentDirectory = dir;
         }
 
