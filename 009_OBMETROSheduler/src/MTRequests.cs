@@ -154,6 +154,7 @@ namespace OBMETRO.Sheduler
                                 LogAdapter.Log(LogLevel.Debug, "Sheduler", string.Format(ResourcesManager.Instance().GetMember("brasaLix", "DequeueAgent"), context, _topQ));
                                 _waitQueue.Remove(context);
                                 UpdateTopQ();
+                                _sleepyTopQ = DateTime.MaxValue;
                                 dequeued = true;
                                 break;
                             }
