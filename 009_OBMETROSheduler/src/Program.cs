@@ -253,10 +253,10 @@ namespace OBMETRO.Sheduler
                 }
 
                 IDictionary myDictionary = new Hashtable();
-                // The path is relative, so the installer resolves "obmetro_Sheduler.exe" against the
-                // current working directory, not against this executable's location. Commit is
+                // The installer loads the assembly from this executable's full path, so the
+                // current working directory does not matter. Commit is
                 // called only if Install did not throw.
-                AssemblyInstaller oAssemblyInstaller = new AssemblyInstaller("obmetro_Sheduler.exe", new string[] { });
+                AssemblyInstaller oAssemblyInstaller = new AssemblyInstaller(Assembly.GetExecutingAssembly().Location, new string[] { });
                 oAssemblyInstaller.UseNewContext = true;
                 oAssemblyInstaller.Install(myDictionary);
                 oAssemblyInstaller.Commit(myDictionary);
@@ -315,7 +315,7 @@ namespace OBMETRO.Sheduler
                     ctrl.Close();
                 }
                 IDictionary myDictionary = new Hashtable();
-                AssemblyInstaller oAssemblyInstaller = new AssemblyInstaller("obmetro_Sheduler.exe", new string[] { });
+                AssemblyInstaller oAssemblyInstaller = new AssemblyInstaller(Assembly.GetExecutingAssembly().Location, new string[] { });
                 oAssemblyInstaller.UseNewContext = true;
                 oAssemblyInstaller.Uninstall(myDictionary);
                 if (bShowMessage)
