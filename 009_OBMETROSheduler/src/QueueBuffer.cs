@@ -67,13 +67,15 @@ namespace OBMETRO.Sheduler
         /// </summary>
         public static void Free()
         {
+            Hashtable instances;
             lock (_syncRoot)
             {
-                foreach (QueueBuffer queueBuffer in _instances.Values)
-                {
-                    queueBuffer.Dispose();
-                }
-                _instances.Clear();
+                instances = _instances;
+                _instances = new Hashtable();
+            }
+            foreach (QueueBuffer queueBuffer in instances.Values)
+            {
+                queueBuffer.Dispose();
             }
         }
         /// <summary>
