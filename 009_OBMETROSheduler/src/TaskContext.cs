@@ -34,8 +34,8 @@ namespace OBMETRO.Sheduler
 
         public static bool operator ==(TaskContext key1, TaskContext key2)
         {
-            // A null on either side gives false, so even null == null is false.
-            return (!ReferenceEquals(key1, null) && !ReferenceEquals(key2, null) && key1.Equals(key2));
+            // Two nulls give true; a null with a non-null gives false.
+            return ReferenceEquals(key1, key2) || (!ReferenceEquals(key1, null) && !ReferenceEquals(key2, null) && key1.Equals(key2));
         }
 
         public static bool operator !=(TaskContext key1, TaskContext key2)
