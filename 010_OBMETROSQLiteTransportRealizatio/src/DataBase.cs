@@ -1562,7 +1562,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                                 "AND \r\n" +
                                 "NOT EXISTS \r\n" +
 	                            "(SELECT * FROM refOutercodes  INNER JOIN DocJournal ON DocJournal.id = refOutercodes.idItem \r\n" +
-	                            "WHERE d.idStatus = 1 AND refOutercodes.outercode = o.outercode AND TableName = 'DocJournal'  \r\n" +
+	                            "WHERE DocJournal.idStatus = 1 AND refOutercodes.outercode = o.outercode AND TableName = 'DocJournal'  \r\n" +
 	                            ")\r\n" +
                                 "GROUP BY o.outercode, d.idOperation", tempObmetroOutercodes, fieldInDb);
             }
@@ -2116,7 +2116,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 if (!isDateTime)
                     connectionString += string.Format("(tb.{0} = tmp.{0})", colName);
                 else
-                    connectionString += string.Format("(convert(varchar, tb.{0}, 20) = convert(datetime, tmp.{0}, 20))", colName);
+                    connectionString += string.Format("(datetime(tb.{0}) = datetime(tmp.{0}))", colName);
 
             }
 
