@@ -1522,7 +1522,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                         }
 
                         string sourcePath = Path.Combine(_transport.OutputPath, reportFileName);
-                        string targetPath = Path.Combine(_transport.OutputPath, StaticReportsFolder, reportFileName);
+                        string targetPath = Path.Combine(_transport.OutputPath, StaticReportsFolder, Path.GetFileName(reportFileName));
                         if (IsPathInsideFolder(_transport.OutputPath, sourcePath)
                             && IsPathInsideFolder(reportsFolder, targetPath)
                             && File.Exists(sourcePath))
@@ -1631,12 +1631,12 @@ namespace OBMETRO.SQLiteTransport.Realization
                 #endregion
 
                 // вызов специфичной обработки таблицы
-                if (dtHeader != null && dtRows != null)
+                if (dtHeader != null && (dtRows != null || idDocType == DocumentType.ExpenseCashOrder))
                 {
                     // Assumes each journal row has exactly one header row with the same id;
                     // indexing [0] throws when the header is missing.
                     DataRow drDh = dtHeader.Select("id = " + drDocJournal["id"])[0];
-                    DataRow[] drRows = dtRows.Select("idDoc = " + drDocJournal["id"]);
+                    DataRow[] drRows = dtRows != null ? dtRows.Select("idDoc = " + drDocJournal["id"]) : new DataRow[0];
 
                     if (additionalDocProcessingRow != null)
                     {
@@ -2237,12 +2237,11 @@ namespace OBMETRO.SQLiteTransport.Realization
                     // Example: 5 + 3 = 8, so priceFact = 10 * 92 / 100 = 9.2.
                     decimal discountRateFact = discount + docDiscount;
                     decimal priceFact = price * (100 - discountRateFact) / 100;
-                    // With VAT included, the rate becomes a plain fraction (20 -> 0.2). Without
-                    // it, the rate becomes the extracted share of a gross amount (20 -> 20/120 =
-                    // 0.1667). This is the reverse of what each branch might suggest, so keep both
-                    // formulas paired with this flag.
-                    vatRate = includeVAT ? vatRate / 100 : vatRate / (vatRate + 100);
-                    // Example with VAT included, amount 114, rate 20: vatAmount = 22.8.
+                    // With VAT included, the rate becomes the extracted share of a gross amount
+                    // (20 -> 20/120 = 0.1667). Without it, the rate becomes a plain fraction
+                    // (20 -> 0.2). Keep both formulas paired with this flag.
+                    vatRate = includeVAT ? vatRate / (vatRate + 100) : vatRate / 100;
+                    // Example with VAT included, amount 114, rate 20: vatAmount = 19.
                     decimal vatAmount = amount * vatRate;
 
                     currRow["Price"] = Math.Round(price, countFiguresRoundPDAPrice);
@@ -2497,6 +2496,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                                 FROM refAttributesValues
                                 WHERE  idElement = @idElement and idAttribute = @idAttribute";
 
+                cmdSearchAttrValues.Parameters.Clear();
                 cmdSearchAttrValues.Parameters.Add("@idElement", DbType.Int64);
                 cmdSearchAttrValues.Parameters.Add("@idAttribute", DbType.Int64);
 
@@ -2785,12 +2785,6 @@ namespace OBMETRO.SQLiteTransport.Realization
                     rowsForRemoving.Add(currRowAlt);
                 }
             }
-            // When all rows have a day type, nothing is cleaned or deduplicated, periods included.
-            if (rowsForRemoving.Count == 0)
-            {
-                return;
-            }
-
             foreach (DataRow currRowPeriod in dtPeriods.Rows)
             {
                 if (currRowPeriod["idWorkSchedule"] == DBNull.Value)
