@@ -966,9 +966,9 @@ namespace OBMETRO.SQLiteTransport.Realization
         /// <param name="isMemory">Определяет, нужно ли оптимизировать под транзакции в памяти.</param>
         private static void OptimizeDbOperations(SQLiteConnection connFile, bool isMemory)
         {
-            // The timeout is cast from milliseconds to int; DefaultTimeout in System.Data.SQLite
-            // is read in seconds, so this value is applied as that many seconds.
-            connFile.DefaultTimeout = (int)SQLiteTransportSettings.Instance.DBConnectionTimeout.TotalMilliseconds;
+            // The timeout is cast from seconds to int; DefaultTimeout in System.Data.SQLite
+            // is read in seconds.
+            connFile.DefaultTimeout = (int)SQLiteTransportSettings.Instance.DBConnectionTimeout.TotalSeconds;
             SQLiteCommand command = new SQLiteCommand(connFile)
                 {
                     CommandText =
