@@ -1669,9 +1669,8 @@ namespace OBMETRO.SQLiteTransport.Realization
                 {
                     foreach (string value in arrayChildColumns)
                     {
-                        // The cast to long throws on NULL in a reference column, and that ends the
-                        // whole sort through the caller's catch.
-                        if (Equals(rowQ[value], rowQ["id"]) || Equals((long)rowQ[value], 0L) ||
+                        // A NULL in a reference column counts as a root reference, like 0.
+                        if (rowQ[value] == DBNull.Value || Equals(rowQ[value], rowQ["id"]) || Equals((long)rowQ[value], 0L) ||
                             inputTable.Rows.Find(rowQ[value]) == null || outputRows.Rows.Find(rowQ[value]) != null)
                             status = true;
                         else
