@@ -215,8 +215,8 @@ namespace OBMETRO.SQLiteTransport.Realization
 		                                0 as deleted,
                                         rt.idPosition, 
 		                                ifnull(case 
-			                                when s.verstamp > at.verstamp and s.verstamp > rt.verstamp then s.verstamp
-			                                when at.verstamp > s.verstamp and at.verstamp > rt.verstamp then at.verstamp
+			                                when s.verstamp >= at.verstamp and s.verstamp >= rt.verstamp then s.verstamp
+			                                when at.verstamp >= s.verstamp and at.verstamp >= rt.verstamp then at.verstamp
 			                                when rt.verstamp > s.verstamp and rt.verstamp > at.verstamp then rt.verstamp
 		                                end,0) as verstamp,
                                     0 as ReplicationVerstamp
