@@ -396,6 +396,8 @@ namespace OBMETRO.SQLiteTransport.Realization
         {
             // попытка отмены отката если менеджер транзакций переведен в состояние отката
             Database.DbCommands.BeginTransaction();
+            try
+            {
 
             //Если репликация - предварительное слияние и обработка данных
             if (_transport.TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage)
@@ -406,8 +408,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 LogAdapter.LogPerformance(PerformanceStatus.Start, "InsertData_PreMergeData", "Предварительный мерж данных.", true);
                 // In package replication, order matters: pre-processing, then merging, then
                 // processing, then the final insert. A failed step rolls back the transaction and
-                // returns false. Exceptions are not caught here, so the transaction stays open if
-                // one is thrown.
+                // returns false. An exception also rolls back the transaction and is rethrown.
                 if (!_provider.MergeData(buffer))
                 {
                     Database.DbCommands.RollbackTrans();
@@ -439,6 +440,12 @@ namespace OBMETRO.SQLiteTransport.Realization
             }
             Database.DbCommands.CommitTrans();
             return true;
+            }
+            catch
+            {
+                Database.DbCommands.RollbackTrans();
+                throw;
+            }
         }
 
         /// <summary>
