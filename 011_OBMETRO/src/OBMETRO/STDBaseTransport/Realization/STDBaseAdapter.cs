@@ -180,6 +180,7 @@ namespace OBMETRO.STDBaseTransport.Realization
 
         public bool FillDataSet(DataSet dataSet)
         {
+            bool allFilled = true;
             try
             {
                 foreach (DataTable dt in dataSet.Tables)
@@ -187,10 +188,12 @@ namespace OBMETRO.STDBaseTransport.Realization
                     // Работа с таблицей, которая не имеет имя таблицы, запрещена - просто переходим к следующей таблице
                     if (dt.TableName.Length > 0)
                     {
-                        // The result of FillTable is not checked, so a failed table neither stops
-                        // the loop nor changes the return value. Only an exception here gives
-                        // false.
-                        FillTable(dt.TableName, dt);
+                        // A failed table does not stop the loop, but it makes the return value
+                        // false. An exception here also gives false.
+                        if (!FillTable(dt.TableName, dt))
+                        {
+                            allFilled = false;
+                        }
                     }
                 }
             }
@@ -199,7 +202,7 @@ namespace OBMETRO.STDBaseTransport.Realization
                 _transport.Log(LogLevel.Error, e.Message);
                 return false;
             }
-            return true;
+            return allFilled;
         }
 
         public bool FillTable(string tableName, DataTable sourceTable)
