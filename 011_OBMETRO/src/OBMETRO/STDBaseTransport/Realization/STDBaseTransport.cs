@@ -113,7 +113,7 @@ namespace OBMETRO.STDBaseTransport.Realization
 
              public object GetData(object tablesArray)
         {
-            if (CallCount > 0)
+            if (CallCount > 0 || string.IsNullOrEmpty(_sourceDirectoryName))
             {
                 return null;
             }
@@ -163,6 +163,10 @@ namespace OBMETRO.STDBaseTransport.Realization
                 return false;
             }
 
+            if (string.IsNullOrEmpty(_sourceDirectoryName))
+            {
+                return false;
+            }
             _adapter.WorkDirPath = _sourceDirectoryName;
              return _adapter.FillDataSet(dataSet);
         }
