@@ -454,12 +454,12 @@ public class STDBase
                 {
                     // One byte beyond the text is added and the total is capped at 255. For
                     // example, MaxLength 20 gives 41 bytes for 'U' and 21 for 'C'. MaxLength is -1
-                    // unless set, which gives 0 for 'C' and makes Convert.ToByte throw for 'U'.
-                    f = new SField(c.ColumnName, 'U', offset, Convert.ToByte((c.MaxLength*2 + 1) < 255 ? c.MaxLength*2 + 1 : 255));
+                    // unless set, which gives the 255 cap for both.
+                    f = new SField(c.ColumnName, 'U', offset, Convert.ToByte((c.MaxLength >= 0 && (c.MaxLength*2 + 1) < 255) ? c.MaxLength*2 + 1 : 255));
                 }
                 else
                 {
-                    f = new SField(c.ColumnName, 'C', offset, Convert.ToByte((c.MaxLength + 1) < 255 ? c.MaxLength + 1 : 255));
+                    f = new SField(c.ColumnName, 'C', offset, Convert.ToByte((c.MaxLength >= 0 && (c.MaxLength + 1) < 255) ? c.MaxLength + 1 : 255));
                 }
 			}
 			else if (ciType == typeof(DateTime))
@@ -468,7 +468,7 @@ public class STDBase
 			}
 			else
 			{
-                f = new SField(c.ColumnName, 'U', offset, Convert.ToByte((c.MaxLength) < 255 ? c.MaxLength : 255));
+                f = new SField(c.ColumnName, 'U', offset, Convert.ToByte((c.MaxLength >= 0 && (c.MaxLength) < 255) ? c.MaxLength : 255));
 			}
 			// Type and length each take a 2-byte slot: the letter or byte plus '\n', each written
 			// as one byte. So 30 + 2 + 2 + 2 gives the 36 bytes that SField reads.
@@ -527,7 +527,7 @@ public class STDBase
 						break;
 					case 'D':dr[f] = BitConverter.ToDouble(c, 0);
 						break;
-					case 'W':dr[f] = BitConverter.ToUInt16(c, 0);
+					case 'W':dr[f] = BitConverter.ToInt16(c, 0);
 						break;
 					case 'B':dr[f] = (byte)c[0];
 						break;
