@@ -35,14 +35,16 @@ namespace OBMETRO.SyncTransport.Realization
                 DataColumn originalColumn = new DataColumn("outercode");
                 idsTable.Columns.Add(originalColumn);
 
-                // Both views are keyed by Buypoint_id, but detailsView is searched with
-                // activityhistory_Id values, so a match depends on the two ids lining up.
+                // Both views are keyed by Buypoint_id; detailsView is searched with the
+                // Buypoint_id of the activity that each event refers to.
                 DataView detailsView = new DataView(buyPointTable, null, "Buypoint_id", DataViewRowState.CurrentRows);
                 DataView activityView = new DataView(activityTable, null, "Buypoint_id", DataViewRowState.CurrentRows);
+                DataView activityByIdView = new DataView(activityTable, null, "activityhistory_Id", DataViewRowState.CurrentRows);
                 foreach (DataRow eventRow in eventTable.Rows)
                 {
                     DataRow idRow = idsTable.NewRow();
-                    DataRowView[] detailRows = detailsView.FindRows(eventRow["activityhistory_Id"]);
+                    DataRowView[] activityIdRows = activityByIdView.FindRows(eventRow["activityhistory_Id"]);
+                    DataRowView[] detailRows = activityIdRows.Length > 0 ? detailsView.FindRows(activityIdRows[0]["Buypoint_id"]) : new DataRowView[0];
                     if (detailRows.Length > 0)
                     {
                         idRow["outercode"] = detailRows[0]["code"];
