@@ -33,10 +33,8 @@ namespace OBMETRO.SyncTransport.Realization
                     rowsToRemove.Add(dataRow);
                 else
                 {
-                    // Duplicate check uses the type as received, but the stored key uses the
-                    // rewritten type, so a later row with the same code and raw type is not seen
-                    // as a duplicate.
-                    string key = String.Format("{0}_{1}", dataRow["code"], dataRow["classifiertype"]);
+                    // Duplicate check uses the code, the type as received and the number.
+                    string key = String.Format("{0}_{1}{2}", dataRow["code"], dataRow["classifiertype"], dataRow["classifiernum"]);
                     //Удаляем дубли классификаторов
                     if (rows.ContainsKey(key))
                         rowsToRemove.Add(dataRow);
@@ -71,7 +69,7 @@ namespace OBMETRO.SyncTransport.Realization
                         // "GoodsClassifier2".
                         dataRow["classifiertype"] = dataRow["classifiertype"].ToString() + dataRow["classifiernum"];
                         dataTableRefClassifierNames.Rows.Add(dataRow["classifiertype"]);
-                        rows.Add(String.Format("{0}_{1}", dataRow["code"], dataRow["classifiertype"]), dataRow);
+                        rows.Add(key, dataRow);
                     }
                 }
             }
