@@ -101,7 +101,7 @@ namespace OBMETRO.SyncTransport.Realization
                                         int i = 0;
                                         foreach (string str in s)
                                         {
-                                            if (str.Equals(dataColumn.ColumnName, System.StringComparison.InvariantCultureIgnoreCase))
+                                            if (i < s1.Length && str.Equals(dataColumn.ColumnName, System.StringComparison.InvariantCultureIgnoreCase))
                                                 newRow[dataColumn.ColumnName] = s1[i];
                                             i++;
                                         }
