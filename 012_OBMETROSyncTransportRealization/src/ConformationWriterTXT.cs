@@ -100,7 +100,7 @@ namespace OBMETRO.SyncTransport.Realization
                                 // Fixed-width headers are padded to the same widths as the values
                                 // so the columns line up. For example, width 10 and name "id"
                                 // gives "id" plus 8 spaces.
-                                textRow += (separator.Length == 0) ? (dataColumn.ColumnName + new string(' ', length - dataColumn.ColumnName.Length)) : (dataColumn.ColumnName + ((datatable.Columns.Count == i) ? "" : separator));
+                                textRow += (separator.Length == 0) ? (dataColumn.ColumnName + new string(' ', Math.Max(0, length - dataColumn.ColumnName.Length))) : (dataColumn.ColumnName + ((datatable.Columns.Count == i) ? "" : separator));
                             }
                             textFile.WriteLine(textRow);
 
