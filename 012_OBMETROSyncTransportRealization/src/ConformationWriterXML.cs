@@ -92,8 +92,14 @@ namespace OBMETRO.SyncTransport.Realization
                 {
                     foreach (DataRow row in table.Rows)
                     {
-                        // Rows of child tables are written again at the top level as well as
-                        // nested under their parent, because every table in the set is walked.
+                        // Rows that have a parent row are written nested under that parent, so
+                        // they are not written again at the top level.
+                        bool hasParent = false;
+                        foreach (DataRelation parentRelation in table.ParentRelations)
+                            if (row.GetParentRows(parentRelation).Length > 0)
+                                hasParent = true;
+                        if (hasParent)
+                            continue;
                         if (WriteXml(row) == false)
                         {
                             return false;
@@ -118,15 +124,17 @@ namespace OBMETRO.SyncTransport.Realization
             {
                 _xmlWriter.WriteStartElement(row.Table.TableName);
                 foreach (DataColumn col in row.Table.Columns)
+                    if (col.ColumnMapping == MappingType.Attribute)
+                        _xmlWriter.WriteAttributeString(col.ColumnName, row[col].ToString());
+                foreach (DataColumn col in row.Table.Columns)
                 {
                     // Columns with other mappings, such as Hidden or SimpleContent, are not
                     // written.
                     switch (col.ColumnMapping)
                     {
                         case MappingType.Attribute:
-                            // Attributes must come before any child element of the same row, so an
-                            // attribute column that follows an element column throws here.
-                            _xmlWriter.WriteAttributeString(col.ColumnName, row[col].ToString());
+                            // Attributes must come before any child element of the same row, so
+                            // they are written in the loop above.
                             break;
                         case MappingType.Element:
                             _xmlWriter.WriteElementString(col.ColumnName, row[col].ToString());
