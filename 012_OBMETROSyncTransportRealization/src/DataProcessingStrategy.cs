@@ -11,7 +11,7 @@ namespace OBMETRO.SyncTransport.Realization
     {
         /// <summary>
         /// Looked-up tables are cached per source table together with a string key built from the
-        /// current column names and the result column.
+        /// lookup table name, the lookup and current column names and the result column.
         /// </summary>
         private Dictionary<Pair<DataTable, string>, DataTable> _cache;
 
@@ -71,14 +71,15 @@ namespace OBMETRO.SyncTransport.Realization
             DataTable dt = null;
             // Вычисление ключа для кеша
             string key = tripleColumnsAndValue.Aggregate(string.Empty, (current, pairCol) => current + pairCol.Second);
-            pair = new Pair<DataTable, string>(currTable, key + resColName);
+            string cacheKey = tripleColumnsAndValue.Aggregate(tableName + "\0", (current, pairCol) => current + pairCol.First + "\0" + pairCol.Second + "\0") + resColName;
+            pair = new Pair<DataTable, string>(currTable, cacheKey);
             // An empty key disables the cache, so the lookup runs on every call.
             if (key != string.Empty)
             {
                 // Compares by DataTable reference and key text.
                 foreach (KeyValuePair<Pair<DataTable, string>, DataTable> kvp in _cache)
                 {
-                    if (kvp.Key.First == currTable && kvp.Key.Second == key + resColName)
+                    if (kvp.Key.First == currTable && kvp.Key.Second == cacheKey)
                     {
                         dt = kvp.Value;
                         break;
