@@ -67,14 +67,12 @@ namespace OBMETRO.SyncTransport.Realization
                         var ConditionPK = new Dictionary<string, string>();
                         foreach (DataColumn column in _returnObj.Tables[0].Columns)
                         {
-                            var syncField = _rootTable.GetFieldByTXTName(column.ColumnName);
+                            var syncField = _rootTable.GetFieldByXMLName(column.ColumnName);
                             if (syncField != null)
                                 if (_dstTXT.Tables[_rootTable.TXTName].Columns.Contains(syncField.TXTName))
                                 {
-                                    // The value is read by the output column's name, which matches
-                                    // the text column name here because the field was found by
-                                    // that name.
-                                    var str = _dstTXT.Tables[_rootTable.TXTName].Rows[_counter][column.ColumnName].ToString();
+                                    // The value is read by the field's text column name.
+                                    var str = _dstTXT.Tables[_rootTable.TXTName].Rows[_counter][syncField.TXTName].ToString();
 
                                     var index = _returnObj.Tables[0].Columns.IndexOf(syncField.XMLName);
                                     strings[index] = str;
@@ -94,7 +92,7 @@ namespace OBMETRO.SyncTransport.Realization
                                         {
                                             str = "'" + str.Replace("'", "''") + "'";
                                         }
-                                        ConditionPK.Add(column.ColumnName, str);
+                                        ConditionPK.Add(syncField.TXTName, str);
                                     }
                                 }
                         }
@@ -607,8 +605,8 @@ namespace OBMETRO.SyncTransport.Realization
                 splitMas = new string[syncTable.Fields.Count];
 
             // Fixed-width lines are cut by each column's MaxLength in column order, for example
-            // lengths 3 and 5 on "AB CDEFG" give "AB" and "CDEFG"; a line shorter than the total
-            // width makes Substring throw.
+            // lengths 3 and 5 on "AB CDEFG" give "AB" and "CDEFG"; on a line shorter than the total
+            // width the fields past its end are cut short or left empty.
             if (_transport.SettingsGetUniqueInstance().GetTXTColumnsSeparator() == "FixedLength")
             {
                 var indexStart = 0;
@@ -617,7 +615,10 @@ namespace OBMETRO.SyncTransport.Realization
                         {
                             var length = table.Columns[i].MaxLength;
 
-                            splitMas[i] = strLine.Substring(indexStart, length).Trim();
+                            if (indexStart < strLine.Length)
+                                splitMas[i] = strLine.Substring(indexStart, Math.Min(length, strLine.Length - indexStart)).Trim();
+                            else
+                                splitMas[i] = string.Empty;
                             indexStart += length;
                         }
                     else
