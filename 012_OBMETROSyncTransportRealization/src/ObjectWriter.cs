@@ -125,7 +125,7 @@ namespace OBMETRO.SyncTransport.Realization
                 // the name is left alone.
                 lenth = dt.TableName.IndexOf(_busObj.DataSetName);
                 if (lenth != -1) {
-                    if (lenth == 0) {
+                    if (lenth == 0 && dt.TableName.Length > _busObj.DataSetName.Length) {
                         dt.TableName = dt.TableName.Substring(_busObj.DataSetName.Length+1);
                     }
                 }
