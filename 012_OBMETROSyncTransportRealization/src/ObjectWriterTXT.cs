@@ -39,6 +39,7 @@ namespace OBMETRO.SyncTransport.Realization {
             // objects of that name only clear the rows and reuse the layout.
             if (_prevBOName != _busObj.DataSetName) {
                 _prevBOName = _busObj.DataSetName;
+                _dstTXT.Clear();
 
                 List<DataColumn> columns = new List<DataColumn>();
                 Dictionary<string, List<Pair<string,int>>> pkColumns = new Dictionary<string, List<Pair<string,int>>>();
@@ -87,7 +88,7 @@ namespace OBMETRO.SyncTransport.Realization {
             // linked back to the parent in the text file.
             if (pk.Count != 0) {
                 foreach (SyncTable st in syncTable.Tables) {
-                    pkColumns.Add(st.TXTName, pk);
+                    pkColumns[st.TXTName] = pk;
                 }
             }
 
@@ -103,15 +104,16 @@ namespace OBMETRO.SyncTransport.Realization {
             }
 
             if (createTable) {
-                // A fresh layout starts a fresh file: a leftover file is deleted so WriteToTXT
-                // creates it and writes the header instead of appending.
+                // A layout built for the first time starts a fresh file: a leftover file is deleted
+                // so WriteToTXT creates it and writes the header instead of appending.
                 string path = _path + "\\" + syncTable.TXTName + ".txt";
+                bool built = _dstTXT.Tables.Contains(syncTable.TXTName);
                 if (_impDocs) {
-                    if (_existInFilters && File.Exists(path))
+                    if (!built && _existInFilters && File.Exists(path))
                         File.Delete(path);
                 }
                 else
-                    if (File.Exists(path))
+                    if (!built && File.Exists(path))
                         File.Delete(path);
 
                 DataTable dt = new DataTable(syncTable.TXTName);
@@ -272,7 +274,7 @@ namespace OBMETRO.SyncTransport.Realization {
                                     foreach (DataColumn dc in dt.Columns) {
                                         int currLen;
                                         if (separator.Length == 0)
-                                            currLen = dc.MaxLength - dc.ColumnName.Length;
+                                            currLen = Math.Max(0, dc.MaxLength - dc.ColumnName.Length);
                                         else
                                             currLen = 0;
 
@@ -299,16 +301,16 @@ namespace OBMETRO.SyncTransport.Realization {
                                 foreach (DataColumn dc in dt.Columns) {
                                     // Line breaks inside a value would split the record, so they
                                     // become spaces.
-                                    string tmp = itemArray[i].ToString().Trim().Replace("\r\n"," ");
+                                    string tmp = itemArray[i].ToString().Trim().Replace("\r\n"," ").Replace("\r"," ").Replace("\n"," ");
 
                                     int currLen;
                                     if (separator.Length == 0)
                                         currLen = dc.MaxLength - tmp.Length;
                                     else {
                                         currLen = 0;
-                                        // Semicolons inside values are turned into commas so they
-                                        // cannot be read as the delimiter.
-                                        tmp = tmp.Replace(";", ",");
+                                        // Semicolons inside values are turned into commas and the
+                                        // delimiter into a space so neither is read as the delimiter.
+                                        tmp = tmp.Replace(";", ",").Replace(separator, " ");
                                     }
 
                                     if (i < dt.Columns.Count - 1)
