@@ -125,11 +125,11 @@ namespace OBMETRO.SyncTransport.Realization {
                 // Bonus rows are renamed to preorder so they match the preorders wrapper.
                 _xmlWriter.WriteStartElement(row.Table.TableName.ToLower() == "bonus" && Settings.Instance<SyncTransportSettings>().ExportBonusesAsPreorder ? "preorder" : row.Table.TableName);
 
-                foreach (DataColumn column in row.Table.Columns) {
+                foreach (DataColumn column in row.Table.Columns.Cast<DataColumn>().OrderBy(c => c.ColumnMapping != MappingType.Attribute)) {
                     try {
                         switch (column.ColumnMapping) {
-                            // Attributes must be written before any child element, so column order
-                            // matters here: an attribute column after an element column throws.
+                            // Attributes must be written before any child element, so attribute
+                            // columns are taken first, keeping their order among themselves.
                             case MappingType.Attribute:
                                 _xmlWriter.WriteAttributeString(column.ColumnName, row[column].ToString());
                                 break;
