@@ -84,11 +84,15 @@ namespace OBMETRO.SyncTransport.Realization
 
             XmlSchemaGroupBase childElements;
             // xs:all cannot contain further particles and elements with maxOccurs above one, so
-            // field-less containers use a choice instead.
-            if (syncTable.Fields.Count > 0)
+            // tables with child tables use a choice instead, repeatable when fields are mixed in.
+            if (syncTable.Fields.Count > 0 && syncTable.Tables.Count == 0)
                 childElements = new XmlSchemaAll();
             else
+            {
                 childElements = new XmlSchemaChoice();
+                if (syncTable.Fields.Count > 0)
+                    childElements.MaxOccursString = "unbounded";
+            }
 
             complexType.Particle = childElements;
 
