@@ -908,6 +908,13 @@ namespace OBMETRO.SyncTransport.Realization
 								_transport.Log(LogLevel.Warn, ex.Message, ex);
 							}
 						}
+						if (dsr != null)
+						{
+							_currentFile = fileIndex;
+							_currentBO = objectIndex;
+                            _dateTimeNow = DateTime.Now;
+							return dsr;
+						}
                         // After an object is exhausted the next object needs a fresh reader init
                         // and its own default data pass.
                         _needInitObjRead = true;
