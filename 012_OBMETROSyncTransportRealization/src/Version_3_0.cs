@@ -81,6 +81,7 @@ namespace OBMETRO.SyncTransport.Realization
             _currentBO = 0;
             _currentFileInDirectory = 0;
             _currentDirectory = 0;
+            _processOtherFiles = false;
             try
             {
                 if (_conformationReader != null)
@@ -113,6 +114,7 @@ namespace OBMETRO.SyncTransport.Realization
                 {
                     InsertToLog_3_0_1(Path.GetDirectoryName(_currentDir).Substring(Path.GetDirectoryName(_currentDir).LastIndexOf(Path.DirectorySeparatorChar) + 1), false);
                     _currentDir = null;
+                    _isSomethingSend = false;
                 }
 
 				if(_packageObjects.Count != 0)
