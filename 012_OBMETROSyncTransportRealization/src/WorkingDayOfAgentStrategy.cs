@@ -34,6 +34,7 @@ namespace OBMETRO.SyncTransport.Realization
             {
                 outercodes.Rows.Add(new object[] { row["taskcode"], "refAgentTasks" });
             }
+            outercodes.Rows.Add(new object[] { ObmetroDataHelper.SystemAgentTaskCode, "refAgentTasks" });
             DataTable result = (DataTable)_transport.GetFieldValue("refOutercodes", "outercode", "idItem", outercodes, false);
             DataView resultView = new DataView(result, null, "outercode", DataViewRowState.CurrentRows);
 
