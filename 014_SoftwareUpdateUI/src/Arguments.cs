@@ -33,7 +33,10 @@ namespace SoftwareUpdateUI
                 // One part means a bare value, two a switch with no inline value, three a switch
                 // with an inline value. An argument like "a=b" with no prefix also gives two
                 // parts, and "a" is taken as the name.
-                parts = splitter.Split(txt, 3);
+                // A drive-letter path after a pending switch is kept whole as its value.
+                parts = parameter != null && Regex.IsMatch(txt, @"^['""]?[A-Za-z]:[\\/]")
+                    ? new[] { txt }
+                    : splitter.Split(txt, 3);
 
                 switch (parts.Length)
                 {
