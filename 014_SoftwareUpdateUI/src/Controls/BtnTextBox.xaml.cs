@@ -40,7 +40,7 @@ namespace SoftwareUpdateUI.Controls
 			{
 				// Keeps the inner TextBox in step when Text changes through a binding or SetValue.
 				// Those paths bypass the CLR setter.
-				btnTextBox.TbMain.Text = e.NewValue.ToString();
+				btnTextBox.TbMain.Text = e.NewValue as string;
 			}
 		}
 
