@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.IO;
+using System.Text.RegularExpressions;
 
 using System.Xml;
 using System.Xml.Linq;
@@ -98,11 +99,10 @@ namespace SoftwareUpdateUI.Controls.DifferenceControlElements
                                                     .Aggregate(attributesText, (current, attribute) => current + String.Format(" {0}=\"{1}\"", attribute.Name, attribute.Value));
                 }
 
-                // The header is the name plus " attr="value"" pairs. Saving later splits it back
-                // apart at spaces.
-                var item = new TreeViewItem { Header = String.Format("{0}{1}", node.Name, attributesText) };
-                // Comments show their full markup. They are still saved as elements with that text
-                // as the name.
+                // The header is the name plus " attr="value"" pairs. Saving later reads them back
+                // from this text.
+                var item = new TreeViewItem { Header = String.Format("{0}{1}", node.Name, attributesText), Tag = node.Value };
+                // Comments show their full markup. They are saved back as comments.
                 if (node.NodeType.Equals(XmlNodeType.Comment))
                 {
                     item.Foreground = new SolidColorBrush(Colors.Green);
@@ -232,12 +232,13 @@ namespace SoftwareUpdateUI.Controls.DifferenceControlElements
                     ? XDocument.Load("SSS.xml")
                     : new XDocument();
 
-            // The first top-level item is assumed to be the XML declaration line.
+            // The first top-level item is the XML declaration line when the file has one. Other
+            // top-level items shown only by a "#" node name, such as "#comment", are not saved.
             var isFirst = true;
             foreach (TreeViewItem item in TreePatchedFile.Items)
             {
                 string data = item.Header.ToString();
-                if (isFirst)
+                if (isFirst && data.StartsWith("<?xml"))
                 {
                     var version = RegExpressionHelper.GetValueBetweenDoubleApostrophesAndVersion(data);
                     var encoding = RegExpressionHelper.GetValueBetweenDoubleApostrophesAndEncoding(data);
@@ -246,22 +247,15 @@ namespace SoftwareUpdateUI.Controls.DifferenceControlElements
                     document.Declaration = declaration;
                     isFirst = false;
                 }
-                else
+                else if (!data.StartsWith("#"))
                 {
-                    // Rebuilds an element from its header text. An attribute value containing a
-                    // space is split into separate tokens. Indexing [0] then throws when a token
-                    // has no quoted part.
+                    // Rebuilds an element from its header text. Attribute values are read
+                    // between their double quotes, so they may contain spaces.
                     string[] temp = data.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
                     var element = new XElement(temp[0]);
-                    if (temp.Length > 1)
+                    foreach (Match match in Regex.Matches(data, "\\s([^\\s=]+)=\"([^\"]*)\""))
                     {
-                        for (int i = 1; i < temp.Length; i++)
-                        {
-                            var y = temp[i];
-                            var n = y.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries)[0];
-                            var m = RegExpressionHelper.GetValueBetweenDoubleApostrophes(y)[0];
-                            element.Add(new XAttribute(n, m));
-                        }
+                        element.Add(new XAttribute(match.Groups[1].Value, match.Groups[2].Value));
                     }
                     GenerateNodeOfXmlDocument(element, item.Items);
                     document.Add(element);
@@ -271,26 +265,30 @@ namespace SoftwareUpdateUI.Controls.DifferenceControlElements
         }
 
         /// <summary>
-        /// Recursively turns child items back into elements. Text nodes come back as elements named
-        /// after the node name, such as "#text".
+        /// Recursively turns child items back into elements. Comments come back as comments; items
+        /// shown only by a "#" node name, such as "#text", come back as text from their Tag.
         /// </summary>
         private void GenerateNodeOfXmlDocument(XElement element, ItemCollection items)
         {
             foreach (TreeViewItem item in items)
             {
                 string data = item.Header.ToString();
+                if (data.StartsWith("<!--") && data.EndsWith("-->") && data.Length >= 7)
+                {
+                    element.Add(new XComment(data.Substring(4, data.Length - 7)));
+                    continue;
+                }
+                if (data.StartsWith("#"))
+                {
+                    element.Add(new XText((string)item.Tag ?? string.Empty));
+                    continue;
+                }
 
                 string[] temp = data.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
                 var element2 = new XElement(temp[0]);
-                if (temp.Length > 1)
+                foreach (Match match in Regex.Matches(data, "\\s([^\\s=]+)=\"([^\"]*)\""))
                 {
-                    for (int i = 1; i < temp.Length; i++)
-                    {
-                        var y = temp[i];
-                        var n = y.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries)[0];
-                        var m = RegExpressionHelper.GetValueBetweenDoubleApostrophes(y)[0];
-                        element2.Add(new XAttribute(n, m));
-                    }
+                    element2.Add(new XAttribute(match.Groups[1].Value, match.Groups[2].Value));
                 }
                 GenerateNodeOfXmlDocument(element2, item.Items);
                 element.Add(element2);
