@@ -72,9 +72,16 @@ namespace GalriTec.ProgressForm
 			}
 			set
 			{
-				// This needs the form to be running already.
-				_form.Invoke(new FormSetMessageDelegate(FormSetMessage), value);
+				// When shown, this waits for the worker thread to build the form before updating it.
 				_message = value;
+				if (_visible)
+				{
+					while (!_initComplete || !_form.IsHandleCreated)
+					{
+						System.Threading.Thread.Sleep(0);
+					}
+					_form.Invoke(new FormSetMessageDelegate(FormSetMessage), value);
+				}
 			}
 		}
 
