@@ -49,7 +49,7 @@ namespace GarreNix.ChangeSetCreator
         }
 
         /// <summary>
-        /// Keeps only the outermost differing nodes: anything whose XPath contains another entry's
+        /// Keeps only the outermost differing nodes: anything whose XPath lies under another entry's
         /// XPath goes, since removing or adding the ancestor covers it.
         /// </summary>
         private void CleanupDifferencies(XmlDifference.ForCompareXmlNodesCollection collection)
@@ -58,8 +58,8 @@ namespace GarreNix.ChangeSetCreator
 
             foreach (XmlDifference.ForCompareXmlNodes node in collection)
             {
-                // Containment is a substring test, so "/a/b1" counts as under "/a/b" as well.
-                delete.AddRange(collection.Where(c => c.XPath.Contains(node.XPath) && !node.XPath.Equals(c.XPath)));
+                // Containment is a path-prefix test, so "/a/b1" does not count as under "/a/b".
+                delete.AddRange(collection.Where(c => c.XPath.StartsWith(node.XPath + "/", System.StringComparison.Ordinal) && !node.XPath.Equals(c.XPath)));
             }
 
             delete.DistinctCollection();
