@@ -16,13 +16,18 @@ namespace GarreNix.ChangeSetCreator
 
         /// <summary>
         /// Compares the root-level children of both documents by position and saves the change sets
-        /// only if every subtree comparison returned true. Returns false if any comparison fails or
-        /// if saving fails.
+        /// only if every subtree comparison returned true. Returns false if the old document has more
+        /// root-level nodes than the new one, if any comparison fails or if saving fails. Extra
+        /// root-level nodes of the new document are not compared.
         /// </summary>
         public override bool CreateChangeSets()
         {
             var successfullyCompleted = true;
             var countRootChild = OldDocument.ChildNodes.Count;
+            if (countRootChild > NewDocument.ChildNodes.Count)
+            {
+                return false;
+            }
             for (var i = 0; i < countRootChild; i++)
             {
                 var oldNode = OldDocument.ChildNodes[i];
@@ -68,7 +73,7 @@ namespace GarreNix.ChangeSetCreator
                 if (i < countNewChild)
                 {
                     var newNode = newParentNode.ChildNodes[i];
-                    // True means both nodes have the same node type and equal values on every
+                    // True means both nodes have the same node type and name and equal values on every
                     // shared attribute. Added and removed attributes are already recorded by then.
                     if (CompareAttribute(oldNode, newNode, selfPath))
                     {
@@ -89,12 +94,11 @@ namespace GarreNix.ChangeSetCreator
                     }
                     else
                     {
-                        // The old text is removed, and the new node is inserted at the text's own
-                        // path.
+                        // The old text is removed, and the new node is added under the parent.
                         if (oldNode.NodeType.Equals(XmlNodeType.Text))
                         {
                             Changes.AddChangeSet(string.Empty, oldNode.Value, OperationType.DeleteText, selfPath);
-                            Changes.AddChangeSet(newNode.OuterXml, string.Empty, OperationType.Add, selfPath);
+                            Changes.AddChangeSet(newNode.OuterXml, string.Empty, OperationType.Add, pathParent);
                         }
                         else if (newNode.NodeType.Equals(XmlNodeType.Text))
                         {
@@ -172,14 +176,13 @@ namespace GarreNix.ChangeSetCreator
         }
 
         /// <summary>
-        /// Returns false when the node types differ, when two elements share no attribute name (two
+        /// Returns false when the node types or names differ, when two elements share no attribute name (two
         /// attribute-less elements included), or when any shared attribute value differs. In those
-        /// cases nothing is recorded here and the caller treats the pair as replaced. Element names
-        /// are never compared.
+        /// cases nothing is recorded here and the caller treats the pair as replaced.
         /// </summary>
         private bool CompareAttribute(XmlNode oldNode, XmlNode newNode, string xPath)
         {
-            if (!oldNode.NodeType.Equals(newNode.NodeType))
+            if (!oldNode.NodeType.Equals(newNode.NodeType) || !oldNode.Name.Equals(newNode.Name))
             {
                 return false;
             }
