@@ -194,6 +194,9 @@ namespace GarreNix
                                     return false;
                                 }
                                 currentParent.RemoveChild(resultXmlNode);
+                                // The removed node no longer counts among the matches, so the next
+                                // positional delete on this path takes the same index again.
+                                nodeNumbers.RemoveAt(nodeNumbers.Count - 1);
 
                             }
                             else
@@ -428,7 +431,8 @@ namespace GarreNix
 
         public void Dispose()
         {
-            File.Delete(FileTemplate);
+            if (!FileTemplate.Equals(_toFileName))
+                File.Delete(FileTemplate);
         }
     }
 }
