@@ -60,6 +60,24 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void ProfilePageKeepsTheUsersChoiceOnRepaintAfterBack()
+        {
+            RunInBundleDomain(TestHost.NewProgramFolder(), () =>
+            {
+                var bundle = new Bundle("/install", "InstallFolder=" + AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + "-installed");
+                bundle.Next();
+                bundle.Ui(() => ((Button)bundle.Field("_back")).PerformClick());
+                Assert.IsType<ProfileControl>(bundle.Page);
+                var demo = (CheckBox)bundle.Find("checkDirectDemo");
+                bundle.Ui(() => bundle.Page.Refresh());
+                bundle.Ui(() => { demo.Checked = false; bundle.Page.Refresh(); });
+                Assert.False(bundle.Ui(() => demo.Checked));
+                bundle.Ui(() => bundle.Wizard.Close());
+                bundle.ExitCode();
+            });
+        }
+
         [SqliteFact]
         public void UpdateOfAnOlderCopyKeepsTheUsersSettingTakesTheNewKeyAndUpdatesTheLocalStores()
         {
@@ -270,7 +288,7 @@ namespace Tests
                 }
             }
 
-            private object Field(string name)
+            public object Field(string name)
             {
                 return typeof(SetupWizard).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Wizard);
             }
