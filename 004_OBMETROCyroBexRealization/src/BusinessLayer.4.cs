@@ -536,7 +536,8 @@ namespace OBMETRO.CyroBex.Realization
                     {
                         var swap = false;
                         // Если мы имеем нужный нам bo
-                        if (boCollection[i].Name.ToLower() != "teams" && boCollection[j].Name.ToLower() != "agents")
+                        if (!(boCollection[i].Name.ToLower() == "agents" && boCollection[j].Name.ToLower() == "teams") &&
+                            !(boCollection[i].Name.ToLower() == "teams" && boCollection[j].Name.ToLower() == "agents"))
                         {
                             foreach (ObmetroObject tableObj in boCollection[i].Objects)
                             {
