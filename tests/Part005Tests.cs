@@ -87,6 +87,27 @@ namespace Tests
         }
 
         [Fact]
+        public void Mt211DataSetWithoutTheDebtsRightIsConvertedWithTheOwnersDebts()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                var mt2 = new DataSet();
+                Table(mt2, "DDR", "idDDR:i Name:s idStore:i idDistributor:i BeginPoint:t MultyWeekCount:i PrivatePers:i",
+                    new object[] { 7, "Агент", 1, 1, new DateTime(2020, 1, 1), 1, 0 });
+                Table(mt2, "Rights", "idRight:i Allow:i", new object[] { 3, 1 });
+                Table(mt2, "Buyer", "idBuyer:i Name:s", new object[] { 5, "Ромашка" });
+                Table(mt2, "debts", "idBuyer:i SummFucR:d", new object[] { 5, 300.0 });
+
+                var mt3 = (DataSet)LoadPlugin(false).TransformData(mt2, MappingMode.InternalToExternal);
+
+                Assert.NotNull(mt3);
+                DataRow debt = mt3.Tables["rgBuyers"].Rows.Cast<DataRow>().Single();
+                Assert.Equal(300m, debt["Amount"]);
+                Assert.Equal(5L << 32, debt["idBuyer"]);
+            });
+        }
+
+        [Fact]
         public void Mt3DocumentPackageIsConvertedToMt2Documents()
         {
             TestHost.Run(TestHost.NewProgramFolder(), () =>
