@@ -70,6 +70,19 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void ClientMainStopsWithFacadeInitErrorWhenTheEngineCannotBeMade()
+        {
+            string folder = TestHost.NewProgramFolder();
+            File.WriteAllText(Path.Combine(folder, "cyroBex.dll.config"), "<configuration><asmSettings /></configuration>");
+            TestHost.Run(folder, () =>
+            {
+                string output;
+                Assert.Equal((int)ObmetroErrorCode.FacadeInitError, RunClient(out output, "-action=update_mt_local_storage"));
+                Assert.Contains(Text("ErrorCreationStaticVariable"), LogText());
+            });
+        }
+
         // Records the transports the messages of the engine are addressed to.
         private class Recorder : IObserver
         {
