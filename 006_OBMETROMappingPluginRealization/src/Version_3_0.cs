@@ -1007,7 +1007,7 @@ namespace OBMETRO.MappingPlugin.Realization
                 var result = (double)-1;
                 cul.NumberFormat.CurrencyDecimalSeparator = ".";
                 cul.NumberFormat.NumberDecimalSeparator = ".";
-                if (Double.TryParse(colvalue.ToString(), NumberStyles.Any, cul, out result))
+                if (Double.TryParse(colvalue.ToString(), NumberStyles.Any & ~NumberStyles.AllowThousands, cul, out result))
                 {
                     colvalue = result;
                 }
