@@ -828,7 +828,7 @@ namespace OBMETRO.MappingPlugin.Realization
                 // only when both fail is a FormatException raised, and that sends the row to the
                 // catch below as failed.
                 if (
-                    decimal.TryParse(colvalue.ToString(), NumberStyles.Any, ci, out res)
+                    decimal.TryParse(colvalue.ToString(), NumberStyles.Any & ~NumberStyles.AllowThousands, ci, out res)
                     )
                 {
                     colvalue = res;
