@@ -1182,10 +1182,15 @@ namespace OBMETRO.MappingPlugin.Realization
 
                 if (parentTable.ParentRelations.Count != 0)
                 {
-                    // Only the first parent row of the first relation is followed; a row with no
-                    // parent there would fail on the next turn of the loop.
+                    // Only the first parent row of the first relation is followed; the climb stops
+                    // at a row with no parent there, and that row is returned with an empty name.
                     parentRows = parentRow.GetParentRows(parentTable.ParentRelations[0]);
                     currentParentRelation = parentTable.ParentRelations[0];
+                    if (parentRows.Length == 0)
+                    {
+                        columnOutercodeName = string.Empty;
+                        return parentRow;
+                    }
                 }   
             } while (parentTable.ParentRelations.Count != 0);
 
