@@ -422,8 +422,8 @@ namespace OBMETRO.SharedInterfaces.Realization
                                         // month. AddMonths(1) keeps the same day number when it
                                         // exists.
                                         DateTime temp = startTime.AddDays(-startTime.Day + day);
-                                        temp = temp.AddHours(-startTime.Hour + hour);
-                                        next = temp.AddMinutes(-startTime.Minute + minute);
+                                        temp = temp.AddHours(-startTime.Hour + (hour == -1 ? startTime.Hour : hour));
+                                        next = temp.AddMinutes(-startTime.Minute + (minute == -1 ? startTime.Minute : minute));
                                         if (next < startTime)
                                             next = next.AddMonths(1);
                                     }
