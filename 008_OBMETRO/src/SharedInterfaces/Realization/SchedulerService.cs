@@ -598,7 +598,7 @@ namespace SharedInterfaces.Realization
                             }
                         }
                     }
-                    catch (Exception) { LogAdapter.Log(LogLevel.Warn, "Sheduler", string.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "FileWaitTimedout"), session, nodeId, Path.Combine(sourcePath, "filelog.xml"))); }
+                    catch (Exception) { LogAdapter.Log(LogLevel.Warn, "Sheduler", string.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "FileWaitTimedout"), session, Path.Combine(sourcePath, "filelog.xml"))); }
                 }
                 processedDocs = filelogEntries;
 
