@@ -81,6 +81,15 @@ namespace Tests
         }
 
         [Fact]
+        public void WithTheStartCheckedAPeriodBeforeTheNextRunIsNoHit()
+        {
+            var daily = new Task { period = new Period { periodicity = Periodicity.daily } };
+            daily.period.writeDailyTime(30, 10, new ArrayList { 1, 2, 3, 4, 5, 6, 7 });
+            DateTime today = DateTime.Today;
+            Assert.False(daily.HitInPeriod(today.AddHours(11), today.AddHours(12), true));
+        }
+
+        [Fact]
         public void TaskGivesTheClientsCommandLine()
         {
             var task = new Task
