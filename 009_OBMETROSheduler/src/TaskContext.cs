@@ -40,9 +40,7 @@ namespace OBMETRO.Sheduler
 
         public static bool operator !=(TaskContext key1, TaskContext key2)
         {
-            // This is not the negation of ==: two nulls give true, but any null with a non-null
-            // also gives true.
-            return !(!ReferenceEquals(key1, null) && !ReferenceEquals(key2, null) && key1 == key2);
+            return !(key1 == key2);
         }
     }
 }
