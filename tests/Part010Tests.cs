@@ -93,12 +93,13 @@ namespace Tests
 
         // The engine's exchange with a route's local storage (AS to MT), where the mapping and
         // sync plugins ask the transport for ids and the schema.
-        private static void StartLocalStorageExchange()
+        private static SQLiteTransport StartLocalStorageExchange()
         {
             ObmetroHelper.ContextString = "route1";
-            LoadTransport();
+            SQLiteTransport transport = LoadTransport();
             Send("SetVersionProtocol", "3.0.40", "OutPath", Dir("out"), "IsPackageMode", false,
                 "DataMode", SqliteTransferMode.AccountSystem_To_LocalStorage);
+            return transport;
         }
 
         [SqliteFact]
@@ -124,6 +125,24 @@ namespace Tests
                 Assert.Equal(true, Send("RequestIfTableHasColumn", true, "TableName", "refOutercodes", "ColumnName", "hash"));
                 Assert.Equal(false, Send("RequestIfTableHasColumn", true, "TableName", "refOutercodes", "ColumnName", "nosuch"));
                 Assert.Equal(false, Send("RequestIfTableHasColumn", true, "TableName", "nosuch", "ColumnName", "id"));
+            });
+        }
+
+        [SqliteFact]
+        public void DocumentIdByOutercodeIsTheOpenDocumentWhenOneSharesTheOutercode()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                SQLiteTransport transport = StartLocalStorageExchange();
+                new SQLiteCommand("INSERT INTO DocJournal (id, idStatus, idOperation) VALUES (10, 1, 5), (11, 3, 5);" +
+                    "INSERT INTO refOutercodes (id, idItem, outercode, TableName) VALUES (1, 10, 'D1', 'DocJournal'), (2, 11, 'D1', 'DocJournal')",
+                    ((SqliteCommands)transport.DataBase.DbCommands).ConnectionToLocal).ExecuteNonQuery();
+                var search = new DataTable();
+                search.Columns.Add("outercode", typeof(string));
+                search.Rows.Add("D1");
+                var found = (DataTable)Send("RequestSQLValue", true, "TableName", "DocJournal", "SearchCol", "outercode",
+                    "ResCol", "id", "SearchValue", search);
+                Assert.Equal(new[] { "10" }, found.Rows.Cast<DataRow>().Select(r => r["id"].ToString()));
             });
         }
 
