@@ -335,6 +335,19 @@ namespace Tests
             });
         }
 
+        // Text columns of a table read from a database carry no MaxLength; their text is written.
+        [Fact]
+        public void StdBaseKeepsTheTextOfAColumnWithoutMaxLength()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "p011_" + Guid.NewGuid().ToString("N") + ".db");
+            var table = new DataTable("Comment");
+            table.Columns.Add("Text", typeof(string));
+            table.Rows.Add("Закрыто");
+            new STDBase().PutTable(file, table);
+            Assert.Equal("Закрыто", new STDBase().GetData(file).Rows[0]["Text"]);
+            File.Delete(file);
+        }
+
         // The engine's ExclusiveReplicationExecuting is 008's FacadeTimeOutError: the run waits a
         // minute for the route's exchange lock and gives up.
         [SqliteFact]
