@@ -112,6 +112,21 @@ namespace Tests
             Assert.Contains("uno", Patch(Write("third.xml", "<root><a id=\"1\">one</a><d id=\"4\" /></root>"), changeSet));
         }
 
+        // Repeated deletes by position on one XPath take the matches of the file in order.
+        [Fact]
+        public void XmlPatcherDeletesTheMatchesOfOnePathInOrder()
+        {
+            var changes = new NeededChanges();
+            changes.AddChangeSet(new ChangeSet { TypeOfOperation = OperationType.Delete, PathToValue = "//root/i" });
+            changes.AddChangeSet(new ChangeSet { TypeOfOperation = OperationType.Delete, PathToValue = "//root/i" });
+            string changeSet = Path.Combine(_dir, "Changeset.changeset");
+            using (var writer = new StreamWriter(changeSet))
+                new XmlSerializer(typeof(NeededChanges)).Serialize(writer, changes);
+            using (var patcher = new XmlPatcher(Write("third.xml", "<root><i>1</i><i>2</i><i>3</i></root>"), changeSet, "PatchedFile.xml"))
+                Assert.True(patcher.Init() && patcher.ApplyPatch());
+            Assert.Equal("<root><i>3</i></root>", string.Concat(File.ReadAllText("PatchedFile.xml").Where(c => !char.IsWhiteSpace(c))));
+        }
+
         [Fact]
         public void MissingFileReportsAnInitializationError()
         {
