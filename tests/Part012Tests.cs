@@ -170,6 +170,28 @@ namespace Tests
         }
 
         [Fact]
+        public void TxtExportKeepsEveryRowWhenAnotherObjectOfTheGroupComesBetween()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                ITransport transport;
+                string exchange = Open(out transport, "8", SyncProtocolVersion.Version_1_2_1, SyncDataFormat.TXT);
+                foreach (string code in new[] { "AUD-1", "AUD-2", "PH-1", "AUD-3" })
+                {
+                    DataSet data = Schema(code.StartsWith("PH") ? "photoreports" : "audit");
+                    data.Tables[0].Rows.Add(code, "01.02.2024");
+                    Send("SetSyncMode", SyncMode.Data);
+                    Assert.True(transport.SendData(data));
+                }
+                Send("SyncReset", true);
+
+                string folder = Directory.GetDirectories(Path.Combine(exchange, "chicago"), "documents*").Single();
+                Assert.Equal(new[] { "AUD-1", "AUD-2", "AUD-3" }, File.ReadAllLines(Path.Combine(folder, "audit.txt"))
+                    .Where(l => l.StartsWith("AUD")).Select(l => l.Split(';')[0]));
+            });
+        }
+
+        [Fact]
         public void ConfirmationIsWrittenAndReadBackWhileItIsPending()
         {
             TestHost.Run(TestHost.NewProgramFolder(), () =>
