@@ -129,7 +129,7 @@ namespace OBMETRO.SyncTransport.Realization
                 // one extra character, the separator, is dropped too. For example, with "order",
                 // "order_item" becomes "item", while "suborder_item" is left unchanged.
                 int index = table.TableName.IndexOf(_busObj.DataSetName);
-                if (index != -1 && index == 0)
+                if (index != -1 && index == 0 && table.TableName.Length > _busObj.DataSetName.Length)
                     table.TableName = table.TableName.Substring(_busObj.DataSetName.Length + 1);
             }
             // The processing context is created once per reader and re-initialised with each new
