@@ -335,7 +335,8 @@ namespace OBMETRO.MappingPlugin.Realization
                                                             // The parent outercode is cut to the destination
                                                             // column length the same way CheckLength cut the
                                                             // parent's own outercode, so the two still match.
-                                                            if (parentOuterCode.ToString().Length > temp.Columns["outercode"].MaxLength)
+                                                            if (temp.Columns["outercode"].MaxLength != -1 &&
+                                                                parentOuterCode.ToString().Length > temp.Columns["outercode"].MaxLength)
                                                                 parentDstValue = parentOuterCode.ToString().Substring(0, temp.Columns["outercode"].MaxLength);
 
                                                             // Single quotes are doubled so that the value stays
