@@ -125,6 +125,10 @@ namespace OBMETRO.MappingPlugin.Realization
                             if (columnNameArr.Count != 0)
                             {
                                 mappedColumnsHT[SrcColumn.ColumnName] = columnNameArr;
+                                if (columnNameArr.Contains("outercode"))
+                                {
+                                    oclmnName = SrcColumn.ColumnName;
+                                }
                                 if (InternalMappingMode == MappingMode.ExternalToInternal)
                                 {
 
@@ -331,7 +335,8 @@ namespace OBMETRO.MappingPlugin.Realization
                                                             // The parent outercode is cut to the destination
                                                             // column length the same way CheckLength cut the
                                                             // parent's own outercode, so the two still match.
-                                                            if (parentOuterCode.ToString().Length > temp.Columns["outercode"].MaxLength)
+                                                            if (temp.Columns["outercode"].MaxLength != -1 &&
+                                                                parentOuterCode.ToString().Length > temp.Columns["outercode"].MaxLength)
                                                                 parentDstValue = parentOuterCode.ToString().Substring(0, temp.Columns["outercode"].MaxLength);
 
                                                             // Single quotes are doubled so that the value stays
@@ -824,7 +829,7 @@ namespace OBMETRO.MappingPlugin.Realization
                 // only when both fail is a FormatException raised, and that sends the row to the
                 // catch below as failed.
                 if (
-                    decimal.TryParse(colvalue.ToString(), NumberStyles.Any, ci, out res)
+                    decimal.TryParse(colvalue.ToString(), NumberStyles.Any & ~NumberStyles.AllowThousands, ci, out res)
                     )
                 {
                     colvalue = res;
@@ -876,9 +881,12 @@ namespace OBMETRO.MappingPlugin.Realization
                 }
 
                 // The index of the separator equals the number of characters before it, which is
-                // the integer digit count plus a minus sign if present. It is -1 when the text has
-                // no separator.
-                int valPrecision = colvalue.ToString().IndexOf(ci.NumberFormat.NumberDecimalSeparator);               
+                // the integer digit count plus a minus sign if present. The value is printed with
+                // the parse culture, and without a separator the whole text length is used.
+                string valText = ((decimal)colvalue).ToString(ci);
+                int valPrecision = valText.IndexOf(ci.NumberFormat.NumberDecimalSeparator);
+                if (valPrecision == -1)
+                    valPrecision = valText.Length;
                 // The integer part of the value may hold at most precision minus scale digits; a
                 // leading minus sign is not counted. For example, precision 10 and scale 2 allow 8
                 // digits, so 123456789.5 throws, while -12345678.5 passes.
@@ -1175,10 +1183,15 @@ namespace OBMETRO.MappingPlugin.Realization
 
                 if (parentTable.ParentRelations.Count != 0)
                 {
-                    // Only the first parent row of the first relation is followed; a row with no
-                    // parent there would fail on the next turn of the loop.
+                    // Only the first parent row of the first relation is followed; the climb stops
+                    // at a row with no parent there, and that row is returned with an empty name.
                     parentRows = parentRow.GetParentRows(parentTable.ParentRelations[0]);
                     currentParentRelation = parentTable.ParentRelations[0];
+                    if (parentRows.Length == 0)
+                    {
+                        columnOutercodeName = string.Empty;
+                        return parentRow;
+                    }
                 }   
             } while (parentTable.ParentRelations.Count != 0);
 
