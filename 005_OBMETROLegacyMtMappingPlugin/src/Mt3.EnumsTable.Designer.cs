@@ -228,40 +228,40 @@ namespace OBMETRO.LegacyMtMappingPlugin {
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             public event EnumsRowChangeEventHandler EnumsRowChanging {
                 add {
-                    this.aaf = ((EnumsRowChangeEventHandler)(global::System.Delegate.Combine(this.aaf, value)));
+                    this.EnumsRowChangingEvent = ((EnumsRowChangeEventHandler)(global::System.Delegate.Combine(this.EnumsRowChangingEvent, value)));
                 }
                 remove {
-                    this.aaf = ((EnumsRowChangeEventHandler)(global::System.Delegate.Remove(this.aaf, value)));
+                    this.EnumsRowChangingEvent = ((EnumsRowChangeEventHandler)(global::System.Delegate.Remove(this.EnumsRowChangingEvent, value)));
                 }
             }
             
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             public event EnumsRowChangeEventHandler EnumsRowChanged {
                 add {
-                    this.aag = ((EnumsRowChangeEventHandler)(global::System.Delegate.Combine(this.aag, value)));
+                    this.EnumsRowChangedEvent = ((EnumsRowChangeEventHandler)(global::System.Delegate.Combine(this.EnumsRowChangedEvent, value)));
                 }
                 remove {
-                    this.aag = ((EnumsRowChangeEventHandler)(global::System.Delegate.Remove(this.aag, value)));
+                    this.EnumsRowChangedEvent = ((EnumsRowChangeEventHandler)(global::System.Delegate.Remove(this.EnumsRowChangedEvent, value)));
                 }
             }
             
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             public event EnumsRowChangeEventHandler EnumsRowDeleting {
                 add {
-                    this.aah = ((EnumsRowChangeEventHandler)(global::System.Delegate.Combine(this.aah, value)));
+                    this.EnumsRowDeletingEvent = ((EnumsRowChangeEventHandler)(global::System.Delegate.Combine(this.EnumsRowDeletingEvent, value)));
                 }
                 remove {
-                    this.aah = ((EnumsRowChangeEventHandler)(global::System.Delegate.Remove(this.aah, value)));
+                    this.EnumsRowDeletingEvent = ((EnumsRowChangeEventHandler)(global::System.Delegate.Remove(this.EnumsRowDeletingEvent, value)));
                 }
             }
             
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Data.Design.TypedDataSetGenerator", "4.0.0.0")]
             public event EnumsRowChangeEventHandler EnumsRowDeleted {
                 add {
-                    this.aai = ((EnumsRowChangeEventHandler)(global::System.Delegate.Combine(this.aai, value)));
+                    this.EnumsRowDeletedEvent = ((EnumsRowChangeEventHandler)(global::System.Delegate.Combine(this.EnumsRowDeletedEvent, value)));
                 }
                 remove {
-                    this.aai = ((EnumsRowChangeEventHandler)(global::System.Delegate.Remove(this.aai, value)));
+                    this.EnumsRowDeletedEvent = ((EnumsRowChangeEventHandler)(global::System.Delegate.Remove(this.EnumsRowDeletedEvent, value)));
                 }
             }
             

@@ -1605,10 +1605,10 @@ namespace OBMETRO.LegacyMtMappingPlugin {
             private DataColumn columnMTCode;
             private DataColumn columnDescription;
             private DataColumn columnverstamp;
-            private EnumsRowChangeEventHandler aaf;
-            private EnumsRowChangeEventHandler aag;
-            private EnumsRowChangeEventHandler aah;
-            private EnumsRowChangeEventHandler aai;
+            private EnumsRowChangeEventHandler EnumsRowChangingEvent;
+            private EnumsRowChangeEventHandler EnumsRowChangedEvent;
+            private EnumsRowChangeEventHandler EnumsRowDeletingEvent;
+            private EnumsRowChangeEventHandler EnumsRowDeletedEvent;
 
             internal void InitVars() {
                 this.columnid = this.Columns["id"];
