@@ -758,11 +758,11 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
     /// <summary>
     /// Holds a BuyPointOrder row in the grouping of the route visit conversion.
     /// </summary>
-    internal class bc<T>
+    internal class BuyPointOrderItem<T>
     {
         public T bpo;
 
-        public bc(T bpo)
+        public BuyPointOrderItem(T bpo)
         {
             this.bpo = bpo;
         }

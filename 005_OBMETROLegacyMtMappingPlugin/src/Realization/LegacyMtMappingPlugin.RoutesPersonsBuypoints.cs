@@ -53,22 +53,22 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
             var q2 = from bpo in mt2db.BuyPointOrder
                      where bpo.NumDay <= dayCount
                      orderby bpo.idBuyPoint
-                     group new bc<Mt2.BuyPointOrderRow>(bpo) by bpo.idBuyPoint;
+                     group new BuyPointOrderItem<Mt2.BuyPointOrderRow>(bpo) by bpo.idBuyPoint;
 
             foreach (var grp in q2)
             {
                 if (dict.ContainsKey(grp.Key))
                 {
                     BuypointVisitDayList vdl = dict[grp.Key];
-                    foreach (bc<Mt2.BuyPointOrderRow> bc in grp)
+                    foreach (BuyPointOrderItem<Mt2.BuyPointOrderRow> item in grp)
                     {
-                        if (vdl.ContainsKey(bc.bpo.NumDay))
+                        if (vdl.ContainsKey(item.bpo.NumDay))
                         {
-                            BuypointVisitDay vd = vdl[bc.bpo.NumDay];
-                            vd.orderNo = bc.bpo.Order;
+                            BuypointVisitDay vd = vdl[item.bpo.NumDay];
+                            vd.orderNo = item.bpo.Order;
                             // 1900-01-01 stands for "no planned time" and is also used for days
                             // that have no order row.
-                            vd.planned = bc.bpo.IsVisitPlannedNull() ? new DateTime(1900, 1, 1) : bc.bpo.VisitPlanned;
+                            vd.planned = item.bpo.IsVisitPlannedNull() ? new DateTime(1900, 1, 1) : item.bpo.VisitPlanned;
                         }
                     }
                 }
