@@ -114,7 +114,7 @@ namespace OBMETRO.CyroBex.Realization
         }
 
         // Holds value of Rplcode for first erroneous transaction 
-        private ObmetroErrorCode _obmetroErrorCode = (ObmetroErrorCode)(-1);
+        private ObmetroErrorCode _obmetroErrorCode = ObmetroErrorCode.UndefinedError;
         private readonly List<string> _logErrors = new List<string>();
         private string _parallelConcurrentThreads = "";
         /// <summary>

@@ -504,8 +504,8 @@ namespace OBMETRO.CyroBex.Realization
                 // timeouts.
                 wsb.ReceiveTimeout = wsb.SendTimeout = new TimeSpan(0, timeout, 0);
 
-                var cone = new ShedulerClient(address, wsb);
-                cone.dexGetReplic(ObmetroHelper.OurNodeId, group);
+                var client = new ShedulerClient(address, wsb);
+                client.dexGetReplic(ObmetroHelper.OurNodeId, group);
             }
             catch (FaultException faultEx)
             {
@@ -557,8 +557,8 @@ namespace OBMETRO.CyroBex.Realization
                 wsb.Security.Mode = SecurityMode.None;
                 wsb.ReceiveTimeout = wsb.SendTimeout = new TimeSpan(0, timeout, 0);
 
-                var cone = new ShedulerClient(address, wsb);
-                cone.dexSendReplic(ObmetroHelper.OurNodeId, group);
+                var client = new ShedulerClient(address, wsb);
+                client.dexSendReplic(ObmetroHelper.OurNodeId, group);
             }
             catch (FaultException faultEx)
             {
