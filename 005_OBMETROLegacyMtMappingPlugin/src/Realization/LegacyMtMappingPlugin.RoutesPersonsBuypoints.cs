@@ -177,8 +177,8 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
             Mt3.refEmployeesPositionsRow rp = res.refEmployeesPositions.NewrefEmployeesPositionsRow();
             rp.deleted = false;
             rp.id = 1;
-            rp.idEmployee = 1;
-            rp.idPosition = 1;
+            rp.idEmployee = idEmployeeAgent;
+            rp.idPosition = idPositionAgent;
             rp.outercode = "";
             rp.verstamp = 0;
             res.refEmployeesPositions.AddrefEmployeesPositionsRow(rp);
@@ -186,8 +186,8 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
             Mt3.refEmployeesPositionsRow rp2 = res.refEmployeesPositions.NewrefEmployeesPositionsRow();
             rp2.deleted = false;
             rp2.id = 2;
-            rp2.idEmployee = 2;
-            rp2.idPosition = 2;
+            rp2.idEmployee = idEmployeeSv;
+            rp2.idPosition = idPositionSv;
             rp2.outercode = "";
             rp2.verstamp = 0;
             res.refEmployeesPositions.AddrefEmployeesPositionsRow(rp2);
@@ -207,7 +207,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
         {
             Mt3.refPositionsRow rp = res.refPositions.NewrefPositionsRow();
             rp.deleted = false;
-            rp.id = 1;
+            rp.id = idPositionAgent;
             rp.idChief = 1;
             rp.idClassifier1 = 0;
             rp.idClassifier2 = 0;
@@ -232,7 +232,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
 
             Mt3.refPositionsRow rp2 = res.refPositions.NewrefPositionsRow();
             rp2.deleted = false;
-            rp2.id = 2;
+            rp2.id = idPositionSv;
             rp2.idChief = 2;
             rp2.idClassifier1 = 0;
             rp2.idClassifier2 = 0;
@@ -276,7 +276,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 rr.idDistributor = idDistributor;
                 rr.idGPSMapDefault = 0;
                 rr.idLandStore = 0;
-                rr.idPosition = 1;
+                rr.idPosition = idPositionAgent;
                 rr.idStore = mt2db.DDR[0].idStore;
                 rr.IsOffice = false;
                 rr.Name = mt2db.DDR[0].Name;
@@ -297,7 +297,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
         private Mt3 ConvertRefCurrencies(Mt2 mt2db, Mt3 res)
         {
             // One fixed currency row bound to the configured distributor.
-            res.refCurrencies.AddrefCurrenciesRow(1, "Рубль", 810, "руб", 1, false, "", "Р", 1, idDistributor, 0, 1);
+            res.refCurrencies.AddrefCurrenciesRow(idCurrency, "Рубль", 810, "руб", 1, false, "", "Р", 1, idDistributor, 0, 1);
             return res;
         }
         #endregion
@@ -422,7 +422,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 pp.MiddleName = "";
                 pp.LastName = "";
                 pp.Name = drow.Name;
-                pp.id = 1;
+                pp.id = idEmployeeAgent;
                 pp.idAddressLive = 0;
                 pp.idAddressRegister = 0;
                 pp.idDistributor = idDistributor;
@@ -461,7 +461,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                 pp2.MiddleName = "";
                 pp2.LastName = "";
                 pp2.Name = (drow.IsNameSVNull()) ? "" : drow.NameSV;
-                pp2.id = 2;
+                pp2.id = idEmployeeSv;
                 pp2.idAddressLive = 0;
                 pp2.idAddressRegister = 0;
                 pp2.idDistributor = idDistributor;
