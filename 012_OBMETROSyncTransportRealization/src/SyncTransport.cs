@@ -268,7 +268,7 @@ namespace OBMETRO.SyncTransport.Realization
                     }
                 }
 
-                // The file log is updated only in TicketMd mode.
+                // The file log is updated only in SynchronizationMT mode.
                 if (state.GetAttribute("UpdateFileLog") != null && CurrentDeMode == DEMode.SynchronizationMT)
                 {
                     _syncVersion.UpdateLog((String)state.GetAttribute("UpdateFileLog"));
@@ -279,7 +279,7 @@ namespace OBMETRO.SyncTransport.Realization
                     IsFullSend = (bool)state.GetAttribute("SetIsFullSendMode");
                 }
 
-                // This check exists only for protocol 3.0 in TicketMd mode and needs the
+                // This check exists only for protocol 3.0 in SynchronizationMT mode and needs the
                 // business-object list in the message.
                 if (state.GetAttribute("RequestCheckDataForMt") != null && CurrentDeMode == DEMode.SynchronizationMT
                     && _syncVersion is Version_3_0 && state.GetAttribute("BOs") != null)
@@ -952,7 +952,7 @@ namespace OBMETRO.SyncTransport.Realization
             {
                 get
                 {
-                    // Every database request goes to the SQLite transport in TicketMd mode and to
+                    // Every database request goes to the SQLite transport in SynchronizationMT mode and to
                     // the MSSQL transport in all other modes.
                     return CurrentDeMode != DEMode.SynchronizationMT
                                ? "obmetro_MSSQLTransport"
