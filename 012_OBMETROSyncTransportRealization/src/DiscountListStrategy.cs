@@ -133,7 +133,7 @@ namespace OBMETRO.SyncTransport.Realization
                 // Classifier ids for every itemcode, used below to check receivers of the
                 // classifier types.
                 DataTable outClNames = (DataTable)_transport.GetFieldValue("refClassifiers", "outercode", "id", clNames, false);
-                var findOuterClFunder = new DataView(outClNames, null, "outercode", DataViewRowState.CurrentRows);
+                var outClNamesByOutercode = new DataView(outClNames, null, "outercode", DataViewRowState.CurrentRows);
 
                 foreach (DataRow row in ((DataSet)obj).Tables["discountlists_discountlist"].Rows)
                 {
@@ -199,7 +199,7 @@ namespace OBMETRO.SyncTransport.Realization
                         /* так как обратный иерархический справочник отсутствует, на традиционный, проверяем находится в нем выбранный объект*/
                         if (typeCode.Equals("Object_Buyers_Classifiers") || typeCode.Equals("Object_BuyPoints_Classifiers"))
                         {
-                            var foundRows = findOuterClFunder.FindRows(((DataRow)row)["itemcode"]);
+                            var foundRows = outClNamesByOutercode.FindRows(((DataRow)row)["itemcode"]);
                             // Only a found row with id 0 drops the discount; an itemcode that is
                             // missing from the lookup result passes.
                             if (foundRows.Length > 0 && Convert.ToInt64(foundRows[0]["id"]) == 0)
@@ -270,7 +270,7 @@ namespace OBMETRO.SyncTransport.Realization
                             {
                                 // itemtypecode was already replaced by the enum id above; typeCode
                                 // still holds the code key.
-                                var foundRows = findOuterClFunder.FindRows(((DataRow)row)["itemcode"]);
+                                var foundRows = outClNamesByOutercode.FindRows(((DataRow)row)["itemcode"]);
                                 if (foundRows.Length > 0 && Convert.ToInt64(foundRows[0]["id"]) == 0)
                                 {
                                     ((DataRow)row)["itemtypecode"] = string.Empty;

@@ -281,7 +281,7 @@ namespace OBMETRO.SyncTransport.Realization
             string[] dataFormat = _transport.RegistersObjects.Any(c => c.Equals(_returnObj.DataSetName, StringComparison.OrdinalIgnoreCase)) ? Settings.Instance<SyncTransportSettings>().GetDateFormatForRegs() : Settings.Instance<SyncTransportSettings>().GetDateFormat();
             // The thread culture is swapped so the configured decimal separator applies while the
             // cells are processed. The finally block restores it even if a check throws.
-            CultureInfo oldCurSacuilture = Thread.CurrentThread.CurrentCulture;
+            CultureInfo oldCulture = Thread.CurrentThread.CurrentCulture;
             try
             {
                 // Passing false for user overrides builds a culture from the default settings of
@@ -310,7 +310,7 @@ namespace OBMETRO.SyncTransport.Realization
             }
             finally
             {
-                Thread.CurrentThread.CurrentCulture = oldCurSacuilture;
+                Thread.CurrentThread.CurrentCulture = oldCulture;
             }
             // Rows are deleted only after all tables have been scanned, so no collection changes
             // while it is being enumerated. A row that fails several date checks is listed more

@@ -91,7 +91,7 @@ namespace SoftwareUpdateUI.Controls.DifferenceControlElements
             {
                 string xPath = GarreNix.XmlHelper.CreateXPath(node);
                 // Set when this node differs, so its ancestors are expanded to make it visible.
-                var isMelvilorFirst = false;
+                var isDifferent = false;
                 string attributesText = string.Empty;
                 if (node.Attributes != null && node.Attributes.Count > 0)
                 {
@@ -111,10 +111,10 @@ namespace SoftwareUpdateUI.Controls.DifferenceControlElements
                 if (collection.Any(c => c.XPath.Equals(xPath) && c.TextXml.Equals(node.Value ?? string.Empty)))
                 {
                     item.Background = new LinearGradientBrush(Colors.LightBlue, Colors.SlateBlue, 90);
-                    isMelvilorFirst = true;
+                    isDifferent = true;
                 }
                 treeViewItemParent.Items.Add(item);
-                if (isMelvilorFirst)
+                if (isDifferent)
                 {
                     ExpandParentItems(item);
                 }
