@@ -9,8 +9,6 @@ using System.Windows.Forms;
 using SharedInterfaces.Realization;
 using OBMETRO.SharedInterfaces.Realization;
 
-using Qdb = OBMETRO.SQLiteTransport.Realization.DataBase;
-
 namespace OBMETRO.SQLiteTransport.Realization
 {
     /// <summary>
@@ -130,9 +128,9 @@ namespace OBMETRO.SQLiteTransport.Realization
         {
             foreach (FileInfo destinationFile in _destinationFiles)
             {
-                SQLiteConnection sqliteConnection = Qdb.CreateConnection(destinationFile.FullName);
-                Version versionMT = Version.Parse(Qdb.GetScalarForQuery(sqliteConnection, SQL_GET_VERSION_MT).ToString());
-                Qdb.CloseConnection(sqliteConnection);
+                SQLiteConnection sqliteConnection = DataBase.CreateConnection(destinationFile.FullName);
+                Version versionMT = Version.Parse(DataBase.GetScalarForQuery(sqliteConnection, SQL_GET_VERSION_MT).ToString());
+                DataBase.CloseConnection(sqliteConnection);
                 // Always true, because LoadDestinationFiles only searches for files with the
                 // source's name.
                 if (_fileSource.Name.Equals(destinationFile.Name)) // если локалСторейдж
@@ -151,15 +149,15 @@ namespace OBMETRO.SQLiteTransport.Realization
 
         private void GenerateFilesForOverwrite()
         {
-            SQLiteConnection sqliteConnection = Qdb.CreateConnection(_fileSource.FullName);
-            Version versionMT = Version.Parse(Qdb.GetScalarForQuery(sqliteConnection, SQL_GET_VERSION_MT).ToString());
-            Qdb.CloseConnection(sqliteConnection);
+            SQLiteConnection sqliteConnection = DataBase.CreateConnection(_fileSource.FullName);
+            Version versionMT = Version.Parse(DataBase.GetScalarForQuery(sqliteConnection, SQL_GET_VERSION_MT).ToString());
+            DataBase.CloseConnection(sqliteConnection);
             foreach (var destinationFile in _destinationFiles)
             {
                 // если файл устарел то добавляем в файлы которые необходимо обновить
-                sqliteConnection = Qdb.CreateConnection(destinationFile.FullName);
-                var versionLs = Version.Parse(Qdb.GetScalarForQuery(sqliteConnection, SQL_GET_VERSION_MT).ToString());
-                Qdb.CloseConnection(sqliteConnection);
+                sqliteConnection = DataBase.CreateConnection(destinationFile.FullName);
+                var versionLs = Version.Parse(DataBase.GetScalarForQuery(sqliteConnection, SQL_GET_VERSION_MT).ToString());
+                DataBase.CloseConnection(sqliteConnection);
 
                 // Older copies are only queued here; CopyFiles does the overwrite. An equal or
                 // newer copy is kept.
@@ -199,7 +197,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 {
                     // Each script gets its own connection and transaction, so scripts that ran
                     // before a failure stay committed.
-                    SQLiteConnection sqliteConnection = Qdb.CreateConnection(fileWhichNeedToUpdate.FileInfo.FullName);
+                    SQLiteConnection sqliteConnection = DataBase.CreateConnection(fileWhichNeedToUpdate.FileInfo.FullName);
                     SQLiteTransaction sqliteTransaction = sqliteConnection.BeginTransaction();
 
                     // This script expects the ReplicationVerstamp columns to exist already, so
@@ -222,7 +220,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                         // The script is expected to store the new BuildVersion itself; nothing
                         // here writes the version, so without that the same scripts would run
                         // again next time.
-                        Qdb.ExecuteNonQuery(sqliteConnection, query, sqliteTransaction);
+                        DataBase.ExecuteNonQuery(sqliteConnection, query, sqliteTransaction);
 
                         // обновление выполнилос
                         LogAdapter.Log(LogLevel.Info, "obmetro_SQLiteTransport",
@@ -236,14 +234,14 @@ namespace OBMETRO.SQLiteTransport.Realization
                                                        string.Format(ResourcesManager.Instance().GetMember("obmetro_SQLiteTransport",
                                                                      "ErrorGettingDataForQuery", true), query), sqlLiteException);
                         sqliteTransaction.Rollback();
-                        Qdb.CloseConnection(sqliteConnection);
+                        DataBase.CloseConnection(sqliteConnection);
                         // Later scripts are skipped for this file because each may depend on the
                         // one that failed; the next file is still processed.
                         break;
                     }
 
                     sqliteTransaction.Commit();
-                    Qdb.CloseConnection(sqliteConnection);
+                    DataBase.CloseConnection(sqliteConnection);
                 }
             }
         }
