@@ -530,7 +530,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 }
                 if (type == typeof(Int64) || type == typeof(int) || type == typeof(Int16) || type == typeof(byte))
                 {
-                    return (int)0;
+                    return 0;
                 }
                 if (type == typeof(DateTime))
                 {
@@ -538,15 +538,15 @@ namespace OBMETRO.SQLiteTransport.Realization
                 }
                 if (type == typeof(decimal))
                 {
-                    return (int)0;
+                    return 0;
                 }
                 if (type == typeof(bool))
                 {
-                    return (int)0;
+                    return 0;
                 }
                 if (type == typeof(double))
                 {
-                    return (int)0;
+                    return 0;
                 }
                 if (type == typeof(byte[]))
                 {

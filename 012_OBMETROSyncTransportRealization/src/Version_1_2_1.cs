@@ -2174,7 +2174,7 @@ namespace OBMETRO.SyncTransport.Realization
                                         dr[1]      + "{1}" +
                                         dr[2]      + "{2}" ,
                                         textSeparator.Length == 0 ? new String(' ', 10 - dr[0].ToString().Length     ) : textSeparator,
-                                        textSeparator.Length == 0 ? new String(' ', 30 - dr[1].ToString().ToString().Length) : textSeparator,
+                                        textSeparator.Length == 0 ? new String(' ', 30 - dr[1].ToString().Length) : textSeparator,
                                         textSeparator.Length == 0 ? new String(' ', 6  - dr[2].ToString().Length     ) : ""));
 								else
                                     writer.WriteLine(String.Format(
@@ -2182,7 +2182,7 @@ namespace OBMETRO.SyncTransport.Realization
                                         dr[1]      + "{1}" +
                                         dr[2]      + "{2}" ,
                                         textSeparator.Length == 0 ? new String(' ', 10 - dr[0].ToString().Length     ) : textSeparator,
-                                        textSeparator.Length == 0 ? new String(' ', 30 - dr[1].ToString().ToString().Length) : textSeparator,
+                                        textSeparator.Length == 0 ? new String(' ', 30 - dr[1].ToString().Length) : textSeparator,
                                         textSeparator.Length == 0 ? new String(' ', 6  - dr[2].ToString().Length     ) : ""));
 						}
 					}
