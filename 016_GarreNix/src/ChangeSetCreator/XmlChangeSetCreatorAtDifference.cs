@@ -27,20 +27,20 @@ namespace GarreNix.ChangeSetCreator
             xmlDifference.AreEqual(true);
             _differences = xmlDifference.Differences;
             // Keys "NewFile" and "OldFile" must exist in the dictionary; a missing key throws.
-            CleanupDifferencies(_differences["NewFile"]);
-            CleanupDifferencies(_differences["OldFile"]);
+            CleanupDifferencies(_differences[XmlDifference.NewFileKey]);
+            CleanupDifferencies(_differences[XmlDifference.OldFileKey]);
             return true;
         }
 
         public override bool CreateChangeSets()
         {
             // Only entries without text are used, so text-only differences produce no change.
-            foreach (XmlDifference.ForCompareXmlNodes deleteNode in _differences["OldFile"].Where(c => string.IsNullOrEmpty(c.TextXml)))
+            foreach (XmlDifference.ForCompareXmlNodes deleteNode in _differences[XmlDifference.OldFileKey].Where(c => string.IsNullOrEmpty(c.TextXml)))
             {
                 Changes.AddChangeSet(new ChangeSet { TypeOfOperation = OperationType.Delete, PathToValue = deleteNode.XPath});
             }
 
-            foreach (XmlDifference.ForCompareXmlNodes addNode in _differences["NewFile"].Where(c => string.IsNullOrEmpty(c.TextXml)))
+            foreach (XmlDifference.ForCompareXmlNodes addNode in _differences[XmlDifference.NewFileKey].Where(c => string.IsNullOrEmpty(c.TextXml)))
             {
                 Changes.AddChangeSet(addNode.OuterXml, addNode.OuterXml, OperationType.Add, addNode.XPathParent);
             }

@@ -40,8 +40,8 @@ namespace SoftwareUpdateUI.Controls.DifferenceControlElements
             LblPatchedFile.Content = newFileName;
 
             Difference = difference;
-            var oldDiffs = Difference.Differences["OldFile"];
-            var newDiffs = Difference.Differences["NewFile"];
+            var oldDiffs = Difference.Differences[GarreNix.XmlDifference.OldFileKey];
+            var newDiffs = Difference.Differences[GarreNix.XmlDifference.NewFileKey];
             _oldDocument.Load(oldFileName);
             _newDocument.Load(newFileName);
             CreateTree(_newDocument, TreePatchedFile, newDiffs);
