@@ -1205,7 +1205,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 }
                 }
 
-                // #3952: OBMETRO: проверка целостности документа.
+                // OBMETRO: проверка целостности документа.
                 if (state.GetAttribute("RequestCheckRowHasDoubleInOutercodesForDocs") != null)
                 {
                     // Both attributes are required; a missing one throws NullReferenceException on
@@ -1217,7 +1217,7 @@ namespace OBMETRO.SQLiteTransport.Realization
                 }
 
 
-                // #4019: Проверка на количество одинаковых инночкодов на мт 
+                // Проверка на количество одинаковых инночкодов на мт 
                 if (state.GetAttribute("RequestCheckInnercodeInDb") != null)
                 {
                     var innercode = state.GetAttribute("innercode").ToString();
