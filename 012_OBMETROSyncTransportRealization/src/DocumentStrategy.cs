@@ -157,8 +157,8 @@ namespace OBMETRO.SyncTransport.Realization
                         if (((docIncludesDRows && drowsCount > 0) || !docIncludesDRows))
                         {
                             DateTime dtVal;
-                            bool iss = DateTime.TryParse(row["date"].ToString(), out dtVal);
-                            if (iss)
+                            bool isDate = DateTime.TryParse(row["date"].ToString(), out dtVal);
+                            if (isDate)
                             {
                                 if (dtVal <= closedDocumentsDate)
                                 {
@@ -471,14 +471,14 @@ namespace OBMETRO.SyncTransport.Realization
                         //Поле bw нужно только док-в РМ (Торговля)
                         if (_processingBWToXml)
                         {
-                            var fir = GetFieldValue(_dhTable, "id", "idFirm", row["innercode"],
+                            var idFirm = GetFieldValue(_dhTable, "id", "idFirm", row["innercode"],
                                 mainTable, "innercode");
-                            if (fir is long)
+                            if (idFirm is long)
                             {
                                 // A document counts as retail only when its firm is the retail
                                 // firm and the retail and wholesale constants differ. If both
                                 // constants are the same firm, everything goes out as "0".
-                                if ((((long)fir == firmRetailSale) && (firmWholeSale != firmRetailSale)))
+                                if ((((long)idFirm == firmRetailSale) && (firmWholeSale != firmRetailSale)))
                                     row["bw"] = "1";
                                 else
                                     row["bw"] = "0";
