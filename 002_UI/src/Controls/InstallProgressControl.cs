@@ -441,6 +441,20 @@ namespace UI.Controls
         }
 
         /// <summary>
+        /// Tells the user that the installation failed, resets the step type to None and closes
+        /// the form. Runs on the UI thread.
+        /// </summary>
+        private void ShowInstallErrorAndClose()
+        {
+            MessageBox.Show(this, "Произошла ошибка установки репликации. Установка будет прекращена. Обратитесь в службу поддержки.",
+                "", System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Error);
+            this._wizard.CurrentStepType = StepType.None;
+            var form = this.FindForm();
+            if (form != null)
+                form.Close();
+        }
+
+        /// <summary>
         /// Invoke holds this engine thread until the UI thread has logged and read the window
         /// handle that Apply needs as its owner. Apply itself is called off the UI thread. A
         /// negative status is a failed HRESULT; in that case nothing is applied, the completion
@@ -463,15 +477,7 @@ namespace UI.Controls
             else
             {
                 _isComplete = true;
-                this.Invoke((MethodInvoker)(() =>
-                {
-                    MessageBox.Show(this, "Произошла ошибка установки репликации. Установка будет прекращена. Обратитесь в службу поддержки.",
-                        "", System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    this._wizard.CurrentStepType = StepType.None;
-                    var form = this.FindForm();
-                    if (form != null)
-                        form.Close();
-                }));
+                this.Invoke((MethodInvoker)ShowInstallErrorAndClose);
             }
         }
 
@@ -521,16 +527,7 @@ namespace UI.Controls
                     }
                 }
 
-                this.Invoke((MethodInvoker)(() => 
-                    {
-                        MessageBox.Show(this, "Произошла ошибка установки репликации. Установка будет прекращена. Обратитесь в службу поддержки.",
-                            "", System.Windows.Forms.MessageBoxButtons.OK,  MessageBoxIcon.Error);
-                        // The step type is reset to None before the form closes.
-                        this._wizard.CurrentStepType = StepType.None;
-                        var form = this.FindForm();
-                        if (form != null)
-                            form.Close();
-                    }));
+                this.Invoke((MethodInvoker)ShowInstallErrorAndClose);
             }
             else
             {
