@@ -1,6 +1,7 @@
 namespace OBMETRO.SyncTransport.Realization
 {
     using System.Data;
+    using System.Linq;
     using System.Xml;
     using System;
     using OBMETRO.SharedInterfaces.Realization;
@@ -94,11 +95,7 @@ namespace OBMETRO.SyncTransport.Realization
                     {
                         // Rows that have a parent row are written nested under that parent, so
                         // they are not written again at the top level.
-                        bool hasParent = false;
-                        foreach (DataRelation parentRelation in table.ParentRelations)
-                            if (row.GetParentRows(parentRelation).Length > 0)
-                                hasParent = true;
-                        if (hasParent)
+                        if (table.ParentRelations.Cast<DataRelation>().Any(r => row.GetParentRows(r).Length > 0))
                             continue;
                         if (WriteXml(row) == false)
                         {
@@ -123,10 +120,7 @@ namespace OBMETRO.SyncTransport.Realization
             try
             {
                 _xmlWriter.WriteStartElement(row.Table.TableName);
-                foreach (DataColumn col in row.Table.Columns)
-                    if (col.ColumnMapping == MappingType.Attribute)
-                        _xmlWriter.WriteAttributeString(col.ColumnName, row[col].ToString());
-                foreach (DataColumn col in row.Table.Columns)
+                foreach (DataColumn col in row.Table.Columns.Cast<DataColumn>().OrderBy(c => c.ColumnMapping != MappingType.Attribute))
                 {
                     // Columns with other mappings, such as Hidden or SimpleContent, are not
                     // written.
@@ -134,7 +128,8 @@ namespace OBMETRO.SyncTransport.Realization
                     {
                         case MappingType.Attribute:
                             // Attributes must come before any child element of the same row, so
-                            // they are written in the loop above.
+                            // attribute columns are taken first, keeping their order among themselves.
+                            _xmlWriter.WriteAttributeString(col.ColumnName, row[col].ToString());
                             break;
                         case MappingType.Element:
                             _xmlWriter.WriteElementString(col.ColumnName, row[col].ToString());
