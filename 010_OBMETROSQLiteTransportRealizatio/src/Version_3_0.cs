@@ -399,47 +399,47 @@ namespace OBMETRO.SQLiteTransport.Realization
             try
             {
 
-            //Если репликация - предварительное слияние и обработка данных
-            if (_transport.TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage)
-            {
-                //Предварительный обработчик данных
+                //Если репликация - предварительное слияние и обработка данных
+                if (_transport.TransferMode == SqliteTransferMode.AccountSystem_To_LocalStorage)
+                {
+                    //Предварительный обработчик данных
 
-                _dataProcessing.PreProcessData(buffer);
-                LogAdapter.LogPerformance(PerformanceStatus.Start, "InsertData_PreMergeData", "Предварительный мерж данных.", true);
-                // In package replication, order matters: pre-processing, then merging, then
-                // processing, then the final insert. A failed step rolls back the transaction and
-                // returns false. An exception also rolls back the transaction and is rethrown.
-                if (!_provider.MergeData(buffer))
+                    _dataProcessing.PreProcessData(buffer);
+                    LogAdapter.LogPerformance(PerformanceStatus.Start, "InsertData_PreMergeData", "Предварительный мерж данных.", true);
+                    // In package replication, order matters: pre-processing, then merging, then
+                    // processing, then the final insert. A failed step rolls back the transaction and
+                    // returns false. An exception also rolls back the transaction and is rethrown.
+                    if (!_provider.MergeData(buffer))
+                    {
+                        Database.DbCommands.RollbackTrans();
+                        return false;
+                    }
+                    LogAdapter.LogPerformance(PerformanceStatus.Finish, "InsertData_PreMergeData", "Предварительный мерж данных.");
+
+                    LogAdapter.LogPerformance(PerformanceStatus.Start, "InsertData_ProcessData", "Обработка данных.");
+                    if (!_dataProcessing.ProcessData(buffer))
+                    {
+                        Database.DbCommands.RollbackTrans();
+                        return false;
+                    }
+                    LogAdapter.LogPerformance(PerformanceStatus.Finish, "InsertData_ProcessData", "Обработка данных.");
+                }
+                else if (_transport.TransferMode == SqliteTransferMode.Chicago_To_Mt3Client)
+                {
+                    LogAdapter.LogPerformance(PerformanceStatus.Start, "InsertData_ProcessData", "Обработка данных.", true);
+                    //Если передача данных к учётным системам                
+                    _dataProcessing.ProcessDataFromDb(buffer, OutputPath);
+                    LogAdapter.LogPerformance(PerformanceStatus.Finish, "InsertData_ProcessData", "Обработка данных.");
+                }
+
+                //Окончательная вставка данных в БД
+                if (!_provider.SendData(buffer, _isPackageMode))
                 {
                     Database.DbCommands.RollbackTrans();
                     return false;
                 }
-                LogAdapter.LogPerformance(PerformanceStatus.Finish, "InsertData_PreMergeData", "Предварительный мерж данных.");
-
-                LogAdapter.LogPerformance(PerformanceStatus.Start, "InsertData_ProcessData", "Обработка данных.");
-                if (!_dataProcessing.ProcessData(buffer))
-                {
-                    Database.DbCommands.RollbackTrans();
-                    return false;
-                }
-                LogAdapter.LogPerformance(PerformanceStatus.Finish, "InsertData_ProcessData", "Обработка данных.");
-            }
-            else if (_transport.TransferMode == SqliteTransferMode.Chicago_To_Mt3Client)
-            {
-                LogAdapter.LogPerformance(PerformanceStatus.Start, "InsertData_ProcessData", "Обработка данных.", true);
-                //Если передача данных к учётным системам                
-                _dataProcessing.ProcessDataFromDb(buffer, OutputPath);
-                LogAdapter.LogPerformance(PerformanceStatus.Finish, "InsertData_ProcessData", "Обработка данных.");
-            }
-
-            //Окончательная вставка данных в БД
-            if (!_provider.SendData(buffer, _isPackageMode))
-            {
-                Database.DbCommands.RollbackTrans();
-                return false;
-            }
-            Database.DbCommands.CommitTrans();
-            return true;
+                Database.DbCommands.CommitTrans();
+                return true;
             }
             catch
             {

@@ -912,7 +912,7 @@ namespace OBMETRO.SyncTransport.Realization
 						{
 							_currentFile = fileIndex;
 							_currentBO = objectIndex;
-                            _dateTimeNow = DateTime.Now;
+							_dateTimeNow = DateTime.Now;
 							return dsr;
 						}
                         // After an object is exhausted the next object needs a fresh reader init
