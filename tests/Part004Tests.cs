@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using OBMETRO.CyroBex.Realization;
 using OBMETRO.SharedInterfaces.Realization;
 using OBMETRO.SharedInterfaces.Specification;
@@ -124,6 +125,29 @@ namespace Tests
 
                 Assert.False(facade.InitPlugin(CyroBexActionMode.GetAndUpdate, DEMode.SynchronizationSTDB));
                 Assert.Contains(ResourcesManager.Instance().GetMember("cyroBex", "PluginNotFound") + "Missing transport.", LogText());
+            });
+        }
+
+        private class FailingPlugin : IPlugin
+        {
+            public object Configure(object owner) { return null; }
+            public void Init(IHostEnviroment host) { }
+            public string Name { get { return "Failing"; } }
+            public string Type { get { return "Failing"; } }
+            public void UnLoad() { throw new InvalidOperationException(); }
+            public object Version { get { return null; } }
+        }
+
+        [Fact]
+        public void TaskEndsWhenAPluginFailsToUnload()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                var facade = new CyroBexFacade(DateTime.Now, false);
+                facade.Plugins["Failing"] = new FailingPlugin();
+                var run = new Thread(() => facade.StartReplication(new ReplicationTask(DEMode.None, false), "", "", "", false)) { IsBackground = true };
+                run.Start();
+                Assert.True(run.Join(10000));
             });
         }
 

@@ -376,8 +376,9 @@ namespace OBMETRO.CyroBex.Realization
             }
             finally
             {
-                // Unloading is retried until one pass over the loaded plugins finishes without an
-                // exception. A plugin whose UnLoad always throws keeps this loop running.
+                // One pass unloads the loaded plugins. An exception is swallowed and ends the pass
+                // (the plugins after it stay loaded), so the task still releases the mutex and the
+                // busy flag.
                 while (_pluginsCollection != null && _pluginsCollection.Values.Count > 0)
                 {
                     try
@@ -390,6 +391,7 @@ namespace OBMETRO.CyroBex.Realization
                     }
                     catch
                     {
+                        break;
                     }
                 }
                 // The mutex acquired in CreateMutex is released and dropped here, so the next task
