@@ -459,6 +459,8 @@ namespace OBMETRO.CyroBex.Realization
                             Log(LogLevel.Error,
                                 ResourcesManager.Instance().GetMember("cyroBex", "TimeOutCompletionOfProcess"));
                             Log(LogLevel.Info, "");
+                            _processMutex.Close();
+                            _processMutex = null;
                             return ObmetroErrorCode.FacadeTimeOutError;
                         }
 
