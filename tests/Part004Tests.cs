@@ -152,6 +152,18 @@ namespace Tests
         }
 
         [Fact]
+        public void BusinessTaskLeavesTheSettingsSessionBusy()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                var facade = new CyroBexFacade(DateTime.Now, false);
+                Assert.True(facade.BeginChangeSettings());
+                facade.StartReplication(new ReplicationTask(DEMode.None, false), "", "", "", false);
+                Assert.True(facade.Busy);
+            });
+        }
+
+        [Fact]
         public void StdBaseTransportReadsBackTheTablesItWroteWithCyrillicText()
         {
             string dir = Path.Combine(Path.GetTempPath(), "p011_" + Guid.NewGuid().ToString("N"));

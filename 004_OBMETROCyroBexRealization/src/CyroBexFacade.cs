@@ -412,8 +412,9 @@ namespace OBMETRO.CyroBex.Realization
             }
 
             // Cleared after finally and outside it, so an exception thrown from the finally block
-            // leaves _busy set.
-            lock (_syncObj) { _busy = false; }
+            // leaves _busy set. A Business-mode task never took it, so it leaves it alone.
+            if (task.Mode != DEMode.None)
+                lock (_syncObj) { _busy = false; }
 
             return returned;
         }
@@ -479,7 +480,7 @@ namespace OBMETRO.CyroBex.Realization
             }
 
             // After the cross-process mutex, this waits for the in-process busy flag, which a form
-            // session or a Business-mode task may hold, and then takes it. StartReplication clears
+            // session or another task may hold, and then takes it. StartReplication clears
             // it.
             bool f = true;
             while (f)
