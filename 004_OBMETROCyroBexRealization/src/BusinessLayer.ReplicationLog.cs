@@ -687,7 +687,7 @@ namespace OBMETRO.CyroBex.Realization
         {
             get
             {
-                AuditEventType sEventType = AuditEventType.Audit_Type_ERP_to_Chicago_remoteApp;
+                AuditEventType sEventType = AuditEventType.AuditType_Chicago_to_ERP_Client;
                 if (Process.GetCurrentProcess().StartInfo.EnvironmentVariables.Values.Count > 0 && Process.GetCurrentProcess().StartInfo.EnvironmentVariables.ContainsKey("isRemoute"))
                 {
                     sEventType = AuditEventType.Audit_Type_Chicago_to_ERP_remoteApp;
