@@ -62,6 +62,28 @@ namespace Tests
         }
 
         [Fact]
+        public void FtpSettingsImportAGroupFromAnotherNodesFile()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                Directory.CreateDirectory(Path.Combine(Folder, "Replication"));
+                File.WriteAllText(Path.Combine(Folder, "Replication", "obmetro_FTPTransport.dll.config"), "<configuration><asmSettings /></configuration>");
+                var source = new FTPTransportSettings("5");
+                source.Add("office");
+                source.CurrentSettingGroupIndex = 1;
+                source.ControlPort = 2121;
+                source.Password = "secret";
+                Assert.True(source.Save());
+
+                var target = new FTPTransportSettings("0");
+                target.SaveSettingsFromFile(Path.Combine(source.GetCurrentSettingsPath(), "obmetro_FTPTransport.dll.config"));
+                Assert.Equal(2121, target.ControlPort);
+                Assert.Equal("secret", target.Password);
+                Assert.True(target.Save());
+            });
+        }
+
+        [Fact]
         public void DailyAndOncePeriodsGiveTheirRunTimes()
         {
             var daily = new Task { period = new Period { periodicity = Periodicity.daily } };

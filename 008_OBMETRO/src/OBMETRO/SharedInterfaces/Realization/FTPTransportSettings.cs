@@ -279,7 +279,7 @@ namespace OBMETRO.SharedInterfaces.Realization
                 {
                     if (Attribute.IsDefined(pInfo, typeof(NonSettingProperty)) == false)
                     {
-                        pInfo.SetValue(this, currentSettings[pInfo.Name], null);
+                        _settingsManager[pInfo.Name] = currentSettings[pInfo.Name] ?? string.Empty;
                     }
                 }
             }
