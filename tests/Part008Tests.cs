@@ -125,6 +125,19 @@ namespace Tests
         }
 
         [Fact]
+        public void ACloneOfATaskGivesTheSameCommandLine()
+        {
+            var task = new Task
+            {
+                groupType = "SynchronizationMT",
+                action = ActionType.send,
+                AddParams = "-debug",
+                ContextNodeID = new List<ContextNode> { new ContextNode("42", "") }
+            };
+            Assert.Equal(task.ToString("42"), ((Task)task.Clone()).ToString("42"));
+        }
+
+        [Fact]
         public void ArchiverUnpacksWhatItPackedAndRefusesAWrongPassword()
         {
             TestHost.Run(TestHost.NewProgramFolder(), () =>

@@ -664,6 +664,7 @@ namespace OBMETRO.SharedInterfaces.Realization
             // subscribers.
             t.exitHandler += this.exitHandler;
             t.Mt3WorkWithSets = this.Mt3WorkWithSets;
+            t.AddParams = this.AddParams;
             return t;
         }
 
