@@ -2201,7 +2201,7 @@ namespace SharedInterfaces.Realization
 
                             foreach (DataRow bpRow in mBps)
                             {
-                                AddBuypointSet(dataSet, bpSetId, bpRow["idBuypoint"], dataBase.DbCommands.ExecuteScalarQuery("SELECT id FROM refbuypoints WHERE id = " + bpRow["id"], true, null, CommandType.Text),
+                                AddBuypointSet(dataSet, bpSetId, bpRow["idBuypoint"], dataBase.DbCommands.ExecuteScalarQuery("SELECT idBuypointType FROM refbuypoints WHERE id = " + bpRow["idBuypoint"], true, null, CommandType.Text),
                                                dataBase);
                             }
 
@@ -2603,7 +2603,7 @@ namespace SharedInterfaces.Realization
 
                                 foreach (DataRow refrw in scheduleObjectZones)
                                 {
-                                    AddBuypointSet(dataSet, bpSetId, refrw["idBuypoint"], dataBase.DbCommands.ExecuteScalarQuery("SELECT id FROM refbuypoints WHERE id = " + refrw["id"], true, null, CommandType.Text),
+                                    AddBuypointSet(dataSet, bpSetId, refrw["idBuypoint"], dataBase.DbCommands.ExecuteScalarQuery("SELECT idBuypointType FROM refbuypoints WHERE id = " + refrw["idBuypoint"], true, null, CommandType.Text),
                                                    dataBase);
                                 }
                                 // A task without zones still gets a set, holding one link with
