@@ -84,6 +84,20 @@ namespace Tests
         }
 
         [Fact]
+        public void FtpSettingsSavedToTheReplicationFolderAreSharedWithEveryNode()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                Directory.CreateDirectory(Path.Combine(Folder, "Replication"));
+                File.WriteAllText(Path.Combine(Folder, "Replication", "obmetro_FTPTransport.dll.config"), "<configuration><asmSettings /></configuration>");
+                var node = new FTPTransportSettings("5");
+                node.ControlPort = 2121;
+                Assert.True(node.Save(true));
+                Assert.Equal(2121, new FTPTransportSettings("6").ControlPort);
+            });
+        }
+
+        [Fact]
         public void DailyAndOncePeriodsGiveTheirRunTimes()
         {
             var daily = new Task { period = new Period { periodicity = Periodicity.daily } };

@@ -59,13 +59,14 @@ namespace OBMETRO.SharedInterfaces.Realization
         }
 
         /// <summary>
-        /// Writes the settings to the file they were read from or created for.
+        /// Writes the settings to the file they were read from or created for, or to pathToConfig
+        /// when it is given.
         /// </summary>
-        public bool Save()
+        public bool Save(string pathToConfig = null)
         {
             try
             {
-                ConvertSettingsToXML().Save(_pathToConfig);
+                ConvertSettingsToXML().Save(pathToConfig ?? _pathToConfig);
                 return true;
             }
             catch (Exception ex)

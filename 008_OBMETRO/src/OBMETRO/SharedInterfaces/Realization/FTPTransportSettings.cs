@@ -173,7 +173,7 @@ namespace OBMETRO.SharedInterfaces.Realization
                 Directory.CreateDirectory(GetCurrentSettingsPath());
             }
 
-            var res = _settingsManager.Save();
+            var res = _settingsManager.Save(Path.Combine(GetCurrentSettingsPath(), _fileConfigFileName));
             if (toReplicationDir)
             {
                 _nodeId = oldNodeId;
