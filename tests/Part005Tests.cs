@@ -107,6 +107,24 @@ namespace Tests
             });
         }
 
+        // Right 34 is the sale condition of new orders; sale conditions become refPayTypes.
+        [Fact]
+        public void DefaultPayTypeConstantRefersToThePayTypes()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                var mt2 = new DataSet();
+                Table(mt2, "DDR", "idDDR:i Name:s idStore:i idDistributor:i BeginPoint:t MultyWeekCount:i PrivatePers:i",
+                    new object[] { 7, "Агент", 1, 1, new DateTime(2020, 1, 1), 1, 0 });
+                Table(mt2, "Rights", "idRight:i Allow:i", new object[] { 34, 2 });
+
+                var mt3 = (DataSet)LoadPlugin(false).TransformData(mt2, MappingMode.InternalToExternal);
+
+                DataRow payType = mt3.Tables["Consts"].Select("CodeKey = 'DefaultPayType'").Single();
+                Assert.Equal("refPayTypes 2", payType["Type"] + " " + payType["Value"]);
+            });
+        }
+
         [Fact]
         public void Mt3DocumentPackageIsConvertedToMt2Documents()
         {

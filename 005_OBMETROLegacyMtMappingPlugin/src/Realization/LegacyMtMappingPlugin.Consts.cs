@@ -148,9 +148,7 @@ namespace OBMETRO.LegacyMtMappingPlugin.Realization
                     C = res.Consts.NewConstsRow();
                     C.CodeKey = "DefaultPayType"; C.Deleted = false; C.Description = "Вид оплаты по умолчанию в ЭД «Сбор заказа»";
                     C.Details = "Вид оплаты, используемый по умолчанию на КПК в документе «Сбор заказа».   Выбранное значение будет отображаться в новых документах «Сбор заказа» (поле «Вид оплаты» на закладке «Шапка»).   ";
-                    // Type is refPriceTypes although the constant names a pay type. The row is
-                    // kept as written.
-                    C.id = 74; C.idDistr = 0; C.idGroup = 633; C.IsLocal = true; C.MTCode = 34; C.Type = "refPriceTypes";
+                    C.id = 74; C.idDistr = 0; C.idGroup = 633; C.IsLocal = true; C.MTCode = 34; C.Type = "refPayTypes";
                     C.Value = mt2db.Rights.Where(i => i.idRight == 34).FirstOrDefault().Allow.ToString();
                     C.verstamp = 0; res.Consts.AddConstsRow(C);
                 }
