@@ -348,6 +348,23 @@ namespace Tests
             File.Delete(file);
         }
 
+        // A negative short is kept; a number the 4-byte field cannot hold fails the write.
+        [Fact]
+        public void StdBaseKeepsANegativeShortAndRefusesANumberBeyondItsField()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "p011_" + Guid.NewGuid().ToString("N") + ".db");
+            var table = new DataTable("Doc");
+            table.Columns.Add("Quant", typeof(short));
+            table.Rows.Add((short)-5);
+            new STDBase().PutTable(file, table);
+            Assert.Equal((short)-5, new STDBase().GetData(file).Rows[0]["Quant"]);
+            table = new DataTable("Doc");
+            table.Columns.Add("NumDoc", typeof(long));
+            table.Rows.Add(5000000000L);
+            Assert.ThrowsAny<Exception>(() => new STDBase().PutTable(file, table));
+            File.Delete(file);
+        }
+
         // The engine's ExclusiveReplicationExecuting is 008's FacadeTimeOutError: the run waits a
         // minute for the route's exchange lock and gives up.
         [SqliteFact]

@@ -189,8 +189,8 @@ public class STDBase
         FileStream fs = null;
         try
         {
-            // FileMode.Create truncates an existing file, so an I/O failure part-way leaves a
-            // partial table rather than the old one.
+            // FileMode.Create truncates an existing file, so a failure part-way leaves a partial
+            // table rather than the old one.
             fs = System.IO.File.Open(filename, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
             using (BinaryWriter w = new BinaryWriter(fs))
             {
@@ -253,17 +253,19 @@ public class STDBase
 							{
 								case 'B':
 									// Convert.ToByte throws outside 0 to 255, and the catch then
-									// zeroes the field. A bool becomes 1 or 0.
+									// fails the write. A bool becomes 1 or 0.
 									w.Write(Convert.ToByte(dt.Rows[row][col]));
 									break;
 								case 'W':
-									w.Write(Convert.ToUInt16(dt.Rows[row][col]));
+									// A negative short keeps its two bytes, which GetData reads
+									// back as the same Int16.
+									w.Write(unchecked((UInt16)Convert.ToInt32(dt.Rows[row][col])));
 									break;
 								case 'I':
 									w.Write(Convert.ToInt32(dt.Rows[row][col]));
 									break;
 								// Int64 and UInt64 columns also land here. Values outside the
-								// Int32 range throw and are stored as zeros.
+								// Int32 range throw and fail the write.
 								case 'L':
 									w.Write(Convert.ToInt32(dt.Rows[row][col]));
 									break;
@@ -275,7 +277,7 @@ public class STDBase
 									string s = dt.Rows[row][col].ToString();
 									byte[] bb = new byte[length];
 									// Text longer than FieldLength bytes in the default code page
-									// makes CopyTo throw, and the field is then stored as zeros.
+									// makes CopyTo throw, and the write then fails.
 									// Text that fills the field exactly leaves no terminating NUL.
 									System.Text.Encoding.Default.GetBytes(s).CopyTo(bb, 0);
 									w.Write(bb, 0, length);
@@ -284,8 +286,8 @@ public class STDBase
                                     int iLength = f.FieldLength;
                                     string strVal = dt.Rows[row][col].ToString();
                                     byte[] bT = new byte[iLength];
-                                    // UTF-16 takes 2 bytes per char. Over-long text is zeroed by
-                                    // the catch, as in 'C'.
+                                    // UTF-16 takes 2 bytes per char. Over-long text fails the
+                                    // write in the catch, as in 'C'.
                                     System.Text.Encoding.Unicode.GetBytes(strVal).CopyTo(bT, 0);
                                     w.Write(bT, 0, iLength);
                                     break;
@@ -319,11 +321,12 @@ public class STDBase
 						// Проводим очистку записи, если произошла ошибка
 						w.Seek(curpos, SeekOrigin.Begin);
 						// Seeking back to curpos overwrites any part of the value already written.
-						// It also leaves the stream at the end of the field, so the next field
-						// starts at its offset.
+						// The error then goes on to PutTable's caller, so the lost value is
+						// reported.
 						int length = f.FieldLength;
 						byte[] b = new byte[length];
 						w.Write(b, 0, length);
+						throw;
 					}
 					// Advancing by FieldLength, not by bytes written, keeps curpos on field
 					// boundaries for the catch above.
