@@ -248,6 +248,53 @@ namespace Tests
             }
         }
 
+        // The Chicago exchange of version 3.0: the import, started first, fails only after the
+        // route's export has finished well, and the request fails with the import's code. A shell
+        // stands in for the import: it waits until the export has come and gone, then exits 1.
+        [SqliteFact]
+        public void ChicagoExchangeFailsWhenTheImportFailsAfterTheExportSucceeded()
+        {
+            string address;
+            int remotingPort;
+            string folder = Part011Tests.Sample(NewSchedulerFolder(out address, out remotingPort));
+            Directory.CreateDirectory(Path.Combine(folder, "MT", "MT_Protocols", "R1"));
+            File.Copy(Path.Combine(folder, "MT", "MT_Protocols", "LocalStorage.db3"), Path.Combine(folder, "MT", "MT_Protocols", "R1", "LocalStorage.db3"));
+            AppDomain domain = StartWorker(folder);
+            try
+            {
+                domain.SetData("out", Path.Combine(folder, "out"));
+                domain.DoCallBack(() =>
+                {
+                    ObmetroHelper.MtExchangeType = ObmetroHelper.MTExchangeType.Chicago;
+                    string export = "[a]ction=send -contextID=R1 -outpath=" + AppDomain.CurrentDomain.GetData("out");
+                    var procGet = new ObmetroProcess();
+                    procGet.StartInfo = new ProcessStartInfo("/bin/sh", string.Format("-c \"until pgrep -f '{0}' >/dev/null; do sleep 0.1; done; while pgrep -f '{0}' >/dev/null; do sleep 0.1; done; exit 1\"", export)) { UseShellExecute = false };
+                    procGet.Start();
+                    var task = new Task { outpath = (string)AppDomain.CurrentDomain.GetData("out"), ContextNodeID = new List<ContextNode> { new ContextNode { ContextNodeID = "R1", settingsName = "" } } };
+                    try
+                    {
+                        typeof(MT3).GetMethod("exchangeHandler", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { null, task, 1UL, procGet });
+                        AppDomain.CurrentDomain.SetData("fault", "none");
+                    }
+                    catch (System.Reflection.TargetInvocationException ex)
+                    {
+                        AppDomain.CurrentDomain.SetData("fault", ex.InnerException.Message);
+                    }
+                    finally
+                    {
+                        if (!procGet.HasExited)
+                            procGet.Kill();
+                    }
+                    AppDomain.CurrentDomain.SetData("code", ResourcesManager.Instance().GetMember((ObmetroErrorCode)1));
+                });
+                Assert.Equal((string)domain.GetData("code"), (string)domain.GetData("fault"));
+            }
+            finally
+            {
+                StopWorker(domain);
+            }
+        }
+
         [Fact]
         public void ClientHandsItsTaskToTheRunningSchedulerAndReturnsTheTaskResult()
         {

@@ -900,13 +900,15 @@ namespace OBMETRO.Sheduler
 
         private static void CheckMt3ProcOnError(UInt64 session, ObmetroProcess procGet, ObmetroProcess procSend)
         {
-            // A failed import kills the still-running export and raises the import's exit code as
-            // an error code; if the export has already exited, this branch is skipped and the
-            // export's own exit code is checked below.
-            if (procGet.HasExited && procGet.ExitCode != 0 && !procSend.HasExited)
+            // A failed import always fails the request with its exit code as an error code, also
+            // when the export has already exited; a still-running export is killed first.
+            if (procGet.HasExited && procGet.ExitCode != 0)
             {
-                LogAdapter.Log(LogLevel.Warn, "МТ3", String.Format("Процесс импорта pid={0} завершен принудительно. Прерываем обработку всего задания {1}.", procGet.Id, session));
-                procSend.Kill();
+                if (!procSend.HasExited)
+                {
+                    LogAdapter.Log(LogLevel.Warn, "МТ3", String.Format("Процесс импорта pid={0} завершен принудительно. Прерываем обработку всего задания {1}.", procGet.Id, session));
+                    procSend.Kill();
+                }
                 throw new FaultException(ResourcesManager.Instance().GetMember((ObmetroErrorCode)procGet.ExitCode));
             }
 
