@@ -734,11 +734,13 @@ namespace OBMETRO.Sheduler
             {
                 if (ObmetroHelper.MtExchangeType == ObmetroHelper.MTExchangeType.Xml && String.IsNullOrEmpty(_queuePath) && !_outerASexchange)
                 {
-                    // With no queue and no external tool the output may be empty; the device then
-                    // gets an empty template database instead.
+                    // With no queue and no external tool the output may be empty or missing; the
+                    // device then gets an empty template database instead, in the output folder
+                    // made if need be.
                     if ((Directory.Exists(etask.outpath) && Directory.GetFiles(etask.outpath).Count() == 0) || !Directory.Exists(etask.outpath))
                     {
                         SheduleWorker.Log(LogLevel.Debug, String.Format(ResourcesManager.Instance().GetMember("obmetro_Sheduler", "EmptyASExchange"), Application.StartupPath + "\\MT\\MT_Protocols\\template_Send.db3", etask.outpath + "\\stmobile.db3"));
+                        Directory.CreateDirectory(etask.outpath);
                         File.Copy(Application.StartupPath + "\\MT\\MT_Protocols\\template_Send.db3", etask.outpath + "\\stmobile.db3");
                         return;
                     }
