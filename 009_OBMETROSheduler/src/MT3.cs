@@ -852,9 +852,9 @@ namespace OBMETRO.Sheduler
                 // between the last check and the loop condition.
                 CheckMt3ProcOnError(session, procGet, procSend);
 
-                // Only when both time limits have run out and at least one process is still alive
-                // is the survivor killed and the request failed.
-                if (remainedTimeGet <= 0 && remainedTime <= 0 && !(procGet.HasExited && procSend.HasExited))
+                // A process still alive after the loop has run out its own time limit, so it is
+                // killed and the request failed, also while the other one's limit has not run out.
+                if ((remainedTimeGet <= 0 || remainedTime <= 0) && !(procGet.HasExited && procSend.HasExited))
                 {
                     if (!procGet.HasExited)
                     {
