@@ -146,6 +146,24 @@ namespace Tests
             });
         }
 
+        [SqliteFact]
+        public void CompositeKeyWriteWithoutAGivenKeyUpdatesTheRowOfTheSchemesKey()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                SQLiteTransport transport = StartLocalStorageExchange();
+                var db = (DataBase)transport.DataBase;
+                new SQLiteCommand("INSERT INTO rgLastPrintDocNum (CodeKey, idFirm, idRoute, ReplicationVerstamp) VALUES ('Invoice', 1, 5, 1)",
+                    db.DbCommands.ConnectionToLocal).ExecuteNonQuery();
+                DataTable scheme = db.DbSchema.Tables["rgLastPrintDocNum"];
+                DataTable existing = scheme.Clone(), rows = scheme.Clone();
+                existing.Rows.Add("Invoice", 1L, 5L, 1L);
+                rows.Rows.Add("Invoice", 1L, 5L, 2L);
+                Assert.True(db.DbCommands.UpdateDataForCompositeKey(rows, new DataView(existing, null, string.Join(",", scheme.PrimaryKey.Select(c => c.ColumnName)), DataViewRowState.CurrentRows), scheme, false));
+                Assert.Equal("2", new SQLiteCommand("SELECT group_concat(ReplicationVerstamp) FROM rgLastPrintDocNum", db.DbCommands.ConnectionToLocal).ExecuteScalar());
+            });
+        }
+
         private static void Execute(string db, string sql)
         {
             using (var conn = new SQLiteConnection("Data Source=" + db))

@@ -227,6 +227,12 @@ namespace OBMETRO.SQLiteTransport.Realization
                 ignoredFields = new string[0];
             }
 
+            // Without a given key, the key of the rows to send is used, else the scheme's key.
+            if (primaryKey == null)
+            {
+                primaryKey = dtDataToSend.PrimaryKey.Length > 0 ? dtDataToSend.PrimaryKey : dtScheme.PrimaryKey;
+            }
+
             SQLiteConnection connTo = null;
             // PrepareDb writes into the local copy; the other listed modes write into the
             // destination copy. Any other mode, such as ApplyScript or PrepareScript, makes the
@@ -259,9 +265,8 @@ namespace OBMETRO.SQLiteTransport.Realization
 
             try
             {
-                // primaryKey is indexed here without a null check, so a null primaryKey throws
-                // NullReferenceException rather than being filled in; the key values must be in
-                // the same order as the sort of dvExistingData for FindRows to match.
+                // The key values must be in the same order as the sort of dvExistingData for
+                // FindRows to match.
                 object[] keys = new object[primaryKey.Length];
 
                 int count = dvExistingData.Count;
