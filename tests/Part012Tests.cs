@@ -10,6 +10,7 @@ using OBMETRO.CyroBex.Realization;
 using OBMETRO.SharedInterfaces.Realization;
 using OBMETRO.SharedInterfaces.Specification;
 using OBMETRO.SyncTransport.Realization;
+using SharedInterfaces.Realization;
 using Xunit;
 
 namespace Tests
@@ -114,6 +115,54 @@ namespace Tests
                     new[] { "storecode;skucode;quantity", "S2;C;3" });
                 read = Import(transport, "reservedrests");
                 Assert.Equal(new[] { "3" }, Column(read.Tables["reservedrests_SKU"], "quantity"));
+            });
+        }
+
+        // The destination's main table, answering the transport's questions about it as the data
+        // layer does.
+        private class MainTable : IObserver
+        {
+            public DataTable Table;
+
+            public void Update()
+            {
+                ISubjectState state = ObmetroPublisher.Instance.GetState();
+                if (state.GetAttribute("RequestIfTableHasColumn") != null)
+                    ObmetroPublisher.Instance.ResponseMessage(Table.Columns.Contains((string)state.GetAttribute("ColumnName")));
+                else if (state.GetAttribute("RequestTable") != null)
+                    ObmetroPublisher.Instance.ResponseMessage(Table.DefaultView.ToTable(false, (string[])state.GetAttribute("Columns")));
+            }
+        }
+
+        // Imports the client's classifiers as new objects of a main table already holding table's
+        // rows; returns the codes of each package read.
+        private static List<string[]> ImportNewClassifiers(DataTable table, params string[] codes)
+        {
+            ITransport transport;
+            string xml = Open(out transport, "7", SyncProtocolVersion.Version_1_2_1, SyncDataFormat.XML, DEMode.InitialImport);
+            ObmetroPublisher.Instance.Attach(new MainTable { Table = table });
+            File.WriteAllText(Path.Combine(xml, "references.xml"), "<references><classifiers>" +
+                string.Concat(codes.Select(c => "<classifier><code>" + c + "</code><name>" + c + "</name></classifier>")) + "</classifiers></references>");
+            DataSet data = Schema("classifiers");
+            data.ExtendedProperties["Action"] = ObmetroObjectAction.Create;
+            data.ExtendedProperties["MainTable"] = "refClassifiers";
+            Send("SetSyncMode", SyncMode.Data, "DataSession", true, "GroupName", "references");
+            var packages = new List<string[]>();
+            DataSet read;
+            while ((read = (DataSet)transport.GetData(new ArrayList { data })) != null)
+                packages.Add(Column(read.Tables["classifiers_classifier"], "code"));
+            return packages;
+        }
+
+        [Fact]
+        public void NewObjectsSkipTheCodesOfAMainTableWithoutNames()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                var table = new DataTable();
+                table.Columns.Add("outercode");
+                table.Rows.Add("C1");
+                Assert.Equal(new[] { "C2" }, ImportNewClassifiers(table, "C1", "C2").Single());
             });
         }
 

@@ -336,9 +336,8 @@ namespace OBMETRO.SyncTransport.Realization
                 if (_returnObj.ExtendedProperties["MainTable"] != null)
                 {
                     string[] fields;
-                    // On the first call the main table is requested with "outercode" and "name".
-                    // This happens only if it has a "name" column; if it does not, _loadDataTable
-                    // stays null at this point.
+                    // On the first call the main table is requested with "outercode" and "name",
+                    // or with "outercode" only if it has no "name" column.
                     if (_loadDataTable == null)
                     {
                         fields = new string[] { "code", "name" };
@@ -346,6 +345,11 @@ namespace OBMETRO.SyncTransport.Realization
                         if ((bool)_transport.IfTableHasColumn((string)_returnObj.ExtendedProperties["MainTable"], "name"))
                         {
                             _loadDataTable = (DataTable)_transport.RequestTable((string)_returnObj.ExtendedProperties["MainTable"], new string[] { "outercode", "name" });
+                        }
+                        else
+                        {
+                            fields = new string[] { "code" };
+                            _loadDataTable = (DataTable)_transport.RequestTable((string)_returnObj.ExtendedProperties["MainTable"], new string[] { "outercode" });
                         }
                     }
                     else
