@@ -167,6 +167,21 @@ namespace Tests
         }
 
         [Fact]
+        public void LaterPackagesOfNewObjectsSkipTheCodesReadBeforeAndKeepPlaceholders()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                var table = new DataTable();
+                table.Columns.Add("outercode");
+                table.Columns.Add("name");
+                table.Rows.Add("W", ObmetroDataHelper.WaitNameRow);
+                string[] first = Enumerable.Range(0, 10).Select(i => "N" + i).ToArray();
+                List<string[]> packages = ImportNewClassifiers(table, first.Concat(new[] { "W", "N0" }).ToArray());
+                Assert.Equal(new[] { first, new[] { "W" } }, packages);
+            });
+        }
+
+        [Fact]
         public void SyncResetSavesTheGroupsLastDateAndDbts()
         {
             string folder = TestHost.NewProgramFolder();

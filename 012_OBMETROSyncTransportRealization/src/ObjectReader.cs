@@ -354,10 +354,9 @@ namespace OBMETRO.SyncTransport.Realization
                     }
                     else
                     {
-                        // On later calls the loaded table is requested again with "outercode"
-                        // only, and only the codes are merged from the new package.
+                        // On later calls the loaded table is kept, and only the codes are merged
+                        // from the new package.
                         fields = new string[] { "code" };
-                        _loadDataTable = (DataTable)_transport.RequestTable((string)_returnObj.ExtendedProperties["MainTable"], new string[] { "outercode" });
                     }
 
                     // добавлен отсеч по существованию, т.к. документы так себя не очищают
