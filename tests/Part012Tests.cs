@@ -118,19 +118,24 @@ namespace Tests
             });
         }
 
-        // The destination's main table, answering the transport's questions about it as the data
+        // The destination's tables, answering the transport's questions about them as the data
         // layer does.
-        private class MainTable : IObserver
+        private class DataLayer : IObserver
         {
-            public DataTable Table;
+            public readonly Dictionary<string, DataTable> Tables = new Dictionary<string, DataTable>();
 
             public void Update()
             {
                 ISubjectState state = ObmetroPublisher.Instance.GetState();
+                var name = state.GetAttribute("TableName") as string;
                 if (state.GetAttribute("RequestIfTableHasColumn") != null)
-                    ObmetroPublisher.Instance.ResponseMessage(Table.Columns.Contains((string)state.GetAttribute("ColumnName")));
+                    ObmetroPublisher.Instance.ResponseMessage(Tables[name].Columns.Contains((string)state.GetAttribute("ColumnName")));
                 else if (state.GetAttribute("RequestTable") != null)
-                    ObmetroPublisher.Instance.ResponseMessage(Table.DefaultView.ToTable(false, (string[])state.GetAttribute("Columns")));
+                    ObmetroPublisher.Instance.ResponseMessage(Tables[name].DefaultView.ToTable(false, (string[])state.GetAttribute("Columns")));
+                else if (state.GetAttribute("RequestTableSearch") != null)
+                    ObmetroPublisher.Instance.ResponseMessage(Tables[name]);
+                else if (state.GetAttribute("PDARouteCode") != null)
+                    ObmetroPublisher.Instance.ResponseMessage(new DataTable());
             }
         }
 
@@ -140,7 +145,7 @@ namespace Tests
         {
             ITransport transport;
             string xml = Open(out transport, "7", SyncProtocolVersion.Version_1_2_1, SyncDataFormat.XML, DEMode.InitialImport);
-            ObmetroPublisher.Instance.Attach(new MainTable { Table = table });
+            ObmetroPublisher.Instance.Attach(new DataLayer { Tables = { { "refClassifiers", table } } });
             File.WriteAllText(Path.Combine(xml, "references.xml"), "<references><classifiers>" +
                 string.Concat(codes.Select(c => "<classifier><code>" + c + "</code><name>" + c + "</name></classifier>")) + "</classifiers></references>");
             DataSet data = Schema("classifiers");
@@ -178,6 +183,37 @@ namespace Tests
                 string[] first = Enumerable.Range(0, 10).Select(i => "N" + i).ToArray();
                 List<string[]> packages = ImportNewClassifiers(table, first.Concat(new[] { "W", "N0" }).ToArray());
                 Assert.Equal(new[] { first, new[] { "W" } }, packages);
+            });
+        }
+
+        [Fact]
+        public void BonusExportKeepsAMechanicsIdWithoutAReferenceRow()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                string rules = Dir(Path.Combine("Synchronization", "Config", "SyncProtocolRules_1_2_1.xml"));
+                File.WriteAllText(rules, File.ReadAllText(rules).Replace("<SyncObject Name=\"audit\"",
+                    "<SyncObject Name=\"bonuses\"><SyncTable XMLName=\"bonus\" TXTName=\"bonuses\"><Fields>" +
+                    string.Concat(new[] { "outercode", "innercode", "promocode", "promoname", "promodescription", "promomechanicsname" }
+                        .Select(f => "<Field XMLName=\"" + f + "\" TXTName=\"" + f + "\" TXTLength=\"20\" />")) +
+                    "</Fields><SyncTables /></SyncTable></SyncObject><SyncObject Name=\"audit\""));
+                ITransport transport;
+                string exchange = Open(out transport, "7", SyncProtocolVersion.Version_1_2_1, SyncDataFormat.XML);
+                var layer = new DataLayer();
+                layer.Tables["refPromo"] = new DataTable();
+                layer.Tables["refPromo"].Columns.AddRange(new[] { new DataColumn("id"), new DataColumn("name"), new DataColumn("description"), new DataColumn("code") });
+                layer.Tables["refPromo"].Rows.Add("1", "Spring", "Two for one", "P1");
+                layer.Tables["refPromoMechanics"] = new DataTable();
+                layer.Tables["refPromoMechanics"].Columns.AddRange(new[] { new DataColumn("id"), new DataColumn("name") });
+                ObmetroPublisher.Instance.Attach(layer);
+
+                DataSet bonuses = Schema("bonuses");
+                bonuses.Tables[0].Rows.Add("B1", "10", "1", null, null, "9");
+                Send("SetSyncMode", SyncMode.Data);
+                Assert.True(transport.SendData(bonuses));
+                Send("SyncReset", true);
+                XmlDocument file = Load(Directory.GetFiles(Path.Combine(exchange, "chicago"), "documents*.xml").Single());
+                Assert.Equal("P1 9", file.SelectSingleNode("//bonus/promocode").InnerText + " " + file.SelectSingleNode("//bonus/promomechanicsname").InnerText);
             });
         }
 

@@ -63,10 +63,13 @@ namespace OBMETRO.SyncTransport.Realization
                     temp["promoname"] = foundRow["name"];
                     temp["promodescription"] = foundRow["description"];
 
-                    // Once the promo is found, its mechanics are assumed to be found too; a
-                    // missing mechanics row makes foundRowMechanicstype null and throws here.
+                    // A mechanics id without a reference row keeps its value, as a promo id
+                    // without one does.
                     DataRow foundRowMechanicstype = searchTableMechanicsType.Rows.Find(temp["promomechanicsname"]);
-                    temp["promomechanicsname"] = foundRowMechanicstype["name"];
+                    if (foundRowMechanicstype != null)
+                    {
+                        temp["promomechanicsname"] = foundRowMechanicstype["name"];
+                    }
                 }
             }
             
