@@ -136,6 +136,8 @@ namespace Tests
                     ObmetroPublisher.Instance.ResponseMessage(Tables[name]);
                 else if (state.GetAttribute("PDARouteCode") != null)
                     ObmetroPublisher.Instance.ResponseMessage(new DataTable());
+                else if (state.GetAttribute("RequestOutercodeLength") != null)
+                    ObmetroPublisher.Instance.ResponseMessage(20);
             }
         }
 
@@ -214,6 +216,26 @@ namespace Tests
                 Send("SyncReset", true);
                 XmlDocument file = Load(Directory.GetFiles(Path.Combine(exchange, "chicago"), "documents*.xml").Single());
                 Assert.Equal("P1 9", file.SelectSingleNode("//bonus/promocode").InnerText + " " + file.SelectSingleNode("//bonus/promomechanicsname").InnerText);
+            });
+        }
+
+        [Fact]
+        public void SkusOfAProtocolWithoutPricesAreReadWithTheirCodedUnits()
+        {
+            TestHost.Run(TestHost.NewProgramFolder(), () =>
+            {
+                string rules = Dir(Path.Combine("Synchronization", "Config", "SyncProtocolRules_1_2_1.xml"));
+                XmlDocument doc = Load(rules);
+                XmlNode prices = doc.SelectSingleNode("//SyncObject[@Name='SKUs']//SyncTable[@XMLName='prices']");
+                prices.ParentNode.RemoveChild(prices);
+                doc.Save(rules);
+                ITransport transport;
+                string xml = Open(out transport, "7", SyncProtocolVersion.Version_1_2_1, SyncDataFormat.XML, DEMode.InitialImport);
+                ObmetroPublisher.Instance.Attach(new DataLayer { Tables = { { "refOutercodes", new DataTable() } } });
+                File.WriteAllText(Path.Combine(xml, "references.xml"), "<references><SKUs><SKU><code>S1</code><name>Tea</name><baseunitcode>pc</baseunitcode>" +
+                    "<units><unit><code>pc</code><rate>1</rate></unit><unit><code></code><rate>6</rate></unit></units></SKU></SKUs></references>");
+                DataSet read = Import(transport, "SKUs");
+                Assert.Equal(new[] { "pc" }, Column(read.Tables["SKUs_unit"], "code"));
             });
         }
 

@@ -27,7 +27,7 @@ namespace OBMETRO.SyncTransport.Realization
 
             // In non-DirectSytavio modes, units with no code and prices with no price type or pay
             // type are dropped, and each is logged against its SKU.
-            if (_transport.CurrentDeMode != DEMode.DirectSytavioDeMode)
+            if (_transport.CurrentDeMode != DEMode.DirectSytavioDeMode && skusTable != null)
             {
                 DataTable pricesTable = ((DataSet)obj).Tables["SKUs_prices"];
                 DataTable priceTable = ((DataSet)obj).Tables["SKUs_price"];
@@ -39,76 +39,81 @@ namespace OBMETRO.SyncTransport.Realization
                     skusTable.PrimaryKey = new DataColumn[] { skusTable.Columns["SKU_id"] };
                 }
 
-                DataView unitsView = new DataView(unitsTable, null, "units_id", DataViewRowState.CurrentRows);
-                List<DataRow> delUnitsRows = new List<DataRow>();
-                foreach (DataRow unitsRow in unitTable.Rows)
+                if (unitsTable != null && unitTable != null)
                 {
-                    if (string.IsNullOrEmpty(unitsRow["code"].ToString()))
+                    DataView unitsView = new DataView(unitsTable, null, "units_id", DataViewRowState.CurrentRows);
+                    List<DataRow> delUnitsRows = new List<DataRow>();
+                    foreach (DataRow unitsRow in unitTable.Rows)
                     {
-                        delUnitsRows.Add(unitsRow);
-
-                        int rowPosition = unitsView.Find(unitsRow["units_id"]);
-                        if (rowPosition >= 0)
+                        if (string.IsNullOrEmpty(unitsRow["code"].ToString()))
                         {
-                            DataRow skuRow = skusTable.Rows.Find(unitsView[rowPosition]["SKU_id"]);
-                            if (skuRow != null)
+                            delUnitsRows.Add(unitsRow);
+
+                            int rowPosition = unitsView.Find(unitsRow["units_id"]);
+                            if (rowPosition >= 0)
                             {
-                                LogAdapter.Log(
-                                        LogLevel.Warn,
-                                        _transport.Name,
-                                        string.Format(ResourcesManager.Instance().GetMember("solriTor", "NotFoundMatchForGoodsUnits", true),
-                                            skuRow["code"]),
-                                        "solriTor.NotFoundMatchForGoodsUnits");
+                                DataRow skuRow = skusTable.Rows.Find(unitsView[rowPosition]["SKU_id"]);
+                                if (skuRow != null)
+                                {
+                                    LogAdapter.Log(
+                                            LogLevel.Warn,
+                                            _transport.Name,
+                                            string.Format(ResourcesManager.Instance().GetMember("solriTor", "NotFoundMatchForGoodsUnits", true),
+                                                skuRow["code"]),
+                                            "solriTor.NotFoundMatchForGoodsUnits");
+                                }
                             }
                         }
                     }
-                }
 
-                foreach (DataRow row in delUnitsRows)
-                {
-                    unitTable.Rows.Remove(row);
-                }
-
-                // Commits the removals so that the DataViews and child-row lookups below see only
-                // the rows that remain.
-                unitTable.AcceptChanges();
-
-                DataView pricesView = new DataView(pricesTable, null, "prices_id", DataViewRowState.CurrentRows);
-                List<DataRow> delPricesRows = new List<DataRow>();
-                foreach (DataRow priceRow in priceTable.Rows)
-                {
-                    if (string.IsNullOrEmpty(priceRow["pricetypecode"].ToString()) || string.IsNullOrEmpty(priceRow["paytypecode"].ToString()))
+                    foreach (DataRow row in delUnitsRows)
                     {
-                        delPricesRows.Add(priceRow);
+                        unitTable.Rows.Remove(row);
+                    }
 
-                        int rowPosition = pricesView.Find(priceRow["prices_id"]);
-                        if (rowPosition >= 0)
+                    // Commits the removals so that the DataViews and child-row lookups below see
+                    // only the rows that remain.
+                    unitTable.AcceptChanges();
+                }
+
+                if (pricesTable != null && priceTable != null)
+                {
+                    DataView pricesView = new DataView(pricesTable, null, "prices_id", DataViewRowState.CurrentRows);
+                    List<DataRow> delPricesRows = new List<DataRow>();
+                    foreach (DataRow priceRow in priceTable.Rows)
+                    {
+                        if (string.IsNullOrEmpty(priceRow["pricetypecode"].ToString()) || string.IsNullOrEmpty(priceRow["paytypecode"].ToString()))
                         {
-                            DataRow skuRow = skusTable.Rows.Find(pricesView[rowPosition]["SKU_id"]);
-                            if (skuRow != null)
+                            delPricesRows.Add(priceRow);
+
+                            int rowPosition = pricesView.Find(priceRow["prices_id"]);
+                            if (rowPosition >= 0)
                             {
-                                LogAdapter.Log(
-                                        LogLevel.Warn,
-                                        _transport.Name,
-                                        string.Format(ResourcesManager.Instance().GetMember("solriTor", "NotFoundMatchForPriseList", true), skuRow["code"]),
-                                        "solriTor.NotFoundMatchForPriseList");
+                                DataRow skuRow = skusTable.Rows.Find(pricesView[rowPosition]["SKU_id"]);
+                                if (skuRow != null)
+                                {
+                                    LogAdapter.Log(
+                                            LogLevel.Warn,
+                                            _transport.Name,
+                                            string.Format(ResourcesManager.Instance().GetMember("solriTor", "NotFoundMatchForPriseList", true), skuRow["code"]),
+                                            "solriTor.NotFoundMatchForPriseList");
+                                }
                             }
                         }
                     }
-                }
 
-                foreach (DataRow row in delPricesRows)
-                {
-                    priceTable.Rows.Remove(row);
-                }
+                    foreach (DataRow row in delPricesRows)
+                    {
+                        priceTable.Rows.Remove(row);
+                    }
 
-                priceTable.AcceptChanges();
+                    priceTable.AcceptChanges();
+                }
             }
 
             #endregion
 
-            // This null check comes too late for the block above, which already assumes the SKU,
-            // unit and price tables exist.
+            // As in the block above, a missing SKU, units or unit table is skipped.
             if (skusTable != null)
             {
                 List<string> descriptionFiles = new List<string>();
