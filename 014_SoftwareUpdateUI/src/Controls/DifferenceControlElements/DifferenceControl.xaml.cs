@@ -155,16 +155,16 @@ namespace SoftwareUpdateUI.Controls.DifferenceControlElements
         }
 
         /// <summary>
-        /// Walks collection level by level. At each level it takes the first item whose header
-        /// equals any header on the selected item's path. It returns an item only if its header
-        /// equals the selected header, otherwise null.
+        /// Walks collection level by level. At each level it takes the first item whose header, and
+        /// place among same-header siblings, equal those of any item on the selected item's path.
+        /// It returns an item only if its header equals the selected header, otherwise null.
         /// </summary>
         private TreeViewItem SelectItem(ItemCollection collection, TreeViewItem selectedItem, IEnumerable<TreeViewItem> parentTreeViewItems)
         {
             TreeViewItem founded = null;
             var treeViewItems = parentTreeViewItems as TreeViewItem[] ?? parentTreeViewItems.ToArray();
             var rez = treeViewItems.SelectMany(parentTreeViewItem => collection.Cast<TreeViewItem>(), (parentTreeViewItem, item) => new { parentTreeViewItem, item })
-                                   .Where(c => c.parentTreeViewItem.Header.Equals(c.item.Header))
+                                   .Where(c => c.parentTreeViewItem.Header.Equals(c.item.Header) && SameHeaderIndex(c.parentTreeViewItem) == SameHeaderIndex(c.item))
                                    .Select(c => c.item);
             foreach (var ob in rez)
             {
@@ -188,6 +188,14 @@ namespace SoftwareUpdateUI.Controls.DifferenceControlElements
                 return founded;
             }
             return null;
+        }
+
+        /// <summary>
+        /// Counts the earlier siblings with the same header, so same-named siblings are told apart.
+        /// </summary>
+        private static int SameHeaderIndex(TreeViewItem item)
+        {
+            return ((ItemsControl)item.Parent).Items.Cast<TreeViewItem>().TakeWhile(i => i != item).Count(i => i.Header.Equals(item.Header));
         }
 
         /// <summary>
