@@ -51,7 +51,7 @@ namespace Tests
                 var mt2 = new DataSet();
                 Table(mt2, "DDR", "idDDR:i Name:s idStore:i idDistributor:i BeginPoint:t MultyWeekCount:i PrivatePers:i",
                     new object[] { 7, "Агент", 1, 1, new DateTime(2020, 1, 1), 1, 0 });
-                Table(mt2, "Rights", "idRight:i Allow:i", new object[] { 65, 1 });
+                Table(mt2, "Rights", "idRight:i Allow:i", new object[] { 65, 1 }, new object[] { 34, 2 });
                 Table(mt2, "Distributor", "idDistributor:i Name:s isPrimary:b idStore:i", new object[] { 1, "Дистрибьютор", true, 1 });
                 Table(mt2, "Store", "idStore:i Name:s FixedStore:i idDistributor:i", new object[] { 1, "Основной", 0, 1 });
                 Table(mt2, "Buyer", "idBuyer:i Name:s", new object[] { 5, "Ромашка" });
@@ -67,6 +67,9 @@ namespace Tests
                 var mt3 = (DataSet)LoadPlugin(false).TransformData(mt2, MappingMode.InternalToExternal);
 
                 Assert.NotNull(mt3);
+                // Right 34 is the sale condition of new orders; sale conditions become refPayTypes.
+                DataRow payType = mt3.Tables["Consts"].Select("CodeKey = 'DefaultPayType'").Single();
+                Assert.Equal("refPayTypes 2", payType["Type"] + " " + payType["Value"]);
                 DataRow buyer = mt3.Tables["refBuyers"].Rows.Cast<DataRow>().Single();
                 Assert.Equal(5L << 32, buyer["id"]);
                 DataRow buypoint = mt3.Tables["refBuyPoints"].Rows.Cast<DataRow>().Single();
@@ -104,24 +107,6 @@ namespace Tests
                 DataRow debt = mt3.Tables["rgBuyers"].Rows.Cast<DataRow>().Single();
                 Assert.Equal(300m, debt["Amount"]);
                 Assert.Equal(5L << 32, debt["idBuyer"]);
-            });
-        }
-
-        // Right 34 is the sale condition of new orders; sale conditions become refPayTypes.
-        [Fact]
-        public void DefaultPayTypeConstantRefersToThePayTypes()
-        {
-            TestHost.Run(TestHost.NewProgramFolder(), () =>
-            {
-                var mt2 = new DataSet();
-                Table(mt2, "DDR", "idDDR:i Name:s idStore:i idDistributor:i BeginPoint:t MultyWeekCount:i PrivatePers:i",
-                    new object[] { 7, "Агент", 1, 1, new DateTime(2020, 1, 1), 1, 0 });
-                Table(mt2, "Rights", "idRight:i Allow:i", new object[] { 34, 2 });
-
-                var mt3 = (DataSet)LoadPlugin(false).TransformData(mt2, MappingMode.InternalToExternal);
-
-                DataRow payType = mt3.Tables["Consts"].Select("CodeKey = 'DefaultPayType'").Single();
-                Assert.Equal("refPayTypes 2", payType["Type"] + " " + payType["Value"]);
             });
         }
 

@@ -136,18 +136,8 @@ namespace Tests
                 ContextNodeID = new List<ContextNode> { new ContextNode("42", "") }
             };
             Assert.Equal("-det=SynchronizationMT -action=send -contextID=42 -outpath=\"/tmp/out dir\"", task.ToString("42"));
-        }
-
-        [Fact]
-        public void ACloneOfATaskGivesTheSameCommandLine()
-        {
-            var task = new Task
-            {
-                groupType = "SynchronizationMT",
-                action = ActionType.send,
-                AddParams = "-debug",
-                ContextNodeID = new List<ContextNode> { new ContextNode("42", "") }
-            };
+            // A clone starts with the same command line, extra parameters included.
+            task.AddParams = "-debug";
             Assert.Equal(task.ToString("42"), ((Task)task.Clone()).ToString("42"));
         }
 
